@@ -1,0 +1,36 @@
+namespace BBPages
+{
+	/// <summary>
+	/// Defines the wizards that this process can start
+	/// </summary>
+	public enum WizardID
+	{
+		Invalid = -1,
+		Backup = 1,
+		Restore,
+		Security,
+		Settings,
+		Options,
+		Installation,
+		Transfer
+	}
+
+	public interface IScanningProgress
+	{
+		unsafe void UpdateScanningProgress(uint nTotalAdd, bool bVerify, void* pStruc);
+		void SetOpenFileBackup();
+		void ScanningComplete();
+	}
+	
+	public interface ISizingProgress
+	{
+		void UpdateSizingProgress(ulong n64Total);
+	}
+	
+	public interface ITransferProgress
+	{
+		unsafe void UpdateTransferProgress(void* pStruc);
+		unsafe void UpdateSetDisplay(int nSetType, char* lpSetName);
+		void ProgressComplete();
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MelroTix
+{
+	[StructLayout( LayoutKind.Sequential, CharSet =CharSet.Auto )]
+	internal struct SHFILEINFO 
+	{		
+		public IntPtr hIcon;
+		public IntPtr iIcon;
+		public uint dwAttributes;
+		[MarshalAs( UnmanagedType.ByValTStr, SizeConst = 260 )]
+		public string szDisplayName;
+		[MarshalAs( UnmanagedType.ByValTStr, SizeConst = 80 )]
+		public string szTypeName;
+	}
+}

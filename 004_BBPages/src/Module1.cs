@@ -1,0 +1,186 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace BBPages
+{
+
+	internal class Module1
+	{
+		// Methods
+		[DllImport("BBPart", EntryPoint = "GET_DEFAULT_PARTITIONS", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int GET_DEFAULT_PARTITIONS(void* p0, bool p1);
+
+		[DllImport("kernel32.dll", EntryPoint = "GetLogicalDrives", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int GetLogicalDrives();
+
+		[DllImport("kernel32.dll", EntryPoint = "GetVolumeInformation", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int GetVolumeInformation(string szRootPath, StringBuilder szVolumeName, uint nVolumeNameBuffer, IntPtr pnVolumeSerialNumber, IntPtr pnMaximumComponentLength, IntPtr pnFileSystemFlags, StringBuilder szFileSystemName, uint nFileSystemNameSize);
+
+		[DllImport("BBPart", EntryPoint = "UPDATE_FAILSAFE_MENU", ExactSpelling = false, SetLastError = false)]
+		public static extern void UPDATE_FAILSAFE_MENU(bool p0, sbyte p1);
+
+		[DllImport("Kernel32", EntryPoint = "HeapFree", ExactSpelling = false, SetLastError = false)]
+		public static extern int HeapFree(int hHeap, int dwFlags, int lpMem);
+
+		[DllImport("DevClass", EntryPoint = "CHANGE_ABS_DRIVELETTER", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int CHANGE_ABS_DRIVELETTER(void* m_ABSOpts, sbyte chOldLetter, sbyte chNewLetter);
+
+		[DllImport("BBSec", EntryPoint = "RESCAN_BUS", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int RESCAN_BUS(string p0, int p1);
+
+		[DllImport("kernel32.dll", EntryPoint = "GetSystemWindowsDirectory", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern uint GetSystemWindowsDirectory(StringBuilder lpBuffer, uint uSize);
+
+		[DllImport("shell32", EntryPoint = "SHGetSpecialFolderPath", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern bool SHGetSpecialFolderPath(int hwndOwner, string lpszPath, int nFolder, bool fCreate);
+
+		[DllImport("BBSec", EntryPoint = "CHECK_PASSWORD", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int CHECK_PASSWORD(string p0, int p1);
+
+		[DllImport("Kernel32", EntryPoint = "HeapAlloc", ExactSpelling = false, SetLastError = false)]
+		public static extern int HeapAlloc(int hHeap, int dwFlags, int dwBytes);
+
+		[DllImport("DevClass", EntryPoint = "IS_ABS_PRESENT", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int IS_ABS_PRESENT(void* m_ABSOpts, int bBuildList, int nFilter, int bWake);
+
+		[DllImport("MelroTix", EntryPoint = "GetBBOptions", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe MelroTix.CBBOptions* GetBBOptions();
+
+		[DllImport("BBPart", EntryPoint = "PARTITION_DEVICE", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int PARTITION_DEVICE(void* p0, bool p1, int p2, bool p3, bool p4);
+
+		[DllImport("BBPart", EntryPoint = "REMOVE_HIDDEN_PARTITION_DRIVE_LETTER", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int REMOVE_HIDDEN_PARTITION_DRIVE_LETTER(void* p0);
+
+		[DllImport("DevClass", EntryPoint = "ISSUE_ONE_BUTTON", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int ISSUE_ONE_BUTTON(void* m_ABSOpts, int bLedOn);
+
+		[DllImport("user32.dll", EntryPoint = "SystemParametersInfo", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int SystemParametersInfo(uint uiAction, uint uiParam, void* pvParam, uint fWinIni);
+
+		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileString", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern uint GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint uSize, StringBuilder lpFileName);
+
+		[DllImport("BBSec", EntryPoint = "UNLOCK_PASSWORD", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int UNLOCK_PASSWORD(string p0, int p1, string p2, short p3);
+
+		[DllImport("BBPart", EntryPoint = "RESET_HIDDEN_PARTITIONS", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int RESET_HIDDEN_PARTITIONS(void* p0);
+
+		[DllImport("BBPart", EntryPoint = "READ_DRIVE_TRANSLATION", ExactSpelling = false, SetLastError = false)]
+		public static extern unsafe int READ_DRIVE_TRANSLATION(void* p0, int p1);
+
+		[DllImport("Kernel32", EntryPoint = "GetProcessHeap", ExactSpelling = false, SetLastError = false)]
+		public static extern int GetProcessHeap();
+
+		[DllImport("user32.dll", EntryPoint = "GetForegroundWindow", ExactSpelling = false, SetLastError = false)]
+		public static extern int GetForegroundWindow();
+
+		[DllImport("BBSec", EntryPoint = "REMOVE_PASSWORD", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int REMOVE_PASSWORD(string p0, int p1, string p2, short p3);
+
+		[DllImport("BBSec", EntryPoint = "SET_PASSWORD", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
+		public static extern int SET_PASSWORD(string p0, int p1, string p2, short p3);
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		internal static unsafe bool CopyPartitionList(MelroTix.CBBOptions* options, MelroTix.CPartitionList mngList, MelroTix.PartList* unmPart)
+		{
+			byte* list = (byte*)unmPart;
+			bool hasDiagPartition = false;
+
+			mngList.nTotalItems = *(int*)list;
+			mngList.nPartitionCount = *(int*)(list + 4);
+			mngList.nPrimaryCount = *(int*)(list + 8);
+			mngList.dwCapacity = *(uint*)(list + 16);
+			mngList.dwSigniture = *(uint*)(list + 20);
+
+			byte* part = *(byte**)(list + 24);
+			for (int index = 0; index < *(int*)list; index++)
+			{
+				MelroTix.CPartitionList.DrivePartition partition = new MelroTix.CPartitionList.DrivePartition();
+				partition.ulStartBlock = *(uint*)(part + 160);
+				partition.ulLength = *(uint*)(part + 164);
+				partition.ulHidBlocks = *(uint*)(part + 168);
+				partition.chPartNum = *(sbyte*)(part + 172);
+				partition.chPartTableNum = *(sbyte*)(part + 173);
+				partition.chType = part[174];
+				partition.chBoot = part[175];
+				partition.bPrimary = part[178] != 0;
+				partition.bFlushed = part[179] != 0;
+				partition.bBcdPart = part[177] != 0;
+				partition.bDiag = part[176] != 0;
+				if (partition.bDiag)
+				{
+					hasDiagPartition = true;
+				}
+				partition.strDriveLetter = new string((char*)part);
+				partition.strFormat = new string((char*)(part + 64));
+				partition.strSize = new string((char*)(part + 96));
+				partition.strType = new string((char*)(part + 128));
+				mngList.AddPartition(partition);
+
+				part = *(byte**)(part + 180);
+			}
+			return hasDiagPartition;
+		}
+
+		internal static unsafe void CopyMediaInfo(MelroTix.CBBOptions* options, MelroTix.CDevice.MEDIA_INFO pmngInfo, MEDIA_INFO* punmngInfo)
+		{
+			byte* info = (byte*)punmngInfo;
+			pmngInfo.MediaStatus = *(int*)(info + 4);
+			pmngInfo.DeviceType = *(uint*)(info + 8);
+			pmngInfo.MediaInfoCount = *(uint*)(info + 12);
+			pmngInfo.Cylinders = *(long*)(info + 16);
+			pmngInfo.MediaType = *(int*)(info + 24);
+			pmngInfo.TracksPerCylinder = *(uint*)(info + 28);
+			pmngInfo.SectorsPerTrack = *(uint*)(info + 32);
+			pmngInfo.BytesPerSector = *(uint*)(info + 36);
+			pmngInfo.NumberMediaSides = *(uint*)(info + 40);
+			pmngInfo.MediaCharacteristics = *(uint*)(info + 44);
+		}
+
+		internal static unsafe void ClearBackupDevices(MelroTix.CBBOptions* options)
+		{
+			byte* opts = (byte*)options;
+			*(int*)(opts + 61) = 0;
+			*(int*)(opts + 65) = 0;
+			*(int*)(opts + 69) = 0;
+			*(int*)(opts + 93) = 0;
+			*(int*)(opts + 89) = 0;
+			*(int*)(opts + 97) = 0;
+
+			// The device list keeps its first and last entry pointers at offsets 4 and 8.
+			byte* deviceList = opts + 73;
+			while (true)
+			{
+				int* first = *(int**)(deviceList + 4);
+				int* last = *(int**)(deviceList + 8);
+				if (first == null || last - first == 0)
+				{
+					break;
+				}
+
+				byte* device = (byte*)first[0];
+				if ((*(int*)(device + 8) & 33554432) != 0)
+				{
+					int extraBuffer = *(int*)(device + 608);
+					if (extraBuffer != 0)
+					{
+						HeapFree(GetProcessHeap(), 0, extraBuffer);
+					}
+				}
+				HeapFree(GetProcessHeap(), 0, *(int*)(device + 604));
+				HeapFree(GetProcessHeap(), 0, (int)device);
+
+				long remaining = last - (first + 1);
+				for (long i = 0; i < remaining; i++)
+				{
+					first[i] = first[i + 1];
+				}
+				*(int**)(deviceList + 8) = last - 1;
+			}
+		}
+	}
+
+}

@@ -1,0 +1,11 @@
+using System.Resources;
+
+namespace MelroTix
+{
+   public class BBResources
+   {
+      public ResourceManager rmRes;
+      public ResourceManager rmNon;
+      public  System.Globalization.CultureInfo ciRes;
+   }
+}

@@ -1,0 +1,4 @@
+namespace MelroTix
+{
+	delegate void myMethodDelegate ();
+}

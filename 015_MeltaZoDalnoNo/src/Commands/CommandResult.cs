@@ -1,0 +1,9 @@
+namespace MeltaZo.DalnoNo.Commands
+{
+	public enum CommandResult
+	{
+		ReturnSuccess,
+		ReturnError,
+		ReturnCancelled,
+	}
+}

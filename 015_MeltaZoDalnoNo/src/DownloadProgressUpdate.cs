@@ -1,0 +1,4 @@
+namespace MeltaZo.DalnoNo
+{
+	public delegate void DownloadProgressUpdate(long totalBytes, long currentBytes);
+}

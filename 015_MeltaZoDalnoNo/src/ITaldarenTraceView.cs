@@ -1,0 +1,7 @@
+namespace MeltaZo.DalnoNo
+{
+	public interface ITaldarenTraceView
+	{
+		void TraceStatus(string message);
+	}
+}

@@ -1,0 +1,10 @@
+using System.Security.Cryptography;
+using System.Windows.Forms;
+
+namespace MeltaZo.DalnoNo
+{
+    public class UpdateProcess
+    {
+    }
+    
+}
