@@ -16,6 +16,8 @@ namespace Taldaren.BounceBack
     public enum RegistryBaseKey
     {
         ClassesRoot = 0x00000000,
+        HKEY_CLASSES_ROOT = ClassesRoot,
+        HKEY_LOCAL_MACHINE = LocalMachine,
         CurrentConfig = 0x00000001,
         CurrentUser = 0x00000002,
         DynData = 0x00000003,

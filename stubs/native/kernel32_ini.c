@@ -1,0 +1,180 @@
+/*
+ * Stand-in for kernel32's INI-file functions, which Mono does not have. It reads real INI files on
+ * this machine: a Windows path (backslashes) is turned into this machine's path, section and key
+ * names compare without regard to case, and strings cross the boundary as UTF-16, as the callers'
+ * CharSet.Unicode declarations pass them.
+ */
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <ctype.h>
+
+typedef uint16_t WCHAR;
+typedef uint32_t DWORD;
+
+/* UTF-16 (no surrogates beyond the BMP are expected in INI names) to a malloc'd UTF-8 string. */
+static char *to_utf8(const WCHAR *s)
+{
+    size_t n = 0, i, o = 0;
+    char *out;
+    if (!s)
+        return NULL;
+    while (s[n])
+        n++;
+    out = malloc(n * 3 + 1);
+    for (i = 0; i < n; i++) {
+        WCHAR c = s[i];
+        if (c < 0x80) {
+            out[o++] = (char)c;
+        } else if (c < 0x800) {
+            out[o++] = (char)(0xC0 | (c >> 6));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        } else {
+            out[o++] = (char)(0xE0 | (c >> 12));
+            out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+            out[o++] = (char)(0x80 | (c & 0x3F));
+        }
+    }
+    out[o] = 0;
+    return out;
+}
+
+/* Copies UTF-8 text into a UTF-16 buffer of room characters; returns the characters written. */
+static DWORD from_utf8(const char *s, WCHAR *dst, DWORD room)
+{
+    const unsigned char *p = (const unsigned char *)s;
+    DWORD o = 0;
+    while (*p && o < room) {
+        WCHAR c;
+        if (*p < 0x80) {
+            c = *p++;
+        } else if ((*p & 0xE0) == 0xC0 && p[1]) {
+            c = (WCHAR)(((p[0] & 0x1F) << 6) | (p[1] & 0x3F));
+            p += 2;
+        } else if ((*p & 0xF0) == 0xE0 && p[1] && p[2]) {
+            c = (WCHAR)(((p[0] & 0x0F) << 12) | ((p[1] & 0x3F) << 6) | (p[2] & 0x3F));
+            p += 3;
+        } else {
+            c = '?';
+            p++;
+        }
+        dst[o++] = c;
+    }
+    return o;
+}
+
+/* Opens the INI file that a Windows path names. */
+static FILE *open_ini(const WCHAR *wpath)
+{
+    char *path = to_utf8(wpath), *c;
+    FILE *f;
+    if (!path)
+        return NULL;
+    for (c = path; *c; c++)
+        if (*c == '\\')
+            *c = '/';
+    f = fopen(path, "r");
+    free(path);
+    return f;
+}
+
+static char *trim(char *s)
+{
+    char *e;
+    while (isspace((unsigned char)*s))
+        s++;
+    e = s + strlen(s);
+    while (e > s && isspace((unsigned char)e[-1]))
+        *--e = 0;
+    return s;
+}
+
+/* Returns the section name when the line is a section header, else NULL. */
+static char *section_of(char *line)
+{
+    char *s = trim(line), *e;
+    if (*s != '[' || !(e = strchr(s, ']')))
+        return NULL;
+    *e = 0;
+    return trim(s + 1);
+}
+
+/*
+ * Fills the buffer with the file's section names, each ended by a null, and a final null. Returns
+ * the characters copied without the final null; when the names do not fit, nSize - 2.
+ */
+DWORD GetPrivateProfileSectionNamesW(WCHAR *buffer, DWORD nSize, const WCHAR *fileName)
+{
+    char line[4096];
+    DWORD used = 0;
+    FILE *f;
+    if (!buffer || nSize == 0)
+        return 0;
+    buffer[0] = 0;
+    if (nSize == 1 || !(f = open_ini(fileName)))
+        return 0;
+    while (fgets(line, sizeof line, f)) {
+        char *name = section_of(line);
+        DWORD n;
+        if (!name)
+            continue;
+        n = from_utf8(name, buffer + used, nSize - 1 - used);
+        if (used + n + 1 > nSize - 1) {
+            buffer[nSize - 2] = 0;
+            buffer[nSize - 1] = 0;
+            fclose(f);
+            return nSize - 2;
+        }
+        used += n;
+        buffer[used++] = 0;
+    }
+    fclose(f);
+    buffer[used] = 0;
+    return used;
+}
+
+/*
+ * Copies the value of key in section app (or the default when there is none) into the buffer,
+ * without surrounding blanks and quotes, cut to nSize - 1 characters. Returns the characters
+ * copied.
+ */
+DWORD GetPrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR *def,
+                               WCHAR *buffer, DWORD nSize, const WCHAR *fileName)
+{
+    char line[4096];
+    char *wantSection = to_utf8(app), *wantKey = to_utf8(key), *found = NULL;
+    int inSection = 0;
+    DWORD n = 0;
+    FILE *f = open_ini(fileName);
+    while (f && wantSection && wantKey && !found && fgets(line, sizeof line, f)) {
+        char *name = section_of(line), *eq;
+        if (name) {
+            inSection = strcasecmp(name, wantSection) == 0;
+        } else if (inSection && (eq = strchr(line, '='))) {
+            *eq = 0;
+            if (strcasecmp(trim(line), wantKey) == 0)
+                found = strdup(trim(eq + 1));
+        }
+    }
+    if (f)
+        fclose(f);
+    if (!found)
+        found = def ? to_utf8(def) : strdup("");
+    else {
+        size_t len = strlen(found);
+        if (len >= 2 && (found[0] == '"' || found[0] == '\'') && found[len - 1] == found[0]) {
+            found[len - 1] = 0;
+            memmove(found, found + 1, len - 1);
+        }
+    }
+    if (buffer && nSize > 0) {
+        n = from_utf8(found, buffer, nSize - 1);
+        buffer[n] = 0;
+    }
+    free(found);
+    free(wantSection);
+    free(wantKey);
+    return n;
+}
