@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,7 +20,10 @@ namespace Taldaren.Tests
 
         static ScratchTest()
         {
-            Scratch = Path.Combine(Path.GetTempPath(), "taldaren-tests-" + Guid.NewGuid().ToString("N"));
+            // A child process (RunChild) keeps the scratch folder of the test that started it.
+            Scratch = Environment.GetEnvironmentVariable("TALDAREN_TEST_SCRATCH")
+                ?? Path.Combine(Path.GetTempPath(), "taldaren-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("TALDAREN_TEST_SCRATCH", Scratch);
             Directory.CreateDirectory(Path.Combine(Scratch, "home"));
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Scratch, "registry"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Scratch, "home"));
@@ -26,6 +31,15 @@ namespace Taldaren.Tests
             while (!File.Exists(Path.Combine(dir, "Taldaren.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             Bin = Path.Combine(dir, "bin");
+        }
+
+        protected const string ProductKey = @"SOFTWARE\TALDAREN Products\v4.0\BounceBack";
+
+        /// <summary>Writes a fresh installed state, as README's start commands do.</summary>
+        protected static void Install()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(ProductKey, false);
+            Assert.Equal(0, RunProgram(Path.Combine(Bin, "InstallState.exe")));
         }
 
         /// <summary>A fresh folder under the scratch folder.</summary>
@@ -39,11 +53,48 @@ namespace Taldaren.Tests
         /// <summary>Runs a program under Mono as a user starts it and returns its exit code.</summary>
         protected static int RunProgram(string exe, string arguments = "")
         {
-            var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false };
+            return RunProgram(exe, arguments, out string errors);
+        }
+
+        protected static int RunProgram(string exe, string arguments, out string errors)
+        {
+            var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, RedirectStandardError = true };
             using (Process process = Process.Start(start))
             {
+                errors = process.StandardError.ReadToEnd();
                 Assert.True(process.WaitForExit(120000), exe + " did not end");
                 return process.ExitCode;
+            }
+        }
+
+        /// <summary>
+        /// Runs a public static method of this test class in a process of its own, started from
+        /// tests/bin the way a program starts from its folder: a fresh ResourceLoader and
+        /// CRegistryAccess, and Application.StartupPath where the resource files are.
+        /// </summary>
+        protected void RunChild(string method)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.exe");
+            int exitCode = RunProgram(exe, GetType().FullName + "." + method, out string errors);
+            Assert.True(exitCode == 0, errors);
+        }
+    }
+
+    static class ChildProcess
+    {
+        [STAThread]
+        static int Main(string[] args)
+        {
+            int dot = args[0].LastIndexOf('.');
+            try
+            {
+                Type.GetType(args[0].Substring(0, dot), true).GetMethod(args[0].Substring(dot + 1)).Invoke(null, null);
+                return 0;
+            }
+            catch (TargetInvocationException e)
+            {
+                Console.Error.WriteLine(e.InnerException);
+                return 1;
             }
         }
     }

@@ -75,6 +75,8 @@ namespace GalmeNia
                         if (bRequire)
                             ThrowRegError(4, szRegPath, szAppValue);
                     }
+                    if (objRtnVal == null && bRequire)
+                        ThrowRegError(4, szRegPath, szAppValue);
                 }
                 else
                     if (bRequire)

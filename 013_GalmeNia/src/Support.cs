@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
-using TaldarenUtilities;
 using Microsoft.Win32;
-using Licensing;
-using BBExtract;
 
 
 namespace GalmeNia

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
+using GalmeNia;
 
 namespace TALDARENControls {
 	public class TALDARENButton : System.Windows.Forms.Button
@@ -14,6 +15,7 @@ namespace TALDARENControls {
 		{
 			UsingSystem,
 			UsingImages,
+			Resource,
 			UsingResourceFile
 		};
 
@@ -49,6 +51,7 @@ namespace TALDARENControls {
 		private Bitmap								m_DisabledCanon = null;
 		
 		private string								m_ResFileBaseName = string.Empty;
+		private string								m_ResourceName = string.Empty;
 		private System.Resources.ResourceManager	m_ResManager = null;
 
 		private System.Drawing.Region				m_VisibleRegion = null;
@@ -106,6 +109,26 @@ namespace TALDARENControls {
 			set { m_ResFileBaseName = value; }
 		}
 		
+		/// <summary>
+		/// A skin key: the button draws the key's Normal, Rollover, Pressed and Disabled images
+		/// from the skin that ResourceLoader reads.
+		/// </summary>
+		public string ResourceName
+		{
+			get { return m_ResourceName; }
+			set
+			{
+				m_ResourceName = value;
+				if (!string.IsNullOrEmpty(value))
+					m_DrawingMethod = DrawMethod.Resource;
+			}
+		}
+
+		/// <summary>
+		/// The skin file that the form designer shows the button from; not used at run time.
+		/// </summary>
+		public string DesignModeResourceFile { get; set; }
+
 		public string NormalImageName
 		{
 			get { return m_NormalImageName; }
@@ -185,6 +208,12 @@ namespace TALDARENControls {
 				case  DrawMethod.UsingResourceFile:
 				{
 					m_DrawCustom = LoadFileBasedImages();
+				}
+					break;
+
+				case  DrawMethod.Resource:
+				{
+					m_DrawCustom = LoadSkinImages();
 				}
 					break;
 
@@ -417,6 +446,22 @@ namespace TALDARENControls {
 				}
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Loads the state images of ResourceName; a missing state falls back as ColorRegionTracker's
+		/// regions do (Rollover to Normal, Pressed to Rollover, Disabled to Normal).
+		/// </summary>
+		bool LoadSkinImages()
+		{
+			ResourceLoader loader = ResourceLoader.GetInstance();
+			m_NormalCanon = loader.LoadStateImage( m_ResourceName, "Normal" );
+			if( m_NormalCanon == null )
+				return false;
+			m_RolloverCanon = loader.LoadStateImage( m_ResourceName, "Rollover" ) ?? m_NormalCanon;
+			m_PressedCanon = loader.LoadStateImage( m_ResourceName, "Pressed" ) ?? m_RolloverCanon;
+			m_DisabledCanon = loader.LoadStateImage( m_ResourceName, "Disabled" ) ?? m_NormalCanon;
+			return true;
 		}
 
 		private void DrawText( Graphics g, string text )

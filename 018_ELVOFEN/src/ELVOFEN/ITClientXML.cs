@@ -8,7 +8,6 @@ using System.Xml.Schema;
 using System.Data;
 using System.IO;
 using System.Xml.XPath;
-using ITC_Data;
 using ITC_RegistryAccess;
 using Util;
 

@@ -308,7 +308,7 @@ namespace ELVOFEN
 		public const string DELETE_FLAG = "-1";
 
 		//Utility class
-		private ELVOFEN.Util.CUtil m_Util = new ELVOFEN.Util.CUtil();
+		private Util.CUtil m_Util = new Util.CUtil();
 		/// <summary>
 		/// Set only by the second constructor and null otherwise. The same pair is passed to CUtil
 		/// and to the registry helper for their logging.
@@ -345,7 +345,7 @@ namespace ELVOFEN
 			m_eventLog = eventLog;
 			// Replaces the CUtil created by the field initialiser with one bound to the given log
 			// sinks.
-			m_Util = new ELVOFEN.Util.CUtil(logFileName, eventLog);
+			m_Util = new Util.CUtil(logFileName, eventLog);
 			ITC_RegistryAccess.CITCRegistryAccess cra = new ITC_RegistryAccess.CITCRegistryAccess(logFileName, eventLog);
 			String schemaDirectory = cra.GetAppInstallFolder();
 			if ((schemaDirectory != null) && (schemaDirectory.Length > 0))
@@ -2115,7 +2115,7 @@ namespace ELVOFEN
 		/// GetFirstEntry(out myEntryInfo);
 		/// while(GetNextEntryDeepFirst(out myEntryInfo))
 		/// {
-		///		ELVOFEN.Util.CUtil myUtil = new ELVOFEN.Util.CUtil();
+		///		Util.CUtil myUtil = new Util.CUtil();
 		///		String msg = "Node Name: " + myEntryInfo.entryName;
 		///		myUtil.LogMessages(msg, EventLogEntryType.Information);
 		/// }
@@ -2205,7 +2205,7 @@ namespace ELVOFEN
 		/// GetFirstEntry(out myEntryInfo);
 		/// while(GetNextEntry(out myEntryInfo))
 		/// {
-		///		ELVOFEN.Util.CUtil myUtil = new ELVOFEN.Util.CUtil();
+		///		Util.CUtil myUtil = new Util.CUtil();
 		///		String msg = "Node Name: " + myEntryInfo.entryName;
 		///		myUtil.LogMessages(msg, EventLogEntryType.Information);
 		/// }

@@ -370,6 +370,9 @@ namespace Taldaren.WinUI
             {
                 m_cancelled = true;
                 m_abortEvent.Set();
+                // Closes now: under Mono the close that the button's DialogResult started was
+                // refused while the question was open.
+                this.DialogResult = DialogResult.Cancel;
             }
             else
                 m_cancelled = false;
