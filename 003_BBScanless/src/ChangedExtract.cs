@@ -913,7 +913,7 @@ public class ChangedExtract : ChangedBase
                 object oc = settingsKey.GetValue("ReminderLastDay");
                 String rc = oc.ToString();
                 int lastday = System.Convert.ToInt32(rc);
-                object od = settingsKey.GetValue("ReminderlastMonth");
+                object od = settingsKey.GetValue("ReminderLastMonth");
                 String rd = od.ToString();
                 int lastmonth = System.Convert.ToInt32(rd);
                 object oe = settingsKey.GetValue("ReminderLastYear");
@@ -1146,6 +1146,7 @@ public class ChangedExtract : ChangedBase
                 if (entry.setnum == setNum && entry.itemnum == itemNum)
                 {
                     RemoveEntry(entry);
+                    index--;
                 }
             }
         }
@@ -1158,6 +1159,7 @@ public class ChangedExtract : ChangedBase
                 if (entry.setnum == setNum)
                 {
                     RemoveEntry(entry);
+                    index--;
                     count++;
                 }
             }

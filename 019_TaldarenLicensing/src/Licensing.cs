@@ -9,6 +9,7 @@ namespace Taldaren.Licensing
     {
 		Activated,
 		TrialValid,
+		ThirtyDaysLeft = TrialValid,
 		TrialExpired,
 		TrialHacked,
 		TrialDateRewinded,

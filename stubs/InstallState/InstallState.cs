@@ -3,7 +3,10 @@
  * the installed state that the programs read: the App Paths key with Path (the folder of this
  * program, bin/) and RegPath (the product key), the App Paths key ITConsole with Path (bin/, where
  * ELVOFEN's XML schemas are), and under the product key the machine's make and
- * model (this machine's DMI data where present). It writes no licence or trial data.
+ * model (this machine's DMI data where present), the edition, the Settings and TechRepair values
+ * the programs read, and one backup set whose item is the user's Documents folder. Values that are
+ * there already are kept, as a second run of an installer keeps the user's settings. It writes no
+ * licence or trial data.
  */
 using System;
 using System.IO;
@@ -30,7 +33,54 @@ static class InstallState
             product.SetValue("MachineMake", Dmi("sys_vendor"));
             product.SetValue("MachineModel", Dmi("product_name"));
             product.CreateSubKey(@"Settings\Setup").Close();
+            // Edition bits as MelroTix's AppType names them: 0x04 professional.
+            Default(product, "AppLevel", 0x04);
+            Default(product, "LangID", 1033);
+            Default(product, "CDP", 1);
+            Default(product, "SetCount", 1);
+            using (RegistryKey settings = product.CreateSubKey("Settings"))
+            {
+                Default(settings, "BackgroundMinutes", 15);
+                Default(settings, "RegistryScheduledHour", 12);
+                Default(settings, "ScreenResolution", 1);
+                Default(settings, "Reminder", "NO");
+                Default(settings, "ReminderDays", 7);
+                Default(settings, "RedundantBackups", "NO");
+                Default(settings, "RestoreFiles", "NO");
+                Default(settings, "Throttle", 0);
+            }
+            using (RegistryKey techRepair = product.CreateSubKey("TechRepair"))
+            {
+                Default(techRepair, "CDPAuto", "YES");
+                Default(techRepair, "BackupSleep", 0);
+                Default(techRepair, "CPULimit", 25);
+                Default(techRepair, "IdleLimit", 30);
+                Default(techRepair, "ChangingLimit", 1000000);
+                Default(techRepair, "AppFading", "YES");
+            }
+            string profile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            string documents = Path.Combine(profile, "Documents");
+            string backups = Path.Combine(profile, "BounceBack Backups");
+            Directory.CreateDirectory(documents);
+            Directory.CreateDirectory(backups);
+            using (RegistryKey set = product.CreateSubKey("Set 1"))
+            using (RegistryKey item = set.CreateSubKey("Item 1"))
+            {
+                Default(set, "SetName", "My Documents");
+                Default(set, "SetID", "1");
+                Default(set, "ItemCount", 1);
+                Default(set, "SystemBackup", "NO");
+                Default(set, "BackgroundBackup", "YES");
+                Default(item, "PathName", Path.Combine(documents, "*.*"));
+                Default(item, "BackupPath", backups + Path.DirectorySeparatorChar);
+            }
         }
+    }
+
+    static void Default(RegistryKey key, string name, object value)
+    {
+        if (key.GetValue(name) == null)
+            key.SetValue(name, value);
     }
 
     static string Dmi(string name)
