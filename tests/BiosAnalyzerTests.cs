@@ -28,19 +28,10 @@ namespace Taldaren.Tests
             }
             foreach (string name in new[] { "BiosAnalyzer.exe", "BiosAnalyzer.exe.config", "libwinstub.so" })
                 File.Copy(Path.Combine(Bin, name), Path.Combine(app, name));
-            File.WriteAllText(Path.Combine(app, "flash.sh"), "#!/bin/sh\necho \"$@\" >> \"$(dirname \"$0\")/flashed.txt\"\n");
-            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(app, "flash.sh") + "\"").WaitForExit();
+            Flashed = WriteProgram(app, "flash.sh");
         }
 
-        string Flashed => Path.Combine(app, "flashed.txt");
-
-        /// <summary>BiosAnalyzer starts the program and does not wait for it.</summary>
-        string WaitForFlashed()
-        {
-            for (int i = 0; i < 100 && !File.Exists(Flashed); i++)
-                System.Threading.Thread.Sleep(100);
-            return File.ReadAllText(Flashed);
-        }
+        readonly string Flashed;
 
         static object Value(string key, string name)
         {
@@ -55,7 +46,7 @@ namespace Taldaren.Tests
                 "[Other@X100]\nExecute=other.sh\n[acme@x1]\nExecute = flash.sh\nParameters = /quiet \"/bios x.rom\"\n[Acme]\nExecute=late.sh\n");
 
             Assert.Equal(0, RunProgram(Path.Combine(app, "BiosAnalyzer.exe")));
-            Assert.Equal("/quiet /bios x.rom\n", WaitForFlashed());
+            Assert.Equal("/quiet /bios x.rom\n", WaitForRun(Flashed));
             Assert.Equal("flash.sh", Value(ProductKey + @"\Settings\Setup", "BiosExecute"));
             Assert.Equal("/quiet \"/bios x.rom\"", Value(ProductKey + @"\Settings\Setup", "BiosParameters"));
             Assert.Equal("flash.sh", Value(AppPathsKey, "BiosExecute"));

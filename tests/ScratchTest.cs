@@ -42,6 +42,26 @@ namespace Taldaren.Tests
             Assert.Equal(0, RunProgram(Path.Combine(Bin, "InstallState.exe")));
         }
 
+        /// <summary>
+        /// Writes a program that stands in for one a job starts: it appends its arguments to the
+        /// file "name.ran" beside it and exits with exitCode.
+        /// </summary>
+        protected static string WriteProgram(string folder, string name, int exitCode = 0)
+        {
+            string file = Path.Combine(folder, name);
+            File.WriteAllText(file, "#!/bin/sh\necho \"$@\" >> \"$0.ran\"\nexit " + exitCode + "\n");
+            Process.Start("chmod", "+x \"" + file + "\"").WaitForExit();
+            return file + ".ran";
+        }
+
+        /// <summary>What the program that WriteProgram wrote was started with, once it has run, or null.</summary>
+        protected static string WaitForRun(string ranFile, int milliseconds = 10000)
+        {
+            for (int waited = 0; waited < milliseconds && !File.Exists(ranFile); waited += 100)
+                System.Threading.Thread.Sleep(100);
+            return File.Exists(ranFile) ? File.ReadAllText(ranFile) : null;
+        }
+
         /// <summary>A fresh folder under the scratch folder.</summary>
         protected static string NewFolder()
         {

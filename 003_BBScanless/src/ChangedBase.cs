@@ -485,6 +485,7 @@ public abstract class ChangedBase
     public void LogError(String text, int error)
     {
         LogText(text + " error: " + error.ToString());
+        LogFlush();
     }
 
     public void LogNumber(String text, long number)

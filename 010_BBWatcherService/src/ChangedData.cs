@@ -506,7 +506,7 @@ public class ChangedData : ChangedBase
 
          foreach (string setName in key.GetSubKeyNames())
             {
-            if (setName.Contains ("Set ") && !setName.Contains ("Open -"))
+            if (setName.IndexOf ("Set ", StringComparison.OrdinalIgnoreCase) >= 0 && setName.IndexOf ("Open -", StringComparison.OrdinalIgnoreCase) < 0)
                {
                k = key.OpenSubKey (setName);
                o = k.GetValue ("ItemCount");
@@ -527,14 +527,14 @@ public class ChangedData : ChangedBase
 
                   foreach (string itemName in k.GetSubKeyNames())
                      {
-                     if (itemName.Contains ("Item "))
+                     if (itemName.IndexOf ("Item ", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                         RegistryKey itemKey = k.OpenSubKey (itemName);
 
                         o = itemKey.GetValue ("PathName");
                         w = o.ToString();
                         int cut = w.IndexOf("*.*");
-                        string itemPath = w.Remove(cut);
+                        string itemPath = cut < 0 ? w : w.Remove(cut);
 
                         int currentItem = nextItem;
                         nextItem++;
@@ -624,6 +624,7 @@ public class ChangedData : ChangedBase
                         p.itemnum = j;
 
                         theList.AddEntry (p);
+                        i--;
                         }
                      }
                   }
@@ -633,6 +634,7 @@ public class ChangedData : ChangedBase
                {
                theList.RemoveEntry (p);
                n--;
+               i--;
                }
             }
          }

@@ -103,8 +103,8 @@ namespace Taldaren.BounceBack
         private bool Is64bitOS()
         {
             // Checks the pointer size of the running process, so true means the code runs as a
-            // 64-bit process.
-            bool X64 = (IntPtr.Size == 8);
+            // 64-bit process, on a registry that has the 32-bit view (Mono's has none).
+            bool X64 = (IntPtr.Size == 8) && Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node") != null;
             return X64;
         }
     }

@@ -109,7 +109,12 @@ namespace Taldaren.BounceBack
                     m_cdpStatus = intValue;
                     // Unlike the other settings, this one is written to the main key rather than
                     // to Settings.
-                    m_bbSettings.BBRegistry.SetValue("CDP", m_cdpStatus);
+                    TaldarenRegistry bbReg = m_bbSettings.BBRegistry.OpenSubKey(string.Empty, true);
+                    if (bbReg != null)
+                    {
+                        bbReg.SetValue("CDP", m_cdpStatus);
+                        bbReg.Close();
+                    }
                 }
             }
         }

@@ -15,6 +15,7 @@ using System.Diagnostics;
 
 using GalmeNia;
 using BBScanless;
+using RuntimeEnvironment = GalmeNia.RuntimeEnvironment;
 
 //-------------------------------------------------------------------------------
 namespace Taldaren.BounceBack
@@ -263,7 +264,7 @@ public class OemUtil : Form
 		// Settings are assigned before any message is sent, so the launcher is only told after the
 		// new values are in place.
 		m_oemSettings.CdpInterval = (cboCdpInterval.SelectedIndex + 1);
-		m_oemSettings.RegistryBackupTime = GetRegistryBackupTimeFromUI();
+		if (cboRegHour.SelectedIndex >= 0) m_oemSettings.RegistryBackupTime = GetRegistryBackupTimeFromUI();
 
 		IntPtr hwnd = FindWindow("LauncherClass", null);
 
