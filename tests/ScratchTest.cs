@@ -38,7 +38,7 @@ namespace Taldaren.Tests
         /// <summary>Writes a fresh installed state, as README's start commands do.</summary>
         protected static void Install()
         {
-            Registry.LocalMachine.DeleteSubKeyTree(ProductKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\TALDAREN Products", false);
             Assert.Equal(0, RunProgram(Path.Combine(Bin, "InstallState.exe")));
         }
 

@@ -195,7 +195,7 @@ namespace MelroTix
 			btnOK.Text = rl.LoadString("BUTN0016");
 
 			//  We build several strings to properly display the license rights.
-			Licensing.Activation activate = new Licensing.Activation();
+			Activation activate = new Activation();
 			activate.GetLicense(0, false);
 
 			temp1 = AppMain.pAppStart.m_nTrialDays;

@@ -37,6 +37,101 @@ namespace MelroTix
 		private TALDARENControls.TALDARENButton btnOK;
 
 		private Taldaren.Licensing.LicenseStatus m_licStatus;
+
+		/// <summary>
+		/// The products a licence is made for. CheckActivationCode compares them with the
+		/// application level's product bits less one (0x01 gives 0, 0x02 gives 1, 0x04 gives 3,
+		/// 0x08 the server, 7); SetApplicationLicenseWindow names the first ones.
+		/// </summary>
+		private enum eProducts
+		{
+			eUltimate = 0,
+			eTransfer = 1,
+			eEssential = 2,
+			eProfessional = 3,
+			eTransferEngine5x = 4,
+			eTransferPE = 5,
+			ePridavexOEMTransfer = 6,
+			eTransferServer = 7,
+			eDellOEMTransfer = 8,
+			eNorroroOEMTransfer = 9,
+			eCylaDorOEMTransfer = 10,
+			eQuestOEMTransfer = 11,
+			eVARLicenseTransfer = 12,
+			eGalririaOEMTransfer = 13,
+			eUltimateMobile = 14,
+			eProfessionalMobile = 15,
+			eConnectUtilityOEMTransfer = 16,
+			eCPMOEMTransfer = 17,
+			eTransferDemo = 18,
+			eTransferFreeDemo = 19,
+			eTransferEval = 20,
+			eTransferTrial = 21,
+			eTransferVARTrial = 22,
+			eMSPEval = 23,
+			eMSPPESilentInstall = 24,
+			eSiteEval = 25,
+			eResellerEval = 26,
+			ePridavexEval = 27,
+			eNorroroEval = 28,
+			eRALNEDOREval = 29,
+			eResellerLic_2Users = 30,
+			eResellerLic_5Users = 31,
+			eResellerLic_10Users = 32,
+			eResellerLic_25Users = 33,
+			eResellerLic_50Users = 34,
+			eResellerLic_100Users = 35,
+			eNonEncryption = 36,
+			eDellOEMTransfer_ServersOnly = 37,
+			ePridavexOEMTransfer_OS_Upgrade = 38,
+			eDellOEMTransfer_10Users_OS_Upgrade = 39,
+			eDellOEMTransfer_25Users_OS_Upgrade = 40,
+			eDellOEMLicense_10Users_FT = 41,
+			eDellOEMLicense_25Users_FT = 42,
+			eDellOEMLicense_Server_FT = 43,
+			eDellOEMVARLicense_10Users_FT = 44,
+			eDellOEMVARLicense_25Users_FT = 45,
+			eDellOEMVARLicense_Server_FT = 46,
+			eTransferEventLoggingSetupUtility = 47,
+			eTransferLogCollectorUtility = 48,
+			eDellOEM_BID1258 = 49,
+			eRemoteOEMLicense_250OEMAccounts = 50,
+			eRemoteOEMLicense_500OEMAccounts = 51,
+			eUndefined = 52,
+		}
+
+		/// <summary>
+		/// Primary language IDs (the low byte of the application's LangID), as Language has them.
+		/// </summary>
+		private enum eLangIds
+		{
+			LangID_ja = (int)Language.LANGUAGE_JAPANESE,
+		}
+
+		/// <summary>
+		/// SetApplicationLicenseWindow's product number for "no product": the status alone.
+		/// </summary>
+		private enum eFeatures
+		{
+			NONE = -1,
+		}
+
+		/// <summary>
+		/// The web pages CRegistration.OpenWebURL opens: 0 the upgrade page, 1 registration,
+		/// any other the page for trial users, where the product is bought.
+		/// </summary>
+		private enum eWebPage
+		{
+			UPGRADE = 0,
+			REGISTER = 1,
+			BUYNOW = 2,
+		}
+
+		/// <summary>
+		/// The registry value under the product key that holds the ID of the machine this
+		/// product was activated on (ActivateLicense).
+		/// </summary>
+		private const string ActivatedMachineValue = "MachineID";
 	
 		public Activation()
 		{
@@ -56,6 +151,61 @@ namespace MelroTix
 				this.Opacity = 1;
 			}
 		}
+		/// <summary>
+		/// Reads this product's licence state: activated on this machine (ActivateLicense stored
+		/// the machine's ID, from the Windows drive), or else the trial's, whose days left go to the
+		/// application, where About and the control center show them (0 once activated or when the
+		/// trial has run out). nApp is the product as SetApplicationLicenseWindow numbers them
+		/// (0: the one installed, whose licence is the only one kept here); bReread reads the trial
+		/// state again rather than what this dialog read before.
+		/// </summary>
+		public LicenseStatus GetLicense(int nApp, bool bReread)
+		{
+			if( bReread )
+			{
+				m_licUtil = new LicenseUtilities();
+			}
+
+			object activated = CRegistryAccess.GetInstance().GetAppValue("", ActivatedMachineValue, false);
+			char chDrive = GetWindowsDrive();
+			if( activated != null && chDrive != '\0' &&
+				String.Compare( activated.ToString(), m_licUtil.GenerateMachineID(chDrive) ) == 0 )
+			{
+				m_licStatus = LicenseStatus.Activated;
+				CMainClass.GetInstance().TrialDaysRemaining = 0;
+			}
+			else
+			{
+				m_licStatus = m_licUtil.GetLicenseStatus();
+				CMainClass.GetInstance().TrialDaysRemaining =
+					(m_licStatus == LicenseStatus.TrialValid) ? m_licUtil.TrialDaysRemaining : 0;
+			}
+			return m_licStatus;
+		}
+
+		/// <summary>
+		/// Records that this product is activated on this machine: the machine's ID, which
+		/// LicenseUtilities makes from the drive chDrive, goes under the product key, where
+		/// GetLicense finds it, and the trial's days no longer count. OK calls it only once
+		/// CheckActivationCode has accepted the product key.
+		/// </summary>
+		private void ActivateLicense(char chDrive)
+		{
+			CRegistryAccess.GetInstance().SetAppValue("", ActivatedMachineValue, m_licUtil.GenerateMachineID(chDrive));
+			m_licStatus = LicenseStatus.Activated;
+			CMainClass.GetInstance().TrialDaysRemaining = 0;
+		}
+
+		/// <summary>
+		/// The letter of the drive Windows runs from, as OK passes it to ActivateLicense, or
+		/// '\0' where there is none.
+		/// </summary>
+		private static char GetWindowsDrive()
+		{
+			string systemDirectory = System.Environment.SystemDirectory;
+			return (systemDirectory != null && systemDirectory.Length != 0) ? systemDirectory[0] : '\0';
+		}
+
 		//Set the Window with the correct Registration Status
 		public string SetApplicationLicenseWindow(int nApp,int nDaysRemaining)
 		{

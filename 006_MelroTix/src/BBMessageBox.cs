@@ -425,6 +425,42 @@ namespace MelroTix
 
 		#region Label Buttons
 
+		/// <summary>
+		/// The text of a button type, as EncryptionManager's label buttons get theirs: OK and
+		/// Cancel as every dialog labels them, Yes and No.
+		/// </summary>
+		private string lbtnGetText(int iType)
+		{
+			GalmeNia.ResourceLoader resources = GalmeNia.ResourceLoader.GetInstance();
+
+			switch(iType)
+			{
+				case eOK:
+					return resources.LoadString("BUTN0016");
+				case eCancel:
+					return resources.LoadString("BUTN0008");
+				case eYes:
+					return resources.LoadString("BUTN0027");
+				case eNo:
+					return resources.LoadString("BUTN0015");
+				default:
+					return "";
+			}
+		}
+
+		/// <summary>
+		/// The button type whose text a label shows, or eNull.
+		/// </summary>
+		private int lbtnGetType(string szText)
+		{
+			for(int iType = eOK; iType <= eNo; iType++)
+			{
+				if(String.Compare(szText, lbtnGetText(iType)) == 0)
+					return iType;
+			}
+			return eNull;
+		}
+
 		private void lbtnHideAll()
 		{
 			lbtn1.Hide();
@@ -583,10 +619,19 @@ namespace MelroTix
 
 		}
 
+		/// <summary>
+		/// The button shape that EncryptionManager's label buttons use too.
+		/// </summary>
+		private System.Drawing.Drawing2D.GraphicsPath GetCapsule(RectangleF baseRect)
+		{
+			return CUtil.GetInstance().GetCapsule(baseRect);
+		}
+
 		#endregion
 
 	}
 
+#if MELROTIX_OWN_PROCEDURE_EXCEPTIONS	// GalmeNia builds these two (README).
 	/// <summary>
 	/// Marks a procedure that stopped because it was cancelled; the constructors pass straight
 	/// through to ApplicationException.
@@ -623,4 +668,5 @@ namespace MelroTix
 		{
 		}
 	}
+#endif
 }

@@ -8,12 +8,8 @@ using System.Resources;
 using System.Text;
 using System.Windows.Forms;
 using MelroTix;
-using BCDLib;
-using Backup_Filters_XML_Reader;
-using TaldarenUtilities;
 using GalmeNia;
 using TALDARENControls;
-using TaldarenWinUI;
 
 namespace MelroTix
 {
@@ -1006,6 +1002,250 @@ namespace MelroTix
 		{
 			DialogResult = DialogResult.Cancel;
 			Close();
+		}
+
+		/// =================================================================
+		/// function: GetDriveList
+		///
+		/// description: shows the top level: My Documents and the drives, each
+		/// as "name (path)" so that Down and Accept find the path between the
+		/// parentheses, then the network unless it is not wanted. The first
+		/// display of a browser that defaults to the TALDAREN drive opens
+		/// that drive instead.
+		///
+		/// Parameters: n/a
+		private void GetDriveList()
+		{
+			m_bNetwork = false;
+			m_nNetworkLevels = 0;
+			m_bInMyDocsTree = false;
+			m_nMyDocsLevels = 0;
+			m_szPreviousPath.Remove( 0, m_szPreviousPath.Length );
+			m_szCurrentPath.Remove( 0, m_szCurrentPath.Length );
+
+			if( m_bInitialDisplay )
+			{
+				m_bInitialDisplay = false;
+				if( m_bDefaultToTALDARENDrive )
+				{
+					string szDrive = GetTALDARENDrive();
+					if( szDrive != null )
+					{
+						m_szCurrentPath.Append( szDrive );
+						GetDirAndFileList();
+						return;
+					}
+				}
+			}
+
+			lblWaitMessage.Visible = true;
+			lblWaitMessage.Update();
+			listView.BeginUpdate();
+			listView.Items.Clear();
+			m_nDriveCnt = 0;
+
+			string szMyDocs = Environment.GetFolderPath( Environment.SpecialFolder.Personal );
+			string szMyDocsName = ShBrowse.GetSpecialFolderDisplayName( MelroTixConsts.CSIDL_PERSONAL );
+			if( szMyDocs.Length != 0 && szMyDocsName != null )
+			{
+				AddListItem( string.Format( "{0} ({1})", szMyDocsName, szMyDocs ), "mydocs", szMyDocs, true );
+				m_nDriveCnt++;
+			}
+
+			foreach( string szDrive in Environment.GetLogicalDrives() )
+			{
+				ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+				ShellApi.SHGetFileInfoW( szDrive, 0, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ), ShellApi.SHGFI_DISPLAYNAME );
+				string szName = info.szDisplayName;
+				if( szName == null || szName.IndexOf( '(' ) == -1 )
+					szName = string.Format( "{0} ({1})", szName, szDrive.TrimEnd( '\\' ) );
+				AddListItem( szName, szDrive, szDrive, true );
+				m_nDriveCnt++;
+			}
+			m_nDriveAndDirCnt = m_nDriveCnt;
+
+			if( !m_bDontDisplayNetworkLocations )
+			{
+				string szNetwork = ShBrowse.GetSpecialFolderDisplayName( ShellApi.CSIDL_NETWORK );
+				if( szNetwork != null )
+				{
+					IntPtr pidl;
+					Icon icon = null;
+					if( ShellApi.SHGetSpecialFolderLocation( IntPtr.Zero, ShellApi.CSIDL_NETWORK, out pidl ) == 0 )
+					{
+						icon = ShellApi.GetSmallIcon( pidl );
+						ShellApi.FreePidl( pidl );
+					}
+					listView.Items.Add( szNetwork, GetImageIndex( "network", icon ) );
+					m_nDriveAndDirCnt++;
+				}
+			}
+
+			listView.EndUpdate();
+			lblWaitMessage.Visible = false;
+		}
+
+		/// =================================================================
+		/// function: GetDirAndFileList
+		///
+		/// description: shows the folders of the current path, then (in an
+		/// item browser) its files that match the file type text. Entering
+		/// My Documents from the top level makes it the top of its own tree.
+		///
+		/// Parameters: n/a
+		private void GetDirAndFileList()
+		{
+			string szPath = m_szCurrentPath.ToString();
+			if( !szPath.EndsWith( "\\" ) )
+				szPath += "\\";
+
+			if( m_szPreviousPath.Length == 0 )
+			{
+				string szMyDocs = Environment.GetFolderPath( Environment.SpecialFolder.Personal );
+				m_bInMyDocsTree = ( szMyDocs.Length != 0 && String.Compare( szPath.TrimEnd( '\\' ), szMyDocs.TrimEnd( '\\' ), true ) == 0 );
+				m_nMyDocsLevels = m_bInMyDocsTree ? 1 : 0;
+			}
+
+			lblWaitMessage.Visible = true;
+			lblWaitMessage.Update();
+			listView.BeginUpdate();
+			listView.Items.Clear();
+			m_nDriveCnt = 0;
+			m_nDriveAndDirCnt = 0;
+
+			try
+			{
+				DirectoryInfo dir = new DirectoryInfo( szPath );
+				foreach( DirectoryInfo subDir in dir.GetDirectories() )
+				{
+					AddListItem( subDir.Name, "\\", subDir.FullName, true );
+					m_nDriveAndDirCnt++;
+				}
+				if( !m_bFolderBrowser )
+				{
+					foreach( FileInfo file in dir.GetFiles( m_szTextBox1 ) )
+					{
+						AddListItem( file.Name, file.Extension.ToLower(), file.FullName, false );
+					}
+				}
+			}
+			catch( IOException )
+			{
+			}
+			catch( UnauthorizedAccessException )
+			{
+			}
+			catch( ArgumentException )
+			{
+			}
+
+			listView.EndUpdate();
+			lblWaitMessage.Visible = false;
+		}
+
+		/// =================================================================
+		/// function: GetNetworkList
+		///
+		/// description: moves through the network (nAction is a
+		/// BROWSER_NETWORK_ENUM; nIndex the item to go down into) and shows
+		/// the level's computers, shares and folders, then (in an item browser)
+		/// its files that match the file type text.
+		///
+		/// Parameters: nAction, nIndex
+		private void GetNetworkList( int nAction, int nIndex )
+		{
+			ArrayList names = new ArrayList();
+			ArrayList icons = new ArrayList();
+			int nFolders;
+
+			lblWaitMessage.Visible = true;
+			lblWaitMessage.Update();
+			listView.BeginUpdate();
+			listView.Items.Clear();
+			m_nDriveCnt = 0;
+
+			m_shb.GetNetworkLevel( nAction, nIndex, m_szTextBox1, !m_bFolderBrowser, names, icons, out nFolders );
+			for( int i = 0; i < names.Count; i++ )
+			{
+				listView.Items.Add( (string)names[i], GetImageIndex( "network:" + names[i], (Icon)icons[i] ) );
+			}
+			m_nDriveAndDirCnt = nFolders;
+
+			listView.EndUpdate();
+			lblWaitMessage.Visible = false;
+		}
+
+		/// <summary>
+		/// The root of the first drive of a backup device (a TALDAREN drive), or null.
+		/// </summary>
+		private string GetTALDARENDrive()
+		{
+			CDeviceList devices = CMainClass.GetInstance().pDevice;
+			if( devices != null )
+			{
+				for( int i = 0; i < devices.nDeviceCount; i++ )
+				{
+					CDevice device = devices[i];
+					if( device != null && device.szDriveLetters != null && device.szDriveLetters.Length != 0 &&
+						(device.btSourceDevice == null || device.btSourceDevice.Length == 0 || device.btSourceDevice[0] == 0) )
+					{
+						return device.szDriveLetters.Substring( 0, 1 ) + ":\\";
+					}
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Adds an item to the list with the small icon of its kind: iconKey names the kind, a
+		/// backslash for any folder or a file's extension, whose icon is the shell's for that kind,
+		/// or else one item (a drive's root, My Documents), whose icon is its own.
+		/// </summary>
+		private void AddListItem( string text, string iconKey, string path, bool isFolder )
+		{
+			int index;
+			if( m_imageHashTable.Contains( iconKey ) )
+				index = (int)m_imageHashTable[iconKey];
+			else
+			{
+				bool byKind = !isFolder || iconKey == "\\";
+				index = GetImageIndex( iconKey, ShellApi.GetSmallIcon( path, isFolder, byKind ) );
+			}
+			listView.Items.Add( text, index );
+		}
+
+		/// <summary>
+		/// The index of an icon in the list's image list, added under key the first time.
+		/// </summary>
+		private int GetImageIndex( string key, Icon icon )
+		{
+			if( m_imageHashTable.Contains( key ) )
+				return (int)m_imageHashTable[key];
+			if( icon == null )
+				return -1;
+
+			m_imageList.Images.Add( icon );
+			int index = m_imageList.Images.Count - 1;
+			m_imageHashTable[key] = index;
+			return index;
+		}
+
+		private void btnLeft_Click(object sender, System.EventArgs e)
+		{
+			// OK takes the selection; Back leaves the browser without one.
+			if( (btnMode)btnLeft.Tag == btnMode.btnMode_ok )
+				Accept();
+			else
+				Cancel();
+		}
+
+		private void btnRight_Click(object sender, System.EventArgs e)
+		{
+			// Next takes the selection; Cancel leaves the browser without one.
+			if( (btnMode)btnRight.Tag == btnMode.btnMode_next )
+				Accept();
+			else
+				Cancel();
 		}
 
 		private void BackupItemBrowser_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)

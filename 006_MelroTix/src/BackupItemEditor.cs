@@ -539,7 +539,7 @@ namespace MelroTix
 			}
 			Application.DoEvents();
 
-			m_selectionModel.ItemExpanded(e.Node);	//Another ugly hack
+			m_selectionModel.ItemExpanded((FSTreeNode)e.Node);	//Another ugly hack
 
 			this.Cursor	= Cursors.Default;
 		}
@@ -852,6 +852,27 @@ namespace MelroTix
 						MessageBoxButtons.OK,MessageBoxIcon.Hand);
 					e.Node.BeginEdit();
 				}
+			}
+		}
+
+		/// <summary>
+		/// A check in the source tree goes to the selection model, which checks or unchecks the
+		/// node's relatives to match and keeps the selected and excluded paths. A node that cannot
+		/// be backed up (the network, a computer: no share) stays unchecked, and the user is told
+		/// when it was his click. The owning dialog hears that the selection changed.
+		/// </summary>
+		private void sourceTreeView_AfterCheck(object sender, TreeViewEventArgs e)
+		{
+			FSTreeNode node = e.Node as FSTreeNode;
+			if (node != null)
+			{
+				FSTreeNode.Err err = m_selectionModel.ItemCheckboxClicked(node);
+				if (err == FSTreeNode.Err.NotANetworkShare && e.Action != TreeViewAction.Unknown)
+				{
+					ResourceLoader resManager = ResourceLoader.GetInstance();
+					MessageBox.Show(resManager.LoadString("CCBW0011"),resManager.LoadString("BAPP0002"),MessageBoxButtons.OK,MessageBoxIcon.Error);
+				}
+				OnSelectionStateChanged();
 			}
 		}
 

@@ -8,8 +8,8 @@ using System.Reflection; // for the Assembly class.
 using System.Runtime.InteropServices; // for MarshalAs
 using System.Globalization;
 using DrawingImage = System.Drawing.Image;
-using BBExtractAccess;
 using GalmeNia;
+using RuntimeEnvironment = GalmeNia.RuntimeEnvironment;
 using TALDARENControls;
 
 namespace MelroTix
@@ -76,7 +76,7 @@ namespace MelroTix
 			}
 			else
 			{
-				string szTemp = res[ "DUPB0007" ];
+				string szTemp = res.LoadString( "DUPB0007" );
 				int cchPathsLen;
 				int j = 0;
 				if ( szDev.Length > szReg.Length )
@@ -93,13 +93,13 @@ namespace MelroTix
 						{
 							StringBuilder szTmp3 = new StringBuilder( 16 );
 							szTmp3.Insert(0, szDev[i] );
-							szDrvLetters = string.Format( "{0}:  {1}\n", szTmp3, res[ "DUPB0004" ] );
+							szDrvLetters = string.Format( "{0}:  {1}\n", szTmp3, res.LoadString( "DUPB0004" ) );
 						}
 						else if ( (i+1) > szDev.Length )
 						{
 							StringBuilder szTmp3 = new StringBuilder( 16 );
 							szTmp3.Insert(0, szReg[i] );
-							szDrvLetters = string.Format( "{0}:  {1}\n", szTmp3, res[ "DUPB0005" ] );
+							szDrvLetters = string.Format( "{0}:  {1}\n", szTmp3, res.LoadString( "DUPB0005" ) );
 						}
 						else
 						{
@@ -107,7 +107,7 @@ namespace MelroTix
 							lpWeekTemp.Insert(0, szDev[i] );
 							StringBuilder szBuf = new StringBuilder( 16 );
 							szBuf.Insert(0, szReg[i] );
-							szDrvLetters = string.Format( "{0}: {1} {2}:\n", szBuf, res[ "DUPB0006" ], lpWeekTemp );
+							szDrvLetters = string.Format( "{0}: {1} {2}:\n", szBuf, res.LoadString( "DUPB0006" ), lpWeekTemp );
 							m_bReassigned = true;
 						}
 
@@ -116,7 +116,7 @@ namespace MelroTix
 					}
 				}
 
-				szTemp = string.Concat( szTemp, res[ "DUPB0008" ] );
+				szTemp = string.Concat( szTemp, res.LoadString( "DUPB0008" ) );
 				lblDriveLetters.Text = szTemp;
 			}
 

@@ -37,6 +37,33 @@ namespace MelroTix
 		private bool m_launchControl;
 		private BackupItemEditor m_editor;
 
+		// BackupSetEditor - Edits backupSet: an existing set (bEdit; nSetIndex is its place in the
+		// list of sets, and picking another set there writes that one's index to *nSetToEdit and
+		// ends the dialog with Retry) or a new one. bAllowSys tells whether the set may be a system
+		// backup (the caller's answer to "no system set exists yet"); a system set being edited
+		// keeps its type.
+		public unsafe BackupSetEditor(CBackupSet backupSet, bool bEdit, int nSetIndex, int* nSetToEdit, bool bAllowSys)
+		{
+			m_resLoader = GalmeNia.ResourceLoader.GetInstance();
+			m_backupSet = backupSet;
+			m_bEdit = bEdit;
+			m_nSetIndex = nSetIndex;
+			m_nSetToEdit = nSetToEdit;
+			m_bAllowSys = bAllowSys;
+			m_bFirstSchedule = true;
+			m_bFirstAccess = true;
+			m_nCreateStep = 0;
+			m_selectedRadio = 2;
+			strSetName = "";
+
+			InitializeComponent();
+
+			if (GalmeNia.Fader.WantFading())
+				Opacity = 0.0;
+			else
+				Opacity = 1.0;
+		}
+
 		#region Specific Overrides
 
 		// Places the dialog next to the owning window if there is one, or centers it
@@ -290,7 +317,7 @@ namespace MelroTix
 
             // Create new tab pages indicating that the first tab is now closable
             if (itemEditor.TabCount >= 3)
-                itemEditor.TabPages[0].Closable = true;
+                ((TaldarenUtilities.Controls.ClosableTabPage)itemEditor.TabPages[0]).Closable = true;
             else
                 pi.Closable = false;
             
@@ -415,6 +442,113 @@ namespace MelroTix
 					chkAutoLaunch.Checked = false;
 				chkAutoLaunch.Enabled = true;
 				m_launchControl = true;
+			}
+		}
+
+		// InitializeLayout - Fills the controls from the backup set: its name (an existing set is
+		// shown in the list of all sets, a new one is typed), its type and options, its schedule or
+		// continuous backup with the interval in minutes. A new set's first step shows the backup
+		// items only; OK (then reading "Next") shows the rest.
+		private void InitializeLayout()
+		{
+			CMainClass cMain = CMainClass.GetInstance();
+
+			lblCaption.Text = this.Text;
+
+			// Backup set name
+			if (m_bEdit)
+			{
+				for (int i = 0; i < cMain.pBackup.BackupSetCount; i++)
+					cmbSetName.Items.Add(cMain.pBackup[i].Name);
+				strSetName = m_backupSet.Name;
+				if (m_nSetIndex >= 0 && m_nSetIndex < cmbSetName.Items.Count)
+					cmbSetName.SelectedIndex = m_nSetIndex;
+				m_bFirstAccess = false;
+				cmbSetName.Visible = true;
+				txtSetName.Visible = false;
+			}
+			else
+			{
+				if (m_backupSet.Name != null && m_backupSet.Name.Length != 0)
+				{
+					txtSetName.ForeColor = Color.Black;
+					txtSetName.Text = m_backupSet.Name;
+				}
+				else
+				{
+					txtSetName.ForeColor = Color.Gray;
+					txtSetName.Text = m_resLoader.LoadString("CCSW0063");
+				}
+				strSetName = txtSetName.Text;
+				txtSetName.Visible = true;
+				cmbSetName.Visible = false;
+			}
+
+			// Type of backup; only a set allowed to be a system backup offers it.
+			radioSys.Enabled = m_bAllowSys || m_backupSet.SystemBackup;
+			if (m_backupSet.SystemBackup)
+			{
+				radioSys.Checked = true;
+				m_selectedRadio = 1;
+			}
+			else if (m_backupSet.Synchronize)
+			{
+				radioSyn.Checked = true;
+				m_selectedRadio = 3;
+			}
+			else if (m_backupSet.Versioned)
+			{
+				radioVer.Checked = true;
+				m_selectedRadio = 4;
+			}
+			else if (m_backupSet.Encryption != 0)
+			{
+				radioEnc.Checked = true;
+				m_selectedRadio = 6;
+			}
+			else if (m_backupSet.Compressed != 0)
+			{
+				radioCmp.Checked = true;
+				m_selectedRadio = 5;
+			}
+			else
+			{
+				radioNrm.Checked = true;
+				m_selectedRadio = 2;
+			}
+
+			// Options
+			chkVer.Checked = (m_backupSet.Verify != 0);
+			chkExt.Checked = (m_backupSet.Unattended != 0);
+			chkShd.Checked = (m_backupSet.Shutdown != 0);
+
+			// Continuous backup, which synchronized and versioned sets do not offer, and its
+			// interval (1 to 60 minutes, as the settings window offers it).
+			UpdateCdpControls(!(m_backupSet.Synchronize || m_backupSet.Versioned));
+			chkBackgrnd.Checked = m_backupSet.Background && chkBackgrnd.Enabled;
+			chkBackgrnd_CheckedChanged(chkBackgrnd, EventArgs.Empty);
+
+			System.Collections.ArrayList minutes = new System.Collections.ArrayList();
+			for (int i = 1; i <= 60; i++)
+				minutes.Add(new timeSchedule(i.ToString(), i));
+			cmbBackground.DisplayMember = "DisplayText";
+			cmbBackground.ValueMember = "Value";
+			cmbBackground.DataSource = minutes;
+			int nMinutes = cMain.BackgroundMinutes;
+			cmbBackground.SelectedValue = (nMinutes >= 1 && nMinutes <= 60) ? nMinutes : 60;
+
+			// Schedule
+			lblSchedule.Text = m_backupSet.pSchedule.GetScheduleString(true, CAppStartup.GetInstance().m_nLangID);
+
+			// A new set first asks for its backup items only.
+			if (!m_bEdit)
+			{
+				m_nCreateStep = 1;
+				pnlHowWhen.Visible = false;
+				gbSetType.Visible = false;
+				gbSetSchedule.Visible = false;
+				btnOK.Text = m_resLoader.LoadString("BUTN0014");
+				this.Size = new System.Drawing.Size(this.Size.Width, 345);
 			}
 		}
 
@@ -683,6 +817,25 @@ namespace MelroTix
 				}
 			}
 			return okToBackup;
+		}
+
+		// CheckOKToBackupFromRoot - Synchronized, continuous, versioned and compressed sets must
+		// not take the whole Windows drive without the user's consent.
+		private bool CheckOKToBackupFromRoot()
+		{
+			bool result = true;
+
+			if (m_backupSet.Synchronize || m_backupSet.Background || m_backupSet.Versioned ||
+				m_backupSet.Compressed != 0)
+			{
+				if (CheckForWindowsRoot() &&
+					MessageBox.Show(m_resLoader.LoadString("DUPB0044"),
+						m_resLoader.LoadString("BAPP0002"), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
+				{
+					result = false;
+				}
+			}
+			return result;
 		}
 
 		private bool ValidateBackupItems()

@@ -47,6 +47,59 @@ namespace MelroTix
 			return s_pOnlyInstance;
 		}
 
+		// What the program was started with and on which Windows: m_nMajor has the Windows bit
+		// (0x08 XP, 0x10 Vista, 0x20 Windows 7 and later), m_nMinor the digit of its service
+		// pack ('0' without one).
+		private CAppStartup()
+		{
+			OperatingSystem os = Environment.OSVersion;
+			string[] szArgs = Environment.GetCommandLineArgs();
+			string szServicePack = os.ServicePack;
+
+			m_szCommandLine = "";
+			for(int i=1; i<szArgs.Length; i++)
+			{
+				m_szCommandLine += (szArgs[i].IndexOf(' ') != -1) ? string.Format(" \"{0}\"", szArgs[i]) : " " + szArgs[i];
+			}
+			m_szCommandLine = m_szCommandLine.Trim();
+
+			if(os.Platform == PlatformID.Win32NT)
+			{
+				if(os.Version.Major == 5)
+					m_nMajor = 0x08;
+				else if(os.Version.Major == 6 && os.Version.Minor == 0)
+					m_nMajor = 0x10;
+				else if(os.Version.Major >= 6)
+					m_nMajor = 0x20;
+			}
+			m_nMinor = (szServicePack != null && szServicePack.Length > 0) ? szServicePack[szServicePack.Length-1] : '0';
+		}
+
+		// One copy of a program at a time: the first takes the mutex of its instance number; a
+		// later one waits up to nTimeout milliseconds for it and is refused if it is still held.
+		public bool CheckThreadSynchronization(int nInstance, int nTimeout)
+		{
+			bool bCreated;
+
+			m_pMutex = new Mutex(true, string.Format("TALDAREN-{0}", nInstance), out bCreated);
+			if(!bCreated)
+			{
+				bCreated = m_pMutex.WaitOne(nTimeout, false);
+			}
+			return bCreated;
+		}
+
+		// The settings that setup kept from its INI file under Settings\Setup (YES or NO).
+		public void GetINISettings(bool bRequire)
+		{
+			CRegistryAccess cReg = CRegistryAccess.GetInstance();
+
+			m_bNoSettingsAccess = "YES".Equals(cReg.GetAppValue("Settings\\Setup", "NoSettingsAccess", bRequire));
+			m_NoFirstBackup = "YES".Equals(cReg.GetAppValue("Settings\\Setup", "NoFirstBackup", bRequire));
+			m_bAutoLaunchOnConnection = "YES".Equals(cReg.GetAppValue("Settings\\Setup", "AutoLaunchOnConnection", bRequire));
+			m_bShowRegisterPage = !"NO".Equals(cReg.GetAppValue("Settings\\Setup", "ShowRegisterPage", bRequire));
+		}
+
 		//---------------------------------------------------------------------
 		//---------------------------------------------------------------------
 		// This function tests to see if the user is an administrator.  If not
@@ -61,7 +114,7 @@ namespace MelroTix
 			CRegistryAccess cReg;
 			object oSetupVal;
 			object oCodeVal;
-			CErrors cErrors = null;
+			CErrors cErrors = new CErrors();
 
 			CUtil util=CUtil.GetInstance();
 			m_bUserAdmin=CUtil.IsUserAdmin();

@@ -215,5 +215,39 @@ namespace MelroTix
         {
             GC.SuppressFinalize(this);
         }
+        // The encryption user's key and answers are kept protected for this user (DPAPI, which
+        // the System.Security.Cryptography of this file gives); strings as UTF-16.
+        public byte[] Encrypt(string szData)
+        {
+            return EncryptByte(Encoding.Unicode.GetBytes(szData));
+        }
+        public byte[] EncryptByte(byte[] data)
+        {
+            return ProtectedData.Protect(data, null, DataProtectionScope.CurrentUser);
+        }
+        // Nothing kept (an empty array) reads as an empty string.
+        public string Decrypt(byte[] data)
+        {
+            if (data == null || data.Length == 0)
+                return "";
+            return Encoding.Unicode.GetString(ProtectedData.Unprotect(data, null, DataProtectionScope.CurrentUser));
+        }
+        // Sets a device password through the BBSec library (004 BackupManager).
+        public static int SET_PASSWORD(string pAccess, int nDeviceType, string pPassword, short nLevel)
+        {
+            return Module1.SET_PASSWORD(pAccess, nDeviceType, pPassword, nLevel);
+        }
+    }
+
+    // The engine's progress record (GetProgressInfo); 004 reads Transfer, Verify and the words at 166-174.
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 178)]
+    public struct ProgressRec
+    {
+        public struct Progress
+        {
+            public ushort wPercent;
+        }
+        public Progress Transfer;
+        public Progress Verify;
     }
 }

@@ -2500,5 +2500,270 @@ namespace MelroTix
 
 			return nVersion;
 		}
+		// ================================================================
+		// The sets are kept under the product key: SetCount, BackgroundCount (the number of
+		// background sets) and one key "Set N" per set, numbered from 1 in list order. "Set N"
+		// holds SetName, SetID, ItemCount, the options as "YES" or "NO" (Enable, Verify,
+		// Unattended, Shutdown, SystemBackup, BackgroundBackup, Versions, Synchro, Compress,
+		// Encryption, Scheduled) and as numbers (CompressionLevel, CompressionType, ScanComplete,
+		// VersionNumber, VersionLimit, Options, Type, Backups), and the subkeys "Schedule"
+		// (ScheduleType, Day, DayOfMonth, DayOfWeek, Hour, Minute, Month, Year), "LastBackup"
+		// (Day, DayOfWeek, Hour, Minute, Month, Year), "Exclude Files" (the paths as the values
+		// "1", "2" ...) and "Item M" (PathName, BackupPath). The client-log IDs beside these are
+		// read and written by ITReadIDFromRegistry and ITWriteIDToRegistry.
+		// ================================================================
+		public void ReadRegisteredBackupSets(int nAppLevel)
+		{
+			// Appends the registered sets to the list, so callers Reset first. The sets are read
+			// by number from "Set 1" to "Set SetCount"; a missing value reads as 0, "NO" or null.
+			GalmeNia.CRegistryAccess pReg	= GalmeNia.CRegistryAccess.GetInstance();
+
+			int nSetCount		= RegInt(pReg.GetAppValue("","SetCount",false));
+			for(int nSet=1;nSet<=nSetCount;nSet++)
+			{
+				string szKeyName	= String.Format("Set {0}",nSet);
+				CBackupSet pSet		= new CBackupSet();
+
+				pSet.Name			= pReg.GetAppValue(szKeyName,"SetName",false) as string;
+				object objSetID		= pReg.GetAppValue(szKeyName,"SetID",false);
+				if( objSetID != null )
+				pSet.BackupSetID	= objSetID.ToString();
+
+				pSet.EnableSet		= RegYes(pReg.GetAppValue(szKeyName,"Enable",false))?1:0;
+				pSet.Verify			= RegYes(pReg.GetAppValue(szKeyName,"Verify",false))?1:0;
+				pSet.Unattended		= RegYes(pReg.GetAppValue(szKeyName,"Unattended",false))?1:0;
+				pSet.Shutdown		= RegYes(pReg.GetAppValue(szKeyName,"Shutdown",false))?1:0;
+				pSet.SystemBackup	= RegYes(pReg.GetAppValue(szKeyName,"SystemBackup",false));
+				pSet.Background		= RegYes(pReg.GetAppValue(szKeyName,"BackgroundBackup",false));
+				pSet.Versioned		= RegYes(pReg.GetAppValue(szKeyName,"Versions",false));
+				pSet.Synchronize	= RegYes(pReg.GetAppValue(szKeyName,"Synchro",false));
+				pSet.Compressed		= RegYes(pReg.GetAppValue(szKeyName,"Compress",false))?1:0;
+				pSet.Encryption		= RegYes(pReg.GetAppValue(szKeyName,"Encryption",false))?1:0;
+				pSet.Scheduled		= RegYes(pReg.GetAppValue(szKeyName,"Scheduled",false));
+
+				pSet.CompressionLevel	= RegInt(pReg.GetAppValue(szKeyName,"CompressionLevel",false));
+				pSet.CompressionType	= RegInt(pReg.GetAppValue(szKeyName,"CompressionType",false));
+				pSet.Scanned			= RegInt(pReg.GetAppValue(szKeyName,"ScanComplete",false));
+				pSet.VersionNumber		= RegInt(pReg.GetAppValue(szKeyName,"VersionNumber",false));
+				pSet.VersionLimit		= RegInt(pReg.GetAppValue(szKeyName,"VersionLimit",false));
+				pSet.Options			= RegInt(pReg.GetAppValue(szKeyName,"Options",false));
+				pSet.Type				= RegInt(pReg.GetAppValue(szKeyName,"Type",false));
+				pSet.Backups			= RegInt(pReg.GetAppValue(szKeyName,"Backups",false));
+
+				string szScheduleKey	= String.Format("Set {0}\\Schedule",nSet);
+				pSet.pSchedule.Type			= RegInt(pReg.GetAppValue(szScheduleKey,"ScheduleType",false));
+				pSet.pSchedule.Day			= RegInt(pReg.GetAppValue(szScheduleKey,"Day",false));
+				pSet.pSchedule.DayOfMonth	= RegInt(pReg.GetAppValue(szScheduleKey,"DayOfMonth",false));
+				pSet.pSchedule.DayOfWeek	= RegInt(pReg.GetAppValue(szScheduleKey,"DayOfWeek",false));
+				pSet.pSchedule.Hour			= RegInt(pReg.GetAppValue(szScheduleKey,"Hour",false));
+				pSet.pSchedule.Minute		= RegInt(pReg.GetAppValue(szScheduleKey,"Minute",false));
+				pSet.pSchedule.Month		= RegInt(pReg.GetAppValue(szScheduleKey,"Month",false));
+				pSet.pSchedule.Year			= RegInt(pReg.GetAppValue(szScheduleKey,"Year",false));
+
+				string szLastKey		= String.Format("Set {0}\\LastBackup",nSet);
+				pSet.pSchedule.LastBackupDay		= RegInt(pReg.GetAppValue(szLastKey,"Day",false));
+				pSet.pSchedule.LastBackupDayOfWeek	= RegInt(pReg.GetAppValue(szLastKey,"DayOfWeek",false));
+				pSet.pSchedule.LastBackupHour		= RegInt(pReg.GetAppValue(szLastKey,"Hour",false));
+				pSet.pSchedule.LastBackupMinute		= RegInt(pReg.GetAppValue(szLastKey,"Minute",false));
+				pSet.pSchedule.LastBackupMonth		= RegInt(pReg.GetAppValue(szLastKey,"Month",false));
+				pSet.pSchedule.LastBackupYear		= RegInt(pReg.GetAppValue(szLastKey,"Year",false));
+
+				// Exclusions are read while the next number has a path, as the change scans do.
+				string szExcludeKey		= String.Format("Set {0}\\Exclude Files",nSet);
+				string szExclude;
+				for(int nExclusion=1;
+					(szExclude = pReg.GetAppValue(szExcludeKey,nExclusion.ToString(),false) as string) != null;
+					nExclusion++)
+				pSet.pExcludeList.AddExclusion(szExclude);
+
+				int nItemCount		= RegInt(pReg.GetAppValue(szKeyName,"ItemCount",false));
+				for(int nItem=1;nItem<=nItemCount;nItem++)
+				{
+					string szItemKey	= String.Format("Set {0}\\Item {1}",nSet,nItem);
+					string szSource		= pReg.GetAppValue(szItemKey,"PathName",false) as string;
+					if( szSource != null )
+					pSet.AddBackupItem(szSource, pReg.GetAppValue(szItemKey,"BackupPath",false) as string);
+				}
+
+				AddSet(pSet);
+			}
+
+			nBackgroundCount = CountBackgroundSets();
+			ITReadIDFromRegistry();
+		}
+		// ================================================================
+		public void FlushRegisteredBackupSets(int nAppLevel)
+		{
+			FlushRegisteredBackupSets(nAppLevel, false);
+		}
+		// ================================================================
+		public void FlushRegisteredBackupSets(int nAppLevel, bool bClearOld)
+		{
+			// Sets flagged Removed are dropped first (PurgeSets), so the rest are written as
+			// "Set 1" to "Set Count" in list order and the keys of higher numbers are deleted;
+			// within a set, items above its count are deleted and the exclusions rewritten. With
+			// bClearOld every set's own subkeys and IDs are removed before it is written, so that
+			// nothing stays from a set that had its number before; keys other parts keep under
+			// "Set N" (Exclude Extensions) are left. The client log, when IT is on, compares the
+			// sets with the registry before the registry changes. A new set is given a SetID and
+			// a versioned set without one a VersionNumber.
+			GalmeNia.CRegistryAccess pReg	= GalmeNia.CRegistryAccess.GetInstance();
+			CUtil pUtility					= CUtil.GetInstance();
+
+			PurgeSets();
+
+			if( m_bITEnable )
+			ITAddBackupSetToClientLog(nAppLevel);
+
+			for(int n=0;n<alSetList.Count;n++)
+			{
+				CBackupSet pSet		= alSetList[n] as CBackupSet;
+				string szKeyName	= String.Format("Set {0}",n+1);
+
+				if( bClearOld )
+				{
+					DeleteRegKeys(szKeyName, "", 0);
+					pReg.DeleteAppValue(szKeyName,"Local ID");
+					pReg.DeleteAppValue(szKeyName,"Database ID");
+					pReg.DeleteAppValue(szKeyName,"Option Local ID");
+					pReg.DeleteAppValue(szKeyName,"Option Database ID");
+				}
+
+				if( (pSet.BackupSetID == null) || (pSet.BackupSetID.Length == 0) )
+				pSet.BackupSetID	= pUtility.GetUniqueLocalID();
+				if( pSet.Versioned && pSet.VersionNumber == 0 )
+				pSet.VersionNumber	= GetVersionNumber();
+
+				pReg.SetAppValue(szKeyName,"SetName",(pSet.Name != null) ? pSet.Name : "");
+				pReg.SetAppValue(szKeyName,"SetID",pSet.BackupSetID);
+				pReg.SetAppValue(szKeyName,"ItemCount",pSet.BackupItemCount);
+
+				pReg.SetAppOption(szKeyName,"Enable",pSet.EnableSet);
+				pReg.SetAppOption(szKeyName,"Verify",pSet.Verify);
+				pReg.SetAppOption(szKeyName,"Unattended",pSet.Unattended);
+				pReg.SetAppOption(szKeyName,"Shutdown",pSet.Shutdown);
+				pReg.SetAppOption(szKeyName,"SystemBackup",pSet.SystemBackup?1:0);
+				pReg.SetAppOption(szKeyName,"BackgroundBackup",pSet.Background?1:0);
+				pReg.SetAppOption(szKeyName,"Versions",pSet.Versioned?1:0);
+				pReg.SetAppOption(szKeyName,"Synchro",pSet.Synchronize?1:0);
+				pReg.SetAppOption(szKeyName,"Compress",pSet.Compressed);
+				pReg.SetAppOption(szKeyName,"Encryption",pSet.Encryption);
+				pReg.SetAppOption(szKeyName,"Scheduled",pSet.Scheduled?1:0);
+
+				pReg.SetAppValue(szKeyName,"CompressionLevel",pSet.CompressionLevel);
+				pReg.SetAppValue(szKeyName,"CompressionType",pSet.CompressionType);
+				pReg.SetAppValue(szKeyName,"ScanComplete",pSet.Scanned);
+				pReg.SetAppValue(szKeyName,"VersionNumber",pSet.VersionNumber);
+				pReg.SetAppValue(szKeyName,"VersionLimit",pSet.VersionLimit);
+				pReg.SetAppValue(szKeyName,"Options",pSet.Options);
+				pReg.SetAppValue(szKeyName,"Type",pSet.Type);
+				pReg.SetAppValue(szKeyName,"Backups",pSet.Backups);
+
+				string szScheduleKey	= String.Format("Set {0}\\Schedule",n+1);
+				pReg.SetAppValue(szScheduleKey,"ScheduleType",pSet.pSchedule.Type);
+				pReg.SetAppValue(szScheduleKey,"Day",pSet.pSchedule.Day);
+				pReg.SetAppValue(szScheduleKey,"DayOfMonth",pSet.pSchedule.DayOfMonth);
+				pReg.SetAppValue(szScheduleKey,"DayOfWeek",pSet.pSchedule.DayOfWeek);
+				pReg.SetAppValue(szScheduleKey,"Hour",pSet.pSchedule.Hour);
+				pReg.SetAppValue(szScheduleKey,"Minute",pSet.pSchedule.Minute);
+				pReg.SetAppValue(szScheduleKey,"Month",pSet.pSchedule.Month);
+				pReg.SetAppValue(szScheduleKey,"Year",pSet.pSchedule.Year);
+
+				string szLastKey		= String.Format("Set {0}\\LastBackup",n+1);
+				pReg.SetAppValue(szLastKey,"Day",pSet.pSchedule.LastBackupDay);
+				pReg.SetAppValue(szLastKey,"DayOfWeek",pSet.pSchedule.LastBackupDayOfWeek);
+				pReg.SetAppValue(szLastKey,"Hour",pSet.pSchedule.LastBackupHour);
+				pReg.SetAppValue(szLastKey,"Minute",pSet.pSchedule.LastBackupMinute);
+				pReg.SetAppValue(szLastKey,"Month",pSet.pSchedule.LastBackupMonth);
+				pReg.SetAppValue(szLastKey,"Year",pSet.pSchedule.LastBackupYear);
+
+				// The exclusion key is written anew; its IDs come back with ITWriteIDToRegistry.
+				string szExcludeKey		= String.Format("Set {0}\\Exclude Files",n+1);
+				pReg.DeleteAppKey(szExcludeKey);
+				for(int nExclusion=0;nExclusion<pSet.pExcludeList.ExclusionCount;nExclusion++)
+				pReg.SetAppValue(szExcludeKey,(nExclusion+1).ToString(),pSet.pExcludeList.get_ExcludePath(nExclusion));
+
+				for(int nItem=0;nItem<pSet.BackupItemCount;nItem++)
+				{
+					string szItemKey	= String.Format("Set {0}\\Item {1}",n+1,nItem+1);
+					pReg.SetAppValue(szItemKey,"PathName",pSet.get_SourcePath(nItem));
+					pReg.SetAppValue(szItemKey,"BackupPath",(pSet.get_BackupPath(nItem) != null) ? pSet.get_BackupPath(nItem) : "");
+				}
+				DeleteRegKeys(szKeyName, "Item ", pSet.BackupItemCount);
+			}
+
+			nBackgroundCount = CountBackgroundSets();
+			pReg.SetAppValue("","SetCount",alSetList.Count);
+			pReg.SetAppValue("","BackgroundCount",nBackgroundCount);
+			DeleteRegKeys(null, "Set ", alSetList.Count);
+
+			ITWriteIDToRegistry();
+		}
+		// ================================================================
+		private void DeleteRegKeys(string szAppPath, string szPrefix, int nKeep)
+		{
+			// Deletes the subkeys of szAppPath named szPrefix and a number above nKeep, or, with
+			// an empty prefix, the subkeys a set owns (Schedule, LastBackup, Exclude Files and
+			// every Item). Mono answers key names in lower case, so names are matched without
+			// regard to case.
+			GalmeNia.CRegistryAccess pReg	= GalmeNia.CRegistryAccess.GetInstance();
+			string[] szKeys					= pReg.EnumerateAllRegKeys(szAppPath, true);
+			if( szKeys == null )
+			return;
+			foreach(string szKey in szKeys)
+			{
+				bool bDelete;
+				int nNumber;
+				if( szPrefix.Length == 0 )
+				bDelete	= szKey.StartsWith("Item ", StringComparison.OrdinalIgnoreCase)
+						||	string.Compare(szKey, "Schedule", true) == 0
+						||	string.Compare(szKey, "LastBackup", true) == 0
+						||	string.Compare(szKey, "Exclude Files", true) == 0;
+				else
+				bDelete	= szKey.StartsWith(szPrefix, StringComparison.OrdinalIgnoreCase)
+						&&	int.TryParse(szKey.Substring(szPrefix.Length), out nNumber)
+						&&	nNumber > nKeep;
+				if( bDelete )
+				pReg.DeleteAppKey((szAppPath != null) ? szAppPath + "\\" + szKey : szKey);
+			}
+		}
+		// ================================================================
+		private int CountBackgroundSets()
+		{
+			int nCount = 0;
+			for(int n=0;n<alSetList.Count;n++)
+			{
+				if( (alSetList[n] as CBackupSet).Background )
+				nCount++;
+			}
+			return nCount;
+		}
+		// ================================================================
+		private static int RegInt(object objValue)
+		{
+			// Numbers are stored as DWORDs; a missing value counts as 0.
+			return (objValue != null) ? Convert.ToInt32(objValue) : 0;
+		}
+		// ================================================================
+		private static bool RegYes(object objValue)
+		{
+			return (objValue != null) && objValue.Equals("YES");
+		}
+		// ================================================================
+		public string ITGetScheduleDataString(CSetSchedule pSchedule)
+		{
+			// The schedule's fields for the client log, which carries the type on its own: day,
+			// day of month, day of week (bit 0 Sunday to bit 6 Saturday), hour, minute, month and
+			// year, in the order IsScheduleChanged compares them, joined by commas. For example,
+			// a weekly schedule on Monday and Friday at 23:30 gives "0,0,34,23,30,0,0".
+			return String.Format("{0},{1},{2},{3},{4},{5},{6}",
+								pSchedule.Day,
+								pSchedule.DayOfMonth,
+								pSchedule.DayOfWeek,
+								pSchedule.Hour,
+								pSchedule.Minute,
+								pSchedule.Month,
+								pSchedule.Year);
+		}
 	}
 }

@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using System.Text;
 using System.Threading;
 using System.Diagnostics;
-using TALDARENUtilities;
 using GalmeNia;
-using BBExtractAccess;
 
 namespace MelroTix
 {
@@ -29,6 +27,7 @@ namespace MelroTix
 
 			m_util = CUtil.GetInstance();
 			m_nWizard = wizard;
+			m_errors = new CErrors();
 		}
 
 		public virtual void VIRTUAL_ShowMessageWindow(string szMessage ,  bool bCancel , uint nDelay)
@@ -159,7 +158,7 @@ namespace MelroTix
 							IntPtr unused1 = new IntPtr(0);
 							IntPtr unused2 = new IntPtr(0);
 							IntPtr unused3 = new IntPtr(0);
-							if (Module1.GetVolumeInformation(MDeviceName , (string)null , 0, unused1, unused2, unused3, Mbuffer, 32) == 0)
+							if (Module1.GetVolumeInformation(MDeviceName , null , 0, unused1, unused2, unused3, Mbuffer, 32) == 0)
 							{
 								BASE_GetMediaInfo(pMain.pCurrentDevice);
 								MEDIA_NOT_PRESENT = false;
@@ -455,6 +454,18 @@ namespace MelroTix
 		}
 
 		public void BASE_FinalizeBackup() {
+		}
+
+		// Reads what medium is in the device's drive (blank, written, none).
+		public unsafe void BASE_GetMediaInfo(CDevice pDevice)
+		{
+			MEDIA_INFO info;
+
+			if (pDevice.pMediaInfo == null)
+				pDevice.pMediaInfo = new CDevice.MEDIA_INFO();
+
+			Module1.GET_MEDIA_INFO(pDevice.pAccessString, &info);
+			Module1.CopyMediaInfo(Module1.GetBBOptions(), pDevice.pMediaInfo, &info);
 		}
 
 		////////////////////////////////////////////////////////////

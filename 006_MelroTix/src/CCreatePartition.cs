@@ -451,6 +451,17 @@ namespace MelroTix
 			BBDialog_Load(sender, e);
 		}
 
+		void upDwnCapacity_Validating( object sender, CancelEventArgs e )
+		{
+			// A new partition takes at least kMinPartitionSize MB (the spin box already stops at
+			// the space there is); a smaller size keeps the focus here and shows why.
+			if( upDwnCapacity.Value < kMinPartitionSize )
+			{
+				e.Cancel = true;
+				this.errorProvider.SetError( this.upDwnCapacity, string.Format( "{0} {1} MB", lblMin.Text, kMinPartitionSize ) );
+			}
+		}
+
 		void upDwnCapacity_Validated( object sender, EventArgs e )
 		{
 			// Clears any error icon once the capacity passes validation.

@@ -32,6 +32,8 @@ namespace MelroTix
 		private bool m_suppressEvents;
 		private bool m_bAutoRestore;
 		private bool m_bForgotMode;
+		private string[] m_szHints;				// the answers and the passphrase, while "I forgot" asks for the answers
+		private CEncryptionUser m_savedUser;	// the user's settings as they were before "I forgot"
 		/// <summary> 
 		/// Required designer variable.
 		/// </summary>
@@ -754,6 +756,194 @@ namespace MelroTix
 		private void txtPhraseEnter_Click(object sender, EventArgs e)
 		{
 
+		}
+
+		private void EncryptionSettingsDialog_Load(object sender, System.EventArgs e)
+		{
+			ResourceLoader pLoader = ResourceLoader.GetInstance();
+
+			// Scale, then shape the window to the background the resizable dialogs share.
+			this.Scale( pLoader.GetScalingFactor() );
+			m_asymmBkg = new AsymmetricalBackground( "BounceBack.BBControlCenter.Dialog.ResizableDialogs.Background" );
+			m_asymmBkg.SetSize( this.Size );
+			this.Region = m_asymmBkg.GetRegion();
+
+			this.Text						= pLoader.LoadUntranslatedString("BAPP0001");
+			lblEncryptionSettings.Text		= pLoader.LoadString("ENCR0004");
+			lblPhrase.Text					= pLoader.LoadString("ENCR0013");
+			lblPhraseEnter.Text				= pLoader.LoadString("ENCR0014");
+			lblPhraseDesc.Text				= pLoader.LoadString("ENCR0015");
+			lblPhraseConfirm.Text			= pLoader.LoadString("ENCR0050");
+			lblQuestion1.Text				= pLoader.LoadString("ENCR0016");
+			lblQuestion2.Text				= pLoader.LoadString("ENCR0017");
+			lblQuestion3.Text				= pLoader.LoadString("ENCR0018");
+			btnOK.Text						= pLoader.LoadString("BUTN0016");
+			btnCancel.Text					= pLoader.LoadString("BUTN0008");
+			btnIForgot.Text					= pLoader.LoadString("BUTN0011");
+
+			m_toolTip1 = new ToolTip();
+			m_toolTip1.ShowAlways = true;
+			m_toolTip1.SetToolTip( txtPhraseConfirm, pLoader.LoadString("ENCR0051") );
+
+			if( m_bAutoRestore )
+			{
+				// Restoring: the passphrase set up before is asked for, once; "I forgot" asks the
+				// questions chosen then. The user's settings stay as they are.
+				m_suppressEvents = true;
+				InitQuestions();
+				m_suppressEvents = false;
+
+				lblPhraseConfirm.Visible = false;
+				txtPhraseConfirm.Visible = false;
+				pnlPhrases.Hide();
+			}
+			else
+			{
+				// Setting up: the passphrase twice, and three questions with their answers.
+				InitQuestions();
+			}
+
+			UpdateOkButton();
+			txtPhraseEnter.Focus();
+
+			BBDialog_Load(sender, e);
+		}
+
+		private void btnOK_Click(object sender, System.EventArgs e)
+		{
+			ResourceLoader pLoader = ResourceLoader.GetInstance();
+			CMainClass pMainClass = CMainClass.GetInstance();
+			CEncryptionUser pUser = pMainClass.pEncryptionUser;
+
+			if( m_bForgotMode )
+			{
+				// The answers given at set-up bring the passphrase back into its box; OK then
+				// goes on with it.
+				if( String.Compare( txtAnswer1.Text, m_szHints[0] ) == 0 &&
+					String.Compare( txtAnswer2.Text, m_szHints[1] ) == 0 &&
+					String.Compare( txtAnswer3.Text, m_szHints[2] ) == 0 )
+				{
+					pUser.Copy( m_savedUser );
+					m_bForgotMode = false;
+					pnlPhrases.Hide();
+					txtPhraseEnter.Enabled = true;
+					txtPhraseEnter.Text = m_szHints[3];
+					txtPhraseEnter.Focus();
+				}
+				else
+				{
+					txtAnswer1.Text = String.Empty;
+					txtAnswer2.Text = String.Empty;
+					txtAnswer3.Text = String.Empty;
+					txtAnswer1.Focus();
+				}
+				DialogResult = DialogResult.None;
+				return;
+			}
+
+			if( m_bAutoRestore )
+			{
+				// The passphrase must be the one set up before.
+				if( String.Compare( txtPhraseEnter.Text, GetStoredHints()[3] ) != 0 )
+				{
+					MessageBox.Show( pLoader.LoadString("ENCR0052"), pLoader.LoadUntranslatedString("BAPP0001"),
+						MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
+					DialogResult = DialogResult.None;
+					txtPhraseEnter.Text = String.Empty;
+					txtPhraseEnter.Focus();
+				}
+				return;
+			}
+
+			// Setting up: both entries of the passphrase must agree.
+			if( String.Compare( txtPhraseEnter.Text, txtPhraseConfirm.Text ) != 0 )
+			{
+				MessageBox.Show( pLoader.LoadString("ENCR0052"), pLoader.LoadUntranslatedString("BAPP0001"),
+					MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
+				DialogResult = DialogResult.None;
+				txtPhraseConfirm.Text = String.Empty;
+				txtPhraseConfirm.Focus();
+				return;
+			}
+
+			// The user's key is made once. The answers and the passphrase are kept encrypted in
+			// one string, which their lengths divide again; the questions are kept by number.
+			CBBEngine cbb = new CBBEngine( pMainClass.nMajor, pMainClass.nLangID, pMainClass.bUserAdmin );
+			if( pUser.Key.Length <= 0 )
+			{
+				byte[] buffer = new byte[64];
+				new System.Security.Cryptography.RNGCryptoServiceProvider().GetNonZeroBytes( buffer );
+				pUser.Key = cbb.EncryptByte( buffer );
+			}
+			pUser.Question1		= GetMasterIndex( comboQuestion1 ) + 1;
+			pUser.Question2		= GetMasterIndex( comboQuestion2 ) + 1;
+			pUser.Question3		= GetMasterIndex( comboQuestion3 ) + 1;
+			pUser.Answer1Length	= txtAnswer1.TextLength;
+			pUser.Answer2Length	= txtAnswer2.TextLength;
+			pUser.Answer3Length	= txtAnswer3.TextLength;
+			pUser.PhraseLength	= txtPhraseEnter.TextLength;
+			pUser.EncryptedData	= cbb.Encrypt( txtAnswer1.Text + txtAnswer2.Text + txtAnswer3.Text + txtPhraseEnter.Text );
+
+			try
+			{
+				pMainClass.FlushEncryptionInfo();
+			}
+			catch( stRegError ex )
+			{
+				new CErrors().HandleRegistryError( ex );
+			}
+		}
+
+		private void btnIForgot_Click(object sender, System.EventArgs e)
+		{
+			CEncryptionUser pUser = CMainClass.GetInstance().pEncryptionUser;
+
+			// Keep what was set up: the answers and passphrase to compare with, and the settings,
+			// which typing the answers changes.
+			m_szHints = GetStoredHints();
+			m_savedUser = new CEncryptionUser();
+			m_savedUser.Copy( pUser );
+			m_bForgotMode = true;
+
+			// The questions are the ones chosen at set-up; only the answers are typed.
+			m_suppressEvents = true;
+			int[] questions = new int[] { pUser.Question1, pUser.Question2, pUser.Question3 };
+			if( questions[0] > 0 && questions[0] <= m_szQuestionList.Count ) SetComboQuestion1Selection( m_szQuestionList[questions[0] - 1] );
+			if( questions[1] > 0 && questions[1] <= m_szQuestionList.Count ) SetComboQuestion2Selection( m_szQuestionList[questions[1] - 1] );
+			if( questions[2] > 0 && questions[2] <= m_szQuestionList.Count ) SetComboQuestion3Selection( m_szQuestionList[questions[2] - 1] );
+			m_suppressEvents = false;
+
+			comboQuestion1.Enabled = false;
+			comboQuestion2.Enabled = false;
+			comboQuestion3.Enabled = false;
+			txtAnswer1.Text = String.Empty;
+			txtAnswer2.Text = String.Empty;
+			txtAnswer3.Text = String.Empty;
+			txtAnswer1.Enabled = true;
+			txtAnswer2.Enabled = true;
+			txtAnswer3.Enabled = true;
+			txtPhraseEnter.Text = String.Empty;
+			txtPhraseEnter.Enabled = false;
+			pnlPhrases.Show();
+			btnIForgot.Enabled = false;
+			txtAnswer1.Focus();
+		}
+
+		// GetStoredHints - The user's three answers and passphrase, decrypted and divided by
+		// their lengths.
+		private string[] GetStoredHints()
+		{
+			CMainClass pMainClass = CMainClass.GetInstance();
+			CEncryptionUser pUser = pMainClass.pEncryptionUser;
+			CBBEngine cbb = new CBBEngine( pMainClass.nMajor, pMainClass.nLangID, pMainClass.bUserAdmin );
+			string szQAString = cbb.Decrypt( pUser.EncryptedData );
+
+			int nAnswers = pUser.Answer1Length + pUser.Answer2Length + pUser.Answer3Length;
+			return new string[] {
+				szQAString.Substring( 0, pUser.Answer1Length ),
+				szQAString.Substring( pUser.Answer1Length, pUser.Answer2Length ),
+				szQAString.Substring( pUser.Answer1Length + pUser.Answer2Length, pUser.Answer3Length ),
+				szQAString.Substring( nAnswers ) };
 		}
 		private bool HasPasswordHints()
 		{

@@ -1,6 +1,7 @@
-using BCDLib;
 using System;
 using System.Text;
+using System.Windows.Forms;
+using GalmeNia;
 
 namespace MelroTix
 {
@@ -15,6 +16,22 @@ namespace MelroTix
 
         public CHelp()
         {}
+
+        // Opens the help file of the install (in the user's language) at the topic of a page or
+        // dialog; MODULE_HELP_ID opens it at its contents.
+        public void ShowHelp( Control parent, HELP_ENUM nHelpID )
+        {
+            string help_file = TranslateHelpPath( CRegistryAccess.GetInstance().GetAppInstallFolder() + "BBHelp.chm" );
+
+            if ( nHelpID == HELP_ENUM.MODULE_HELP_ID )
+            {
+                Help.ShowHelp( parent, help_file );
+            }
+            else
+            {
+                Help.ShowHelp( parent, help_file, HelpNavigator.TopicId, ( (int)nHelpID ).ToString() );
+            }
+        }
 
         public string TranslateHelpPath( string current_file_path )
         {

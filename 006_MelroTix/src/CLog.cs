@@ -4,7 +4,6 @@ using System.IO;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Text;
-using TALDARENUtilities;
 using GalmeNia;
 
 namespace MelroTix 
@@ -21,6 +20,32 @@ namespace MelroTix
 		public static CLog m_CLog				= null;
 
 		public int nLoggingLevel;
+
+		// The levels a message is written with.
+		public enum eMessages
+		{
+			LOG_ERROR = 2,
+		}
+
+		// The backup log is the working folder's file that BBBackup and BBTechRepair open
+		// (BAPP0022); the lists of one run (errors, purged data, open files, version purges)
+		// gather in a temporary file beside it until FinalizeLog adds them to the log.
+		public CLog()
+		{
+			CRegistryAccess reg = CRegistryAccess.GetInstance();
+			object nValue;
+
+			m_szLogPath = reg.GetAppWorkingFolder() + ResourceLoader.GetInstance().LoadUntranslatedString("BAPP0022");
+			m_szTempLogPath = m_szLogPath + ".tmp";
+			m_szTempLogPath2 = m_szLogPath + ".lst";
+			btErrors = new byte[0x10000];
+
+			nValue = reg.GetAppValue("TechRepair", "DetailedLog", false);
+			if (nValue != null)
+			{
+				nLoggingLevel = (Int32)nValue;
+			}
+		}
 
 		// Description:
 		//		Get CLog instance
@@ -146,6 +171,38 @@ namespace MelroTix
 			LogLine("\r\n========= Version Purge Process =========\r\n\r\n------ Set Info ------  ------- Versions -------  -------------------- Data ----------------------\r\nSet#  Set Name          Versions  Limit  Removed  Files Moved  Files Del  New Folders  Folders Del", m_szTempLogPath2);
 		}
 
+
+		// Appends one line to a log file; before a log is opened there is no file to write to.
+		public static void LogLine(String szLine, String szPath)
+		{
+			if (szPath != null)
+			{
+				File.AppendAllText(szPath, szLine + "\r\n");
+			}
+		}
+
+		public static void Message(String szMessage, uint nLevel)
+		{
+			LogLine(String.Format("{0}  {1}", GetCurrentDateAndTime(), szMessage), m_szLogPath);
+		}
+
+		// Closes the log of a backup run: what was backed up, how much, and the lists the run
+		// gathered.
+		public void FinalizeLog(CBackupList bsl, ulong n64Amount)
+		{
+			LogLine(String.Format("\r\n================ {0} ================", GetCurrentDateAndTime()), m_szLogPath);
+			for (int i = 0; i < bsl.BackupItemCount; i++)
+			{
+				LogLine(String.Format("{0}: {1} -> {2}", bsl[i].szSetName, bsl[i].szSourcePath, bsl[i].szBackupPath), m_szLogPath);
+			}
+			LogLine(String.Format("Files: {0}  Bytes: {1}  Errors: {2}", bsl.bpProgress.nCurrentFiles, n64Amount, bsl.bpProgress.nFileErrors), m_szLogPath);
+
+			if (File.Exists(m_szTempLogPath2))
+			{
+				LogLine(File.ReadAllText(m_szTempLogPath2), m_szLogPath);
+				File.Delete(m_szTempLogPath2);
+			}
+		}
 
 		private static string GetCurrentDateAndTime()
 		{

@@ -1,12 +1,10 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using System.Resources;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using GalmeNia;
-using TALDARENGaugeLib;
-using BBExtractAccess;
-using TALDARENControlsLib;
 using ELVOFEN;
 
 namespace MelroTix
@@ -84,6 +82,44 @@ namespace MelroTix
         public bool m_bITEnable;
         public ELVOFEN.Client pITClientData;
 
+        // the translated and untranslated string sets and the culture of the program's language
+        public BBResources m_Res;
+
+        // bits of nMajor beside the Windows version bits (0x08 XP, 0x10 Vista, 0x20 Windows 7),
+        // and the unattended-message type that asks for a start at the next logon
+        public enum eConstants
+        {
+            MAJOR_EXTERNAL_RESTORE_XP = 0x100,
+            MAJOR_EXTERNAL_RESTORE_VISTA = 0x200,
+            MAJOR_RESCUE_XP = 0x400,
+            MAJOR_EXTERNAL_RESTORE_HIBERNATEBOOT = 0x800,
+            BACKUP_TYPE_AUTOLAUNCH_INVOKE_BUT_NO_SCHEDULE = 0x1000
+        }
+
+        // the editions in nAppLevel, as AppType (Shared.cs) has them; Ultimate takes 0x80, the
+        // edition bit that AppType leaves free
+        public enum eAppFeatures
+        {
+            e_AppLevel_Standard = (int) AppType.APP_EXPRESS,
+            e_AppLevel_Extract = (int) AppType.APP_TRANSFER,
+            e_AppLevel_Advanced = (int) AppType.APP_PROFESSIONAL,
+            e_AppLevel_Essential = (int) AppType.APP_ESSENTIAL,
+            e_AppLevel_Mobile = (int) AppType.APP_MOBILE,
+            e_AppLevel_Ultimate = 0x80
+        }
+
+        // Settings\BBShadowStatus of a shadow copy that did not report (the program is missing,
+        // or ended without writing its status); 0 is success
+        public enum BBSHADOW_ERROFFSET
+        {
+            BBSHADOW_PROCESS_FAILURE = 0x10001,
+            ALERTED_ERROR_STATUS = 0x10002
+        }
+
+        // modes a program adds to nAppLevel above the edition and feature bits of AppType
+        public const int SCHEDULING_ON = 0x10000;
+        public const int FAST_TRANSFERING = 0x20000;
+
         private static CMainClass s_pOnlyInstance = null;
 
         public static CMainClass GetInstance()
@@ -93,6 +129,43 @@ namespace MelroTix
                 s_pOnlyInstance = new CMainClass();
             }
             return s_pOnlyInstance;
+        }
+
+        /*-------------------------------------------------------------------------------
+		 * builds the global state once, after RuntimeEnvironment.Initialize: the edition
+		 * (AppLevel) and language (LangID) of the product key, the start-up and Windows
+		 * values that CAppStartup keeps, the string sets, empty encryption and device
+		 * objects, then the registered backup options and backup sets
+		 *-------------------------------------------------------------------------------*/
+        private CMainClass()
+        {
+            CRegistryAccess reg = CRegistryAccess.GetInstance();
+
+            nAppLevel = (int) reg.GetAppValue("", "AppLevel", true);
+            nLangID = (int) reg.GetAppValue("", "LangID", true);
+
+            pAppStart = CAppStartup.GetInstance();
+            pAppStart.m_nAppLevel = nAppLevel;
+            pAppStart.m_nLangID = nLangID;
+            nMajor = pAppStart.m_nMajor;
+            nMinor = pAppStart.m_nMinor;
+            strVersion = pAppStart.GetSoftwareVersion();
+            strBuild = pAppStart.GetSoftwareBuild();
+            bUserAdmin = CUtil.IsUserAdmin();
+
+            m_Res = new BBResources();
+            m_Res.rmRes = ResourceManager.CreateFileBasedResourceManager(GalmeNia.RuntimeEnvironment.StringsFileBaseName, Application.StartupPath, null);
+            m_Res.rmNon = ResourceManager.CreateFileBasedResourceManager(GalmeNia.RuntimeEnvironment.UntranslatedFileBaseName, Application.StartupPath, null);
+            m_Res.ciRes = ResourceLoader.GetInstance().GetCulture();
+
+            pEncryption = new CEncryption();
+            pEncryptionUser = new CEncryptionUser();
+            pEncryptionCustodian = new CEncryptionCustodian();
+            pDevice = new CDeviceList();
+            pBackup = new CBackup();
+
+            ReadRegisteredBackupOptions();
+            pBackup.ReadRegisteredBackupSets(nAppLevel);
         }
 
         /*-------------------------------------------------------------------------------
@@ -257,6 +330,225 @@ namespace MelroTix
                 CErrors err = new CErrors();
                 err.HandleRegistryError(reg);
             }
+        }
+
+        /*-------------------------------------------------------------------------------
+		 * writes back what ReadRegisteredBackupOptions reads (a reminder of 0 days is
+		 * written as Reminder NO, keeping ReminderDays), and the encryption info when the
+		 * edition has encryption
+		 *-------------------------------------------------------------------------------*/
+        public void FlushRegisteredBackupOptions()
+        {
+            CRegistryAccess reg = CRegistryAccess.GetInstance();
+
+            reg.SetAppOption("Settings", "RedundantBackups", bRedundantBackups ? 1 : 0);
+            reg.SetAppOption("Settings", "RestoreFiles", bCompareList ? 1 : 0);
+            reg.SetAppOption("Settings", "Reminder", nReminderDays);
+            if(nReminderDays != 0)
+            {
+                reg.SetAppValue("Settings", "ReminderDays", nReminderDays);
+            }
+            reg.SetAppValue("Settings", "BackgroundMinutes", nBackgroundMinutes);
+            reg.SetAppValue("Settings", "ScreenResolution", nScreenResolution);
+            reg.SetAppValue("Settings", "RegistryScheduledHour", nRegistryBackupTime);
+
+            if ((nAppLevel & 32768) != 0)
+            {
+                this.FlushEncryptionInfo();
+            }
+        }
+
+        /*-------------------------------------------------------------------------------
+		 * the encryption info is kept under "Security" with the names and scribbled form
+		 * that the client log gives it (ITAddNewSecurityData): c26 level, c27 type, c22 the
+		 * user's key; the user's questions c01-c03, answer lengths c04-c06, phrase length
+		 * c19 and data c23; custodian 1's c07-c12, c20, c24 and custodian 2's c13-c18, c21,
+		 * c25. Numbers are stored as the code of their scribbled character, key and data as
+		 * binary. A user or custodian is written only when it has a phrase, and is then
+		 * InRegistry.
+		 *-------------------------------------------------------------------------------*/
+        public void FlushEncryptionInfo()
+        {
+            CRegistryAccess reg = CRegistryAccess.GetInstance();
+
+            SetSecurityNumber("c26", pEncryption.Level);
+            SetSecurityNumber("c27", pEncryption.Type);
+            if(pEncryption.pszLocalID != null && pEncryption.pszLocalID.Length != 0)
+            {
+                reg.SetAppValue("Security", "Local ID", pEncryption.pszLocalID);
+            }
+            pEncryption.InRegistry = true;
+
+            if(pEncryptionUser.Key.Length != 0)
+            {
+                reg.SetAppValue("Security", "c22", pEncryptionUser.Key);
+            }
+            if(pEncryptionUser.PhraseLength != 0)
+            {
+                SetSecurityNumber("c01", pEncryptionUser.Question1);
+                SetSecurityNumber("c02", pEncryptionUser.Question2);
+                SetSecurityNumber("c03", pEncryptionUser.Question3);
+                SetSecurityNumber("c04", pEncryptionUser.Answer1Length);
+                SetSecurityNumber("c05", pEncryptionUser.Answer2Length);
+                SetSecurityNumber("c06", pEncryptionUser.Answer3Length);
+                SetSecurityNumber("c19", pEncryptionUser.PhraseLength);
+                reg.SetAppValue("Security", "c23", pEncryptionUser.EncryptedData);
+                pEncryptionUser.InRegistry = true;
+            }
+
+            if(pEncryptionCustodian.C1PhraseLength != 0)
+            {
+                SetSecurityNumber("c07", pEncryptionCustodian.C1Question1);
+                SetSecurityNumber("c08", pEncryptionCustodian.C1Question2);
+                SetSecurityNumber("c09", pEncryptionCustodian.C1Question3);
+                SetSecurityNumber("c10", pEncryptionCustodian.C1Answer1Length);
+                SetSecurityNumber("c11", pEncryptionCustodian.C1Answer2Length);
+                SetSecurityNumber("c12", pEncryptionCustodian.C1Answer3Length);
+                SetSecurityNumber("c20", pEncryptionCustodian.C1PhraseLength);
+                reg.SetAppValue("Security", "c24", pEncryptionCustodian.C1EncryptedData);
+                pEncryptionCustodian.InRegistry = true;
+            }
+            if(pEncryptionCustodian.C2PhraseLength != 0)
+            {
+                SetSecurityNumber("c13", pEncryptionCustodian.C2Question1);
+                SetSecurityNumber("c14", pEncryptionCustodian.C2Question2);
+                SetSecurityNumber("c15", pEncryptionCustodian.C2Question3);
+                SetSecurityNumber("c16", pEncryptionCustodian.C2Answer1Length);
+                SetSecurityNumber("c17", pEncryptionCustodian.C2Answer2Length);
+                SetSecurityNumber("c18", pEncryptionCustodian.C2Answer3Length);
+                SetSecurityNumber("c21", pEncryptionCustodian.C2PhraseLength);
+                reg.SetAppValue("Security", "c25", pEncryptionCustodian.C2EncryptedData);
+                pEncryptionCustodian.InRegistry = true;
+            }
+        }
+
+        // reads what FlushEncryptionInfo writes; values that are not there leave the objects as they are
+        public void ReadRegisteredEncryptionInfo()
+        {
+            CRegistryAccess reg = CRegistryAccess.GetInstance();
+            int n;
+
+            if(GetSecurityNumber("c26", out n))
+            {
+                pEncryption.Level = n;
+                pEncryption.InRegistry = true;
+            }
+            if(GetSecurityNumber("c27", out n))
+            {
+                pEncryption.Type = n;
+            }
+            pEncryption.pszLocalID = reg.GetAppValue("Security", "Local ID", false) as string;
+            pEncryption.pszDatabaseID = reg.GetAppValue("Security", "Database ID", false) as string;
+
+            byte[] btKey = reg.GetAppValue("Security", "c22", false) as byte[];
+            if(btKey != null)
+            {
+                pEncryptionUser.Key = btKey;
+            }
+            if(GetSecurityNumber("c19", out n))
+            {
+                pEncryptionUser.PhraseLength = n;
+                GetSecurityNumber("c01", out n); pEncryptionUser.Question1 = n;
+                GetSecurityNumber("c02", out n); pEncryptionUser.Question2 = n;
+                GetSecurityNumber("c03", out n); pEncryptionUser.Question3 = n;
+                GetSecurityNumber("c04", out n); pEncryptionUser.Answer1Length = n;
+                GetSecurityNumber("c05", out n); pEncryptionUser.Answer2Length = n;
+                GetSecurityNumber("c06", out n); pEncryptionUser.Answer3Length = n;
+                pEncryptionUser.EncryptedData = GetSecurityData("c23");
+                pEncryptionUser.InRegistry = true;
+            }
+
+            if(GetSecurityNumber("c20", out n))
+            {
+                pEncryptionCustodian.C1PhraseLength = n;
+                GetSecurityNumber("c07", out n); pEncryptionCustodian.C1Question1 = n;
+                GetSecurityNumber("c08", out n); pEncryptionCustodian.C1Question2 = n;
+                GetSecurityNumber("c09", out n); pEncryptionCustodian.C1Question3 = n;
+                GetSecurityNumber("c10", out n); pEncryptionCustodian.C1Answer1Length = n;
+                GetSecurityNumber("c11", out n); pEncryptionCustodian.C1Answer2Length = n;
+                GetSecurityNumber("c12", out n); pEncryptionCustodian.C1Answer3Length = n;
+                pEncryptionCustodian.C1EncryptedData = GetSecurityData("c24");
+                pEncryptionCustodian.InRegistry = true;
+            }
+            if(GetSecurityNumber("c21", out n))
+            {
+                pEncryptionCustodian.C2PhraseLength = n;
+                GetSecurityNumber("c13", out n); pEncryptionCustodian.C2Question1 = n;
+                GetSecurityNumber("c14", out n); pEncryptionCustodian.C2Question2 = n;
+                GetSecurityNumber("c15", out n); pEncryptionCustodian.C2Question3 = n;
+                GetSecurityNumber("c16", out n); pEncryptionCustodian.C2Answer1Length = n;
+                GetSecurityNumber("c17", out n); pEncryptionCustodian.C2Answer2Length = n;
+                GetSecurityNumber("c18", out n); pEncryptionCustodian.C2Answer3Length = n;
+                pEncryptionCustodian.C2EncryptedData = GetSecurityData("c25");
+                pEncryptionCustodian.InRegistry = true;
+            }
+        }
+
+        /*-------------------------------------------------------------------------------
+		 * takes the device list that the native options block holds (after GET_DEVICE_LIST)
+		 * into pDevice, marks each device selected or restore source as its "Device\*" key
+		 * (found by DeviceString) says, and points pCurrentDevice and pSourceDevice at the
+		 * new objects: the device chosen before (same access string), else the marked one
+		 *-------------------------------------------------------------------------------*/
+        public unsafe void GetDeviceOptions()
+        {
+            CRegistryAccess reg = CRegistryAccess.GetInstance();
+            string szCurrent = (pCurrentDevice != null) ? pCurrentDevice.pAccessString : null;
+            string szSource = (pSourceDevice != null) ? pSourceDevice.pAccessString : null;
+            string[] szKeys = reg.EnumerateAllRegKeys("Device", true);
+
+            Module1.CopyDeviceList(Module1.GetBBOptions(), pDevice);
+            pCurrentDevice = null;
+            pSourceDevice = null;
+
+            for(int i = 0; i < pDevice.nDeviceCount; i++)
+            {
+                CDevice dev = pDevice[i];
+                for(int k = 0; szKeys != null && k < szKeys.Length; k++)
+                {
+                    string szDevKey = "Device\\" + szKeys[k];
+                    if(dev.pAccessString.Equals(reg.GetAppValue(szDevKey, "DeviceString", false)))
+                    {
+                        byte[] btFlag = reg.GetAppValue(szDevKey, "SelectedDevice", false) as byte[];
+                        if(btFlag != null && btFlag.Length != 0)
+                        {
+                            dev.btSelectedDevice = btFlag;
+                        }
+                        btFlag = reg.GetAppValue(szDevKey, "SourceDrive", false) as byte[];
+                        if(btFlag != null && btFlag.Length != 0)
+                        {
+                            dev.btSourceDevice = btFlag;
+                        }
+                    }
+                }
+
+                if(szCurrent != null ? dev.pAccessString == szCurrent : dev.btSelectedDevice[0] != 0)
+                {
+                    pCurrentDevice = dev;
+                }
+                if(szSource != null ? dev.pAccessString == szSource : dev.btSourceDevice[0] != 0)
+                {
+                    pSourceDevice = dev;
+                }
+            }
+        }
+
+        private void SetSecurityNumber(string szName, int nValue)
+        {
+            CRegistryAccess.GetInstance().SetAppValue("Security", szName, (int) CUtil.GetInstance().ScribbleChar((char) nValue));
+        }
+
+        private bool GetSecurityNumber(string szName, out int nValue)
+        {
+            object o = CRegistryAccess.GetInstance().GetAppValue("Security", szName, false);
+            nValue = (o != null) ? (int) CUtil.GetInstance().UnScribbleChar((char) (int) o) : 0;
+            return o != null;
+        }
+
+        private byte[] GetSecurityData(string szName)
+        {
+            byte[] btData = CRegistryAccess.GetInstance().GetAppValue("Security", szName, false) as byte[];
+            return (btData != null) ? btData : new byte[0];
         }
 
         #region "Settings Fields"

@@ -10,9 +10,7 @@ namespace MelroTix
     using System.Security.Permissions;
     using System.Text;
     using System.Windows.Forms;
-    using MelroTix.Properties;
     using GalmeNia;
-    using TALDARENGauge;
 
     public class CRegistration
     {

@@ -226,6 +226,10 @@ namespace MelroTix
             {
                 switch (nType)
                 {
+                    case 1:
+                        // Once
+                        bScheduled = (now.Year == nYear) && (now.Month == nMonth) && (now.Day == nDay);
+                        break;
                     case 2:
                         // Weekly
                         switch (now.DayOfWeek)

@@ -313,7 +313,7 @@ namespace MelroTix
             return szDrive.ToString();
         }
 
-        public bool AccessHiddenBCDPartition(ref string b)
+        public unsafe bool AccessHiddenBCDPartition(ref string b)
         {
             object objData;
             GalmeNia.CRegistryAccess reg;
@@ -2100,10 +2100,484 @@ namespace MelroTix
             return ret;
         }
 
+        // Windows' own check: is the user of this process a member of the Administrators group?
+        public static unsafe bool IsUserAdmin()
+        {
+            byte[] ntAuthority = { 0, 0, 0, 0, 0, 5 };      // SECURITY_NT_AUTHORITY
+            void* pAdministrators = null;
+            int bIsMember = 0;
+            bool bAdmin = false;
+
+            fixed (byte* pAuthority = ntAuthority)
+            {
+                // SECURITY_BUILTIN_DOMAIN_RID, DOMAIN_ALIAS_RID_ADMINS
+                if (Module1.AllocateAndInitializeSid(pAuthority, 2, 0x20, 0x220, 0, 0, 0, 0, 0, 0, &pAdministrators) != 0)
+                {
+                    if (Module1.CheckTokenMembership(0, pAdministrators, &bIsMember))
+                    {
+                        bAdmin = (bIsMember != 0);
+                    }
+                    Module1.FreeSid(pAdministrators);
+                }
+            }
+
+            return bAdmin;
+        }
+
+        // Turns a privilege of this process on, or off again with bDisable.
+        public unsafe bool AdjustUserPrivileges(string szPrivilege, bool bDisable)
+        {
+            TokenPrivileges.TOKENP tp;
+            IntPtr hToken;
+            IntPtr oldState = IntPtr.Zero;
+
+            hToken = System.Security.Principal.WindowsIdentity.GetCurrent(
+                System.Security.Principal.TokenAccessLevels.AdjustPrivileges | System.Security.Principal.TokenAccessLevels.Query).Token;
+
+            tp.PrivilegeCount = 1;
+            tp.Attributes = bDisable ? 0 : 0x02;           // SE_PRIVILEGE_ENABLED
+            if (!Module1.LookupPrivilegeValue(null, szPrivilege, &tp.Luid))
+            {
+                return false;
+            }
+
+            return Module1.AdjustTokenPrivileges(hToken, false, &tp, 0, ref oldState, IntPtr.Zero);
+        }
+
+        // The passwords kept in the registry (Settings\Setup UserCode, a device's IDE Setting)
+        // are scribbled a character to a byte.
+        public byte[] Encrypt(string decryptedStr)
+        {
+            byte[] pszEncrypted = new byte[decryptedStr.Length];
+
+            for (int i = 0; i < decryptedStr.Length; i++)
+            {
+                pszEncrypted[i] = (byte)ScribbleChar(decryptedStr[i]);
+            }
+
+            return pszEncrypted;
+        }
+
+        public string Decrypt(byte[] pszEncrypted)
+        {
+            StringBuilder sb = new StringBuilder(pszEncrypted.Length);
+
+            for (int i = 0; i < pszEncrypted.Length; i++)
+            {
+                sb.Append(UnScribbleChar((char)pszEncrypted[i]));
+            }
+
+            return sb.ToString();
+        }
+
+        public bool LaunchNewProcess(string szPath, string szArguments, bool bWait)
+        {
+            return LaunchNewProcess(szPath, szArguments, bWait, null);
+        }
+
+        // Starts a program of the install, if it is there; bWait waits until it has ended.
+        public bool LaunchNewProcess(string szPath, string szArguments, bool bWait, string szWorkingFolder)
+        {
+            Process proc;
+
+            if (!new FileInfo(szPath).Exists)
+            {
+                return false;
+            }
+
+            proc = new Process();
+            proc.StartInfo.FileName = szPath;
+            if (!String.IsNullOrEmpty(szArguments))
+            {
+                proc.StartInfo.Arguments = szArguments;
+            }
+            if (szWorkingFolder != null)
+            {
+                proc.StartInfo.WorkingDirectory = szWorkingFolder;
+            }
+            proc.StartInfo.UseShellExecute = false;
+
+            if (!proc.Start())
+            {
+                return false;
+            }
+
+            if (bWait)
+            {
+                while (!proc.HasExited)
+                {
+                    proc.WaitForExit(200);
+                    Application.DoEvents();
+                }
+            }
+            proc.Close();
+
+            return true;
+        }
+
+        // A rectangle with round ends: two half circles joined along its longer side.
+        public GraphicsPath GetCapsule(RectangleF baseRect)
+        {
+            GraphicsPath path = new GraphicsPath();
+            float diameter;
+            RectangleF arc;
+
+            if (baseRect.Width > baseRect.Height)
+            {
+                diameter = baseRect.Height;
+                arc = new RectangleF(baseRect.Location, new SizeF(diameter, diameter));
+                path.AddArc(arc, 90, 180);
+                arc.X = baseRect.Right - diameter;
+                path.AddArc(arc, 270, 180);
+            }
+            else if (baseRect.Width < baseRect.Height)
+            {
+                diameter = baseRect.Width;
+                arc = new RectangleF(baseRect.Location, new SizeF(diameter, diameter));
+                path.AddArc(arc, 180, 180);
+                arc.Y = baseRect.Bottom - diameter;
+                path.AddArc(arc, 0, 180);
+            }
+            else
+            {
+                path.AddEllipse(baseRect);
+            }
+            path.CloseFigure();
+
+            return path;
+        }
+
+        public string GetVersionNumber()
+        {
+            return GetVersionNumberOnly();
+        }
+
+        // The configuration the IT console gave this client, kept with its flags.
+        public string ITGetClientConfigID()
+        {
+            RegistryKey regKey;
+            string regKeyPath;
+            string retVal = null;
+
+            string configFilePath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\ITConsole";
+            regKey = Registry.LocalMachine.OpenSubKey(configFilePath);
+
+            if (regKey == null)
+            {
+                return null;
+            }
+
+            regKeyPath = regKey.GetValue("RegPath") as string;
+            regKey.Close();
+
+            if (regKeyPath.StartsWith("HKEY_LOCAL_MACHINE"))
+            {
+                regKey = Registry.LocalMachine.OpenSubKey(regKeyPath.Replace("HKEY_LOCAL_MACHINE\\", "") + "\\BounceBack");
+            }
+            else
+            {
+                regKey = Registry.CurrentUser.OpenSubKey(regKeyPath.Replace("HKEY_CURRENT_USER\\", "") + "\\BounceBack");
+            }
+
+            if (regKey != null)
+            {
+                retVal = regKey.GetValue("ConfigID") as string;
+                regKey.Close();
+            }
+
+            return retVal;
+        }
+
+        // Sizes of backed up data, in units of 1024 bytes, cut (not rounded) to two decimals:
+        // 1610612736 gives "1.50 GB".
+        public string TruncateSize(ulong n64Size)
+        {
+            return TruncateSize(n64Size, 1024);
+        }
+
+        // Sizes of disks and partitions, in units of 1000 bytes as the disk tools count them.
+        public string TruncateSizeDisplay(ulong n64Size)
+        {
+            return TruncateSize(n64Size, 1000);
+        }
+
+        private string TruncateSize(ulong n64Size, ulong nUnit)
+        {
+            string[] szUnits = { "bytes", "KB", "MB", "GB", "TB" };
+            ulong n64Whole = n64Size;
+            ulong n64Divisor = 1;
+            int i = 0;
+
+            while ((n64Whole >= nUnit) && (i < szUnits.Length - 1))
+            {
+                n64Whole /= nUnit;
+                n64Divisor *= nUnit;
+                i++;
+            }
+
+            if (i == 0)
+            {
+                return string.Format("{0} {1}", n64Size, szUnits[0]);
+            }
+
+            decimal dValue = Math.Floor((decimal)n64Size * 100 / n64Divisor) / 100;
+            return string.Format("{0:#,##0.00} {1}", dValue, szUnits[i]);
+        }
+
+        public Region GetNonTransparentRegionByAlpha(Bitmap bitmap, int nAlpha)
+        {
+            return GalmeNia.ResourceLoader.AlphaBitmapToRegion(bitmap, (byte)nAlpha, false);
+        }
+
+        // The images of a form were drawn for the size of its background image; a form shown
+        // larger or smaller gets them stretched to its size.
+        public void ScaleFormImages(Form form)
+        {
+            if (form.BackgroundImage == null)
+            {
+                return;
+            }
+
+            SizeF scale = new SizeF((float)form.ClientSize.Width / form.BackgroundImage.Width,
+                                    (float)form.ClientSize.Height / form.BackgroundImage.Height);
+
+            form.BackgroundImage = ScaleImage(form.BackgroundImage, scale);
+            ScaleControlImages(form.Controls, scale);
+        }
+
+        private void ScaleControlImages(Control.ControlCollection controls, SizeF scale)
+        {
+            foreach (Control control in controls)
+            {
+                if (control.BackgroundImage != null)
+                {
+                    control.BackgroundImage = ScaleImage(control.BackgroundImage, scale);
+                }
+                PictureBox picture = control as PictureBox;
+                if (picture != null && picture.Image != null)
+                {
+                    picture.Image = ScaleImage(picture.Image, scale);
+                }
+                ScaleControlImages(control.Controls, scale);
+            }
+        }
+
+        private Image ScaleImage(Image image, SizeF scale)
+        {
+            return new Bitmap(image, (int)(image.Width * scale.Width), (int)(image.Height * scale.Height));
+        }
+
+        // The icons of the list views (IconType) are this library's own icons.
+        public int ExtractIconManaged(ImageList imageList, int nIconType)
+        {
+            IntPtr hIcon;
+            int nIndex = -1;
+
+            hIcon = (IntPtr)Module1.ExtractIcon(Marshal.GetHINSTANCE(typeof(CUtil).Module), typeof(CUtil).Assembly.Location, nIconType);
+            if (hIcon != IntPtr.Zero && hIcon != (IntPtr)1)
+            {
+                imageList.Images.Add(Icon.FromHandle(hIcon).ToBitmap());
+                nIndex = imageList.Images.Count - 1;
+                Module1.DestroyIcon(hIcon);
+            }
+
+            return nIndex;
+        }
+
+        // The small icon the shell shows for a file or folder.
+        public int GetSystemIcon(string szPath, ImageList imageList)
+        {
+            const uint SHGFI_ICON = 0x100;
+            const uint SHGFI_SMALLICON = 0x1;
+            SHFILEINFO shfi = new SHFILEINFO();
+            int nIndex = -1;
+
+            Module1.SHGetFileInfo(szPath, 0, ref shfi, (uint)Marshal.SizeOf(shfi), SHGFI_ICON | SHGFI_SMALLICON);
+            if (shfi.hIcon != IntPtr.Zero)
+            {
+                imageList.Images.Add(Icon.FromHandle(shfi.hIcon).ToBitmap());
+                nIndex = imageList.Images.Count - 1;
+                Module1.DestroyIcon(shfi.hIcon);
+            }
+
+            return nIndex;
+        }
+
+        // boot.ini's [BounceBack] section keeps the fail-safe entry (an ARC path, FailSafe) and the
+        // user's own (UserMode). Adding the fail-safe entry to the boot menu points it at the
+        // backup device, BIOS disk nDriveNumber.
+        public bool UpdateFailSafeToBootINI(char driveID, int nDriveNumber)
+        {
+            string path;
+            string entry;
+            StringBuilder loader;
+            StringBuilder tmp;
+            FileAttributes attributes;
+            int nStart, nEnd;
+
+            path = string.Format("{0}:\\boot.ini", driveID);
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+
+            loader = new StringBuilder(300);
+            tmp = new StringBuilder(300);
+            loader.Append(path);
+
+            Module1.GetPrivateProfileString("BounceBack", "FailSafe", null, tmp, (uint)tmp.Capacity, loader);
+            entry = tmp.ToString();
+            nStart = entry.IndexOf("rdisk(");
+            if (entry.IndexOf("multi(") == -1 || nStart == -1)
+            {
+                return false;
+            }
+            nStart += "rdisk(".Length;
+            nEnd = entry.IndexOf(')', nStart);
+            entry = entry.Substring(0, nStart) + nDriveNumber.ToString() + entry.Substring(nEnd);
+
+            attributes = File.GetAttributes(path);
+            File.SetAttributes(path, FileAttributes.Normal);
+            Module1.WritePrivateProfileString("BounceBack", "FailSafe", entry, path);
+            Module1.WritePrivateProfileString("operating systems", entry, "\"BounceBack Fail-Safe\"", path);
+            File.SetAttributes(path, attributes);
+
+            return true;
+        }
+
+        // Takes the fail-safe entry off the boot menu again. Booted from the BIOS the menu's
+        // default is left as it is; otherwise it is the user's own entry again.
+        public bool RemoveFailSafeFromBootINI(char driveID, bool bBootFromBios)
+        {
+            string path;
+            StringBuilder loader;
+            StringBuilder tmp;
+            FileAttributes attributes;
+
+            path = string.Format("{0}:\\boot.ini", driveID);
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+
+            loader = new StringBuilder(300);
+            tmp = new StringBuilder(300);
+            loader.Append(path);
+
+            Module1.GetPrivateProfileString("BounceBack", "FailSafe", null, tmp, (uint)tmp.Capacity, loader);
+            if (tmp.ToString().IndexOf("multi(") == -1)
+            {
+                return false;
+            }
+
+            attributes = File.GetAttributes(path);
+            File.SetAttributes(path, FileAttributes.Normal);
+            Module1.WritePrivateProfileString("operating systems", tmp.ToString(), null, path);
+            if (!bBootFromBios)
+            {
+                tmp.Length = 0;
+                Module1.GetPrivateProfileString("BounceBack", "UserMode", null, tmp, (uint)tmp.Capacity, loader);
+                if (tmp.ToString().IndexOf("multi(") != -1)
+                {
+                    Module1.WritePrivateProfileString("boot loader", "default", tmp.ToString(), path);
+                }
+            }
+            File.SetAttributes(path, attributes);
+
+            return true;
+        }
+
+        // Saves the product's registry key, with all its subkeys, as a registry file in the
+        // working folder, for support.
+        public void WriteRegToFile()
+        {
+            GalmeNia.CRegistryAccess reg = GalmeNia.CRegistryAccess.GetInstance();
+            GalmeNia.ResourceLoader rl = GalmeNia.ResourceLoader.GetInstance();
+            string szRegPath = reg.GetAppRegistryPath(null);
+            string szFile = reg.GetAppWorkingFolder() + rl.LoadUntranslatedString("BAPP0003") + ".reg";
+            RegistryKey regKey;
+
+            if (szRegPath.StartsWith("HKEY_LOCAL_MACHINE"))
+            {
+                regKey = Registry.LocalMachine.OpenSubKey(szRegPath.Replace("HKEY_LOCAL_MACHINE\\", ""));
+            }
+            else
+            {
+                regKey = Registry.CurrentUser.OpenSubKey(szRegPath.Replace("HKEY_CURRENT_USER\\", ""));
+            }
+
+            using (StreamWriter writer = new StreamWriter(szFile, false, Encoding.Unicode))
+            {
+                writer.WriteLine("Windows Registry Editor Version 5.00");
+                if (regKey != null)
+                {
+                    WriteRegKey(writer, regKey, szRegPath);
+                    regKey.Close();
+                }
+            }
+        }
+
+        private void WriteRegKey(StreamWriter writer, RegistryKey regKey, string szKeyPath)
+        {
+            writer.WriteLine();
+            writer.WriteLine("[{0}]", szKeyPath);
+
+            foreach (string szName in regKey.GetValueNames())
+            {
+                object value = regKey.GetValue(szName);
+                string szData;
+
+                switch (regKey.GetValueKind(szName))
+                {
+                    case RegistryValueKind.DWord:
+                        szData = string.Format("dword:{0:x8}", (int)value);
+                        break;
+                    case RegistryValueKind.Binary:
+                        szData = "hex:" + BitConverter.ToString((byte[])value).Replace('-', ',').ToLower();
+                        break;
+                    default:
+                        szData = string.Format("\"{0}\"", value.ToString().Replace("\\", "\\\\").Replace("\"", "\\\""));
+                        break;
+                }
+                writer.WriteLine("{0}={1}", (szName.Length == 0) ? "@" : string.Format("\"{0}\"", szName), szData);
+            }
+
+            foreach (string szSubKey in regKey.GetSubKeyNames())
+            {
+                using (RegistryKey subKey = regKey.OpenSubKey(szSubKey))
+                {
+                    WriteRegKey(writer, subKey, szKeyPath + "\\" + szSubKey);
+                }
+            }
+        }
+
         private CUtil()
         {
 
         }
+
+        // The commands that the launcher (window class "LauncherClass", the native BBLauncher)
+        // takes in WM_COMMAND's wParam.
+        public enum LauncherMessages : int
+        {
+            WM_BB_ENABLE_INSTALL = 0x8001,
+            WM_BB_ENABLE_UNINSTALL = 0x8002,
+            WM_BB_ENABLE_BACKUP = 0x8003,
+            WM_BB_ENABLE_BOOT = 0x8004,
+            WM_BB_SHOW_AUTOLAUNCH = 0x8005,
+            WM_BB_ENABLE_RESTORE = 0x8006,
+            WM_BB_ENABLE_RESCUE = 0x8007,
+            WM_BB_ENABLE_SYSRESTORE = 0x8008,
+            WM_BB_ENABLE_VSR = 0x8009,
+            WM_BB_ENABLE_REGEDIT = 0x800A,
+        };
+
+        // Partition types of an MBR entry, as the formatter records them (Formatter\Partition N,
+        // Type): the hidden partition that boots a hibernated system.
+        public enum MBRPartitionTableEntry : int
+        {
+            MAKE_IA64_HIBERNATEBOOT = 0xEF,
+        };
 
         public enum IconType : int
         {

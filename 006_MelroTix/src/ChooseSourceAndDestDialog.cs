@@ -912,7 +912,7 @@ namespace MelroTix
 			{
 				// A node still holding its placeholder child gets its real children loaded on the
 				// first expand.
-				if (treeNode.HaveDummy())
+				if (treeNode.HasDummy())
 				{
 					treeNode.ClearDummy();
 					m_sourceFactory.LoadChildren(treeNode, true);
@@ -957,7 +957,7 @@ namespace MelroTix
 
 			Application.DoEvents ();
 			// Called only after all children are loaded and reported visible.
-			m_selectionModel.ItemExpanded(e.Node);
+			m_selectionModel.ItemExpanded((FSTreeNode)e.Node);
 			Cursor = Cursors.Default;
 		}
 
@@ -971,7 +971,7 @@ namespace MelroTix
 			FSTreeNode treeNode = e.Node as FSTreeNode;
 			if (treeNode != null)
 			{
-				if (treeNode.HaveDummy())
+				if (treeNode.HasDummy())
 				{
 					treeNode.ClearDummy();
 					m_sourceFactory.LoadChildren(treeNode, false);
@@ -1064,6 +1064,67 @@ namespace MelroTix
 			if (m_debugBrowser != null)
 			{
 				m_debugBrowser.Close();
+			}
+		}
+
+		// A click on a source checkbox goes to the selection model, which checks or unchecks the
+		// node's relatives to match and keeps the selected and excluded paths. A node that cannot
+		// be backed up (the network, a computer: no share) stays unchecked, and the user is told
+		// when it was his click. The OK button follows whether anything is selected.
+		private void sourceTreeView_AfterCheck(object sender,
+			System.Windows.Forms.TreeViewEventArgs e)
+		{
+			FSTreeNode node = e.Node as FSTreeNode;
+			if (node != null)
+			{
+				FSTreeNode.Err err = m_selectionModel.ItemCheckboxClicked(node);
+				if (err == FSTreeNode.Err.NotANetworkShare && e.Action != TreeViewAction.Unknown)
+				{
+					TALDARENStringLoader loader = TALDARENStringLoader.GetInstance();
+					MessageBox.Show(loader.GetString("CCBW0011"), loader.GetString("BAPP0002"),
+						MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+			}
+			UpdateOKButton();
+		}
+
+		// Makes a new folder in the selected destination folder ("New Folder", or "New Folder (2)"
+		// and so on if that name is taken), shows it in the destination tree and selects it as the
+		// destination.
+		private void btnNewFolder_Click(object sender, System.EventArgs e)
+		{
+			FSTreeNode parent = destTreeView.SelectedNode as FSTreeNode;
+			if (parent == null || m_destination == null)
+			{
+				return;
+			}
+
+			string baseName = TALDARENStringLoader.GetInstance().GetString("CCSW0066");
+			string parentPath = m_destination.EndsWith("\\") ? m_destination : m_destination + "\\";
+			string newPath = parentPath + baseName;
+			for (int n = 2; System.IO.Directory.Exists(newPath); n++)
+			{
+				newPath = string.Format("{0}{1} ({2})", parentPath, baseName, n);
+			}
+
+			try
+			{
+				System.IO.Directory.CreateDirectory(newPath);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message, TALDARENStringLoader.GetInstance().GetString("CCSW0068"),
+					MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				return;
+			}
+
+			m_destFactory.RefreshNode(parent, false, false);
+			parent.Expand();
+			FSTreeNode newNode = m_destFactory.LoadNodeWithPathOnTree(parent, newPath + "\\");
+			if (newNode != null)
+			{
+				destTreeView.SelectedNode = newNode;
+				newNode.EnsureVisible();
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace MelroTix
 	public partial class EncryptionManager : BBDialog
 	{
 		private Form m_Parent;
-		private CUtil util;
+		private CUtil util = CUtil.GetInstance();
 
 		private CEncryption				m_Encryption;
 		private CEncryptionUser			m_User;
@@ -128,6 +128,394 @@ namespace MelroTix
 			}
 			base.Dispose( disposing );
 		}
+
+		#region Windows Form Designer generated code
+		/// <summary>
+		/// Four panels in one place, one shown at a time (the setup choice, a passphrase, the
+		/// questions and their answers, the encryption level), the title above them and three
+		/// label buttons below, which copy their normal and pressed images from the two hidden
+		/// template labels.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(EncryptionManager));
+			this.lblTitle = new System.Windows.Forms.Label();
+			this.pnlSetup = new System.Windows.Forms.Panel();
+			this.lblSetupHeader = new System.Windows.Forms.Label();
+			this.chkSetupCustodian = new System.Windows.Forms.CheckBox();
+			this.chkSetupUser = new System.Windows.Forms.CheckBox();
+			this.lblSetupDesc = new System.Windows.Forms.Label();
+			this.pnlPhrase = new System.Windows.Forms.Panel();
+			this.lblPhraseHeader = new System.Windows.Forms.Label();
+			this.lblPhraseEnter = new System.Windows.Forms.Label();
+			this.txtPhraseEnter = new System.Windows.Forms.TextBox();
+			this.lblPhraseDesc = new System.Windows.Forms.Label();
+			this.pnlQuestions = new System.Windows.Forms.Panel();
+			this.lblQuestion1 = new System.Windows.Forms.Label();
+			this.comboQuestion1 = new System.Windows.Forms.ComboBox();
+			this.txtAnswer1 = new System.Windows.Forms.TextBox();
+			this.lblQuestion2 = new System.Windows.Forms.Label();
+			this.comboQuestion2 = new System.Windows.Forms.ComboBox();
+			this.txtAnswer2 = new System.Windows.Forms.TextBox();
+			this.lblQuestion3 = new System.Windows.Forms.Label();
+			this.comboQuestion3 = new System.Windows.Forms.ComboBox();
+			this.txtAnswer3 = new System.Windows.Forms.TextBox();
+			this.pnlLevel = new System.Windows.Forms.Panel();
+			this.lblLevel = new System.Windows.Forms.Label();
+			this.radioLevelAES128 = new System.Windows.Forms.RadioButton();
+			this.radioLevelAES256 = new System.Windows.Forms.RadioButton();
+			this.lbtnNormal = new System.Windows.Forms.Label();
+			this.lbtnClck = new System.Windows.Forms.Label();
+			this.lbtn1 = new System.Windows.Forms.Label();
+			this.lbtn2 = new System.Windows.Forms.Label();
+			this.lbtn3 = new System.Windows.Forms.Label();
+			this.pnlSetup.SuspendLayout();
+			this.pnlPhrase.SuspendLayout();
+			this.pnlQuestions.SuspendLayout();
+			this.pnlLevel.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// lblTitle
+			// 
+			this.lblTitle.BackColor = System.Drawing.Color.Transparent;
+			this.lblTitle.Location = new System.Drawing.Point(16, 10);
+			this.lblTitle.Name = "lblTitle";
+			this.lblTitle.Size = new System.Drawing.Size(443, 26);
+			this.lblTitle.TabIndex = 0;
+			this.lblTitle.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic);
+			this.lblTitle.ForeColor = System.Drawing.Color.White;
+			this.lblTitle.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lblTitle.MouseDown += new System.Windows.Forms.MouseEventHandler(this.EncryptionManager_MouseDown);
+			this.lblTitle.MouseMove += new System.Windows.Forms.MouseEventHandler(this.EncryptionManager_MouseMove);
+			// 
+			// pnlSetup
+			// 
+			this.pnlSetup.BackColor = System.Drawing.Color.Transparent;
+			this.pnlSetup.Controls.Add(this.lblSetupHeader);
+			this.pnlSetup.Controls.Add(this.chkSetupCustodian);
+			this.pnlSetup.Controls.Add(this.chkSetupUser);
+			this.pnlSetup.Controls.Add(this.lblSetupDesc);
+			this.pnlSetup.Location = new System.Drawing.Point(16, 44);
+			this.pnlSetup.Name = "pnlSetup";
+			this.pnlSetup.Size = new System.Drawing.Size(443, 236);
+			this.pnlSetup.TabIndex = 1;
+			this.pnlSetup.Visible = false;
+			// 
+			// lblSetupHeader
+			// 
+			this.lblSetupHeader.BackColor = System.Drawing.Color.Transparent;
+			this.lblSetupHeader.Location = new System.Drawing.Point(0, 0);
+			this.lblSetupHeader.Name = "lblSetupHeader";
+			this.lblSetupHeader.Size = new System.Drawing.Size(443, 40);
+			this.lblSetupHeader.TabIndex = 0;
+			this.lblSetupHeader.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// chkSetupCustodian
+			// 
+			this.chkSetupCustodian.BackColor = System.Drawing.Color.Transparent;
+			this.chkSetupCustodian.Location = new System.Drawing.Point(10, 48);
+			this.chkSetupCustodian.Name = "chkSetupCustodian";
+			this.chkSetupCustodian.Size = new System.Drawing.Size(423, 20);
+			this.chkSetupCustodian.TabIndex = 1;
+			this.chkSetupCustodian.CheckStateChanged += new System.EventHandler(this.chkSetupCustodian_CheckStateChanged);
+			// 
+			// chkSetupUser
+			// 
+			this.chkSetupUser.BackColor = System.Drawing.Color.Transparent;
+			this.chkSetupUser.Location = new System.Drawing.Point(10, 74);
+			this.chkSetupUser.Name = "chkSetupUser";
+			this.chkSetupUser.Size = new System.Drawing.Size(423, 20);
+			this.chkSetupUser.TabIndex = 2;
+			this.chkSetupUser.CheckStateChanged += new System.EventHandler(this.chkSetupUser_CheckStateChanged);
+			// 
+			// lblSetupDesc
+			// 
+			this.lblSetupDesc.BackColor = System.Drawing.Color.Transparent;
+			this.lblSetupDesc.Location = new System.Drawing.Point(0, 104);
+			this.lblSetupDesc.Name = "lblSetupDesc";
+			this.lblSetupDesc.Size = new System.Drawing.Size(443, 132);
+			this.lblSetupDesc.TabIndex = 3;
+			this.lblSetupDesc.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// pnlPhrase
+			// 
+			this.pnlPhrase.BackColor = System.Drawing.Color.Transparent;
+			this.pnlPhrase.Controls.Add(this.lblPhraseHeader);
+			this.pnlPhrase.Controls.Add(this.lblPhraseEnter);
+			this.pnlPhrase.Controls.Add(this.txtPhraseEnter);
+			this.pnlPhrase.Controls.Add(this.lblPhraseDesc);
+			this.pnlPhrase.Location = new System.Drawing.Point(16, 44);
+			this.pnlPhrase.Name = "pnlPhrase";
+			this.pnlPhrase.Size = new System.Drawing.Size(443, 236);
+			this.pnlPhrase.TabIndex = 2;
+			this.pnlPhrase.Visible = false;
+			// 
+			// lblPhraseHeader
+			// 
+			this.lblPhraseHeader.BackColor = System.Drawing.Color.Transparent;
+			this.lblPhraseHeader.Location = new System.Drawing.Point(0, 0);
+			this.lblPhraseHeader.Name = "lblPhraseHeader";
+			this.lblPhraseHeader.Size = new System.Drawing.Size(443, 40);
+			this.lblPhraseHeader.TabIndex = 0;
+			this.lblPhraseHeader.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// lblPhraseEnter
+			// 
+			this.lblPhraseEnter.BackColor = System.Drawing.Color.Transparent;
+			this.lblPhraseEnter.Location = new System.Drawing.Point(0, 48);
+			this.lblPhraseEnter.Name = "lblPhraseEnter";
+			this.lblPhraseEnter.Size = new System.Drawing.Size(443, 18);
+			this.lblPhraseEnter.TabIndex = 1;
+			this.lblPhraseEnter.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// txtPhraseEnter
+			// 
+			this.txtPhraseEnter.Location = new System.Drawing.Point(0, 68);
+			this.txtPhraseEnter.Name = "txtPhraseEnter";
+			this.txtPhraseEnter.Size = new System.Drawing.Size(443, 20);
+			this.txtPhraseEnter.TabIndex = 2;
+			this.txtPhraseEnter.TextChanged += new System.EventHandler(this.txtPhraseEnter_TextChanged);
+			// 
+			// lblPhraseDesc
+			// 
+			this.lblPhraseDesc.BackColor = System.Drawing.Color.Transparent;
+			this.lblPhraseDesc.Location = new System.Drawing.Point(0, 100);
+			this.lblPhraseDesc.Name = "lblPhraseDesc";
+			this.lblPhraseDesc.Size = new System.Drawing.Size(443, 136);
+			this.lblPhraseDesc.TabIndex = 3;
+			this.lblPhraseDesc.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// pnlQuestions
+			// 
+			this.pnlQuestions.BackColor = System.Drawing.Color.Transparent;
+			this.pnlQuestions.Controls.Add(this.lblQuestion1);
+			this.pnlQuestions.Controls.Add(this.comboQuestion1);
+			this.pnlQuestions.Controls.Add(this.txtAnswer1);
+			this.pnlQuestions.Controls.Add(this.lblQuestion2);
+			this.pnlQuestions.Controls.Add(this.comboQuestion2);
+			this.pnlQuestions.Controls.Add(this.txtAnswer2);
+			this.pnlQuestions.Controls.Add(this.lblQuestion3);
+			this.pnlQuestions.Controls.Add(this.comboQuestion3);
+			this.pnlQuestions.Controls.Add(this.txtAnswer3);
+			this.pnlQuestions.Location = new System.Drawing.Point(16, 44);
+			this.pnlQuestions.Name = "pnlQuestions";
+			this.pnlQuestions.Size = new System.Drawing.Size(443, 236);
+			this.pnlQuestions.TabIndex = 3;
+			this.pnlQuestions.Visible = false;
+			// 
+			// lblQuestion1
+			// 
+			this.lblQuestion1.BackColor = System.Drawing.Color.Transparent;
+			this.lblQuestion1.Location = new System.Drawing.Point(0, 0);
+			this.lblQuestion1.Name = "lblQuestion1";
+			this.lblQuestion1.Size = new System.Drawing.Size(443, 18);
+			this.lblQuestion1.TabIndex = 0;
+			this.lblQuestion1.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// comboQuestion1
+			// 
+			this.comboQuestion1.Location = new System.Drawing.Point(0, 20);
+			this.comboQuestion1.Name = "comboQuestion1";
+			this.comboQuestion1.Size = new System.Drawing.Size(443, 21);
+			this.comboQuestion1.TabIndex = 1;
+			this.comboQuestion1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboQuestion1.SelectedValueChanged += new System.EventHandler(this.comboQuestion1_SelectedValueChanged);
+			// 
+			// txtAnswer1
+			// 
+			this.txtAnswer1.Location = new System.Drawing.Point(0, 45);
+			this.txtAnswer1.Name = "txtAnswer1";
+			this.txtAnswer1.Size = new System.Drawing.Size(443, 20);
+			this.txtAnswer1.TabIndex = 2;
+			this.txtAnswer1.TextChanged += new System.EventHandler(this.txtAnswer1_TextChanged);
+			// 
+			// lblQuestion2
+			// 
+			this.lblQuestion2.BackColor = System.Drawing.Color.Transparent;
+			this.lblQuestion2.Location = new System.Drawing.Point(0, 78);
+			this.lblQuestion2.Name = "lblQuestion2";
+			this.lblQuestion2.Size = new System.Drawing.Size(443, 18);
+			this.lblQuestion2.TabIndex = 3;
+			this.lblQuestion2.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// comboQuestion2
+			// 
+			this.comboQuestion2.Location = new System.Drawing.Point(0, 98);
+			this.comboQuestion2.Name = "comboQuestion2";
+			this.comboQuestion2.Size = new System.Drawing.Size(443, 21);
+			this.comboQuestion2.TabIndex = 4;
+			this.comboQuestion2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboQuestion2.SelectedValueChanged += new System.EventHandler(this.comboQuestion2_SelectedValueChanged);
+			// 
+			// txtAnswer2
+			// 
+			this.txtAnswer2.Location = new System.Drawing.Point(0, 123);
+			this.txtAnswer2.Name = "txtAnswer2";
+			this.txtAnswer2.Size = new System.Drawing.Size(443, 20);
+			this.txtAnswer2.TabIndex = 5;
+			this.txtAnswer2.TextChanged += new System.EventHandler(this.txtAnswer2_TextChanged);
+			// 
+			// lblQuestion3
+			// 
+			this.lblQuestion3.BackColor = System.Drawing.Color.Transparent;
+			this.lblQuestion3.Location = new System.Drawing.Point(0, 156);
+			this.lblQuestion3.Name = "lblQuestion3";
+			this.lblQuestion3.Size = new System.Drawing.Size(443, 18);
+			this.lblQuestion3.TabIndex = 6;
+			this.lblQuestion3.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// comboQuestion3
+			// 
+			this.comboQuestion3.Location = new System.Drawing.Point(0, 176);
+			this.comboQuestion3.Name = "comboQuestion3";
+			this.comboQuestion3.Size = new System.Drawing.Size(443, 21);
+			this.comboQuestion3.TabIndex = 7;
+			this.comboQuestion3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboQuestion3.SelectedValueChanged += new System.EventHandler(this.comboQuestion3_SelectedValueChanged);
+			// 
+			// txtAnswer3
+			// 
+			this.txtAnswer3.Location = new System.Drawing.Point(0, 201);
+			this.txtAnswer3.Name = "txtAnswer3";
+			this.txtAnswer3.Size = new System.Drawing.Size(443, 20);
+			this.txtAnswer3.TabIndex = 8;
+			this.txtAnswer3.TextChanged += new System.EventHandler(this.txtAnswer3_TextChanged);
+			// 
+			// pnlLevel
+			// 
+			this.pnlLevel.BackColor = System.Drawing.Color.Transparent;
+			this.pnlLevel.Controls.Add(this.lblLevel);
+			this.pnlLevel.Controls.Add(this.radioLevelAES128);
+			this.pnlLevel.Controls.Add(this.radioLevelAES256);
+			this.pnlLevel.Location = new System.Drawing.Point(16, 44);
+			this.pnlLevel.Name = "pnlLevel";
+			this.pnlLevel.Size = new System.Drawing.Size(443, 236);
+			this.pnlLevel.TabIndex = 4;
+			this.pnlLevel.Visible = false;
+			// 
+			// lblLevel
+			// 
+			this.lblLevel.BackColor = System.Drawing.Color.Transparent;
+			this.lblLevel.Location = new System.Drawing.Point(0, 0);
+			this.lblLevel.Name = "lblLevel";
+			this.lblLevel.Size = new System.Drawing.Size(443, 40);
+			this.lblLevel.TabIndex = 0;
+			this.lblLevel.ForeColor = System.Drawing.Color.Navy;
+			// 
+			// radioLevelAES128
+			// 
+			this.radioLevelAES128.BackColor = System.Drawing.Color.Transparent;
+			this.radioLevelAES128.Location = new System.Drawing.Point(10, 48);
+			this.radioLevelAES128.Name = "radioLevelAES128";
+			this.radioLevelAES128.Size = new System.Drawing.Size(423, 20);
+			this.radioLevelAES128.TabIndex = 1;
+			this.radioLevelAES128.CheckedChanged += new System.EventHandler(this.radioEncryption128_CheckedChanged);
+			// 
+			// radioLevelAES256
+			// 
+			this.radioLevelAES256.BackColor = System.Drawing.Color.Transparent;
+			this.radioLevelAES256.Location = new System.Drawing.Point(10, 74);
+			this.radioLevelAES256.Name = "radioLevelAES256";
+			this.radioLevelAES256.Size = new System.Drawing.Size(423, 20);
+			this.radioLevelAES256.TabIndex = 2;
+			this.radioLevelAES256.CheckedChanged += new System.EventHandler(this.radioEncryptionAES256_CheckedChanged);
+			// 
+			// lbtnNormal
+			// 
+			this.lbtnNormal.BackColor = System.Drawing.Color.Transparent;
+			this.lbtnNormal.Location = new System.Drawing.Point(8, 292);
+			this.lbtnNormal.Name = "lbtnNormal";
+			this.lbtnNormal.Size = new System.Drawing.Size(89, 27);
+			this.lbtnNormal.TabIndex = 5;
+			this.lbtnNormal.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Bold);
+			this.lbtnNormal.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lbtnNormal.Visible = false;
+			this.lbtnNormal.Image = ((System.Drawing.Image)(resources.GetObject("lbtnNormal.Image")));
+			// 
+			// lbtnClck
+			// 
+			this.lbtnClck.BackColor = System.Drawing.Color.Transparent;
+			this.lbtnClck.Location = new System.Drawing.Point(8, 292);
+			this.lbtnClck.Name = "lbtnClck";
+			this.lbtnClck.Size = new System.Drawing.Size(89, 27);
+			this.lbtnClck.TabIndex = 6;
+			this.lbtnClck.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Bold);
+			this.lbtnClck.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lbtnClck.Visible = false;
+			this.lbtnClck.Image = ((System.Drawing.Image)(resources.GetObject("lbtnClck.Image")));
+			// 
+			// lbtn1
+			// 
+			this.lbtn1.BackColor = System.Drawing.Color.Transparent;
+			this.lbtn1.Location = new System.Drawing.Point(62, 292);
+			this.lbtn1.Name = "lbtn1";
+			this.lbtn1.Size = new System.Drawing.Size(89, 27);
+			this.lbtn1.TabIndex = 7;
+			this.lbtn1.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Bold);
+			this.lbtn1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lbtn1.Visible = false;
+			this.lbtn1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.lbtn_MouseDown);
+			this.lbtn1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.lbtn_MouseUp);
+			// 
+			// lbtn2
+			// 
+			this.lbtn2.BackColor = System.Drawing.Color.Transparent;
+			this.lbtn2.Location = new System.Drawing.Point(192, 292);
+			this.lbtn2.Name = "lbtn2";
+			this.lbtn2.Size = new System.Drawing.Size(89, 27);
+			this.lbtn2.TabIndex = 8;
+			this.lbtn2.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Bold);
+			this.lbtn2.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lbtn2.Visible = false;
+			this.lbtn2.MouseDown += new System.Windows.Forms.MouseEventHandler(this.lbtn_MouseDown);
+			this.lbtn2.MouseUp += new System.Windows.Forms.MouseEventHandler(this.lbtn_MouseUp);
+			// 
+			// lbtn3
+			// 
+			this.lbtn3.BackColor = System.Drawing.Color.Transparent;
+			this.lbtn3.Location = new System.Drawing.Point(322, 292);
+			this.lbtn3.Name = "lbtn3";
+			this.lbtn3.Size = new System.Drawing.Size(89, 27);
+			this.lbtn3.TabIndex = 9;
+			this.lbtn3.Font = new System.Drawing.Font("Arial", 11.25F, System.Drawing.FontStyle.Bold);
+			this.lbtn3.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lbtn3.Visible = false;
+			this.lbtn3.MouseDown += new System.Windows.Forms.MouseEventHandler(this.lbtn_MouseDown);
+			this.lbtn3.MouseUp += new System.Windows.Forms.MouseEventHandler(this.lbtn_MouseUp);
+			// 
+			// EncryptionManager
+			// 
+			this.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImage")));
+			this.ClientSize = new System.Drawing.Size(475, 330);
+			this.ControlBox = false;
+			this.Controls.Add(this.lblTitle);
+			this.Controls.Add(this.pnlSetup);
+			this.Controls.Add(this.pnlPhrase);
+			this.Controls.Add(this.pnlQuestions);
+			this.Controls.Add(this.pnlLevel);
+			this.Controls.Add(this.lbtnNormal);
+			this.Controls.Add(this.lbtnClck);
+			this.Controls.Add(this.lbtn1);
+			this.Controls.Add(this.lbtn2);
+			this.Controls.Add(this.lbtn3);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "EncryptionManager";
+			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Load += new System.EventHandler(this.EncryptionManager_Load);
+			this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.EncryptionManager_MouseDown);
+			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.EncryptionManager_MouseMove);
+			this.pnlSetup.ResumeLayout(false);
+			this.pnlPhrase.ResumeLayout(false);
+			this.pnlPhrase.PerformLayout();
+			this.pnlQuestions.ResumeLayout(false);
+			this.pnlQuestions.PerformLayout();
+			this.pnlLevel.ResumeLayout(false);
+			this.ResumeLayout(false);
+		}
+		#endregion
 
 		private void EncryptionManager_Load(object sender, System.EventArgs e)
 		{

@@ -35,7 +35,7 @@ namespace MelroTix {
 				//and use it in .NET framework.
 				string s = new string( '\0', 300 );
 				StringBuilder path = new StringBuilder( 300 );
-				Module1.SHGetSpecialFolderPath( 0, s, 14 /* CSIDL_MYVIDEO */, false/*fCreate*/);
+				ShellApi.SHGetSpecialFolderPathW( IntPtr.Zero, path, 14 /* CSIDL_MYVIDEO */, false/*fCreate*/);
 				int i = 0;
 				if (s[i] != '\0')
 				{

@@ -1,11 +1,156 @@
 using System;
 using System.Security.Permissions;
 using System.Collections;
+using System.Runtime.InteropServices;
 
 namespace MelroTix
 {
 	partial class FSNetHoodNodeEnumerator : IEnumerator
 	{
+		/// <summary>
+		/// Opens the shell folder of pidl (the network, a computer, a share, a directory on a
+		/// share) for enumeration of its folders, and with wantFiles also its files. A folder the
+		/// shell cannot open enumerates nothing.
+		/// </summary>
+		public FSNetHoodNodeEnumerator( IntPtr pidl, bool wantFiles )
+		{
+			m_okToUse = false;
+			m_parentPidl = pidl;
+			m_childPidl = IntPtr.Zero;
+			m_current = null;
+
+			ShellApi.IShellFolder desktop = null;
+			ShellApi.IShellFolder parent = null;
+			ShellApi.IEnumIDList items = null;
+			try
+			{
+				if( ShellApi.SHGetDesktopFolder( out desktop ) == 0 )
+				{
+					m_desktopFolder = Marshal.GetComInterfaceForObject( desktop, typeof(ShellApi.IShellFolder) );
+
+					if( desktop.BindToObject( pidl, IntPtr.Zero, ref ShellApi.IID_IShellFolder, out parent ) == 0 )
+					{
+						m_parentFolder = Marshal.GetComInterfaceForObject( parent, typeof(ShellApi.IShellFolder) );
+
+						int flags = ShellApi.SHCONTF_FOLDERS | (wantFiles ? ShellApi.SHCONTF_NONFOLDERS : 0);
+						if( parent.EnumObjects( IntPtr.Zero, flags, out items ) == 0 && items != null )
+						{
+							m_enum = Marshal.GetComInterfaceForObject( items, typeof(ShellApi.IEnumIDList) );
+							m_okToUse = true;
+						}
+					}
+				}
+			}
+			finally
+			{
+				if( items != null ) Marshal.ReleaseComObject( items );
+				if( parent != null ) Marshal.ReleaseComObject( parent );
+				if( desktop != null ) Marshal.ReleaseComObject( desktop );
+			}
+		} // FSNetHoodNodeEnumerator c'tor
+
+		~FSNetHoodNodeEnumerator()
+		{
+			ReleaseResources();
+		}
+
+		#region IEnumerator Members
+
+		/// <summary>
+		/// The node for the item MoveNext moved to, made when first asked for. Shares and their
+		/// directories carry their UNC path (folders end in a backslash); the network, workgroups
+		/// and computers have none.
+		/// </summary>
+		public object Current
+		{
+			get
+			{
+				if( m_current == null && m_okToUse && m_childPidl != IntPtr.Zero )
+				{
+					ShellApi.IShellFolder parent = (ShellApi.IShellFolder)Marshal.GetTypedObjectForIUnknown( m_parentFolder, typeof(ShellApi.IShellFolder) );
+					string name = ShellApi.GetDisplayName( parent, m_childPidl );
+					bool isFolder = ShellApi.IsFolder( parent, m_childPidl );
+
+					IntPtr pidl = ShellApi.ILCombine( m_parentPidl, m_childPidl );
+					string path = ShellApi.GetPath( pidl );
+					if( isFolder && path.Length != 0 && !path.EndsWith( "\\" ) )
+					{
+						path = path + "\\";
+					}
+
+					ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+					ShellApi.SHGetFileInfoW( pidl, 0, ref info, (uint)Marshal.SizeOf( info ),
+						ShellApi.SHGFI_PIDL | ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON );
+
+					FSNetHoodNode node = new FSNetHoodNode( name, info.iIcon, info.iIcon, pidl, path );
+					node.SetCanBranch( isFolder );
+					m_current = node;
+				}
+				return m_current;
+			}
+		}
+
+		public bool MoveNext()
+		{
+			m_current = null;
+			ShellApi.FreePidl( m_childPidl );
+			m_childPidl = IntPtr.Zero;
+
+			if( !m_okToUse )
+			{
+				return false;
+			}
+
+			ShellApi.IEnumIDList items = (ShellApi.IEnumIDList)Marshal.GetTypedObjectForIUnknown( m_enum, typeof(ShellApi.IEnumIDList) );
+			IntPtr child;
+			uint fetched;
+			if( items.Next( 1, out child, out fetched ) == 0 && fetched == 1 )
+			{
+				m_childPidl = child;
+				return true;
+			}
+			return false;
+		}
+
+		public void Reset()
+		{
+			m_current = null;
+			ShellApi.FreePidl( m_childPidl );
+			m_childPidl = IntPtr.Zero;
+
+			if( m_okToUse )
+			{
+				((ShellApi.IEnumIDList)Marshal.GetTypedObjectForIUnknown( m_enum, typeof(ShellApi.IEnumIDList) )).Reset();
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Releases the shell objects and the current child's ID list; the parent's ID list
+		/// belongs to its node.
+		/// </summary>
+		private void ReleaseResources()
+		{
+			ShellApi.FreePidl( m_childPidl );
+			m_childPidl = IntPtr.Zero;
+
+			foreach( IntPtr unknown in new IntPtr[] { m_enum, m_parentFolder, m_desktopFolder } )
+			{
+				if( unknown != IntPtr.Zero )
+				{
+					Marshal.Release( unknown );
+				}
+			}
+			m_enum = m_parentFolder = m_desktopFolder = IntPtr.Zero;
+			m_okToUse = false;
+		}
+
+		/// <summary>
+		/// Made by Current, for the item MoveNext moved to.
+		/// </summary>
+		private object m_current;
+
 		#region Member Variables
 
 			/// <summary>
@@ -170,6 +315,20 @@ namespace MelroTix
 			GC.SuppressFinalize( this );
 			ReleaseResources();
 		} // #.Dispose(..)
+
+		~FSNetHoodNode()
+		{
+			ReleaseResources();
+		}
+
+		/// <summary>
+		/// Frees the node's item ID list.
+		/// </summary>
+		private void ReleaseResources()
+		{
+			ShellApi.FreePidl( m_pidl );
+			m_pidl = IntPtr.Zero;
+		}
 
 		#region Member Variables
 			/// <summary>

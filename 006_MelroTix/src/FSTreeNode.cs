@@ -51,6 +51,29 @@ namespace MelroTix
 
 		#region IEnumerator Members
 
+		/// <summary>
+		/// The node for the entry MoveNext moved to, made when first asked for: a folder (its
+		/// path ends in a backslash and it can branch) or a file.
+		/// </summary>
+		public virtual object Current
+		{
+			get
+			{
+				if( m_current == null )
+				{
+					FileSystemInfo info = (FileSystemInfo)m_enum.Current;
+					bool isFolder = info is DirectoryInfo;
+					string path = isFolder ? info.FullName + "\\" : info.FullName;
+					int icon = SystemImageListAccess.GetInstance().GetIconIndexEx( path, isFolder );
+
+					FSTreeNode node = new FSTreeNode( info.Name, icon, icon, path );
+					node.SetCanBranch( isFolder );
+					m_current = node;
+				}
+				return m_current;
+			}
+		}
+
 		public virtual bool MoveNext()
 		{
 			// Always call first, regardless.

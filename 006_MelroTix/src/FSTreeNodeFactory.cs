@@ -123,7 +123,7 @@ namespace MelroTix
 		/// <param name="forNode">node to grb children from</param>
 		/// <param name="wantFiles">true => return both dirs/files, false => just dirs</param>
 		/// <param name="checkChildren">triggers a post-check pass on children if true</param>
-		public void LoadChildren( FSTreeNode forNode, bool wantFiles, bool checkChildren )
+		public void LoadChildren( FSTreeNode forNode, bool wantFiles, bool checkChildren = true )
 		{
 			FSTreeNode child;
 			IEnumerator iter;
@@ -308,7 +308,101 @@ namespace MelroTix
 			return result;
 		} // #.RemoveWildCards(..)
 
+		/// <summary>
+		/// Makes a stand-alone chain of nodes for a path that the tree cannot reach (a drive
+		/// that is gone, a folder not made yet): the root (D:\ or \\server\share\)
+		/// with one folder node below the other down to the path's last folder. Returns the root,
+		/// or null for a path without one.
+		/// </summary>
+		public FSTreeNode CreateVirtualNodeFromPath( string fullPath )
+		{
+			string myPath = RemoveWildCards( fullPath );
+			string root = Path.GetPathRoot( myPath );
+			FSTreeNode result = null;
+
+			if( root != null && root.Length != 0 )
+			{
+				int folderIcon = SystemImageListAccess.GetInstance().GetIconIndexEx( myPath, true );
+				string path = root.EndsWith( "\\" ) ? root : root + "\\";
+
+				result = new FSTreeNode( path, folderIcon, folderIcon, path );
+				FSTreeNode parent = result;
+				string[] folders = myPath.Substring( root.Length ).Split( new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries );
+				foreach( string folder in folders )
+				{
+					path = path + folder + "\\";
+					FSTreeNode child = new FSTreeNode( folder, folderIcon, folderIcon, path );
+					parent.Nodes.Add( child );
+					parent = child;
+				}
+			}
+			return result;
+		} // #.CreateVirtualNodeFromPath(..)
+
 		#region Private Methods
+
+		/// <summary>
+		/// Builds the first level of the tree, once: the documents folders (My Documents; from
+		/// Vista on also Music, Pictures and Videos), then this machine's drives of the kinds the
+		/// caller wants (fixed disks always), then the network.
+		/// </summary>
+		private void ConstructRootLevel( bool wantMyDocs, bool wantCDRom, bool wantRemovable, bool wantNetHood )
+		{
+			FSTreeNode node;
+
+			if( wantMyDocs )
+			{
+				int nMajor = CMainClass.GetInstance().nMajor;
+				int count = ((nMajor & 16) != 0 || (nMajor & 32) != 0) ? 4 : 1;
+
+				for( int nType = 1; nType <= count; nType++ )
+				{
+					node = ConstructMyDocumentsNode( nType );
+					if( node != null )
+					{
+						if( m_myDocsNode == null )
+						{
+							m_myDocsNode = node;
+						}
+						m_rootLevelNodes.Add( node );
+					}
+				}
+			}
+
+			foreach( DriveInfo drive in DriveInfo.GetDrives() )
+			{
+				DriveType type = drive.DriveType;
+				if( type == DriveType.Fixed ||
+					(type == DriveType.CDRom && wantCDRom) ||
+					(type == DriveType.Removable && wantRemovable) ||
+					(type == DriveType.Network && wantNetHood) )
+				{
+					string root = drive.Name;
+					ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+					ShellApi.SHGetFileInfoW( root, 0, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ),
+						ShellApi.SHGFI_DISPLAYNAME | ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON );
+					string displayName = (info.szDisplayName != null && info.szDisplayName.Length != 0) ? info.szDisplayName : root;
+
+					node = new FSTreeNode( displayName, info.iIcon, info.iIcon, root );
+					node.SetCanBranch( true );
+					m_rootLevelNodes.Add( node );
+				}
+			}
+
+			if( wantNetHood )
+			{
+				IntPtr pidl;
+				if( ShellApi.SHGetSpecialFolderLocation( IntPtr.Zero, ShellApi.CSIDL_NETWORK, out pidl ) == 0 )
+				{
+					int iImage = SystemImageListAccess.GetInstance().GetSpecialFolderIconIndex( ShellApi.CSIDL_NETWORK );
+					string displayName = ShBrowse.GetSpecialFolderDisplayName( ShellApi.CSIDL_NETWORK );
+
+					m_netHoodNode = new FSNetHoodNode( displayName, iImage, iImage, pidl, "" );
+					m_netHoodNode.SetCanBranch( true );
+					m_rootLevelNodes.Add( m_netHoodNode );
+				}
+			}
+		} // #.ConstructRootLevel(..)
 
 		private FSTreeNode ConstructMyDocumentsNode( int nType )
 		{	

@@ -399,13 +399,13 @@ public class FSTreeSelectionModel
 			string clickPath, actualPath;
 
 			topNode = clickedNode;
-			parentNode = clickedNode.Parent;
+			parentNode = (FSTreeNode)clickedNode.Parent;
 			if(parentNode != null)
 			{
 				do
 				{
 					topNode = parentNode;
-					parentNode = parentNode.Parent;
+					parentNode = (FSTreeNode)parentNode.Parent;
 				}while(parentNode != null);
 			}
 
@@ -535,27 +535,27 @@ public class FSTreeSelectionModel
 	private void MarkAncestorsMixed(FSTreeNode node)
 	{
 		FSTreeNode parent;
-		if((parent = node.Parent) != null)
+		if((parent = (FSTreeNode)node.Parent) != null)
 		{
 			do
 			{
 				parent.Checked = true;
 				parent.SetMixedState(true);
-				parent = parent.Parent;
+				parent = (FSTreeNode)parent.Parent;
 			}while(parent != null);
 		}
 	}
 
 	private FSTreeNode GetRootNode(FSTreeNode node)
 	{
-		FSTreeNode parent = node.Parent;
+		FSTreeNode parent = (FSTreeNode)node.Parent;
 		FSTreeNode result = node;
 		if(parent != null)
 		{
 			do
 			{
 				result = parent;
-				parent = parent.Parent;
+				parent = (FSTreeNode)parent.Parent;
 			}while(parent != null);
 		}
 		return result;
@@ -715,7 +715,7 @@ public class FSTreeSelectionModel
 
 			do
 			{
-				parent = excludedNode.Parent;
+				parent = (FSTreeNode)excludedNode.Parent;
 				children = new Stack();
 				//Special Case:  If this node has no siblings, we can promote it now
 				if(excludedNode.Parent == null || excludedNode.Parent.Nodes.Count <= 1)
@@ -970,13 +970,13 @@ public class FSTreeSelectionModel
 		string nodePath, sourcePath;
 
 		topNode = sourceNode;
-		temp = sourceNode.Parent;
+		temp = (FSTreeNode)sourceNode.Parent;
 		if(temp != null)
 		{
 			do
 			{
 				topNode = temp;
-				temp = temp.Parent;
+				temp = (FSTreeNode)temp.Parent;
 			}while(temp != null);
 		}
 

@@ -22,7 +22,7 @@ namespace MelroTix
       {
 		   object yORn;
 		   bool wantFading = true;		
-		   yORn = new CRegistryAccess(CMainClass.GetInstance().m_Res).GetAppValue("TechRepair", "AppFading", false);
+		   yORn = GalmeNia.CRegistryAccess.GetInstance().GetAppValue("TechRepair", "AppFading", false);
 		   
 		   if (yORn != null  &&  yORn.Equals("NO") == true)
 		   {

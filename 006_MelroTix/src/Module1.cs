@@ -72,7 +72,7 @@ internal partial class Module1
 	[DllImport("BBPart")]
 	public unsafe static extern int UPDATE_DRIVE_BOOTABILITY_FOR_TRIALS(void* p0, bool p1);
 
-	[DllImport("shell32", CharSet = CharSet.Auto)]
+	[DllImport("shell32", CharSet = CharSet.Unicode)]
 	public static extern bool SHGetSpecialFolderPath(int hwndOwner, string lpszPath, int nFolder, bool fCreate);
 
 	[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
@@ -188,96 +188,96 @@ internal partial class Module1
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "malloc", SetLastError = true)]
 	public unsafe static extern void* @new(uint p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern void delete(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_invalid_parameter_noinfo", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public static extern void _invalid_parameter_noinfo();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "memmove_s", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int memmove_s(void* p0, uint p1, void* p2, uint p3);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "exit", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public static extern void exit(int p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcsncpy", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern char* wcsncpy(char* p0, char* p1, uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("ole32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "CoTaskMemAlloc", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern void* CoTaskMemAlloc(uint p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetPathFromIDListW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern int SHGetPathFromIDListW(_ITEMIDLIST* p0, char* p1);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetFileInfoW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern uint SHGetFileInfoW(char* p0, uint p1, _SHFILEINFOW* p2, uint p3, uint p4);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetDesktopFolder", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern int SHGetDesktopFolder(IShellFolder** p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetFolderLocation", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int SHGetFolderLocation(HWND__* p0, int p1, void* p2, uint p3, _ITEMIDLIST** p4);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetSpecialFolderLocation", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern int SHGetSpecialFolderLocation(HWND__* p0, int p1, _ITEMIDLIST** p2);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetMalloc", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int SHGetMalloc(IMalloc** p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHGetFolderPathW", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern int SHGetFolderPathW(HWND__* p0, int p1, void* p2, uint p3, char* p4);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("ole32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "CoInitialize", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern int CoInitialize(void* p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("shell32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "SHBrowseForFolderW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern _ITEMIDLIST* SHBrowseForFolderW(_browseinfoW* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("ole32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "CoUninitialize", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public static extern void CoUninitialize();
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("user32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "DestroyIcon", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public unsafe static extern int DestroyIcon(HICON__* p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "Sleep", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public static extern void Sleep(uint p0);
 

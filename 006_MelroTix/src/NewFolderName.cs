@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using MelroTix;
 
 using GalmeNia;
+using RuntimeEnvironment = GalmeNia.RuntimeEnvironment;
 using TALDARENControls;
 
 using System.Runtime.InteropServices;
@@ -945,7 +946,7 @@ namespace MelroTix
             
 
             int nYear;
-            for( nYear = 2007; nYear < 20013; nYear++ ) cmbOnceYear.Items.Add( nYear.ToString() );
+            for( nYear = 2007; nYear <= DateTime.Now.Year + 5; nYear++ ) cmbOnceYear.Items.Add( nYear.ToString() );
 
             ResetUI();
 

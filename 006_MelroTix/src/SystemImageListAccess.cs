@@ -41,7 +41,7 @@ namespace MelroTix
 			if( m_handle != IntPtr.Zero )
 			{
 				IntPtr treeImageList = new IntPtr( MelroTixConsts.TVSIL_NORMAL );
-				IntPtr result = Module1.SendMessage( treeView.Handle, MelroTixConsts.TVM_SETIMAGELIST, 
+				IntPtr result = (IntPtr)Module1.SendMessage( treeView.Handle, MelroTixConsts.TVM_SETIMAGELIST, 
 					treeImageList, m_handle );
 			}
 		} // #.SetImageListForTreeView(..)
@@ -51,10 +51,56 @@ namespace MelroTix
 			if( m_handle != IntPtr.Zero )
 			{
 				IntPtr listImageList = new IntPtr( MelroTixConsts.LVSIL_NORMAL );
-				IntPtr result = Module1.SendMessage( listView.Handle, MelroTixConsts.LVM_SETIMAGELIST, 
+				IntPtr result = (IntPtr)Module1.SendMessage( listView.Handle, MelroTixConsts.LVM_SETIMAGELIST, 
 					listImageList, m_handle );
 			}
 		} // #.SetImageListForListView(..)
+
+		/// <summary>
+		/// Index in the system image list of the icon for a path. With isFolder the icon is the
+		/// folder icon; otherwise that of the file's extension. The path need not exist.
+		/// </summary>
+		public int GetIconIndexEx( string path, bool isFolder )
+		{
+			if( isFolder )
+			{
+				return m_genericFolderIcon;
+			}
+
+			string key = System.IO.Path.GetExtension( path ).ToLower();
+			int index;
+			if( !m_iconIndexes.TryGetValue( key, out index ) )
+			{
+				ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+				ShellApi.SHGetFileInfoW( path, ShellApi.FILE_ATTRIBUTE_NORMAL, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ),
+					ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON | ShellApi.SHGFI_USEFILEATTRIBUTES );
+				index = info.iIcon;
+				m_iconIndexes[key] = index;
+			}
+			return index;
+		} // #.GetIconIndexEx(..)
+
+		/// <summary>
+		/// Index in the system image list of a special folder's icon (a CSIDL_ value), or -1
+		/// if the shell knows no such folder here.
+		/// </summary>
+		public int GetSpecialFolderIconIndex( int csidl )
+		{
+			IntPtr pidl;
+			int index = -1;
+
+			if( ShellApi.SHGetSpecialFolderLocation( IntPtr.Zero, csidl, out pidl ) == 0 )
+			{
+				ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+				if( ShellApi.SHGetFileInfoW( pidl, 0, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ),
+					ShellApi.SHGFI_PIDL | ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON ) != IntPtr.Zero )
+				{
+					index = info.iIcon;
+				}
+				ShellApi.FreePidl( pidl );
+			}
+			return index;
+		} // #.GetSpecialFolderIconIndex(..)
 		
 
 		#region Private Methods
@@ -67,6 +113,28 @@ namespace MelroTix
 
 			FindKnownFoldersIconIndex();
 		} // SystemImageListAccess(..)
+
+		/// <summary>
+		/// The shell's image list of small icons, which every file system node's image index
+		/// refers to.
+		/// </summary>
+		private static IntPtr GetSystemImageListHandle()
+		{
+			ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+			return ShellApi.SHGetFileInfoW( "folder", ShellApi.FILE_ATTRIBUTE_DIRECTORY, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ),
+				ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON | ShellApi.SHGFI_USEFILEATTRIBUTES );
+		}
+
+		/// <summary>
+		/// Looks up the folder icon once; folders are the nodes met most.
+		/// </summary>
+		private void FindKnownFoldersIconIndex()
+		{
+			ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
+			ShellApi.SHGetFileInfoW( "folder", ShellApi.FILE_ATTRIBUTE_DIRECTORY, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ),
+				ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON | ShellApi.SHGFI_USEFILEATTRIBUTES );
+			m_genericFolderIcon = info.iIcon;
+		}
 
 		#endregion
 

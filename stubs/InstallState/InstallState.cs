@@ -2,11 +2,11 @@
  * Stand-in for the product's installer, which is not in this repo. It writes into Mono's registry
  * the installed state that the programs read: the App Paths key with Path (the folder of this
  * program, bin/) and RegPath (the product key), the App Paths key ITConsole with Path (bin/, where
- * ELVOFEN's XML schemas are), and under the product key the machine's make and
- * model (this machine's DMI data where present), the edition, the Settings and TechRepair values
- * the programs read, and one backup set whose item is the user's Documents folder. Values that are
- * there already are kept, as a second run of an installer keeps the user's settings. It writes no
- * licence or trial data.
+ * ELVOFEN's XML schemas are) and RegPath (the parent of the product key, with no IT status), and
+ * under the product key the machine's make and model (this machine's DMI data where present), the
+ * edition, the setup status, the Settings and TechRepair values the programs read, and one backup
+ * set whose item is the user's Documents folder. Values that are there already are kept, as a
+ * second run of an installer keeps the user's settings. It writes no licence or trial data.
  */
 using System;
 using System.IO;
@@ -27,7 +27,12 @@ static class InstallState
             appPaths.SetValue("RegPath", @"HKEY_LOCAL_MACHINE\" + ProductKey);
         }
         using (RegistryKey itConsole = Registry.LocalMachine.CreateSubKey(ITConsoleKey))
+        {
             itConsole.SetValue("Path", AppDomain.CurrentDomain.BaseDirectory);
+            // Where MelroTix's CUtil looks for "IT Status" (none here: the IT console is off) and,
+            // under its BounceBack subkey (the product key), the client-log flags.
+            Default(itConsole, "RegPath", @"HKEY_LOCAL_MACHINE\SOFTWARE\TALDAREN Products\v4.0");
+        }
         using (RegistryKey product = Registry.LocalMachine.CreateSubKey(ProductKey))
         {
             product.SetValue("MachineMake", Dmi("sys_vendor"));
@@ -38,6 +43,9 @@ static class InstallState
             Default(product, "LangID", 1033);
             Default(product, "CDP", 1);
             Default(product, "SetCount", 1);
+            // Setup state that MelroTix's CMainClass reads at start: an installation that
+            // completed (the value its own code writes once a setup reboot is done).
+            Default(product, "Status", "Success");
             using (RegistryKey settings = product.CreateSubKey("Settings"))
             {
                 Default(settings, "BackgroundMinutes", 15);

@@ -1,8 +1,9 @@
 /*
- * Stand-in for kernel32's INI-file functions, which Mono does not have. It reads real INI files on
- * this machine: a Windows path (backslashes) is turned into this machine's path, section and key
- * names compare without regard to case, and strings cross the boundary as UTF-16, as the callers'
- * CharSet.Unicode declarations pass them.
+ * Stand-in for kernel32's INI-file functions, which Mono does not have. It reads and writes real INI
+ * files on this machine: a Windows path is turned into this machine's path (volumes.h), section and
+ * key names compare without regard to case, and strings cross the boundary as UTF-16 in the W
+ * functions (CharSet.Unicode callers) and as UTF-8 in the A functions (CharSet.Auto callers, which
+ * Mono marshals as UTF-8).
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -10,6 +11,7 @@
 #include <string.h>
 #include <strings.h>
 #include <ctype.h>
+#include "volumes.h"
 
 typedef uint16_t WCHAR;
 typedef uint32_t DWORD;
@@ -65,17 +67,19 @@ static DWORD from_utf8(const char *s, WCHAR *dst, DWORD room)
     return o;
 }
 
-/* Opens the INI file that a Windows path names. */
+/* Opens the INI file that a Windows path (UTF-8) names. */
+static FILE *open_ini_utf8(const char *winPath, const char *mode)
+{
+    char *path = unix_path(winPath);
+    FILE *f = path ? fopen(path, mode) : NULL;
+    free(path);
+    return f;
+}
+
 static FILE *open_ini(const WCHAR *wpath)
 {
-    char *path = to_utf8(wpath), *c;
-    FILE *f;
-    if (!path)
-        return NULL;
-    for (c = path; *c; c++)
-        if (*c == '\\')
-            *c = '/';
-    f = fopen(path, "r");
+    char *path = to_utf8(wpath);
+    FILE *f = path ? open_ini_utf8(path, "r") : NULL;
     free(path);
     return f;
 }
@@ -136,18 +140,14 @@ DWORD GetPrivateProfileSectionNamesW(WCHAR *buffer, DWORD nSize, const WCHAR *fi
 }
 
 /*
- * Copies the value of key in section app (or the default when there is none) into the buffer,
- * without surrounding blanks and quotes, cut to nSize - 1 characters. Returns the characters
- * copied.
+ * The value of key in section app of the file (or the default when there is none), without
+ * surrounding blanks and quotes, as a malloc'd UTF-8 string.
  */
-DWORD GetPrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR *def,
-                               WCHAR *buffer, DWORD nSize, const WCHAR *fileName)
+static char *profile_value(const char *wantSection, const char *wantKey, const char *def, FILE *f)
 {
     char line[4096];
-    char *wantSection = to_utf8(app), *wantKey = to_utf8(key), *found = NULL;
+    char *found = NULL;
     int inSection = 0;
-    DWORD n = 0;
-    FILE *f = open_ini(fileName);
     while (f && wantSection && wantKey && !found && fgets(line, sizeof line, f)) {
         char *name = section_of(line), *eq;
         if (name) {
@@ -161,14 +161,25 @@ DWORD GetPrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR *
     if (f)
         fclose(f);
     if (!found)
-        found = def ? to_utf8(def) : strdup("");
-    else {
-        size_t len = strlen(found);
-        if (len >= 2 && (found[0] == '"' || found[0] == '\'') && found[len - 1] == found[0]) {
-            found[len - 1] = 0;
-            memmove(found, found + 1, len - 1);
-        }
+        return strdup(def ? def : "");
+    size_t len = strlen(found);
+    if (len >= 2 && (found[0] == '"' || found[0] == '\'') && found[len - 1] == found[0]) {
+        found[len - 1] = 0;
+        memmove(found, found + 1, len - 1);
     }
+    return found;
+}
+
+/*
+ * Copies the value of key in section app (or the default when there is none) into the buffer, cut
+ * to nSize - 1 characters. Returns the characters copied.
+ */
+DWORD GetPrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR *def,
+                               WCHAR *buffer, DWORD nSize, const WCHAR *fileName)
+{
+    char *wantSection = to_utf8(app), *wantKey = to_utf8(key), *wantDef = to_utf8(def);
+    char *found = profile_value(wantSection, wantKey, wantDef, open_ini(fileName));
+    DWORD n = 0;
     if (buffer && nSize > 0) {
         n = from_utf8(found, buffer, nSize - 1);
         buffer[n] = 0;
@@ -176,5 +187,104 @@ DWORD GetPrivateProfileStringW(const WCHAR *app, const WCHAR *key, const WCHAR *
     free(found);
     free(wantSection);
     free(wantKey);
+    free(wantDef);
     return n;
+}
+
+/* The same for UTF-8 strings; the length counts bytes, and a cut never splits a character. */
+DWORD GetPrivateProfileStringA(const char *app, const char *key, const char *def,
+                               char *buffer, DWORD nSize, const char *fileName)
+{
+    char *found = profile_value(app, key, def, open_ini_utf8(fileName, "r"));
+    DWORD n = (DWORD)strlen(found);
+    if (buffer && nSize > 0) {
+        if (n > nSize - 1)
+            for (n = nSize - 1; n > 0 && ((unsigned char)found[n] & 0xC0) == 0x80; n--)
+                ;
+        memcpy(buffer, found, n);
+        buffer[n] = 0;
+    } else {
+        n = 0;
+    }
+    free(found);
+    return n;
+}
+
+/*
+ * Sets key in section app to string, adding the section or key when missing and making the file
+ * when there is none. A null string removes the key, a null key the whole section. Returns
+ * nonzero on success.
+ */
+int WritePrivateProfileStringA(const char *app, const char *key, const char *string, const char *fileName)
+{
+    char line[4096], copy[4096];
+    char **lines = NULL;
+    size_t count = 0, i, first = 0, end = 0, keyLine = 0, insertAt;
+    int found = 0, keyFound = 0;
+    FILE *f;
+    if (!app)
+        return 0;
+    if ((f = open_ini_utf8(fileName, "r"))) {
+        while (fgets(line, sizeof line, f)) {
+            lines = realloc(lines, (count + 1) * sizeof *lines);
+            lines[count++] = strdup(line);
+        }
+        fclose(f);
+    }
+    /* The section's header line, the line after its last line, and the key's line. */
+    for (i = 0; i < count; i++) {
+        char *name;
+        strcpy(copy, lines[i]);
+        name = section_of(copy);
+        if (name && found) {
+            end = i;
+            break;
+        }
+        if (name && strcasecmp(name, app) == 0) {
+            found = 1;
+            first = i;
+            end = count;
+        } else if (found && key && !keyFound) {
+            char *eq = strchr(copy, '=');
+            if (eq && (*eq = 0, strcasecmp(trim(copy), key) == 0)) {
+                keyFound = 1;
+                keyLine = i;
+            }
+        }
+    }
+    if (!(f = open_ini_utf8(fileName, "w"))) {
+        for (i = 0; i < count; i++)
+            free(lines[i]);
+        free(lines);
+        return 0;
+    }
+    /* A key added to the section goes after its last line that is not blank. */
+    for (insertAt = end; found && insertAt > first + 1; insertAt--) {
+        strcpy(copy, lines[insertAt - 1]);
+        if (*trim(copy))
+            break;
+    }
+    for (i = 0; i < count; i++) {
+        if (found && !key && i >= first && i < end)
+            continue;
+        if (keyFound && i == keyLine) {
+            if (string)
+                fprintf(f, "%s=%s\n", key, string);
+            continue;
+        }
+        if (found && key && string && !keyFound && i == insertAt)
+            fprintf(f, "%s=%s\n", key, string);
+        fputs(lines[i], f);
+        if (i == count - 1 && lines[i][strlen(lines[i]) - 1] != '\n')
+            fputc('\n', f);
+    }
+    if (found && key && string && !keyFound && insertAt == count)
+        fprintf(f, "%s=%s\n", key, string);
+    if (!found && key && string)
+        fprintf(f, "[%s]\n%s=%s\n", app, key, string);
+    fclose(f);
+    for (i = 0; i < count; i++)
+        free(lines[i]);
+    free(lines);
+    return 1;
 }

@@ -79,3 +79,9 @@ intptr_t SendMessageA(void *window, int message, intptr_t wParam, intptr_t lPara
 {
     return 0;
 }
+
+/* Shutting down or logging off this machine is refused, as it is to a caller without the privilege. */
+int ExitWindowsEx(unsigned int flags, unsigned int reason)
+{
+    return 0;
+}

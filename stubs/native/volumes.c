@@ -1,0 +1,98 @@
+/* Drive letters for this machine's mounted volumes (see volumes.h). */
+#include <ctype.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <sys/stat.h>
+#include "volumes.h"
+
+/* /proc/mounts writes blanks and backslashes in names as octal escapes. */
+static void unescape(char *s)
+{
+    char *o = s;
+    while (*s) {
+        if (s[0] == '\\' && s[1] >= '0' && s[1] <= '7' && s[2] && s[3]) {
+            *o++ = (char)(((s[1] - '0') << 6) | ((s[2] - '0') << 3) | (s[3] - '0'));
+            s += 4;
+        } else {
+            *o++ = *s++;
+        }
+    }
+    *o = 0;
+}
+
+int list_volumes(struct volume *v)
+{
+    char line[2048], source[256], mount[512], fstype[64], options[1024];
+    int n = 1, i;
+    FILE *f = fopen("/proc/mounts", "r");
+    memset(v, 0, sizeof *v);
+    v[0].letter = 'C';
+    strcpy(v[0].mount, "/");
+    while (f && fgets(line, sizeof line, f)) {
+        struct stat st;
+        int seen = 0;
+        if (sscanf(line, "%255s %511s %63s %1023s", source, mount, fstype, options) != 4)
+            continue;
+        unescape(source);
+        unescape(mount);
+        if (strcmp(mount, "/") == 0) {
+            snprintf(v[0].source, sizeof v[0].source, "%s", source);
+            snprintf(v[0].fstype, sizeof v[0].fstype, "%s", fstype);
+            v[0].readonly = strncmp(options, "ro", 2) == 0 && (options[2] == ',' || !options[2]);
+            continue;
+        }
+        if (strncmp(source, "/dev/", 5) != 0 || stat(source, &st) != 0 || !S_ISBLK(st.st_mode))
+            continue;
+        if (stat(mount, &st) != 0 || !S_ISDIR(st.st_mode))
+            continue;
+        for (i = 1; i < n; i++)
+            seen |= strcmp(v[i].mount, mount) == 0;
+        if (seen || n == MAX_VOLUMES)
+            continue;
+        memset(&v[n], 0, sizeof v[n]);
+        v[n].letter = (char)('C' + n);
+        snprintf(v[n].mount, sizeof v[n].mount, "%s", mount);
+        snprintf(v[n].source, sizeof v[n].source, "%s", source);
+        snprintf(v[n].fstype, sizeof v[n].fstype, "%s", fstype);
+        v[n].readonly = strncmp(options, "ro", 2) == 0 && (options[2] == ',' || !options[2]);
+        n++;
+    }
+    if (f)
+        fclose(f);
+    return n;
+}
+
+const struct volume *volume_of_letter(const struct volume *v, int n, char letter)
+{
+    int i;
+    for (i = 0; i < n; i++)
+        if (v[i].letter == toupper((unsigned char)letter))
+            return &v[i];
+    return NULL;
+}
+
+char *unix_path(const char *path)
+{
+    struct volume v[MAX_VOLUMES];
+    const char *rest = path, *root = "";
+    char *out, *c;
+    if (!path)
+        return NULL;
+    if (isalpha((unsigned char)path[0]) && path[1] == ':') {
+        const struct volume *vol = volume_of_letter(v, list_volumes(v), path[0]);
+        if (!vol)
+            return NULL;
+        root = strcmp(vol->mount, "/") == 0 ? "" : vol->mount;
+        rest = path + 2;
+        if (!*rest)
+            rest = "/";
+    }
+    out = malloc(strlen(root) + strlen(rest) + 1);
+    strcpy(out, root);
+    strcat(out, rest);
+    for (c = out; *c; c++)
+        if (*c == '\\')
+            *c = '/';
+    return out;
+}

@@ -1,0 +1,37 @@
+/*
+ * Drive letters for this machine's mounted volumes, shared by the kernel32 and DevClass stand-ins.
+ * "/" is C; every other filesystem mounted on a directory from a block device (/dev/...) gets the
+ * next letter, D, E, ..., in the order of /proc/mounts (a mount point listed twice counts once).
+ * A letter stands for its mount point: "D:\dir\file" is <mount point of D>/dir/file.
+ */
+#ifndef VOLUMES_H
+#define VOLUMES_H
+
+#define MAX_VOLUMES 24
+
+/* Shared by the stand-ins' sources, exported by none of them. */
+#pragma GCC visibility push(hidden)
+
+struct volume {
+    char letter;
+    char mount[512];    /* mount point */
+    char source[256];   /* what is mounted, e.g. /dev/sdb1 */
+    char fstype[64];
+    int readonly;
+};
+
+/* Fills v (room for MAX_VOLUMES) and returns the number of volumes; v[0] is C, "/". */
+int list_volumes(struct volume *v);
+
+/* The volume of a drive letter (either case), or NULL; v is list_volumes' result, n its count. */
+const struct volume *volume_of_letter(const struct volume *v, int n, char letter);
+
+/*
+ * This machine's path for a Windows path: "X:" and "X:\rest" go to X's mount point, any other
+ * backslash becomes "/". Returns a malloc'd string, or NULL for an unknown letter.
+ */
+char *unix_path(const char *path);
+
+#pragma GCC visibility pop
+
+#endif
