@@ -20,7 +20,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using MelroTix;
 using BBPages;
-using BBResources;
 using GalmeNia;
 using CyvaTix;
 using System.Collections;
@@ -709,7 +708,7 @@ namespace BBControlCenter
 			// are not carried over.
 			m_regionTracker = new ColorRegionTracker(this, regionMapName);
 			
-			ColorRegionTracker.RegionStyle toggleButton = ColorRegionTracker.RegionStyle.ToggleButton;
+			ColorRegionTracker.RegionStyle toggleButton = ColorRegionTracker.RegionStyle.PushButton;
 			
 			// Window Controls
 			m_regionTracker.AddRegion("WindowControls", "BounceBack.BBControlCenter.Region.Minimize", toggleButton);
@@ -771,13 +770,13 @@ namespace BBControlCenter
 			if (!m_bButtonless)
 			{
 				// Main Buttons
-				ColorRegionTracker.RegionStyle radioButton = ColorRegionTracker.RegionStyle.RadioButton;
+				ColorRegionTracker.RegionStyle radioButton = ColorRegionTracker.RegionStyle.CheckBox;
 				m_regionTracker.AddRegion("MainButtons", m_backupRegionName, radioButton);
 				m_regionTracker.AddRegion("MainButtons", m_restoreRegionName, radioButton);
 				m_regionTracker.AddRegion("MainButtons", m_addBackupRegionName, radioButton);
 				m_regionTracker.AddRegion("MainButtons", m_editBackupRegionName, radioButton);
 				m_regionTracker.AddRegion("MainButtons", m_optionsRegionName, radioButton);
-				m_regionTracker.SetGroupStyle("MainButtons", ColorRegionTracker.GroupStyle.ContinuousState, true);
+				m_regionTracker.SetGroupStyle("MainButtons", ColorRegionTracker.GroupStyle.Radio, true);
 				
 				handler =  new ColorRegionTracker.RegionEventHandler(OnBackupButtonClicked);
 				m_regionTracker.AddClickHandler(m_backupRegionName, handler);
@@ -888,7 +887,7 @@ namespace BBControlCenter
 			WizardPage messagePage = m_pageManager.GetPageNamed("MessagePage");
 
 		    SetContext setContext = new SetContext();
-		    setContext.ConfigureContext(SetContext.ActivityEnum.ADD, SetContext.SkillLevelEnum.NEW);
+		    setContext.ConfigureContext(SetContext.ActivityEnum.kCreating, SetContext.SkillLevelEnum.kNovice);
 			m_pageManager.LaunchWizard(messagePage, setContext);
 			setContext.CreateBackupSet();
 		}
@@ -908,7 +907,7 @@ namespace BBControlCenter
 			WizardPage homePage = m_pageManager.GetPageNamed("HomePage");
 			
 		    SetContext setContext = new SetContext();
-		    setContext.ConfigureContext(SetContext.ActivityEnum.CHANGE);
+		    setContext.ConfigureContext(SetContext.ActivityEnum.kEditing);
 			m_pageManager.LaunchWizard(homePage, setContext);
 		}
 		
@@ -934,6 +933,12 @@ namespace BBControlCenter
 		private void OnMinimizeButtonClicked()
 		{
 			MainMinimize();
+		}
+		
+		private void OnCloseButtonClicked()
+		{
+			// FormClosing fades the window out.
+			Close();
 		}
 		
 		private void OnHelpButtonClicked()
@@ -1172,6 +1177,13 @@ namespace BBControlCenter
 			WindowState = FormWindowState.Minimized;
 		}
 		
+		private void MainHelp()
+		{
+			// The help file at its contents.
+			CHelp help = new CHelp();
+			help.ShowHelp(this, HELP_ENUM.MODULE_HELP_ID);
+		}
+		
 		/// <summary>
 		/// Picks one of three setup paths from nAppLevel, the language ID and the WizardEntryPoint
 		/// read at call time. A trial, or a language low byte of 0x11 without the transfer bit,
@@ -1291,6 +1303,21 @@ namespace BBControlCenter
 				}
 			}
 		}		
+
+		/// <summary>
+		/// Runs once the window is laid out (OnCreateControl): the captions of blank buttons, the
+		/// wizard-change updates, SetsEditor as the page shown when no wizard runs, then the entry
+		/// point that the command line chose.
+		/// </summary>
+		private void Form1_Load(object sender, System.EventArgs e)
+		{
+			if (m_blankButtons)
+				AddControls();
+			m_pageManager.ContextChangedEventDelegates += new PageManager.ContextChangedEventDelegate(OnContextChanged);
+			m_pageManager.SetDefaultPage("SetsEditor");
+			m_pageManager.PushPage("SetsEditor");
+			LaunchEntryPoint(m_startupEntryPoint);
+		}
 
 		private void Form1_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{

@@ -15,6 +15,23 @@ namespace BBPages
 		Transfer
 	}
 
+	/// <summary>
+	/// The wizard IDs under the names the contexts use
+	/// </summary>
+	public enum WIZARDS
+	{
+		kInstallationWizard = WizardID.Installation,
+		kTransferWizard = WizardID.Transfer
+	}
+
+	/// <summary>
+	/// The resource numbers the pages use
+	/// </summary>
+	public enum CResources
+	{
+		Wizard_Restore = WizardID.Restore
+	}
+
 	public interface IScanningProgress
 	{
 		unsafe void UpdateScanningProgress(uint nTotalAdd, bool bVerify, void* pStruc);

@@ -4,9 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using GalmeNia;
-using TALDARENUtilities;
 using TALDARENControls;
-using TALDARENGauge;
 using MelroTix;
 using CyvaTix;
 
@@ -271,8 +269,10 @@ namespace BBPages
 		private void btnCancel_Click(object sender, System.EventArgs e)
 		{
 			// Handle Cancel button
+#if BACKUP_WIZARD	// BackupManager joins with the backup wizard (README, "Not yet built")
 			BackupManager manager = BackupManager.GetInstance();
 			manager.CancelActivity();
+#endif
 		}
 
 

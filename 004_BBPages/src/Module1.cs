@@ -44,8 +44,17 @@ namespace BBPages
 		[DllImport("DevClass", EntryPoint = "IS_ABS_PRESENT", ExactSpelling = false, SetLastError = false)]
 		public static extern unsafe int IS_ABS_PRESENT(void* m_ABSOpts, int bBuildList, int nFilter, int bWake);
 
-		[DllImport("MelroTix", EntryPoint = "GetBBOptions", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
-		public static extern unsafe MelroTix.CBBOptions* GetBBOptions();
+		// The native MelroTix exported its options block: MelroTix's own Module1.GetBBOptions.
+		public static unsafe MelroTix.CBBOptions* GetBBOptions()
+		{
+			return global::Module1.GetBBOptions();
+		}
+
+		// Lists the devices and their drive letters into the options block (MelroTix's GET_DEVICE_LIST).
+		public static unsafe void gq(MelroTix.CBBOptions* options, int nBuildList, int nLangID)
+		{
+			global::Module1.GET_DEVICE_LIST(options, nBuildList, nLangID);
+		}
 
 		[DllImport("BBPart", EntryPoint = "PARTITION_DEVICE", ExactSpelling = false, SetLastError = false)]
 		public static extern unsafe int PARTITION_DEVICE(void* p0, bool p1, int p2, bool p3, bool p4);

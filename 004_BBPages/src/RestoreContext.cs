@@ -42,6 +42,7 @@ namespace BBPages
 		}
 
 
+#if RESTORE_WIZARD	// needs CBBEngine.RecoverTheSet (issue 6); its page, BackupSetRecovery, is not yet built
 		public bool BackupSetRecoveryBrowser()
 		{
 			CMainClass	pMain = CMainClass.GetInstance();
@@ -98,5 +99,6 @@ namespace BBPages
 
 			return true;
 		}
+#endif
 	}
 }

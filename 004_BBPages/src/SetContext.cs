@@ -130,6 +130,25 @@ namespace BBPages {
 		public void InitContext(ActivityEnum activity) {
 			InitContext(activity, SkillLevelEnum.kNotSelected, InstallConfigEnum.kNoConfig);
 		}
+		/*
+		// The root ("E:\") of the first TALDAREN device in the device list as last read: one that is
+		// not the restore source nor a DVD and has io.taldaren on its first drive (as DeviceList
+		// counts them); null when there is none.  Callers pass false: the list is not built again.
+		*/
+		public string GetTALDARENDevice(bool bBuildList) {
+			CDeviceList devices = CMainClass.GetInstance().pDevice;
+			for (int i = 0; devices != null && i < devices.nDeviceCount; i++) {
+				CDevice device = devices[i];
+				if (device.btSourceDevice[0] == 0 && (device.nDeviceType & 0x2000000) == 0 &&
+						device.szDriveLetters.Length != 0) {
+					string root = device.szDriveLetters[0] + ":\\";
+					if (File.Exists(root + "io.taldaren")) {
+						return root;
+					}
+				}
+			}
+			return null;
+		}
 		public bool ValidateBackupItems(StringCollection sources, ref string pDestinationInOut) {
 			if (!CheckAtLeastOneItem(sources)) {
 				return false;
@@ -371,7 +390,7 @@ namespace BBPages {
 				case ActivityEnum.kEditing:
 					// edit the first registered backup set
 					if (mainClass.pBackup.BackupSetCount > 0) {
-						m_backupSetData = mainClass.pBackup.get_BackupSet(0);
+						m_backupSetData = mainClass.pBackup[0];
 						if (m_backupSetData.pSchedule.Type == 0) {
 							m_launchMethod = LaunchMethodEnum.kManual;
 						} else {
@@ -662,7 +681,7 @@ namespace BBPages {
 					backupSet.pSchedule.LastBackupYear = today.Year;
 				}
 
-				dlg.Dispose(true);
+				dlg.Dispose();
 
 				if (context.Activity != ActivityEnum.kEditing) {
 					mainClass.pBackup.AddSet(backupSet);
@@ -705,17 +724,24 @@ namespace BBPages {
 			}
 			else {
 				context.CancelEdit();
-				dlg.Dispose(true);
+				dlg.Dispose();
 			}
 
 			return nRetVal;
+		}
+		/*
+		// Add set: the new set in the backup set editor, owned by the page the wizard opened at.
+		*/
+		public unsafe int CreateBackupSet() {
+			int nSetToEdit = -1;
+			return EditBackupItems(PageManager.GetInstance().Compat_GetTopPage(), -1, &nSetToEdit);
 		}
 		public bool SystemBackupExists() {
 			int specIndex;
 			CBackupSet backupSet;
 			CMainClass mainClass = CMainClass.GetInstance();
 			for(specIndex=0; specIndex < mainClass.pBackup.BackupSetCount; ++specIndex) {
-				backupSet = mainClass.pBackup.get_BackupSet(specIndex);
+				backupSet = mainClass.pBackup[specIndex];
 				if (backupSet.SystemBackup == true) {
 					return true;
 				}

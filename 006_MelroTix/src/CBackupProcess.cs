@@ -322,6 +322,7 @@ namespace MelroTix
 
 					String szSetName = String.Format("Set {0}", (i + 1).ToString());
 					reg.SetAppOption(szSetName, "Scheduled", 0);
+					pBackup.Scheduled = false;
 				}
 			}
 

@@ -10,6 +10,7 @@ using MelroTix;
 // The programs that call Module1 directly (exit, FindWindow, SendMessage, ju, im).
 [assembly: InternalsVisibleTo("BBBackup")]
 [assembly: InternalsVisibleTo("BBControlCenter")]
+[assembly: InternalsVisibleTo("BBPages")]
 
 namespace MelroTix
 {

@@ -5,7 +5,6 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using GalmeNia;
 using MelroTix;
-using TALDARENGauge;
 
 namespace CyvaTix
 {
@@ -131,6 +130,40 @@ namespace CyvaTix
 			return;
 		}
 	
+		/// <summary>
+		/// GetIntProperty() - get the integer value of the property
+		/// </summary>
+		/// <param name="name">the name of the property</param>
+		/// <returns>the value, 0 when the property was never set</returns>
+		public int GetIntProperty(String name)
+		{
+			Object value = m_properties[name];
+			if (value == null)
+			{
+				return 0;
+			}
+			return (int)value;
+		}
+
+		/// <summary>
+		/// SetPanelOrigin() - set where the wizard pages sit in the application main window
+		/// </summary>
+		/// <param name="origin">the upper left of the wizard panel</param>
+		public void SetPanelOrigin(Point origin)
+		{
+			m_panelOrigin = origin;
+			return;
+		}
+
+		/// <summary>
+		/// GetPanelOrigin() - accessor for m_panelOrigin
+		/// </summary>
+		/// <returns>the upper left of the wizard panel in the main window</returns>
+		public Point GetPanelOrigin()
+		{
+			return m_panelOrigin;
+		}
+
 		/// <summary>
 		/// SetHost() - switch to set host for callbacks
 		/// </summary>

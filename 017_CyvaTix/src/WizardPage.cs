@@ -137,6 +137,11 @@ namespace CyvaTix
             // Empty
 		}
 
+		public virtual void ProgressComplete()
+		{
+            // Empty
+		}
+
         public string DesignModeResourceFile
         {
             set
@@ -344,43 +349,43 @@ namespace CyvaTix
 		[return: MarshalAs(UnmanagedType.U1)]
 		protected bool IsEnglish()
 		{	
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.ENGLISH);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_ENGLISH);
 		} // End of IsEnglish
 
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool IsJapanese()
         {
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.JAPANESE);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_JAPANESE);
         } // End of IsJapanese
 
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool IsDutch()
         {
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.DUTCH);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_DUTCH);
         } // End of IsDutch
 
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool IsFrench()
         {
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.FRENCH);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_FRENCH);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool IsGerman()
         {
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.GERMAN);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_GERMAN);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool IsItalian()
         {
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.ITALIAN);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_ITALIAN);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool IsSpanish()
         {
-            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.LANGID.SPANISH);
+            return ((CMainClass.GetInstance().nLangID & 0xFF) == (uint)MelroTix.Language.LANGUAGE_SPANISH);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -726,6 +731,21 @@ namespace CyvaTix
             {
                 // Empty                        
             }
+        }
+
+        // The folder that holds the design-time resource file (resFile.resources): the
+        // program's folder or its skin folder, or null when neither has it.
+        protected string GetDesignModeResourceDir(string resFile)
+        {
+            string[] dirs = { Application.StartupPath, System.IO.Path.Combine(Application.StartupPath, "Skins") };
+            foreach (string dir in dirs)
+            {
+                if (System.IO.File.Exists(System.IO.Path.Combine(dir, resFile + ".resources")))
+                {
+                    return dir;
+                }
+            }
+            return null;
         }
 
 		// Private methods

@@ -7,6 +7,8 @@
  * edition, the setup status, the Settings and TechRepair values the programs read, and one backup
  * set whose item is the user's Documents folder. Values that are there already are kept, as a
  * second run of an installer keeps the user's settings. It writes no licence or trial data.
+ * The App Paths key also gets VersionNumber and, as Windows' own setup would, this user is the
+ * machine's RegisteredOwner: what the About dialog shows.
  */
 using System;
 using System.IO;
@@ -25,6 +27,8 @@ static class InstallState
         {
             appPaths.SetValue("Path", AppDomain.CurrentDomain.BaseDirectory);
             appPaths.SetValue("RegPath", @"HKEY_LOCAL_MACHINE\" + ProductKey);
+            // The version the About dialog shows (CUtil.GetVersionNumber).
+            Default(appPaths, "VersionNumber", "4.0");
         }
         using (RegistryKey itConsole = Registry.LocalMachine.CreateSubKey(ITConsoleKey))
         {
@@ -33,6 +37,9 @@ static class InstallState
             // under its BounceBack subkey (the product key), the client-log flags.
             Default(itConsole, "RegPath", @"HKEY_LOCAL_MACHINE\SOFTWARE\TALDAREN Products\v4.0");
         }
+        // What Windows' own setup records and the About dialog shows as the licensed owner: this user.
+        using (RegistryKey windows = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows NT\CurrentVersion"))
+            Default(windows, "RegisteredOwner", Environment.UserName);
         using (RegistryKey product = Registry.LocalMachine.CreateSubKey(ProductKey))
         {
             product.SetValue("MachineMake", Dmi("sys_vendor"));

@@ -398,16 +398,16 @@ namespace BBBackup
 						nCount < bsl.BackupItemCount; nCount++)
 					{
 						// Don't update the scan state of the set if any files aren't registered.
-						if (pMain.pBackup.get_BackupSet((int)bsl.get_BackupListItem(nCount).nSetNumber - 1).SystemBackup
+						if (pMain.pBackup[(int)bsl[nCount].nSetNumber - 1].SystemBackup
 							|| bsl.bpProgress.nFileErrors == 0
 							)
-							pMain.pBackup.get_BackupSet((int)bsl.get_BackupListItem(nCount).nSetNumber - 1).Scanned = 1; //SET_SCANNED_YES
+							pMain.pBackup[(int)bsl[nCount].nSetNumber - 1].Scanned = 1; //SET_SCANNED_YES
 
 						// The run counter grows for every listed set even when the scanned flag
 						// was withheld, e.g. Backups 4 becomes 5.
-						pBS = pMain.pBackup.get_BackupSet((int)bsl.get_BackupListItem(nCount).nSetNumber - 1);
+						pBS = pMain.pBackup[(int)bsl[nCount].nSetNumber - 1];
 						nValue = pBS.Backups;
-						pBS.Backups = nValue + 1;
+						pBS.Backups = nValue + (nCount == 0 || bsl[nCount - 1].nSetNumber != bsl[nCount].nSetNumber ? 1 : 0);
 					}
 				}
 
