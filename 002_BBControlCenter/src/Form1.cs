@@ -1306,8 +1306,8 @@ namespace BBControlCenter
 
 		/// <summary>
 		/// Runs once the window is laid out (OnCreateControl): the captions of blank buttons, the
-		/// wizard-change updates, SetsEditor as the page shown when no wizard runs, then the entry
-		/// point that the command line chose.
+		/// wizard-change updates, SetsEditor as the page shown when no wizard runs, then (once the window
+		/// shows) the entry point that the command line chose.
 		/// </summary>
 		private void Form1_Load(object sender, System.EventArgs e)
 		{
@@ -1316,7 +1316,8 @@ namespace BBControlCenter
 			m_pageManager.ContextChangedEventDelegates += new PageManager.ContextChangedEventDelegate(OnContextChanged);
 			m_pageManager.SetDefaultPage("SetsEditor");
 			m_pageManager.PushPage("SetsEditor");
-			LaunchEntryPoint(m_startupEntryPoint);
+			// once the window shows, so that a wizard that the entry point starts runs in it
+			BeginInvoke(new MethodInvoker(delegate { LaunchEntryPoint(m_startupEntryPoint); }));
 		}
 
 		private void Form1_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)

@@ -135,11 +135,11 @@ namespace BBPages
 
 			pnlEstimateMin.Text=minutes.ToString();
 			pnlEstimateSize.Text=CUtil.GetInstance().TruncateSize(cbl.bpProgress.n64TotalAmount);
-			pnlEstimateSource.Text = CUtil.GetInstance().TruncatePath(cbl.get_BackupListItem(0).szSourcePath,33);
-			pnlEstimateBackup.Text = CUtil.GetInstance().TruncatePath(cbl.get_BackupListItem(0).szBackupPath,33);
+			pnlEstimateSource.Text = CUtil.GetInstance().TruncatePath(cbl[0].szSourcePath,33);
+			pnlEstimateBackup.Text = CUtil.GetInstance().TruncatePath(cbl[0].szBackupPath,33);
 			if(cbl.BackupItemCount>1) {
-				pnlEstimateSource2.Text = CUtil.GetInstance().TruncatePath(cbl.get_BackupListItem(1).szSourcePath,33);
-				pnlEstimateBackup2.Text = CUtil.GetInstance().TruncatePath(cbl.get_BackupListItem(1).szBackupPath,33);
+				pnlEstimateSource2.Text = CUtil.GetInstance().TruncatePath(cbl[1].szSourcePath,33);
+				pnlEstimateBackup2.Text = CUtil.GetInstance().TruncatePath(cbl[1].szBackupPath,33);
 			} else {
 				pnlEstimateSource2.Text="";
 				pnlEstimateBackup2.Text="";
@@ -376,7 +376,7 @@ namespace BBPages
 			BackupManager.GetInstance().ContinueBackup();
 		}
 
-		private void btnBackupLater_Click(object sender, System.EventArgs e)
+		private unsafe void btnBackupLater_Click(object sender, System.EventArgs e)
 		{
 			if(CMainClass.GetInstance().pDevice.bOneButtonDevice != 0) {
 				BBGlobals.OneTouchButtonTimerCheckAndConfigure(BBGlobals.GetBBOptions(),false);

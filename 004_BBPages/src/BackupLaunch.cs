@@ -297,9 +297,9 @@ namespace BBPages
 
 			for(int i = 0; i < pBackup.BackupSetCount; i++ )
 			{
-				item = new ListViewItem(pBackup.get_BackupSet(i).Name, 0);
+				item = new ListViewItem(pBackup[i].Name, 0);
 				item.Selected	= (i != 0) ? false : true;
-				item.SubItems.Add(pBackup.get_BackupSet(i).GetOptionsString(true));
+				item.SubItems.Add(pBackup[i].GetOptionsString(true));
 
 				item.ImageIndex = nBackupSetIconIndex;
 				if(i == 0)
@@ -325,16 +325,16 @@ namespace BBPages
 			{
 				if( 0 == index )
 				{
-					main.pBackup.get_BackupSet(0).Scheduled = true;
+					main.pBackup[0].Scheduled = true;
 					
-					if( (0 == main.pBackup.get_BackupSet(0).Compressed) && (!main.pBackup.get_BackupSet(0).Versioned) && !IsExpress() )
+					if( (0 == main.pBackup[0].Compressed) && (!main.pBackup[0].Versioned) && !IsExpress() )
 					{
 						bVersioningEnabled = true;
 					}
 				}
 				else
 				{
-					main.pBackup.get_BackupSet(index).Scheduled = false;
+					main.pBackup[index].Scheduled = false;
 					pnlBackupList.Items[index].Selected = false;
 				}
 			}
@@ -356,11 +356,11 @@ namespace BBPages
 			{
 				if( pnlBackupList.Items[index].Selected )
 				{
-					main.pBackup.get_BackupSet(index).Scheduled	= true;
+					main.pBackup[index].Scheduled	= true;
 					bNextButtonEnabled		= true;
 
-					if( (0 == main.pBackup.get_BackupSet(index).Compressed) 
-						&& (!main.pBackup.get_BackupSet(index).Versioned) 
+					if( (0 == main.pBackup[index].Compressed) 
+						&& (!main.pBackup[index].Versioned) 
 						&& !IsExpress() )
 					{
 						bVersioningEnabled = true;
@@ -368,7 +368,7 @@ namespace BBPages
 				}
 				else
 				{
-					main.pBackup.get_BackupSet(index).Scheduled	= false;
+					main.pBackup[index].Scheduled	= false;
 				}
 			}
 

@@ -12,7 +12,6 @@ using TALDARENControls;
 using CyvaTix;
 using MelroTix;
 using System.Collections.Generic;
-using VssBackup;
 
 namespace BBPages
 {
@@ -75,7 +74,7 @@ namespace BBPages
 		}
 		public unsafe ProgressRec* GetProgressInfo()
 		{
-			return pEngine.GetProgressInfo();
+			return (ProgressRec*)pEngine.GetProgressInfo();
 		}
 		public unsafe void CancelBackup()
 		{
@@ -252,7 +251,7 @@ namespace BBPages
 		{
 			if (m_transferProgressHandler != null)
 			{
-				ProgressRec *p = pEngine.GetProgressInfo();
+				ProgressRec *p = (ProgressRec*)pEngine.GetProgressInfo();
 				if (p != null)
 				{
 					Exception e = null;
@@ -574,7 +573,7 @@ namespace BBPages
 
 			for (int i = 0; i < pMain.pBackup.BackupSetCount; i++)
 			{
-				CBackupSet cbs =  pMain.pBackup.get_BackupSet(i);
+				CBackupSet cbs =  pMain.pBackup[i];
 
 				for (int j = 0; j < cbs.BackupItemCount; j++)
 				{
@@ -702,7 +701,7 @@ namespace BBPages
 		{
 			for (int i = 0; i < bsl.BackupItemCount; i++)
 			{
-				CBackupList.BackupItem pItem = bsl.get_BackupListItem(i);
+				CBackupList.BackupItem pItem = bsl[i];
 				if( String.Compare(pItem.szBackupPath,
 					strBackupPath) == 0 )
 					pItem.szBackupPath = strNewLetter;
@@ -768,7 +767,7 @@ namespace BBPages
 
 			for( nLoop = 0; nLoop < bsl.BackupItemCount; nLoop++ )
 			{
-				String szTemp = bsl.get_BackupListItem(nLoop).szSourcePath.Substring(0, 1);
+				String szTemp = bsl[nLoop].szSourcePath.Substring(0, 1);
                 // ignore case...
 				if(String.Compare(szDrive, szTemp, true) == 0)
 				{
@@ -883,14 +882,14 @@ namespace BBPages
 				// check for system backup
 				for (index = 0; index < bsl.BackupItemCount; index++)
 				{
-					if (pMain.pBackup.get_BackupSet((int)bsl.get_BackupListItem(index).nSetNumber - 1).SystemBackup)
+					if (pMain.pBackup[(int)bsl[index].nSetNumber - 1].SystemBackup)
 					{
 						break;
 					}
 				}
 				if (index < bsl.BackupItemCount)
 				{
-					String szValue = String.Format("Set {0}", bsl.get_BackupListItem(index).nSetNumber.ToString());
+					String szValue = String.Format("Set {0}", bsl[index].nSetNumber.ToString());
 
 					obj = pRegistry.GetAppValue(szValue, "ScanComplete", false);
 					if (obj != null && (int) obj == (int) ScanComplete.kScanBackupsAgain)

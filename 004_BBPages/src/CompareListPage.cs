@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CyvaTix;
 using TALDARENControls;
 using MelroTix;
-using BCDLib;
 
 namespace BBPages
 {

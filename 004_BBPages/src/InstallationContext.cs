@@ -142,13 +142,11 @@ namespace BBPages
             BackupContext oBackupContext = new BackupContext();
             oPageManager.LaunchWizard(oBackupPage, oBackupContext);
 
-#if BACKUP_WIZARD	// BackupLaunch joins with the backup wizard (README, "Not yet built")
             if (CMainClass.GetInstance().pBackup.BackupSetCount == 1 && (CMainClass.GetInstance().CompareList == false))
             {
                 BackupLaunch oBackupLaunch = (BackupLaunch)PageManager.GetInstance().GetPageNamed("BackupLaunch");
                 oBackupLaunch.SkipPage();
             }
-#endif
         }
 
 		#region Public Types

@@ -29,7 +29,8 @@ namespace BBPages
 	/// </summary>
 	public enum CResources
 	{
-		Wizard_Restore = WizardID.Restore
+		Wizard_Restore = WizardID.Restore,
+		BackupSet = 2	// the set icon, as HomePage extracts it
 	}
 
 	public interface IScanningProgress

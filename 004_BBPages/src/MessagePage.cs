@@ -269,10 +269,8 @@ namespace BBPages
 		private void btnCancel_Click(object sender, System.EventArgs e)
 		{
 			// Handle Cancel button
-#if BACKUP_WIZARD	// BackupManager joins with the backup wizard (README, "Not yet built")
 			BackupManager manager = BackupManager.GetInstance();
 			manager.CancelActivity();
-#endif
 		}
 
 

@@ -30,6 +30,7 @@ namespace BBPages
     public override void OnInitControls()
     {
       m_Host = CyvaTix.WizardApp.GetApp().GetHost();
+      BackupManager.GetInstance().SetTransferProgressHandler(this);
 
       szTaskBar = LoadString("DUPB0228");
 
@@ -144,7 +145,7 @@ namespace BBPages
       }
     }
 
-    public override void OnPaint(PaintEventArgs args)
+    protected override void OnPaint(PaintEventArgs args)
     {
       base.OnPaint(args);
 
@@ -156,6 +157,58 @@ namespace BBPages
       lblBackupPercent.Draw(false, args.Graphics);
       lblVerifyPercent.Draw(false, args.Graphics);
       lblNonDetailPercent.Draw(false, args.Graphics);
+    }
+
+    // The engine's progress, as BackupManager polls it: files and bytes copied of those to copy,
+    // and the percent of the copy and of its verification.
+    public unsafe void UpdateTransferProgress(void* pStruc)
+    {
+      MelroTix.ProgressRec* pProg = (MelroTix.ProgressRec*)pStruc;
+      MelroTix.CUtil util = MelroTix.CUtil.GetInstance();
+      int totalPercent = Math.Min((int)pProg->Transfer.wPercent, 100);
+      int verifyPercent = Math.Min((int)pProg->Verify.wPercent, 100);
+
+      if (m_pProg == null || progressGraphics == null)
+      {
+        if (progressGraphics == null)
+          progressGraphics = CreateGraphics();
+        m_pProg = pProg;
+        m_ignoreEvents = true;
+        chkViewDetails.Checked = MelroTix.CMainClass.GetInstance().DetailedProgress;
+        m_ignoreEvents = false;
+        UpdateVisibleStates(chkViewDetails.Checked);
+      }
+      m_bVerify = verifyPercent > 0;
+      lblFileTotal.Text = pProg->nTotalFiles.ToString("N0");
+      lblByteTotal.Text = util.TruncateSize(pProg->n64TotalSize);
+      lblCurrentFileTotal.Text = pProg->nCurrentFiles.ToString("N0");
+      lblCurrentByteTotal.Text = util.TruncateSize(pProg->n64CurrentSize);
+      lblCurrentFileTotal.Invalidate(this, true);
+      lblCurrentByteTotal.Invalidate(this, true);
+      if (totalPercent != lastTotalPercent || verifyPercent != lastVerifyPercent)
+      {
+        lastTotalPercent = totalPercent;
+        lastVerifyPercent = verifyPercent;
+        strTotalPercent = totalPercent + "%";
+        strTotalVerify = verifyPercent + "%";
+        pbBackupProgress.Value = totalPercent;
+        pbVerifyProgress.Value = verifyPercent;
+        pbNonDetailProgress.Value = m_bVerify ? verifyPercent : totalPercent;
+        lblBackupPercent.Text = strTotalPercent;
+        lblVerifyPercent.Text = strTotalVerify;
+        lblNonDetailPercent.Text = m_bVerify ? strTotalVerify : strTotalPercent;
+        lblBackupPercent.Invalidate(this, true);
+        lblVerifyPercent.Invalidate(this, true);
+        lblNonDetailPercent.Invalidate(this, true);
+        m_Host.SetTaskBarTitle(lblNonDetailPercent.Text + " " + szTaskBar);
+      }
+    }
+
+    // The set being backed up.
+    public unsafe void UpdateSetDisplay(int nSetType, char* lpSetName)
+    {
+      m_nSetType = nSetType;
+      lblNonDetailMsg.Text = new string(lpSetName);
     }
 
     public override void ProgressComplete()

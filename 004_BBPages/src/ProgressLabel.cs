@@ -15,6 +15,22 @@ namespace BBPages {
         private Brush bkgBrush;
         private StringFormat Format;
         private bool Visible;
+        // A label drawn at (x, y) inside a sunken border, on the part of the page's background
+        // that it covers, or on the colour (a window's when none is given) when there is no background.
+        public ProgressLabel(string text, int x, int y, int width, int height, Bitmap background, Color backColor, StringFormat format) {
+            Text = text;
+            Bounds = new Rectangle(x, y, width, height);
+            ClientBounds = Rectangle.Inflate(Bounds, -1, -1);
+            TextBounds = ClientBounds;
+            if (background != null) {
+                Background = new Bitmap(ClientBounds.Width, ClientBounds.Height);
+                using (Graphics g = Graphics.FromImage(Background)) {
+                    g.DrawImage(background, new Rectangle(Point.Empty, ClientBounds.Size), ClientBounds, GraphicsUnit.Pixel);
+                }
+            }
+            bkgBrush = new SolidBrush(backColor.IsEmpty ? SystemColors.Window : backColor);
+            Format = format;
+        }
         //---------------------------------------------------------------
         // FUNCTION: SetText
         // PURPOSE:

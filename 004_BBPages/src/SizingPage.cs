@@ -7,7 +7,6 @@ using System.Threading;
 using CyvaTix;
 using TALDARENControls;
 using MelroTix;
-using BBExtractAccess;
 using GalmeNia;
 
 namespace BBPages
@@ -50,6 +49,13 @@ namespace BBPages
 			ApplyFontStyles( "ValueLabel", lblSizingName );
 			ApplyFontStyles( "Button", btnCancel );
 			ApplyFontStyles( "Button", btnPause );
+		}
+
+		// The size of what the scan has found so far.
+		public void UpdateSizingProgress( ulong n64Total )
+		{
+			lblSizingName.Text = CUtil.GetInstance().TruncateSize( n64Total );
+			lblSizingName.Update();
 		}
 
 		public override void OnAboutToHide()

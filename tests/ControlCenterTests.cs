@@ -78,6 +78,8 @@ namespace Taldaren.Tests
                     window.Close();
                     // A dialog shown from a step's nested loop leaves Mono's loop waiting; this ends it.
                     Application.Exit();
+                    // So does a backup that the entry point started, whose loop the steps ran in.
+                    new Thread(() => { Thread.Sleep(5000); Environment.Exit(failure == null ? 0 : 4); }) { IsBackground = true }.Start();
                 }
             };
             start.Start();
@@ -286,6 +288,45 @@ namespace Taldaren.Tests
             });
         }
     
+        /// <summary>
+        /// Backup with one set: the launch page is skipped and the set is sized; the first time the
+        /// estimate shows, and a backup cancelled there copies nothing and ends as cancelled. The
+        /// next Backup goes straight to the copy, on the progress page, and ends on SetsEditor.
+        /// </summary>
+        [Fact]
+        public void TheBackupButtonBacksUpTheSet()
+        {
+            string profile = Environment.GetEnvironmentVariable("HOME");
+            File.WriteAllText(Path.Combine(profile, "Documents", "a.txt"), "hello");
+            RunChild(nameof(BackUpFromTheBackupButton), "");
+            string copy = Directory.GetFiles(Path.Combine(profile, "BounceBack Backups"), "a.txt", SearchOption.AllDirectories).Single();
+            Assert.Equal("hello", File.ReadAllText(copy));
+        }
+
+        public static void BackUpFromTheBackupButton()
+        {
+            string backups = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "BounceBack Backups");
+            WithControlCenter(window =>
+            {
+                Click(window, Backup);
+                Assert.Equal("BackupEstimate", TopPage());
+                BackupManager.GetInstance().CancelActivity();
+                WizardPage estimate = PageManager.GetInstance().Compat_GetTopPage();
+                ((Button)estimate.Controls.Find("btnBackupNow", false).Single()).PerformClick();
+                Assert.Equal("SetsEditor", TopPage());
+                Assert.Equal("Cancel", CRegistryAccess.GetInstance().GetAppValue("", "Status", false));
+                Assert.Empty(Directory.GetFiles(backups, "a.txt", SearchOption.AllDirectories));
+
+                Click(window, Backup);
+                Assert.Equal("SetsEditor", TopPage());
+                Assert.Equal(-1, PageManager.GetCurrentWizardID());
+                Assert.Equal("Success", CRegistryAccess.GetInstance().GetAppValue("", "Status", false));
+                // The progress page followed the copy to its end (ProgressComplete).
+                WizardPage progress = PageManager.GetInstance().GetPageNamed("ProgressDisplay");
+                Assert.Equal(1, ((ProgressBar)progress.Controls.Find("pbNonDetailProgress", false).Single()).Maximum);
+            });
+        }
+
         /// <summary>
         /// The switches choose the entry point in a fixed order (ParseCommandLine), and the window
         /// starts there (LaunchEntryPoint): the wizard whose context is current and the page shown.
