@@ -25,7 +25,8 @@ namespace BBPages
 		/// <summary>
 		/// Starts a backup of the sets the user chose (every scheduled set when none was chosen):
 		/// scans them while the SizingPage shows the size found, then shows the estimate or goes on
-		/// with ContinueBackup. True when the sets were scanned and the backup goes on.
+		/// with ContinueBackup. True when the backup ran and its system set is to be scanned again
+		/// (IsRebootNeeded), so that the caller launches it again.
 		/// </summary>
 		public bool LaunchBackup()
 		{
@@ -58,9 +59,10 @@ namespace BBPages
 				OnUserCancel(false);
 				return false;
 			}
-			if (!DisplayBackupEstimate())
-				ContinueBackup();
-			return true;
+			if (DisplayBackupEstimate())
+				return false;
+			ContinueBackup();
+			return m_success && IsRebootNeeded();
 		}
 
 		/// <summary>
