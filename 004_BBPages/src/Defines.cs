@@ -9,8 +9,6 @@ namespace BBPages
 	{
 		public enum MSG_LEVEL : uint { MISC = 1 }
 
-		// a system set is in the list (CBackupProcess.BASE_GetBackupSetList)
-		public const int BK_PROC_BACKUP = 1;
 		// the fail-safe menu entry was moved for this run (taken off again by OnUserCancel)
 		public const int BK_PROC_BUMPED_QMENU = 16;
 		// a restore of the boot device, which shows no progress to complete
@@ -21,7 +19,8 @@ namespace BBPages
 	{
 		public enum APPLEVEL { APPLEVEL_ONETOUCH_RESTORE = 0x200 }	// a bit that AppType (MelroTix Shared.cs) leaves free
 
-		public const int BK_PROC_BACKUP = GLOBALDEFS.BK_PROC_BACKUP;
+		// a system set is in the list (CBackupProcess.BASE_GetBackupSetList)
+		public const int BK_PROC_BACKUP = 1;
 		// bits of CMainClass.nMajor
 		public const int MAJVER_VISTA_OR_GREATER = 0x10;
 		public const int MAJVER_WIN7_OR_GREATER = 0x20;
