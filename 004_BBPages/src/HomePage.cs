@@ -257,11 +257,11 @@ namespace BBPages
                 {
                     if (pnlHomeList.Items[count].Selected)
                     {
-                        mainClass.pBackup.get_BackupSet(count).Scheduled = true;
+                        mainClass.pBackup[count].Scheduled = true;
                     }
                     else
                     {
-                        mainClass.pBackup.get_BackupSet(count).Scheduled = false;
+                        mainClass.pBackup[count].Scheduled = false;
                     }
                 }
                 BackupManager.GetInstance().LaunchBackup();
@@ -279,11 +279,11 @@ namespace BBPages
             pnlHomeList.Items.Clear();
             for (nCount = 0; nCount < mainClass.pBackup.BackupSetCount; nCount++)
             {
-                if (!mainClass.pBackup.get_BackupSet(nCount).Removed)
+                if (!mainClass.pBackup[nCount].Removed)
                 {
-                    subItem = new ListViewItem(mainClass.pBackup.get_BackupSet(nCount).Name, 0);
-                    subItem.SubItems.Add(mainClass.pBackup.get_BackupSet(nCount).pSchedule.GetScheduleString(MelroTix.CMainClass.GetInstance().DeviceAlwaysAvail, MelroTix.CAppStartup.GetInstance().m_nLangID));
-                    subItem.SubItems.Add(mainClass.pBackup.get_BackupSet(nCount).GetOptionsString(true));
+                    subItem = new ListViewItem(mainClass.pBackup[nCount].Name, 0);
+                    subItem.SubItems.Add(mainClass.pBackup[nCount].pSchedule.GetScheduleString(MelroTix.CMainClass.GetInstance().DeviceAlwaysAvail, MelroTix.CAppStartup.GetInstance().m_nLangID));
+                    subItem.SubItems.Add(mainClass.pBackup[nCount].GetOptionsString(true));
                     subItem.ImageIndex = nBackupSetIconIndex;
                     if (nCount == m_nSelectedItem)
                     {
@@ -303,7 +303,7 @@ namespace BBPages
                 MelroTix.CMainClass mainClass = MelroTix.CMainClass.GetInstance();
                 MelroTix.CBackup backup = mainClass.pBackup;
                 int nSelectedInternalBackupSet = GetBackupSetFromIndex( pnlHomeList.SelectedIndices[ 0 ] );
-                MelroTix.CBackupSet backupSet = backup.get_BackupSet( nSelectedInternalBackupSet );
+                MelroTix.CBackupSet backupSet = backup[nSelectedInternalBackupSet];
 
                 // Get the context we're placed into for the selected backup set
                 SetContext ctx = SetContext.GetCurrentAs();
@@ -331,7 +331,7 @@ namespace BBPages
             count = 0;
             for( i = 0; i < backup.BackupSetCount; i++ )
             {
-                if( false == backup.get_BackupSet( i ).Removed )
+                if( false == backup[i].Removed )
                 {
                     if (count == nIndex)
                     {

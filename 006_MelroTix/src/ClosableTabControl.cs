@@ -141,9 +141,20 @@ namespace TaldarenUtilities.Controls
 			get { return TabCount; }
 		}
 
+		private bool m_adding;
+
 		public void Add(ClosableTabPage page)
 		{
+			m_adding = true;
 			TabPages.Add(page);
+			m_adding = false;
+		}
+
+		// The first page added shows without being selected by the user, as on Windows.
+		protected override void OnSelecting(TabControlCancelEventArgs e)
+		{
+			if (!m_adding)
+				base.OnSelecting(e);
 		}
 
 		public new ClosableTabPage SelectedTab
@@ -159,6 +170,14 @@ namespace TaldarenUtilities.Controls
 			ClosableTabControlPageChangedEventHandler handler = CurrentPageChanged;
 			if (handler != null)
 				handler(this, new ClosableTabControlPageChangedEventArgs(SelectedTab));
+		}
+
+		// A page inserted before the shown one takes its index: show the page at that index.
+		protected override void OnLayout(LayoutEventArgs e)
+		{
+			base.OnLayout(e);
+			foreach (Control page in TabPages)
+				page.Visible = page == base.SelectedTab;
 		}
 
 		protected override void OnDrawItem(DrawItemEventArgs e)
