@@ -21,14 +21,15 @@ namespace Taldaren.Tests
     /// clicked and hovered through the region tracker, its command-line switches, and the page
     /// stack that the wizards run on. Each start runs in a process of its own.
     /// </summary>
-    public class ControlCenterTests : ScratchTest
+    public partial class ControlCenterTests : ScratchTest
     {
         const string Skin = "BounceBack.BBControlCenter.";
 
         // Where the skin draws each region (client coordinates of the 640x480 window).
         static readonly Point Backup = new Point(95, 160), Restore = new Point(95, 214), AddSet = new Point(95, 268),
             EditSet = new Point(95, 322), Options = new Point(95, 376), About = new Point(109, 438),
-            Minimize = new Point(594, 18), Close = new Point(620, 18), Nowhere = new Point(300, 20);
+            Minimize = new Point(594, 18), Close = new Point(620, 18), Nowhere = new Point(300, 20),
+            Help = new Point(38, 438), Register = new Point(73, 438), Lock = new Point(144, 438);
 
         public ControlCenterTests()
         {
@@ -159,7 +160,12 @@ namespace Taldaren.Tests
         }
 
         [Fact]
-        public void MainWindowOpensOnTheSkinAndShowsTheTipOfTheButtonUnderTheMouse() => RunChild(nameof(OpenAndHover), "");
+        public void MainWindowOpensOnTheSkinAndShowsTheTipOfTheButtonUnderTheMouse()
+        {
+            // Lock, and its tip, show with AppLevel 0x1000.
+            SetProductValue("AppLevel", 0x04 | 0x1000);
+            RunChild(nameof(OpenAndHover), "");
+        }
 
         public static void OpenAndHover()
         {
@@ -178,8 +184,14 @@ namespace Taldaren.Tests
                 Assert.Equal("BackupTip", TopPage());
                 Hover(window, Nowhere);
                 Assert.Equal("SetsEditor", TopPage());
-                Hover(window, EditSet);
-                Assert.Equal("SettingsTip", TopPage());
+                foreach (var (region, tip) in new[] { (Restore, "RestoreTip"), (AddSet, "AddSetTip"), (EditSet, "SettingsTip"),
+                                                      (Options, "OptionsTip"), (About, "InfoTip"), (Help, "HelpTip"),
+                                                      (Register, "RegisterTip"), (Lock, "SecurityTip") })
+                {
+                    Hover(window, region);
+                    Assert.Equal(tip, TopPage());
+                    Assert.NotEmpty(PageManager.GetInstance().Compat_GetTopPage().Controls.Find("lblFlyoverText", false).Single().Text);
+                }
             });
         }
 

@@ -127,7 +127,7 @@ namespace Taldaren.Tests
             Assert.Equal("1", installed.BackupSetID);
             Assert.True(installed.Background);
             Assert.False(installed.SystemBackup);
-            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents", "*.*"), installed.get_SourcePath(0));
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents", "*.*"), installed.get_SourcePath(0).Replace('\\', '/'));
 
             CBackupSet back = read[1];
             Assert.Equal(set.BackupSetID, back.BackupSetID);

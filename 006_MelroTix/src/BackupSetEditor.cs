@@ -728,7 +728,8 @@ namespace MelroTix
 				return false;
 
 			// Find out if any of the source items are the root of the Windows partition.
-			string windowsDir = System.IO.Path.GetPathRoot(System.Environment.SystemDirectory);
+			// Mono has no system folder; this machine's root stands for it.
+			string windowsDir = System.IO.Path.GetPathRoot(System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/");
 			for (int i = 0; i < m_backupSet.BackupItemCount; i++)
 			{
 				string source = m_backupSet.get_SourcePath(i);

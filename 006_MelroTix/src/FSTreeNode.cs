@@ -28,6 +28,7 @@ namespace MelroTix
 		public FSTreeNodeEnumerator( string fullPath, bool wantFiles )
 		{
 			m_current = null;
+			m_path = fullPath;
 
 			FileSystemInfo[] info = new FileSystemInfo[0];
 			DirectoryInfo di = new DirectoryInfo( fullPath );
@@ -63,7 +64,7 @@ namespace MelroTix
 				{
 					FileSystemInfo info = (FileSystemInfo)m_enum.Current;
 					bool isFolder = info is DirectoryInfo;
-					string path = isFolder ? info.FullName + "\\" : info.FullName;
+					string path = m_path + info.Name + (isFolder ? "\\" : "");
 					int icon = SystemImageListAccess.GetInstance().GetIconIndexEx( path, isFolder );
 
 					FSTreeNode node = new FSTreeNode( info.Name, icon, icon, path );
@@ -103,6 +104,10 @@ namespace MelroTix
 		/// Created by MoveNext, described by TreeNode handle.
 		/// </summary>
 		private object		m_current;
+		/// <summary>
+		/// The folder enumerated, ending in a backslash; its entries' paths continue it.
+		/// </summary>
+		private string		m_path;
 		#endregion
 	} // FSTreeNodeEnumerator
 

@@ -296,6 +296,9 @@ namespace MelroTix
 				if( fullPath.IndexOf( '*' ) != -1 )
 				{
 					result = Path.GetDirectoryName( fullPath );
+						// Mono gives the folder in slashes; the tree's paths go on in backslashes.
+					if( result.StartsWith( "/" ) )
+						result = "/" + result.Substring( 1 ).Replace( '/', '\\' );
 
 						// We really want it to remain a folder, so ensure that it 
 						// now ends here.
@@ -377,15 +380,18 @@ namespace MelroTix
 					(type == DriveType.Removable && wantRemovable) ||
 					(type == DriveType.Network && wantNetHood) )
 				{
-					string root = drive.Name;
-					ShellApi.SHFILEINFOW info = new ShellApi.SHFILEINFOW();
-					ShellApi.SHGetFileInfoW( root, 0, ref info, (uint)System.Runtime.InteropServices.Marshal.SizeOf( info ),
-						ShellApi.SHGFI_DISPLAYNAME | ShellApi.SHGFI_SYSICONINDEX | ShellApi.SHGFI_SMALLICON );
-					string displayName = (info.szDisplayName != null && info.szDisplayName.Length != 0) ? info.szDisplayName : root;
-
-					node = new FSTreeNode( displayName, info.iIcon, info.iIcon, root );
-					node.SetCanBranch( true );
-					m_rootLevelNodes.Add( node );
+					// Windows paths start with their volume's root and go on in backslashes ("C:\\a\\").
+					// Below this machine's "/" the top folders stand as those roots ("/home\\a\\"),
+					// each named as its path.
+					string[] roots = drive.Name == "/" ? Directory.GetDirectories( "/" ) : new string[] { drive.Name.TrimEnd( '\\' ) };
+					Array.Sort( roots );
+					foreach( string root in roots )
+					{
+						int icon = SystemImageListAccess.GetInstance().GetIconIndexEx( root + "\\", true );
+						node = new FSTreeNode( root, icon, icon, root + "\\" );
+						node.SetCanBranch( true );
+						m_rootLevelNodes.Add( node );
+					}
 				}
 			}
 

@@ -86,10 +86,17 @@ static class InstallState
                 Default(set, "ItemCount", 1);
                 Default(set, "SystemBackup", "NO");
                 Default(set, "BackgroundBackup", "YES");
-                Default(item, "PathName", Path.Combine(documents, "*.*"));
-                Default(item, "BackupPath", backups + Path.DirectorySeparatorChar);
+                // Written as the set editor writes paths: the top folder, then the folders joined
+                // with backslashes, which MONO_IOMAP=all lets the programs follow.
+                Default(item, "PathName", EditorPath(documents) + "\\*.*");
+                Default(item, "BackupPath", EditorPath(backups) + "\\");
             }
         }
+    }
+
+    static string EditorPath(string path)
+    {
+        return "/" + path.Substring(1).Replace('/', '\\');
     }
 
     static void Default(RegistryKey key, string name, object value)
