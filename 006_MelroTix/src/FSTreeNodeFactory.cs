@@ -380,8 +380,8 @@ namespace MelroTix
 					(type == DriveType.Removable && wantRemovable) ||
 					(type == DriveType.Network && wantNetHood) )
 				{
-					// Windows paths start with their volume's root and go on in backslashes ("C:\\a\\").
-					// Below this machine's "/" the top folders stand as those roots ("/home\\a\\"),
+					// Windows paths start with their volume's root and go on in backslashes ("C:\a\").
+					// Below this machine's "/" the top folders stand as those roots ("/home\a\"),
 					// each named as its path.
 					string[] roots = drive.Name == "/" ? Directory.GetDirectories( "/" ) : new string[] { drive.Name.TrimEnd( '\\' ) };
 					Array.Sort( roots );
