@@ -870,6 +870,9 @@ namespace MelroTix
 			{
 				string dest = m_backupSet.get_BackupPath(i);
 				source = System.IO.Path.GetDirectoryName(m_backupSet.get_SourcePath(i));
+				// Mono gives the folder in slashes; the set's paths go on in backslashes.
+				if (source.StartsWith("/"))
+					source = "/" + source.Substring(1).Replace('/', '\\');
 				if (!source.EndsWith("\\"))
 					source += "\\";
 				// Special case for backing up drive root
@@ -1648,7 +1651,7 @@ namespace MelroTix
 			System.Text.StringBuilder msgStr = new System.Text.StringBuilder();
 
 			// Don't encrypt windows
-			string winDir = string.Format("{0}\\", System.IO.Path.GetDirectoryName(System.Environment.SystemDirectory));
+			string winDir = string.Format("{0}\\", System.IO.Path.GetDirectoryName(System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/"));
 			string rootDir = string.Format("{0}*.*", System.IO.Path.GetPathRoot(winDir));
 
 			// Don't encrypt program files.
