@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -190,13 +191,22 @@ namespace Taldaren.Tests
                     return;
                 timer.Stop();
                 shown = true;
-                File.WriteAllLines(ChildFile("results.txt"), ResultLabels.Select(name => name + "=" + Find(window, name).Text));
+                // And which labels cut their text short (the text, wrapped, larger than the label).
+                File.WriteAllLines(ChildFile("results.txt"), ResultLabels.Select(name => name + "=" + Find(window, name).Text)
+                    .Append("cut=" + string.Join(" ", ResultLabels.Where(name => Cuts(Find(window, name))))));
                 Click(window, Find(window, "lbtnViewLog"));
                 Click(window, Find(window, "lbtnOK"));
             };
             timer.Start();
             typeof(Form1).Assembly.EntryPoint.Invoke(null, null);
             Assert.True(shown, "the results window did not show");
+        }
+
+        static bool Cuts(Label label)
+        {
+            Size size = label.ClientSize;
+            Size text = TextRenderer.MeasureText(label.Text, label.Font, new Size(size.Width, int.MaxValue), TextFormatFlags.WordBreak);
+            return text.Width > size.Width || text.Height > size.Height;
         }
 
         static Label Find(Form window, string name)
@@ -335,17 +345,18 @@ namespace Taldaren.Tests
             string dest = Path.Combine(Scratch, "not-there");
             SetUpSet(new[] { src }, dest);
 
-            RunChild(nameof(BackUpToAMissingDestination));
+            string notepadFolder = NewFolder();
+            WriteProgram(notepadFolder, "notepad.exe");
+            Environment.SetEnvironmentVariable("PATH", notepadFolder + ":" + Environment.GetEnvironmentVariable("PATH"));
+
+            RunChild(nameof(RunBBBackupViewTheLogAndPressOK));
+            Dictionary<string, string> results = File.ReadAllLines(ChildFile("results.txt")).ToDictionary(l => l.Split('=')[0], l => l.Split('=')[1]);
+            Assert.Equal("0", results["lblFilesUpdated"]);
+            Assert.Equal("The backup finished with errors. See the log.", results["lblResultsStatus"]);
+            Assert.Equal("", results["cut"]);
             Assert.False(Directory.Exists(dest));
             Assert.Contains("   3  copy   " + dest + "/", Log);
             Assert.Equal("Error", Value("", "Status"));
-        }
-
-        public static void BackUpToAMissingDestination()
-        {
-            CBackupList bsl = RunBackup();
-            Assert.Equal(1u, bsl.bpProgress.nFileErrors);
-            Assert.Equal(0u, bsl.bpProgress.nCurrentFiles);
         }
 
         // ---------------------------------------------------------------- the rules of scan and purge
