@@ -578,8 +578,8 @@ namespace BBPages
 					dll.PageToLaunch = "DeviceList";
                     CyvaTix.PageManager.GetInstance().PushPage(dll);
 
-					SetContext sctxt = (SetContext) CyvaTix.PageManager.GetInstance().GetCurrentContext();
-					sctxt.SkillLevel = SetContext.SkillLevelEnum.kExpert;
+					SetContext sctxt = CyvaTix.PageManager.GetInstance().GetCurrentContext() as SetContext;
+					sctxt?.SkillLevel = SetContext.SkillLevelEnum.kExpert;
 				}		
 			}
 			else
