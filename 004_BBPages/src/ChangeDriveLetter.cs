@@ -233,6 +233,26 @@ namespace BBPages
 			lbLetterList.SetSelected(0,true);
 		}
 
+		// Change Letter: gives the chosen letter of the current device the chosen free one, then
+		// shows the letters again and tells the page.
+		private unsafe void taldarenButton1_Click(object sender, System.EventArgs e)
+		{
+			MelroTix.CMainClass			mc = MelroTix.CMainClass.GetInstance();
+			ResourceLoader				rl = ResourceLoader.GetInstance();
+			char						chOldLetter = comboOldLetter.Text[0];
+
+			m_chNewLetter = lbLetterList.Text[0];
+			if(Module1.CHANGE_ABS_DRIVELETTER(Module1.GetBBOptions(), (sbyte)chOldLetter, (sbyte)m_chNewLetter) == 0)
+			{
+				MessageBox.Show(rl.LoadString("DUPB0426"), rl.LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			mc.pCurrentDevice.szDriveLetters = mc.pCurrentDevice.szDriveLetters.Replace(chOldLetter, m_chNewLetter);
+			UpdateDriveValues();
+			if(LetterChange != null)
+				LetterChange();
+		}
+
 		private void ChangeDriveLetter_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			if (e.Button == MouseButtons.Left)

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CyvaTix;
 using GalmeNia;
 using MelroTix;
-using TaldarenWinUI;
 using Microsoft.Win32;
 
 namespace BBPages
@@ -321,7 +320,7 @@ namespace BBPages
 			{
 				this.Cursor = Cursors.WaitCursor;
 				
-				uint pBackupOptions;
+				CBBOptions* pBackupOptions;
 				int i;
 				int nDeviceType;
 				
@@ -343,7 +342,7 @@ namespace BBPages
 					{
 						for (i = 0; i < pClass.pDevice.nDeviceCount; i++)
 						{
-							pDevice = pClass.pDevice.get_Device(i) as CDevice;
+							pDevice = pClass.pDevice[i] as CDevice;
 							if ((pDevice.btSourceDevice[0] != 0) || ((pDevice.nDeviceType & 0x02000000) != 0))
 							{
 								continue;
@@ -357,7 +356,7 @@ namespace BBPages
 								lvItem = new ListViewItem(pDevice.GetInterfaceString() + " " + pDevice.szCapacity, 0);
 							}
 							lvItem.SubItems.Add(pDevice.szDeviceModel);
-							lvItem.SubItems.Add(pClass.pDevice.get_Device(i).GetInterfaceString());
+							lvItem.SubItems.Add(pClass.pDevice[i].GetInterfaceString());
 							lvItem.SubItems.Add(pDevice.szCapacity);
 
 							nDeviceType = pDevice.nDeviceType;
@@ -608,7 +607,7 @@ namespace BBPages
 					pPageManager.PushPage("BootablePassword");
 				}
 				
-				((SetContext) pPageManager.GetCurrentContext()).SkillLevel = SetContext.SkillLevelEnum.kExpert;
+				(pPageManager.GetCurrentContext() as SetContext)?.SkillLevel = SetContext.SkillLevelEnum.kExpert;
 			}
 		}
 
@@ -623,7 +622,7 @@ namespace BBPages
 			{
 				this.Cursor = Cursors.WaitCursor;
 				
-				uint uBackupOptions;
+				CBBOptions* uBackupOptions;
 				string csCmdLine;
 				
 				CMainClass pClass = CMainClass.GetInstance();

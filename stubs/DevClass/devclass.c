@@ -283,3 +283,22 @@ int GET_MEDIA_INFO(const char *access, MEDIA_INFO *m)
     }
     return -1;
 }
+
+/*
+ * Gives the volume at letter chOld the free letter chNew (A to Z) for good, as volumes.h says: the
+ * device list, GetLogicalDrives and drive paths use the new one from now on. Returns 1, or 0 when
+ * chOld is no volume or the system volume C, or chNew is no letter or one in use.
+ */
+int CHANGE_ABS_DRIVELETTER(CBBOptions *o, char chOld, char chNew)
+{
+    struct volume v[MAX_VOLUMES];
+    int n = list_volumes(v), k, i;
+    const struct volume *vol = volume_of_letter(v, n, chOld);
+    if (!vol || vol == v || chNew < 'A' || chNew > 'Z' || volume_of_letter(v, n, chNew) || record_letter(vol->source, chNew) != 0)
+        return 0;
+    for (k = 0; o && k < o->nDeviceCount; k++)
+        for (i = 0; o->pDevices[k].szDriveLetters[i]; i++)
+            if (o->pDevices[k].szDriveLetters[i] == vol->letter)
+                o->pDevices[k].szDriveLetters[i] = (WCHAR)chNew;
+    return 1;
+}

@@ -21,6 +21,72 @@ static void unescape(char *s)
     *o = 0;
 }
 
+/* ~/.config/DevClass/letters, opened for mode (the folder made for writing), or NULL. */
+static FILE *open_letters(const char *mode)
+{
+    char path[1024];
+    const char *home = getenv("HOME");
+    if (!home)
+        return NULL;
+    if (*mode == 'w') {
+        snprintf(path, sizeof path, "%s/.config", home);
+        mkdir(path, 0755);
+        snprintf(path, sizeof path, "%s/.config/DevClass", home);
+        mkdir(path, 0755);
+    }
+    snprintf(path, sizeof path, "%s/.config/DevClass/letters", home);
+    return fopen(path, mode);
+}
+
+/* The recorded letters first (each once, C never), then D, E, ... to the others in their order. */
+static void give_letters(struct volume *v, int n)
+{
+    char line[512], source[256], letter;
+    unsigned used = 1u << ('C' - 'A');
+    int i;
+    FILE *f = open_letters("r");
+    while (f && fgets(line, sizeof line, f)) {
+        if (sscanf(line, " %c %255s", &letter, source) != 2 || letter < 'A' || letter > 'Z' || (used & (1u << (letter - 'A'))))
+            continue;
+        for (i = 1; i < n; i++)
+            if (!v[i].letter && strcmp(v[i].source, source) == 0) {
+                v[i].letter = letter;
+                used |= 1u << (letter - 'A');
+                break;
+            }
+    }
+    if (f)
+        fclose(f);
+    for (i = 1, letter = 'D'; i < n; i++) {
+        if (v[i].letter)
+            continue;
+        while (used & (1u << (letter - 'A')))
+            letter++;
+        v[i].letter = letter;
+        used |= 1u << (letter - 'A');
+    }
+}
+
+int record_letter(const char *source, char letter)
+{
+    char line[512], have[256], *kept = NULL, had;
+    size_t size = 0;
+    FILE *f = open_letters("r"), *keep = open_memstream(&kept, &size);
+    while (f && fgets(line, sizeof line, f))
+        if (sscanf(line, " %c %255s", &had, have) == 2 && had != letter && strcmp(have, source) != 0)
+            fputs(line, keep);
+    if (f)
+        fclose(f);
+    fclose(keep);
+    if (!(f = open_letters("w"))) {
+        free(kept);
+        return -1;
+    }
+    fprintf(f, "%s%c %s\n", kept, letter, source);
+    free(kept);
+    return fclose(f) == 0 ? 0 : -1;
+}
+
 int list_volumes(struct volume *v)
 {
     char line[2048], source[256], mount[512], fstype[64], options[1024];
@@ -51,7 +117,6 @@ int list_volumes(struct volume *v)
         if (seen || n == MAX_VOLUMES)
             continue;
         memset(&v[n], 0, sizeof v[n]);
-        v[n].letter = (char)('C' + n);
         snprintf(v[n].mount, sizeof v[n].mount, "%s", mount);
         snprintf(v[n].source, sizeof v[n].source, "%s", source);
         snprintf(v[n].fstype, sizeof v[n].fstype, "%s", fstype);
@@ -60,6 +125,7 @@ int list_volumes(struct volume *v)
     }
     if (f)
         fclose(f);
+    give_letters(v, n);
     return n;
 }
 

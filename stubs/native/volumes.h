@@ -1,7 +1,9 @@
 /*
  * Drive letters for this machine's mounted volumes, shared by the kernel32 and DevClass stand-ins.
  * "/" is C; every other filesystem mounted on a directory from a block device (/dev/...) gets the
- * next letter, D, E, ..., in the order of /proc/mounts (a mount point listed twice counts once).
+ * next free letter, D, E, ..., in the order of /proc/mounts (a mount point listed twice counts once),
+ * unless a letter was given to its block device for good (record_letter), as Windows' mount manager
+ * keeps them: then it has that one.
  * A letter stands for its mount point: "D:\dir\file" is <mount point of D>/dir/file.
  */
 #ifndef VOLUMES_H
@@ -31,6 +33,12 @@ const struct volume *volume_of_letter(const struct volume *v, int n, char letter
  * backslash becomes "/". Returns a malloc'd string, or NULL for an unknown letter.
  */
 char *unix_path(const char *path);
+
+/*
+ * Gives the volumes of a block device (e.g. /dev/loop0) the letter from now on: a line
+ * "<letter> <device>" in ~/.config/DevClass/letters, which no other device keeps. 0 on success.
+ */
+int record_letter(const char *source, char letter);
 
 #pragma GCC visibility pop
 
