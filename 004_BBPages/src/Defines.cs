@@ -1,7 +1,8 @@
 /*
  * The constants that BackupManager names and no file held: log levels, the bits of a backup
- * list's nBackupProcess, the edition and Windows-version bits, the host's page options, and
- * BBGlobals, the pages' name for MelroTix's options block and one-button call.
+ * list's nBackupProcess, the edition and Windows-version bits, the host's page options, the
+ * bits of nAppLevel that tell a sub-wizard's pages how it was started, and BBGlobals, the pages'
+ * name for MelroTix's options block and one-button call.
  */
 namespace BBPages
 {
@@ -30,6 +31,15 @@ namespace BBPages
 	{
 		// ShowMessage's wizard: none, so the message page keeps the current wizard's look
 		public enum PageOption { NonStop = -1 }
+	}
+
+	public static class SubWizardMessage
+	{
+		// running silently (AppType.APP_INSTALL_SILENT): the pages go on by themselves
+		public const int AL_SILENT = (int)MelroTix.AppType.APP_INSTALL_SILENT;
+		// started from the device list, to which Start Over goes back (beside CMainClass.SCHEDULING_ON
+		// and FAST_TRANSFERING)
+		public const int AL_FROM_DEVLIST = 0x40000;
 	}
 
 	public static class BBGlobals

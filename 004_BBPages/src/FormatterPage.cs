@@ -4,11 +4,9 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using BackupArchive;
 using MelroTix;
 using GalmeNia;
 using TALDARENControls;
-using TALDARENUtilities;
 using CyvaTix;
 using System.Text;
 
@@ -152,7 +150,7 @@ namespace BBPages
 			byte nRemoveDiags = (byte)( ( pMainClass.pCurrentDevice.nDeviceType >> 14 ) & 1 );
 			m_bAlwaysRemoveDiags = nRemoveDiags != 0;
 
-			if( ((SetContext)PageManager.GetInstance().GetCurrentContext()).SkillLevel == SetContext.SkillLevelEnum.kExpert )
+			if( (PageManager.GetInstance().GetCurrentContext() as SetContext)?.SkillLevel == SetContext.SkillLevelEnum.kExpert )
 			{
 				DisplayPartitionInfo();
 			}
@@ -162,7 +160,7 @@ namespace BBPages
 
 		public override void OnDoneShowingAsync()
 		{
-			if( ((SetContext)PageManager.GetInstance().GetCurrentContext()).SkillLevel != SetContext.SkillLevelEnum.kExpert )
+			if( (PageManager.GetInstance().GetCurrentContext() as SetContext)?.SkillLevel != SetContext.SkillLevelEnum.kExpert )
 			{
 				DisplayPartitionInfo();
 			}
@@ -236,7 +234,7 @@ namespace BBPages
 			{
 				if( pContext.GetWizardID() != WIZARDID_BACKUPSET_RUNNOW && pContext.GetWizardID() != WIZARDID_USB_REINSTALL )
 				{
-					if( ((SetContext)pContext).SkillLevel == SetContext.SkillLevelEnum.kExpert )
+					if( (pContext as SetContext)?.SkillLevel == SetContext.SkillLevelEnum.kExpert )
 						m_bEnableExpertUI = true;
 				}
 				else
@@ -305,6 +303,7 @@ namespace BBPages
 						}
 					}
 
+					ShowPartitions();
 					SetExpertUI( true );
 				}
 				else
@@ -552,7 +551,7 @@ namespace BBPages
 
 			for( int i = 0; i < pMainClass.pBackup.BackupSetCount; i++ )
 			{
-				CBackupSet pSet = pMainClass.pBackup.get_BackupSet( i );
+				CBackupSet pSet = pMainClass.pBackup[ i ];
 
 				pSet.Scheduled = false;
 
@@ -708,6 +707,175 @@ namespace BBPages
 			}
 		}
 
+		private void menuItem_addPart_Click(object sender, System.EventArgs e)
+		{
+			if( pnlFormatterDstList.SelectedItems.Count == 0 )
+				return;
+
+			ListViewItem lvi = pnlFormatterDstList.SelectedItems[0];
+			int nIndex = lvi.Index;
+			CPartitionList pPartitionList = CMainClass.GetInstance().pCurrentDevice.pPartition;
+			CPartitionList.DrivePartition pFree = (CPartitionList.DrivePartition)( lvi.Tag );
+			CPartitionList.DrivePartition pNew = new CPartitionList.DrivePartition();
+			CPartitionList.DrivePartition pDevPart = null;
+
+			ConvertToManagedPartition( pFree, pNew );
+
+			// the diagnostics partition that stood here keeps its size and format
+			if( nIndex < pPartitionList.nPartitionCount && pPartitionList[ nIndex ].bDiag == true )
+			{
+				pDevPart = pPartitionList[ nIndex ];
+			}
+
+			CCreatePartition dlgCreate = new CCreatePartition( pNew, pDevPart, true );
+			if( dlgCreate.ShowDialog( this ) != DialogResult.OK )
+				return;
+
+			m_bUserMadeChanges = true;
+
+			CUtil pUtil = CUtil.GetInstance();
+			pNew.bPrimary = true;
+			pNew.strSize = pUtil.TruncateSizeDisplay( (ulong)pNew.ulLength * 512 );
+
+			lvi.Text = pNew.strDriveLetter;
+			lvi.ImageIndex = pNew.bDiag ? 1 : 0;
+			lvi.SubItems[1].Text = pNew.strSize;
+			lvi.SubItems[2].Text = pNew.strFormat;
+			lvi.SubItems[3].Text = pNew.strType;
+			lvi.Tag = pNew;
+
+			// the free space that is left follows the new partition
+			if( pNew.ulLength < pFree.ulLength )
+			{
+				CPartitionList.DrivePartition pRest = new CPartitionList.DrivePartition();
+
+				ConvertToManagedPartition( pFree, pRest );
+				pRest.ulStartBlock = pNew.ulStartBlock + pNew.ulLength;
+				pRest.ulHidBlocks = pRest.ulStartBlock;
+				pRest.ulLength = pFree.ulLength - pNew.ulLength;
+				pRest.bDiag = false;
+				pRest.bFlushed = false;
+				if( pNew.strDriveLetter != null && pNew.strDriveLetter.Length != 0 )
+				{
+					pRest.strDriveLetter = (char)( pNew.strDriveLetter[0] + 1 ) + ":";
+				}
+
+				ListViewItem lviRest = new ListViewItem( m_strFreeSpace, 2 );
+				lviRest.SubItems.Add( pUtil.TruncateSizeDisplay( (ulong)pRest.ulLength * 512 ) );
+				lviRest.SubItems.Add( LoadString( "DUPB0328" ) );
+				lviRest.SubItems.Add( LoadString( "DUPB0328" ) );
+				lviRest.Tag = pRest;
+				pnlFormatterDstList.Items.Insert( nIndex + 1, lviRest );
+				m_nPartCount++;
+			}
+
+			pnlFormatterDstList.Update();
+		}
+
+		/// <summary>
+		/// Lists the device's partitions as BBPart would lay them out (pPartition), each with a
+		/// copy of its partition that the user's changes go to; the first is selected for the expert.
+		/// </summary>
+		private void ShowPartitions()
+		{
+			CPartitionList pPartitionList = CMainClass.GetInstance().pCurrentDevice.pPartition;
+			CUtil pUtil = CUtil.GetInstance();
+
+			m_nPartCount = 0;
+			m_bUserMadeChanges = false;
+
+			for( int i = 0; i < pPartitionList.nTotalItems; i++ )
+			{
+				CPartitionList.DrivePartition pLocal = new CPartitionList.DrivePartition();
+				ConvertToManagedPartition( pPartitionList[ i ], pLocal );
+
+				bool bFree = pLocal.chType == 0;
+				ListViewItem lvi = new ListViewItem( bFree ? m_strFreeSpace : pLocal.strDriveLetter, bFree ? 2 : pLocal.bDiag ? 1 : 0 );
+				lvi.SubItems.Add( pUtil.TruncateSizeDisplay( (ulong)pLocal.ulLength * 512 ) );
+				lvi.SubItems.Add( bFree ? LoadString( "DUPB0328" ) : pLocal.strFormat );
+				lvi.SubItems.Add( bFree ? LoadString( "DUPB0328" ) : pLocal.strType );
+				lvi.Tag = pLocal;
+				pnlFormatterDstList.Items.Add( lvi );
+				m_nPartCount++;
+			}
+
+			if( m_bSelectFirstItem == true && m_nPartCount != 0 )
+			{
+				pnlFormatterDstList.Items[0].Selected = true;
+			}
+		}
+
+		/// <summary>
+		/// Next on the expert's list: the device is partitioned as the list shows it (as BBPart lays
+		/// it out when the user changed nothing). A failure leaves the list to try again.
+		/// </summary>
+		private void btnAccept_Click(object sender, System.EventArgs e)
+		{
+			if( m_bUserMadeChanges == true )
+			{
+				CPartitionList pPartitionList = CMainClass.GetInstance().pCurrentDevice.pPartition;
+
+				pPartitionList.RemoveAllPartitions();
+				pPartitionList.nTotalItems = 0;
+				pPartitionList.nPartitionCount = 0;
+				pPartitionList.nPrimaryCount = 0;
+
+				foreach( ListViewItem lvi in pnlFormatterDstList.Items )
+				{
+					if( string.Compare( lvi.Text, m_strFreeSpace ) == 0 )
+						continue;
+
+					pPartitionList.AddPartition( (CPartitionList.DrivePartition)( lvi.Tag ) );
+					pPartitionList.nTotalItems++;
+					pPartitionList.nPartitionCount++;
+					pPartitionList.nPrimaryCount++;
+				}
+			}
+
+			if( LaunchPartitioningProcess( m_bUserMadeChanges ) != 0 )
+			{
+				SetExpertUI( true );
+			}
+		}
+
+		/// <summary>
+		/// Partitions and formats the device (the user's layout, or BBPart's), showing the progress;
+		/// then looks at the devices again, so that the device shows its new partitions, and backs up
+		/// the system set to it. Returns 0, or the error after telling the user.
+		/// </summary>
+		private unsafe int LaunchPartitioningProcess( [MarshalAs( UnmanagedType.U1 )] bool bUserLayout )
+		{
+			CMainClass pMainClass = CMainClass.GetInstance();
+
+			SetProgressUI();
+			pnlFormatterTotal.Text = LoadString( "DUPB1001" );
+			pnlFormatterProgress.Value = 10;
+			pnlFormatterProgress.Update();
+
+			if( m_log != null && m_log.nLoggingLevel != 0 )
+				CLog.Message( "BBPages::FormatterPage::LaunchPartitioningProcess: -> Calling to PartitionAndFormatDevice", 1 );
+
+			this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
+			int nResult = Module1.PartitionAndFormatDevice( Module1.GetBBOptions(), !bUserLayout, false, BackupManager.IsBootedFromFailSafe(), chkDiags.Checked || m_bAlwaysRemoveDiags );
+			this.Cursor = System.Windows.Forms.Cursors.Default;
+
+			if( nResult != 0 )
+			{
+				CLog.Message( "BBPages::FormatterPage::LaunchPartitioningProcess: PartitionAndFormatDevice returned " + nResult, 1 );
+				MessageBox.Show( LoadString( "CCGG0028" ), LoadUntranslatedString( "BAPP0001" ), MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
+				return nResult;
+			}
+
+			pnlFormatterProgress.Value = 100;
+			Module1.gq( Module1.GetBBOptions(), 1, pMainClass.nLangID );
+			pMainClass.GetDeviceOptions();
+
+			MarkSetForBackup();
+			SetScheduleAsDefaultToSystemSet();
+			BackupManager.GetInstance().LaunchBackup();
+			return 0;
+		}
+
 		private void chkDiags_CheckedChanged(object sender, System.EventArgs e)
 		{
 			m_timer = new Timer();
@@ -737,7 +905,7 @@ namespace BBPages
 				}
 				else
 				{
-					CPartitionList.DrivePartition pCurrentPartition = pPartitionList.get_Partition( nIndex );
+					CPartitionList.DrivePartition pCurrentPartition = pPartitionList[ nIndex ];
 					CPartitionList.DrivePartition pNewPartition = (CPartitionList.DrivePartition)( pnlFormatterDstList.SelectedItems[0].Tag );
 
 					if( pCurrentPartition.bDiag == true && pCurrentPartition.ulLength > pNewPartition.ulLength )
@@ -824,7 +992,7 @@ namespace BBPages
 	                CLog.Message("BBPages::FormatterPage::AddScheduleToRegistry: -> (nSetNumber > 0) -> means found system set so Set BackgroundBackup to NO", 1);
 
 				//for execution SILENTLY
-				pSet = pMainClass.pBackup.get_BackupSet(nSetNumber);
+				pSet = pMainClass.pBackup[nSetNumber];
 
 				pSet.Background = false;
 

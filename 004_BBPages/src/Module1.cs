@@ -134,6 +134,87 @@ namespace BBPages
 			return hasDiagPartition;
 		}
 
+		// Writes a managed partition list into records (188 bytes each) and links them into list, as
+		// CopyPartitionList reads them.
+		internal static unsafe void CopyToPartList(MelroTix.CPartitionList mngList, byte* records, MelroTix.PartList* unmList)
+		{
+			byte* list = (byte*)unmList;
+
+			*(int*)list = mngList.nTotalItems;
+			*(int*)(list + 4) = mngList.nPartitionCount;
+			*(int*)(list + 8) = mngList.nPrimaryCount;
+			*(uint*)(list + 16) = mngList.dwCapacity;
+			*(uint*)(list + 20) = mngList.dwSigniture;
+			*(byte**)(list + 24) = mngList.nTotalItems > 0 ? records : null;
+			for (int index = 0; index < mngList.nTotalItems; index++)
+			{
+				MelroTix.CPartitionList.DrivePartition partition = mngList[index];
+				byte* part = records + 188 * index;
+				for (int b = 0; b < 188; b++)
+					part[b] = 0;
+				CopyText(partition.strDriveLetter, (char*)part, 32);
+				CopyText(partition.strFormat, (char*)(part + 64), 16);
+				CopyText(partition.strSize, (char*)(part + 96), 16);
+				CopyText(partition.strType, (char*)(part + 128), 16);
+				*(uint*)(part + 160) = partition.ulStartBlock;
+				*(uint*)(part + 164) = partition.ulLength;
+				*(uint*)(part + 168) = partition.ulHidBlocks;
+				*(sbyte*)(part + 172) = partition.chPartNum;
+				*(sbyte*)(part + 173) = partition.chPartTableNum;
+				part[174] = partition.chType;
+				part[175] = partition.chBoot;
+				part[176] = (byte)(partition.bDiag ? 1 : 0);
+				part[177] = (byte)(partition.bBcdPart ? 1 : 0);
+				part[178] = (byte)(partition.bPrimary ? 1 : 0);
+				part[179] = (byte)(partition.bFlushed ? 1 : 0);
+				*(byte**)(part + 180) = index + 1 < mngList.nTotalItems ? part + 188 : null;
+			}
+		}
+
+		private static unsafe void CopyText(string text, char* to, int room)
+		{
+			for (int i = 0; text != null && i < text.Length && i < room - 1; i++)
+				to[i] = text[i];
+		}
+
+		// Partitions and formats the current device (CMainClass.pCurrentDevice) through BBPart. With
+		// bDefaultLayout the device's pPartition becomes the layout that BBPart makes for it
+		// (without the diagnostics partition when bRemoveDiags); otherwise pPartition is the layout
+		// written. With bExpert the user edits the layout first, so nothing is written yet.
+		// nBootMode is BackupManager.IsBootedFromFailSafe's. Returns 0, or BBPart's error (32: the
+		// device cannot be opened).
+		internal static unsafe int PartitionAndFormatDevice(MelroTix.CBBOptions* options, bool bDefaultLayout, bool bExpert, int nBootMode, bool bRemoveDiags)
+		{
+			MelroTix.CDevice device = MelroTix.CMainClass.GetInstance().pCurrentDevice;
+			MelroTix.PartList defaults = options->partitions;
+			int nResult;
+
+			options->nCurrentDevice = -1;
+			for (int i = 0; i < options->nDeviceCount; i++)
+			{
+				if (new string(options->pDevices[i].szAccessString) == device.pAccessString)
+					options->nCurrentDevice = i;
+			}
+			if (bDefaultLayout)
+			{
+				nResult = GET_DEFAULT_PARTITIONS(options, bRemoveDiags);
+				if (nResult != 0 || bExpert)
+				{
+					device.pPartition = new MelroTix.CPartitionList();
+					CopyPartitionList(options, device.pPartition, &options->partitions);
+					return nResult;
+				}
+				return PARTITION_DEVICE(options, true, nBootMode, true, bRemoveDiags);
+			}
+
+			// The user's layout stands in for BBPart's list while it is written; BBPart keeps its own.
+			byte* records = stackalloc byte[188 * Math.Max(device.pPartition.nTotalItems, 1)];
+			CopyToPartList(device.pPartition, records, &options->partitions);
+			nResult = PARTITION_DEVICE(options, true, nBootMode, true, bRemoveDiags);
+			options->partitions = defaults;
+			return nResult;
+		}
+
 		internal static unsafe void CopyMediaInfo(MelroTix.CBBOptions* options, MelroTix.CDevice.MEDIA_INFO pmngInfo, MEDIA_INFO* punmngInfo)
 		{
 			byte* info = (byte*)punmngInfo;

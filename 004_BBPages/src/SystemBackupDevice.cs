@@ -334,9 +334,9 @@ namespace BBPages
 			else
 			{
 				WizardContext wc = pm.GetCurrentContext();
-				if(wc.GetWizardID() == BBPages.WizIDs.OPTIONS)
+				if(wc.GetWizardID() == (int)WizardID.Options)
 					pm.RewindStack("OptionsPage1");
-				else if(wc.GetWizardID() == BBPages.WizIDs.SETTINGS)
+				else if(wc.GetWizardID() == (int)WizardID.Settings)
 				{
 					SetContext sc = wc as SetContext;
 					if(sc.Activity == SetContext.ActivityEnum.kInstalling)
@@ -344,7 +344,7 @@ namespace BBPages
 					else
 						pm.RewindStack("BackupSetPrompt");
 				}
-				else if(wc.GetWizardID() == BBPages.WizIDs.INSTALL)
+				else if(wc.GetWizardID() == (int)WizardID.Installation)
 					pm.RewindStack("DeviceListLauncher");
 			}
 		}

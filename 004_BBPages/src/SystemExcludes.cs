@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using MelroTix;
 using System.IO;
+using Microsoft.Win32;
 
 namespace BBPages
 {
@@ -52,6 +53,27 @@ namespace BBPages
                 }
             }
             return false;
+        }
+
+        // Adds to the system set's exclusions what Windows keeps out of every backup (the paths of
+        // HKLM\SYSTEM\CurrentControlSet\Control\BackupRestore\FilesNotToBackup, which may name
+        // environment variables and end in " /s" for what lies below) and the boot configuration
+        // (CreateBCDExclusion).
+        public void GetSystemExclusionList()
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\BackupRestore\FilesNotToBackup"))
+            {
+                foreach (string szName in key != null ? key.GetValueNames() : new string[0])
+                {
+                    foreach (string szEntry in key.GetValue(szName) as string[] ?? new string[0])
+                    {
+                        String szPath = Environment.ExpandEnvironmentVariables(szEntry.Replace(" /s", "")).Trim();
+                        if (szPath.Length != 0 && !IsDuplicateExclusion(szPath))
+                            m_bsl.pExcludeList.AddExclusion(szPath);
+                    }
+                }
+            }
+            CreateBCDExclusion();
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -11,7 +11,8 @@ namespace MelroTix
 	/// The native options block (1720 bytes) that GetBBOptions makes and the DevClass functions
 	/// fill with the device list. The counts sit where ClearDeviceLists clears them; the vector at
 	/// 73 has the 32-bit layout that ClearDeviceLists reads and stays empty in this 64-bit build,
-	/// whose device records are the array pDevices (nDeviceCount of them).
+	/// whose device records are the array pDevices (nDeviceCount of them). BBPart lays out the
+	/// device nCurrentDevice into partitions.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 1720)]
 	public unsafe struct CBBOptions
@@ -25,6 +26,8 @@ namespace MelroTix
 		[FieldOffset(97)] public int nRescueTransfer;
 		[FieldOffset(101)] public int nNewDevice;
 		[FieldOffset(112)] public BACKUP_DEVICE* pDevices;
+		[FieldOffset(120)] public int nCurrentDevice;
+		[FieldOffset(128)] public PartList partitions;
 	}
 
 	/// <summary>One device of the list: a disk and the lettered volumes on it.</summary>
@@ -45,7 +48,10 @@ namespace MelroTix
 		public fixed ulong n64DriveFreeSpace[8];
 	}
 
-	/// <summary>A disk's partition list; 004's CopyPartitionList reads it by offset.</summary>
+	/// <summary>
+	/// A disk's partition list (partitions, then free space) as BBPart makes it; 004's
+	/// CopyPartitionList reads it, and the 188-byte partition records it links, by offset.
+	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 32)]
 	public struct PartList
 	{

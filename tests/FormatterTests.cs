@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BBControlCenter;
+using BBPages;
+using CyvaTix;
+using MelroTix;
+using Xunit;
+
+namespace Taldaren.Tests
+{
+    /// <summary>
+    /// Making a device bootable from the options wizard, as DriveLetterList starts it: the device
+    /// chosen, then BootablePassword (a protected device) and the FormatterPage, on a disk image
+    /// that the DevClass and BBPart stand-ins take for a USB device.
+    /// </summary>
+    public partial class ControlCenterTests
+    {
+        const string Image = @"\\?\usb.img";
+
+        /// <summary>A 1 GB disk image in a folder of its own, named to the stand-ins; its path.</summary>
+        static string NewImage()
+        {
+            string images = NewFolder();
+            using (FileStream image = File.Create(Path.Combine(images, "usb.img")))
+                image.SetLength(1L << 30);
+            Environment.SetEnvironmentVariable("BB_DISK_IMAGES", images);
+            return Path.Combine(images, "usb.img");
+        }
+
+        /// <summary>The options wizard started and the image chosen as DriveLetterList chooses a device; then the page.</summary>
+        static WizardPage PushForImage(Form1 window, string page)
+        {
+            Click(window, Options);
+            CMainClass main = CMainClass.GetInstance();
+            new CBackupProcess(null, 0).BASE_GetDeviceList(1, 0);
+            main.GetDeviceOptions();
+            main.pCurrentDevice = Enumerable.Range(0, main.pDevice.nDeviceCount).Select(i => main.pDevice[i]).Single(d => d.pAccessString == Image);
+            PageManager.GetInstance().PushPage(page);
+            Pump(500);
+            return PageManager.GetInstance().Compat_GetTopPage();
+        }
+
+        [Fact]
+        public void FormatterPartitionsAndFormatsTheDeviceAsTheUserLaysItOut()
+        {
+            string image = NewImage();
+            RunChild(nameof(LayOutAndFormat), "");
+
+            byte[] disk = new byte[512 * 2049];
+            using (FileStream file = File.OpenRead(image))
+                file.Read(disk, 0, disk.Length);
+            Assert.Equal(new byte[] { 0x55, 0xAA }, disk.Skip(510).Take(2));
+            Assert.Equal(0x0B, disk[446 + 4]);
+            Assert.Equal(2048, BitConverter.ToInt32(disk, 446 + 8));
+            Assert.Equal(300000000 / 512, BitConverter.ToInt32(disk, 446 + 12));
+            Assert.Equal(0, disk[462 + 4]);
+            Assert.Equal("FAT32   ", System.Text.Encoding.ASCII.GetString(disk, 2048 * 512 + 82, 8));
+        }
+
+        public static void LayOutAndFormat()
+        {
+            WithControlCenter(window =>
+            {
+                WizardPage page = PushForImage(window, "FormatterPage");
+                Assert.Equal("", CMainClass.GetInstance().pCurrentDevice.szDriveLetters);
+                // The options wizard gives the expert's list: BBPart's layout, one FAT32 partition.
+                ListView list = Field<ListView>(page, "pnlFormatterDstList");
+                Assert.Equal(new[] { "FAT32" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
+
+                // Removed, then a 300 MB partition added in the free space, the rest left free.
+                list.Items[0].Selected = true;
+                Field<MenuItem>(page, "menuItem_removePart").PerformClick();
+                WhenShows<CCreatePartition>(dialog => true, dialog =>
+                {
+                    Field<NumericUpDown>(dialog, "upDwnCapacity").Value = 300;
+                    Field<Button>(dialog, "btnOK").PerformClick();
+                });
+                Field<MenuItem>(page, "menuItem_addPart").PerformClick();
+                Assert.Equal(2, list.Items.Count);
+                Assert.Equal(list.Items[0].Text.Substring(0, 1) + "FAT32", list.Items[0].Text.Substring(0, 1) + list.Items[0].SubItems[2].Text);
+
+                // Next formats it, and the backup to it follows (here its first estimate).
+                Field<Button>(page, "btnNext").PerformClick();
+                Assert.Equal("BackupEstimate", TopPage());
+                // The device list shows the image's new partition.
+                CDevice device = CMainClass.GetInstance().pCurrentDevice;
+                Assert.Equal(Image, device.pAccessString);
+                Assert.Equal(list.Items[0].Text.Substring(0, 1), device.szDriveLetters);
+                Assert.Equal(300000000UL / 512 * 512, device.n64DriveCapacity[0]);
+                Assert.True(device.n64DriveFreeSpace[0] > 290000000UL);
+            });
+        }
+    }
+}
