@@ -92,5 +92,45 @@ namespace Taldaren.Tests
                 Assert.True(device.n64DriveFreeSpace[0] > 290000000UL);
             });
         }
+
+        [Fact]
+        public void BootablePasswordProtectsTheDeviceAndAsksForItTheNextTime()
+        {
+            NewImage();
+            RunChild(nameof(ProtectTheDevice), "");
+            // BBSec's stand-in keeps the device's password for this user.
+            Assert.StartsWith("0 $6$", File.ReadAllText(Path.Combine(Home, ".config", "BBSec", "____usb_img")));
+        }
+
+        public static void ProtectTheDevice()
+        {
+            WithControlCenter(window =>
+            {
+                WizardPage page = PushForImage(window, "BootablePassword");
+                CDevice device = CMainClass.GetInstance().pCurrentDevice;
+                Field<TextBox>(page, "pnlBPeditPassword").Text = "secret";
+                Field<TextBox>(page, "pnlBPeditVerify").Text = "secret";
+                Field<Button>(page, "btnNext").PerformClick();
+                Assert.Equal("FormatterPage", TopPage());
+                Assert.Equal(1, device.btPasswordStatus[0]);
+
+                // Back from the formatter passes this page; the next time the password is asked for.
+                Field<Button>(PageManager.GetInstance().Compat_GetTopPage(), "btnBack").PerformClick();
+                Assert.Equal("SetsEditor", TopPage());
+                Click(window, Options);
+                PageManager.GetInstance().PushPage("BootablePassword");
+                Pump(500);
+                Assert.False(Field<TextBox>(page, "pnlBPeditVerify").Enabled);
+                string message = null;
+                WhenDialogShows(dialog => message = Field<string>(dialog, "msgbox_text"));
+                Field<TextBox>(page, "pnlBPeditPassword").Text = "wrong";
+                Field<Button>(page, "btnNext").PerformClick();
+                Assert.Equal(GalmeNia.ResourceLoader.GetInstance().LoadString("CCPW0043"), message);
+                Assert.Equal("BootablePassword", TopPage());
+                Field<TextBox>(page, "pnlBPeditPassword").Text = "secret";
+                Field<Button>(page, "btnNext").PerformClick();
+                Assert.Equal("FormatterPage", TopPage());
+            });
+        }
     }
 }
