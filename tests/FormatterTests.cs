@@ -116,8 +116,7 @@ namespace Taldaren.Tests
 
                 // Back from the formatter passes this page; the next time the password is asked for.
                 Field<Button>(PageManager.GetInstance().Compat_GetTopPage(), "btnBack").PerformClick();
-                Assert.Equal("SetsEditor", TopPage());
-                Click(window, Options);
+                Assert.Equal("OptionsPage1", TopPage());
                 PageManager.GetInstance().PushPage("BootablePassword");
                 Pump(500);
                 Assert.False(Field<TextBox>(page, "pnlBPeditVerify").Enabled);
