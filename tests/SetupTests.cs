@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Taldaren.BounceBack;
 using Xunit;
@@ -8,8 +12,9 @@ using Xunit;
 namespace Taldaren.Tests
 {
 	/// <summary>
-	/// BBUpgrade.exe's export and import of an installed BounceBack's settings, through regedit's
-	/// stand-in (bin/Windows on the PATH, as Windows has its folder there).
+	/// The setup disc's splash (BBSetup) over the disc beside it, and BBUpgrade.exe's export and
+	/// import of an installed BounceBack's settings through regedit's stand-in (bin/Windows on the
+	/// PATH, as Windows has its folder there).
 	/// </summary>
 	public class SetupTests : ScratchTest
 	{
@@ -90,6 +95,88 @@ namespace Taldaren.Tests
 			Assert.Equal("Work", Value(NewKey + @"\Set 1", "SetName"));
 			Assert.Null(Registry.LocalMachine.OpenSubKey(OldKey));
 			Assert.Contains("[HKEY_LOCAL_MACHINE\\" + NewKey + "\\Set 1]", File.ReadAllText(reg));
+		}
+
+		// ---------------------------------------------------------------- BBSetup, the disc's splash
+
+		const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{95632566-071E-4A02-92C1-4BD907065736}";
+
+		static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
+		/// <summary>The splash's exit code (its buttons end the process); what it showed is in splash.txt.</summary>
+		int RunSplash(string method)
+		{
+			int exitCode = RunProgram(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.exe"), GetType().FullName + "." + method, out string errors);
+			Console.Error.Write(errors);
+			return exitCode;
+		}
+
+		/// <summary>
+		/// Starts the splash as its Main does; once it shows, writes its captions, the logos shown,
+		/// whether its region holds its middle and its corner, and whether it found the product
+		/// installed, then runs the step. A step that does not end the process fails it.
+		/// </summary>
+		static void WithSplash(Action<Form> step)
+		{
+			new Thread(() => { Thread.Sleep(60000); Environment.Exit(3); }) { IsBackground = true }.Start();
+			Application.ThreadException += (sender, e) => { Console.Error.WriteLine(e.Exception); Environment.Exit(4); };
+			System.Windows.Forms.Timer start = new System.Windows.Forms.Timer { Interval = 500 };
+			start.Tick += (sender, e) =>
+			{
+				start.Stop();
+				Form splash = Application.OpenForms[0];
+				File.WriteAllLines(Path.Combine(Scratch, "splash.txt"), new[] {
+					string.Join("|", new[] { "btnInstall", "btnUpdate", "btnHelp", "btnExit" }.Select(b => Field<Button>(splash, b).Text)),
+					string.Join("|", splash.Controls.OfType<PictureBox>().Where(p => p.Visible).Select(p => p.Name)),
+					splash.Region.IsVisible(336, 162) + "|" + splash.Region.IsVisible(2, 2),
+					Field<bool>(splash, "m_bInstalled").ToString() });
+				step(splash);
+				Environment.Exit(2);
+			};
+			start.Start();
+			Splash.EntryPoint.Invoke(null, null);
+		}
+
+		public static void InstallFromTheSplash() => WithSplash(splash => Field<Button>(splash, "btnInstall").PerformClick());
+		public static void ExitTheSplash() => WithSplash(splash => Field<Button>(splash, "btnExit").PerformClick());
+		public static void LoadASecondSplash() => WithSplash(splash => ((Form)Activator.CreateInstance(splash.GetType())).Show());
+
+		// Loaded from bin/ (it holds its own copy of MelroTix's CRegistryAccess); it reads the disc
+		// beside Tests.exe, which the build copies there.
+		static Assembly Splash => Assembly.LoadFrom(Path.Combine(Bin, "BBSetup.exe"));
+
+		static string[] Shown => File.ReadAllLines(Path.Combine(Scratch, "splash.txt"));
+
+		[Fact]
+		public void SplashShowsTheDiscsEditionAndInstallRunsTheInstaller()
+		{
+			Registry.LocalMachine.DeleteSubKeyTree(UninstallKey, false);
+			Registry.LocalMachine.DeleteSubKeyTree(@"Software\Microsoft\Windows\CurrentVersion\App Paths\BounceBack", false);
+
+			// Install starts Software\Setup.exe (the installer's stand-in) and ends the splash with 1.
+			Assert.Equal(1, RunSplash(nameof(InstallFromTheSplash)));
+			Assert.Equal(new[] { "Install|Contoso Web|Help|Exit", "pbLogoBBBolt|pbLogoPro", "True|False", "False" }, Shown);
+			Assert.Equal("4.0", Value(UninstallKey, "Version"));
+			Assert.Equal(@"HKEY_LOCAL_MACHINE\SOFTWARE\TALDAREN Products\v4.0\BounceBack", Value(@"Software\Microsoft\Windows\CurrentVersion\App Paths\BounceBack", "RegPath"));
+		}
+
+		[Fact]
+		public void SplashFindsTheProductInstalledAndExitEndsIt()
+		{
+			Install();
+			Assert.Equal(0, RunSplash(nameof(ExitTheSplash)));
+			Assert.Equal("True", Shown[3]);
+		}
+
+		// Mono's named mutexes do not reach other processes: a second splash of the same process
+		// stands in for a second start.
+		[Fact]
+		public void ASecondSplashFindsTheFirstAndEnds()
+		{
+			Assert.Equal(0, RunSplash(nameof(LoadASecondSplash)));
 		}
 	}
 }

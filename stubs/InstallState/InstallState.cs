@@ -8,7 +8,8 @@
  * set whose item is the user's Documents folder. Values that are there already are kept, as a
  * second run of an installer keeps the user's settings. It writes no licence or trial data.
  * The App Paths key also gets VersionNumber and, as Windows' own setup would, this user is the
- * machine's RegisteredOwner: what the About dialog shows.
+ * machine's RegisteredOwner: what the About dialog shows. The product's uninstall entry gets its
+ * Version, by which the setup disc's splash (BBSetup) knows the product is installed.
  */
 using System;
 using System.IO;
@@ -20,6 +21,7 @@ static class InstallState
     const string ProductKey = @"SOFTWARE\TALDAREN Products\v4.0\BounceBack";
     // Read by ELVOFEN (ITConstant.kITRegPath): Path is where its XML schemas are.
     const string ITConsoleKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\ITConsole";
+    const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{95632566-071E-4A02-92C1-4BD907065736}";
 
     static void Main()
     {
@@ -40,6 +42,8 @@ static class InstallState
         // What Windows' own setup records and the About dialog shows as the licensed owner: this user.
         using (RegistryKey windows = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows NT\CurrentVersion"))
             Default(windows, "RegisteredOwner", Environment.UserName);
+        using (RegistryKey uninstall = Registry.LocalMachine.CreateSubKey(UninstallKey))
+            uninstall.SetValue("Version", "4.0");
         using (RegistryKey product = Registry.LocalMachine.CreateSubKey(ProductKey))
         {
             product.SetValue("MachineMake", Dmi("sys_vendor"));

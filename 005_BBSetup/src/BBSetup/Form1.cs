@@ -148,13 +148,13 @@ namespace BBSetup
 			Point value = new Point(673, 325);
 			if (this.Width != value.X || this.Height != value.Y)
 			{
-				((CUtil)null).ScaleFormImages(this);
+				CUtil.GetInstance().ScaleFormImages(this);
 			}
 
 			Bitmap bgBitmap = new Bitmap(this.BackgroundImage);
 			// The window's Region is built from a copy of the background image with 75 passed in,
 			// so painting and clicks are limited to that region.
-			this.Region = ((CUtil)null).GetNonTransparentRegionByAlpha(bgBitmap, 75);
+			this.Region = CUtil.GetInstance().GetNonTransparentRegionByAlpha(bgBitmap, 75);
 			
 			Point point = default(Point);
 			screen = System.Windows.Forms.Screen.PrimaryScreen;
@@ -208,7 +208,7 @@ namespace BBSetup
 			if (File.Exists(setupPath))
 			{
 				Hide();
-				((CUtil)null).LaunchNewProcess(setupPath, null, false, null);
+				CUtil.GetInstance().LaunchNewProcess(setupPath, null, false, null);
 
 				// This wait-and-recheck runs only if the product was found at load. It sleeps 7
 				// seconds, waits for the first process named "setup", and rechecks both uninstall

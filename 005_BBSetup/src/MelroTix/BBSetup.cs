@@ -16,6 +16,9 @@ internal class Module
   [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
   public static extern uint GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, System.Text.StringBuilder lpReturnedString, uint uSize, System.Text.StringBuilder lpFileName);
 
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void exit(int p0);
+
   [STAThread]
   public static unsafe int Main()
   {
@@ -24,12 +27,21 @@ internal class Module
 
   public static unsafe int wWinMain(HINSTANCE__* hInstance, HINSTANCE__* hPrevInstance, ushort* lpCmdLine, int nCmdShow)
   {
+    // Main's [STAThread] has made it STA; Mono refuses the setter on a running thread even then.
+    if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
     Thread.CurrentThread.ApartmentState = ApartmentState.STA;
     Application.Run(new BBSetup.Form1());
     return 0;
   }
 }
 
+// The native type that wWinMain's instance handles point to (windef.h).
+internal struct HINSTANCE__
+{
+  public int unused;
+}
+
+#if BBSETUP_OWN_SHFILEINFO	// MelroTix builds it (README).
 namespace MelroTix
 {
   [MiscellaneousBits(1)]
@@ -44,6 +56,7 @@ namespace MelroTix
     public string szTypeName;
   }
 }
+#endif
 
 internal class CStrings
 {
