@@ -519,7 +519,7 @@ namespace BBTechRepair
 
 		/// <summary>
 		/// Saves every dialog setting under the "TechRepair" subkey, refreshes the throttling
-		/// fields and check box from the "Settings" subkey, tells the scanning service to update,
+		/// fields and check box from the same subkey, tells the scanning service to update,
 		/// then closes.
 		/// </summary>
 		private void m_OKButton_Click(object sender, System.EventArgs e)
@@ -553,8 +553,8 @@ namespace BBTechRepair
 			}
 
 			// Reloading falls back to 250, 30 and 180 for any value that is missing under
-			// "Settings".
-			object objvalue = AppRegistry.GetAppValue(subRegKey, "BackupSleep", false);
+			// "TechRepair".
+			object objvalue = AppRegistry.GetAppValue(subKeyPath, "BackupSleep", false);
 			if (objvalue != null) 
 			{
 				txtBackupSleep.Text = objvalue.ToString();
@@ -564,7 +564,7 @@ namespace BBTechRepair
 				txtBackupSleep.Text = "250";
 			}
 
-			objvalue = AppRegistry.GetAppValue(subRegKey, "CPULimit", false);
+			objvalue = AppRegistry.GetAppValue(subKeyPath, "CPULimit", false);
 			if (objvalue != null) 
 			{
 				cpuLimit.Text = objvalue.ToString();
@@ -574,7 +574,7 @@ namespace BBTechRepair
 				cpuLimit.Text = "30";
 			}
 
-			objvalue = AppRegistry.GetAppValue(subRegKey, "IdleLimit", false);
+			objvalue = AppRegistry.GetAppValue(subKeyPath, "IdleLimit", false);
 			if (objvalue != null) 
 			{
 				txtIdleLimit.Text = objvalue.ToString();
@@ -585,7 +585,7 @@ namespace BBTechRepair
 			}
 
 			object o;
-			o = AppRegistry.GetAppValue(subRegKey,"CDPAuto",false);
+			o = AppRegistry.GetAppValue(subKeyPath,"CDPAuto",false);
 			string cdpAutoValue;
 			if(o != null)
 			{
@@ -1130,6 +1130,7 @@ namespace BBTechRepair
 		{
 			ResourceLoader CMSRM = ResourceLoader.GetInstance();
 
+#if RESTORE_WIZARD	// BBPages' RestoreContext.BackupSetRecoveryBrowser joins with the restore wizard (README)
 			try
 			{
 				// The recovery dialog is shown only when the backup-set browser reports success.
@@ -1150,6 +1151,7 @@ namespace BBTechRepair
 			catch ( System.Exception) 
 			{
 			}
+#endif
 		}
 
 		/// <summary>
