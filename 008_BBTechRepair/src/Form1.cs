@@ -739,12 +739,12 @@ namespace BBTechRepair
 			// Notepad is looked for first directly under %windir% and then under System32.
 			WindowsSystemPath = Environment.GetEnvironmentVariable("windir");    
 
-			NotePad = WindowsSystemPath + "\\notepad.exe "; 
+			NotePad = WindowsSystemPath + "\\notepad.exe"; 
 
 			FileExist = new System.IO.FileInfo(NotePad);
 			if(FileExist.Exists == false)
 			{
-				NotePad = WindowsSystemPath + @"\System32\notepad.exe "; 
+				NotePad = WindowsSystemPath + @"\System32\notepad.exe"; 
 				FileExist = new System.IO.FileInfo(NotePad);
 			}
 
@@ -1222,8 +1222,9 @@ namespace BBTechRepair
 			{
 				// Only the drive letter of the system directory is passed. For example,
 				// "C:\Windows\system32" gives "C". The return value chooses between the success
-				// and failure messages.
-				if (MelroTix.CUtil.GetInstance().ReplaceNtDetect(Environment.SystemDirectory.Substring(0, 1)))
+				// and failure messages. Mono has no system directory (""): a blank letter, which
+				// ReplaceNtDetect fails on.
+				if (MelroTix.CUtil.GetInstance().ReplaceNtDetect(Environment.SystemDirectory.PadRight(1).Substring(0, 1)))
 				{
 					System.Windows.Forms.MessageBox.Show(CMSRM.LoadString("BBTR0013"), CMSRM.LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				}
