@@ -30,7 +30,7 @@ namespace MeltaZo.DalnoNo
 		/// </summary>
 		private TaldarenApplicationRegistry()
 		{
-			_applicationTable = new Dictionary<string, TaldarenRegisteredApplication>();
+			_applicationTable = new Dictionary<string, TaldarenRegisteredApplication>(StringComparer.OrdinalIgnoreCase);
 		}
 
 		public void ReadFromRegistry()

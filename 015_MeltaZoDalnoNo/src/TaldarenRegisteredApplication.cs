@@ -168,7 +168,7 @@ namespace MeltaZo.DalnoNo
 
 				foreach(string name in names) 
 				{
-					int comparison = string.Compare(applicationKey, name, false, CultureInfo.InvariantCulture);
+					int comparison = string.Compare(applicationKey, name, true, CultureInfo.InvariantCulture);
 					if(comparison == 0)
 					{
 						rootKey.DeleteSubKeyTree(applicationKey);

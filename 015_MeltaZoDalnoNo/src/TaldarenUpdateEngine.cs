@@ -498,7 +498,6 @@ namespace MeltaZo.DalnoNo
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.WorkingDirectory = Path.GetDirectoryName(temporaryPath);
             p.StartInfo.UseShellExecute = false;
-            p.StartInfo.RedirectStandardOutput = true;
             p.Start();
 
             return p;

@@ -100,6 +100,10 @@ namespace MeltaZo.DalnoNo
             {
                 return false;
             }
+            catch (WebException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -309,6 +313,8 @@ namespace MeltaZo.DalnoNo
             if (path.StartsWith("file:"))
             {
                 path = path.Substring("file:".Length).Trim(new char[] { '\\', '/' });
+                // a rooted Unix path keeps its leading '/'
+                if (Path.DirectorySeparatorChar == '/') path = "/" + path;
             }
             return path;
         }

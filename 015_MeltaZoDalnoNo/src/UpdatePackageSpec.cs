@@ -640,6 +640,10 @@ namespace MeltaZo.DalnoNo
                     }
                     rollbackProcessor.CleanupWorkingPath();
                 }
+                if (!success)
+                {
+                    throw new DalnoNoException("Unable to install package " + packageFile);
+                }
                 
                 return updatePackageSpec;
             }

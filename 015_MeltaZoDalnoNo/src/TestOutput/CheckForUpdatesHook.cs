@@ -31,7 +31,7 @@ namespace MeltaZo.DalnoNo.TestOutput
 
         public string UpdateVersionString
         {
-            get { return _updateVersion.ToString(); }
+            get { return _updateVersion == null ? null : _updateVersion.ToString(); }
             set { }
         }
 
