@@ -1632,7 +1632,7 @@ namespace MelroTix
 
             reg = GalmeNia.CRegistryAccess.GetInstance();
             szVssExchangePath = reg.GetAppInstallFolder();
-            szVssExchangePath = szVssExchangePath + "BBVssExchange.exe ";
+            szVssExchangePath = szVssExchangePath + "BBVssExchange.exe";
 
             if (File.Exists(szVssExchangePath))
             {

@@ -16,9 +16,9 @@ namespace VssBackup
         public string BackupPath;
         private static Logger logger = LogManager.GetCurrentClassLogger();
 
-        public BackupExchange()
+        public BackupExchange(string backupPath)
         {
-            BackupPath = @"E:\BackupDirr";
+            BackupPath = backupPath;
             VssImpl = VssUtils.LoadImplementation();
         }
 
@@ -87,13 +87,14 @@ namespace VssBackup
         {
 
             ExchangeWriterIndex = Utils.GetExchangeWriterMetadataIndex(VssBackupComp);
-            TraceWriterMetadata("Exchange Writer Components: Before Adding");
-            foreach (IVssWMComponent c in VssBackupComp.WriterMetadata[ExchangeWriterIndex].Components)
-                Utils.TraceComponent(logger, c, "");
 
             //we dont need full writer. We only need those components which have file to backup
             if (ExchangeWriterIndex >= 0)
             {
+                TraceWriterMetadata("Exchange Writer Components: Before Adding");
+                foreach (IVssWMComponent c in VssBackupComp.WriterMetadata[ExchangeWriterIndex].Components)
+                    Utils.TraceComponent(logger, c, "");
+
                 TraceWriterMetadata("Exchange Writer Components: Adding Components");
                 foreach (IVssWMComponent c in VssBackupComp.WriterMetadata[ExchangeWriterIndex].Components)
                 {
@@ -107,7 +108,9 @@ namespace VssBackup
             SnapshotSetId = new Guid();
             SnapshotId = new Guid();
             SnapshotSetId = VssBackupComp.StartSnapshotSet();
-            string drive = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+            // Mono has no system folder (""): the system drive is then the root.
+            string system = Environment.GetFolderPath(Environment.SpecialFolder.System);
+            string drive = Path.GetPathRoot(system != "" ? system : "/");
             logger.Trace("System Drive letter is " + drive);
             SnapshotId = VssBackupComp.AddToSnapshotSet(drive);
 

@@ -26,9 +26,9 @@ namespace VssBackup
 
         private CommandExecuter commander;
 
-        public RestoreExchange()
+        public RestoreExchange(string backupPath)
         {
-            BackupPath = @"E:\BackupDirr"; //default temp backup dir
+            BackupPath = backupPath;
 
             commander = new CommandExecuter();
 
