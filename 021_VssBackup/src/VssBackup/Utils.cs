@@ -61,7 +61,8 @@ namespace VssBackup
 
         public static string GetFileName(string fullFileName)
         {
-            int lastPos = fullFileName.LastIndexOf('\\');
+            // Mono lists a folder's files with '/' after the folder's name.
+            int lastPos = fullFileName.LastIndexOfAny(new char[] { '\\', '/' });
 
             return fullFileName.Substring(lastPos + 1);
         }
