@@ -76,6 +76,9 @@ namespace Taldaren.Tests
                 }
                 if (close || failure != null)
                 {
+                    // Once the window has faded in (again, after a new scale): a fade-out begun before that never ends.
+                    for (int waited = 0; waited < 3000 && window.Opacity < 1; waited += 100)
+                        Pump(100);
                     window.Close();
                     // A dialog shown from a step's nested loop leaves Mono's loop waiting; this ends it.
                     Application.Exit();
