@@ -11,7 +11,6 @@ namespace BBPages
     using GalmeNia;
     using TALDARENControls;
     using CyvaTix;
-    using NLog;
 
     public partial class DeviceList : WizardPage
     {
@@ -71,7 +70,7 @@ namespace BBPages
             return num;
         }
 
-        private bool ConvertFromRemovableToFixDevice(MelroTix.CDevice pDev)
+        private unsafe bool ConvertFromRemovableToFixDevice(MelroTix.CDevice pDev)
         {
             int num;
             bool flag = false;
@@ -87,7 +86,7 @@ namespace BBPages
             return flag;
         }
 
-        private bool ConvertFromFixToRemovableDevice(MelroTix.CDevice pDev)
+        private unsafe bool ConvertFromFixToRemovableDevice(MelroTix.CDevice pDev)
         {
             int num;
             bool flag = false;
@@ -393,8 +392,8 @@ namespace BBPages
             this.m_bAutoLaunch = MelroTix.CUtil.GetInstance().NotifyLauncher(2);
             if (!base.IsTransfer())
             {
-                SetContext currentAs = SetContext.GetCurrentAs();
-                if ((currentAs.Activity == SetContext.ActivityEnum.kInstalling) && (currentAs.InstallConfig == SetContext.InstallConfigEnum.kForcingDR))
+                SetContext currentAs = PageManager.GetInstance().GetCurrentContext() as SetContext;
+                if ((currentAs != null) && (currentAs.Activity == SetContext.ActivityEnum.kInstalling) && (currentAs.InstallConfig == SetContext.InstallConfigEnum.kForcingDR))
                 {
                     this.btnBack.Enabled = false;
                 }
@@ -572,7 +571,7 @@ namespace BBPages
             this.UpdateNextButton();
         }
 
-        private void RefreshList()
+        private unsafe void RefreshList()
         {
             this.m_devicesFound = true;
             this.m_bSilentInstallOK = false;
@@ -706,6 +705,75 @@ namespace BBPages
                     }
                 }
                 this.pnlBW8lvDevice.View = View.LargeIcon;
+            }
+        }
+
+        private void UpdateNextButton()
+        {
+            // Next goes on only with a device of the list chosen (not the "no devices" line).
+            this.btnNext.Enabled = (this.pnlBW8lvDevice.SelectedItems.Count > 0) && (this.pnlBW8lvDevice.SelectedItems[0].Tag is MelroTix.CDevice);
+        }
+
+        private void btnNext_Click(object sender, EventArgs e)
+        {
+            MelroTix.CMainClass instance = MelroTix.CMainClass.GetInstance();
+            PageManager manager = PageManager.GetInstance();
+            if ((this.pnlBW8lvDevice.SelectedItems.Count == 0) || !(this.pnlBW8lvDevice.SelectedItems[0].Tag is MelroTix.CDevice))
+            {
+                this.UpdateNextButton();
+                return;
+            }
+            MelroTix.CDevice device = (MelroTix.CDevice) this.pnlBW8lvDevice.SelectedItems[0].Tag;
+            if (this.m_nNoSource == 1)
+            {
+                // The first choice is the device the system is on (the transfer's source); the
+                // list then offers the others as the device to back it up to.
+                device.btSourceDevice[0] = 1;
+                instance.pSourceDevice = device;
+                this.m_nNoSource = 0;
+                this.pnlBW8lvDevice.Items.Clear();
+                this.RefreshList();
+                this.m_nNoSource = 2;
+                this.pnlBW8Label1.Text = base.IsTransfer() ? base.LoadString("TRNS0002") : base.LoadString("DUPB0306");
+                this.btnBack.Text = base.LoadString("BUTN0003");
+                this.lblWarning.Visible = true;
+                this.lblWarningMsg1.Visible = true;
+                this.lblWarningMsg2.Visible = true;
+                this.UpdateNextButton();
+                return;
+            }
+            for (int i = 0; i < instance.pDevice.nDeviceCount; i++)
+            {
+                instance.pDevice[i].btSelectedDevice[0] = 0;
+            }
+            device.btSelectedDevice[0] = 1;
+            instance.pCurrentDevice = device;
+
+            // The system must fit on the device (WMI's sizes; without WMI the check passes).
+            if (!this.IsCapacityCheckOK(instance))
+            {
+                MessageBox.Show(base.LoadString("TRNS0005"), base.LoadString("BAPP0002"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            if (!this.IsBackupDriveBlank(instance) && (MessageBox.Show(base.LoadString("DUPB0326"), base.LoadString("BAPP0002"), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK))
+            {
+                return;
+            }
+            this.btnNext.Enabled = false;
+            this.btnBack.Enabled = false;
+            this.btnRefresh.Enabled = false;
+
+            // The expert's installation goes on to what to back up (EncryptionPrompt); every other
+            // path (transfer, the novice's installation, the options and a system set) makes the
+            // device the system's bootable backup device.
+            SetContext context = manager.GetCurrentContext() as SetContext;
+            if ((context != null) && (context.Activity == SetContext.ActivityEnum.kInstalling) && (context.SkillLevel == SetContext.SkillLevelEnum.kExpert))
+            {
+                manager.PushPage("EncryptionPrompt");
+            }
+            else
+            {
+                manager.PushPage("SystemBackupDevice");
             }
         }
 

@@ -286,6 +286,18 @@ namespace BBPages
 			}
 		}
 
+		private void btnNext_Click(object sender, System.EventArgs e)
+		{
+			// The novice's system backup or the expert's choice; both first choose the device
+			// (DeviceList goes on from there).
+			SetContext context = SetContext.GetCurrentAs();
+			context.SkillLevel = radioNovice.Checked ? SetContext.SkillLevelEnum.kNovice : SetContext.SkillLevelEnum.kExpert;
+			CyvaTix.PageManager pm = CyvaTix.PageManager.GetInstance();
+			DeviceListLauncher launcher = (DeviceListLauncher)pm.GetPageNamed("DeviceListLauncher");
+			launcher.PageToLaunch = "DeviceList";
+			pm.PushPage(launcher);
+		}
+
 		private void btnBack_Click(object sender, System.EventArgs e)
         {
         }

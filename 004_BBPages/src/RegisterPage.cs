@@ -87,7 +87,7 @@ namespace BBPages
 
 		public override void OnAboutToShow()
 		{
-			if (InstallationContext.GetCurrentAs().Registration.GetUpgradeOrUpdateButton() == MelroTix.REGISTRATION_ENUM.kUpgrade)
+			if (InstallationContext.GetCurrentAs().Registration.GetUpgradeOrUpdateButton() == MelroTix.REGISTRATION_ENUM.REGISTRATION_UPGRADE)
 				btnUpdateInfo.Text = this.LoadString("BUTN0034");
 			else
 				btnUpdateInfo.Text = this.LoadString("BUTN0035");
@@ -213,6 +213,35 @@ namespace BBPages
 		#endregion
 
 		#region Private Member Event Handlers
+
+		/// <summary>
+		/// Where a registration button leads: with the register page opened, Register now becomes
+		/// Next (and Register later goes), to go on once the user has registered; registered or
+		/// later, the installation goes on to the device list; the update page, or no Internet,
+		/// leaves the page as it is.
+		/// </summary>
+		private void NextRegistrationState(int nResult)
+		{
+			switch ((MelroTix.REGISTRATION_ENUM)nResult)
+			{
+				case MelroTix.REGISTRATION_ENUM.REGISTRATION_REGISTER:
+					btnRegisterLater.Enabled = false;
+					btnRegisterNow.Text = this.LoadString("BUTN0014");
+					break;
+
+				case MelroTix.REGISTRATION_ENUM.REGISTRATION_OK:
+				case MelroTix.REGISTRATION_ENUM.REGISTRATION_CANCEL:
+					InstallationContext.GetCurrentAs().Registration.Reset();
+					PageManager pm = PageManager.GetInstance();
+					DeviceListLauncher launcher = (DeviceListLauncher)pm.GetPageNamed("DeviceListLauncher");
+					launcher.PageToLaunch = "DeviceList";
+					pm.PushPage(launcher);
+					break;
+
+				default:
+					break;
+			}
+		}
 
 		private void btnUpdateInfo_Click(object sender, System.EventArgs e)
 		{
