@@ -350,10 +350,10 @@ namespace Taldaren.Tests
         [InlineData("/BackupWiz", 1, "BackupContext", "any")]
         [InlineData("/ExcludeFilter /BackupWiz", 8, "any", "any")]
         [InlineData("/SecurityWiz", 4, "SecurityContext", "DeviceListLauncher")]
-        [InlineData("/USB-Reinstall", 2, "TransferContext", "DeviceListLauncher")]
-        [InlineData("/SecurityWiz /USB-Reinstall", 2, "TransferContext", "DeviceListLauncher")]
+        [InlineData("/USB-Reinstall", 2, "TransferContext", "DeviceList")]
+        [InlineData("/SecurityWiz /USB-Reinstall", 2, "TransferContext", "DeviceList")]
         [InlineData("/SettingsWiz", 3, "InstallationContext?", "RegisterPage")]
-        [InlineData("/SettingsWizNoReg", 3, "InstallationContext", "DeviceListLauncher")]
+        [InlineData("/SettingsWizNoReg", 3, "InstallationContext", "DeviceList")]
         [InlineData("/RestartTransfer", 3, "InstallationContext?", "RegisterPage")]
         [InlineData("/RescueTransfer", 3, "InstallationContext?", "RegisterPage")]
         public void SwitchesChooseWhereTheWindowStarts(string switches, int entryPoint, string context, string page)
