@@ -72,13 +72,16 @@ namespace Taldaren.Tests
             SetProductValue("AppLevel", 0x4000 | 0x04);
             SetProductValue("SetCount", 0);
             Registry.LocalMachine.DeleteSubKeyTree(ProductKey + @"\Set 1");
-            RunChild(nameof(ChooseTheDevices), "/SettingsWiz");
+            RunChild(nameof(ChooseTheDevices), "");
         }
 
         public static void ChooseTheDevices()
         {
             WithControlCenter(window =>
             {
+                // As /SettingsWiz starts it (its trial branch pumps the window's loop, where the steps would run too early).
+                WizardApp.GetApp().SetIntProperty("WizardEntryPoint", 3);
+                typeof(Form1).GetMethod("MainRegister", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, null);
                 Pump(500);
                 Assert.Equal("InstallationPrompt", TopPage());
                 Field<Button>(Page("InstallationPrompt"), "btnNext").PerformClick();
@@ -103,7 +106,6 @@ namespace Taldaren.Tests
                 Pump(500);
                 Assert.Equal(Image, main.pCurrentDevice.pAccessString);
                 Assert.NotEqual("DeviceList", TopPage());
-                Console.Error.WriteLine("top: " + TopPage());
             });
         }
 
