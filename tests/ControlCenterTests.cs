@@ -76,9 +76,7 @@ namespace Taldaren.Tests
                 }
                 if (close || failure != null)
                 {
-                    // Once the window has faded in (again, after a new scale): a fade-out begun before that never ends.
-                    for (int waited = 0; waited < 3000 && window.Opacity < 1; waited += 100)
-                        Pump(100);
+                    UntilFadedIn(window);
                     window.Close();
                     // A dialog shown from a step's nested loop leaves Mono's loop waiting; this ends it.
                     Application.Exit();
@@ -145,11 +143,19 @@ namespace Taldaren.Tests
                     }
                     finally
                     {
+                        UntilFadedIn(dialog);
                         dialog.Close();
                     }
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>Waits (up to 3 s) until a form has faded in: a fade-out begun before that never ends.</summary>
+        static void UntilFadedIn(Form form)
+        {
+            for (int waited = 0; waited < 3000 && form.Opacity < 1; waited += 100)
+                Pump(100);
         }
 
         static string TopPage()
