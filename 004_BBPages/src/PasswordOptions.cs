@@ -66,7 +66,7 @@ namespace BBPages
             }
 
             //if we have the ForcePasswordPrompting registry key set, disable the prompt check box and its label
-            object nForcePasswordPrompt = GalmeNia.CRegistryAccess.GetInstance().GetAppValue( @"\Settings\Setup",
+            object nForcePasswordPrompt = GalmeNia.CRegistryAccess.GetInstance().GetAppValue( @"Settings\Setup",
                                                                                                    "ForcePasswordPrompting",
                                                                                                    false );
             if (nForcePasswordPrompt != null && nForcePasswordPrompt.Equals("YES"))

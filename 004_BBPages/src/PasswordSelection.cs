@@ -47,7 +47,7 @@ namespace BBPages {
             btnForgot.Text = LoadString("BUTN0011");
             chkRemove.Text = LoadString("CCPW0021");
             this.m_bRescueDisk = false;
-            if (WizardApp.GetApp().GetIntProperty("WizardEntryPoint") == (int)WizardRunMode.WRMODE_RESCUE_DISK) {
+            if (WizardApp.GetApp().GetIntProperty("WizardEntryPoint") == (int)stEntryPoint.EXE_PRERESCUE) {
                 btnOptions.Enabled = false;
                 this.m_bRescueDisk = true;
             }
@@ -444,6 +444,74 @@ namespace BBPages {
                 }
                 PageManager.GetInstance().PushPage("PasswordOptions");
                 SecurityContext.s_optionsVisited = true;
+            }
+        }
+        //---------------------------------------------------------------
+        // FUNCTION: btnPassword_Click
+        // PURPOSE: Without a password, sets the one typed twice. With one,
+        //          changes it to the one typed once the current one (asked
+        //          for) is checked, or with Remove checked removes it (the
+        //          current one typed).
+        //---------------------------------------------------------------
+        private void btnPassword_Click(object sender, System.EventArgs e) {
+            CMainClass pApp = CMainClass.GetInstance();
+            CDevice pDevice = pApp.pCurrentDevice;
+            if (!VerifyPasswords()) {
+                return;
+            }
+            if (pDevice.btPasswordStatus[0] > 0 && chkRemove.Checked) {
+                // The device takes its password off only for that password
+                if (Module1.REMOVE_PASSWORD(pDevice.pAccessString, pDevice.nDeviceType, pnlSCW3editPassword.Text, 0) != 0) {
+                    MessageBox.Show(LoadString("CCPW0010"), LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    pnlSCW3editPassword.Text = "";
+                    pnlSCW3editPassword.Focus();
+                    return;
+                }
+                pDevice.btPasswordStatus[0] = 0;
+                chkRemove.Checked = false;
+            } else {
+                if (pDevice.btPasswordStatus[0] > 0) {
+                    // Changing it: the current password first, as the prompt checks it
+                    // (the user's password kept in the registry), which the device must take too
+                    PasswordPrompt pp = new PasswordPrompt();
+                    if (pp.ShowDialog(this.FindForm()) == DialogResult.Cancel) {
+                        return;
+                    }
+                    System.Text.StringBuilder sbUser = new System.Text.StringBuilder();
+                    CUtil.GetInstance().GetUserPassword(sbUser);
+                    if (Module1.UNLOCK_PASSWORD(pDevice.pAccessString, pDevice.nDeviceType, sbUser.ToString(), 0) != 0) {
+                        MessageBox.Show(LoadString("CCPW0010"), LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        return;
+                    }
+                }
+                if (Module1.SET_PASSWORD(pDevice.pAccessString, pDevice.nDeviceType, pnlSCW3editPassword.Text, 0) != 0) {
+                    MessageBox.Show(LoadString("CCPW0011"), LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    return;
+                }
+                // The user's password as the product keeps it (what its password prompt asks for)
+                CRegistryAccess.GetInstance().SetAppValue("Settings\\Setup", "UserCode", CUtil.GetInstance().EncryptStr(pnlSCW3editPassword.Text));
+                pDevice.btPasswordStatus[0] = 1;
+                SecurityContext.s_passwordSetThisSession = true;
+            }
+            // Have the system see the device as it is now
+            Module1.RESCAN_BUS(pDevice.pAccessString, pDevice.nDeviceType);
+            SetStatusFont();
+            pnlSCW3lblStatus.Text = SecurityContext.GetSecurityString(pDevice.btPasswordStatus[0]);
+            pnlSCW3editPassword.Text = "";
+            pnlSCW3editVerify.Text = "";
+            UpdateButtonStates();
+        }
+        //---------------------------------------------------------------
+        // FUNCTION: btnForgot_Click
+        // PURPOSE: Reminds the user of the password, the one kept in the
+        //          registry (shown when the device's reminder is on)
+        //---------------------------------------------------------------
+        private void btnForgot_Click(object sender, System.EventArgs e) {
+            System.Text.StringBuilder sbUser = new System.Text.StringBuilder();
+            if (CUtil.GetInstance().GetUserPassword(sbUser)) {
+                MessageBox.Show(String.Format(LoadString("CCPW0016"), sbUser.ToString()), LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            } else {
+                MessageBox.Show(LoadString("CCPW0017"), LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
         //---------------------------------------------------------------

@@ -418,7 +418,7 @@ namespace BBPages
 			{
 				for (int i = 0;i < main.pDevice.nDeviceCount;i++)
 				{
-					MelroTix.CDevice device = main.pDevice.get_Device(i) as MelroTix.CDevice;
+					MelroTix.CDevice device = main.pDevice[i] as MelroTix.CDevice;
 
 					// A device is listed only when its first btSourceDevice byte is zero and its
 					// nDeviceType has bit 8192 set. Other devices are skipped and get no row.
@@ -429,7 +429,7 @@ namespace BBPages
 						// The Tag keeps the CDevice so UpdateSecurityInfo can read it back from
 						// the row.
 						ListViewItem item = new ListViewItem(device.szDeviceModel, 0);
-						item.SubItems.Add(main.pDevice.get_Device(i).GetInterfaceString());
+						item.SubItems.Add(main.pDevice[i].GetInterfaceString());
 						item.SubItems.Add(SecurityContext.GetSecurityString((int)device.btPasswordStatus[0]));
 						item.SubItems.Add(SecurityContext.GetSecurityOptionString(device));
 						item.ImageIndex = nDeviceIconIndex;

@@ -334,8 +334,8 @@ namespace MelroTix
 
         /*-------------------------------------------------------------------------------
 		 * writes back what ReadRegisteredBackupOptions reads (a reminder of 0 days is
-		 * written as Reminder NO, keeping ReminderDays), and the encryption info when the
-		 * edition has encryption
+		 * written as Reminder NO, keeping ReminderDays), the encryption info when the
+		 * edition has encryption, and the current device's password options
 		 *-------------------------------------------------------------------------------*/
         public void FlushRegisteredBackupOptions()
         {
@@ -356,6 +356,44 @@ namespace MelroTix
             {
                 this.FlushEncryptionInfo();
             }
+            if (pCurrentDevice != null)
+            {
+                FlushDeviceOptions(pCurrentDevice);
+            }
+        }
+
+        /*-------------------------------------------------------------------------------
+		 * writes a device's password options (PasswordPrompt YES or NO, ReminderQuestion)
+		 * to its "Device\*" key, found by DeviceString; a device without one gets the
+		 * first free "Device\<n>", with its DeviceString, SelectedDevice and SourceDrive
+		 *-------------------------------------------------------------------------------*/
+        private void FlushDeviceOptions(CDevice dev)
+        {
+            CRegistryAccess reg = CRegistryAccess.GetInstance();
+            string[] szKeys = reg.EnumerateAllRegKeys("Device", true);
+            string szDevKey = null;
+
+            for(int k = 0; szKeys != null && k < szKeys.Length && szDevKey == null; k++)
+            {
+                if(dev.pAccessString.Equals(reg.GetAppValue("Device\\" + szKeys[k], "DeviceString", false)))
+                {
+                    szDevKey = "Device\\" + szKeys[k];
+                }
+            }
+            if(szDevKey == null)
+            {
+                int n = 1;
+                while(szKeys != null && Array.IndexOf(szKeys, n.ToString()) >= 0)
+                {
+                    n++;
+                }
+                szDevKey = "Device\\" + n;
+                reg.SetAppValue(szDevKey, "DeviceString", dev.pAccessString);
+                reg.SetAppValue(szDevKey, "SelectedDevice", dev.btSelectedDevice);
+                reg.SetAppValue(szDevKey, "SourceDrive", dev.btSourceDevice);
+            }
+            reg.SetAppOption(szDevKey, "PasswordPrompt", dev.bPasswordPrompt ? 1 : 0);
+            reg.SetAppValue(szDevKey, "ReminderQuestion", dev.nReminderQuestion);
         }
 
         /*-------------------------------------------------------------------------------
@@ -486,9 +524,10 @@ namespace MelroTix
 
         /*-------------------------------------------------------------------------------
 		 * takes the device list that the native options block holds (after GET_DEVICE_LIST)
-		 * into pDevice, marks each device selected or restore source as its "Device\*" key
-		 * (found by DeviceString) says, and points pCurrentDevice and pSourceDevice at the
-		 * new objects: the device chosen before (same access string), else the marked one
+		 * into pDevice, marks each device selected or restore source, and gives it its
+		 * password options, as its "Device\*" key (found by DeviceString) says, and points
+		 * pCurrentDevice and pSourceDevice at the new objects: the device chosen before
+		 * (same access string), else the marked one
 		 *-------------------------------------------------------------------------------*/
         public unsafe void GetDeviceOptions()
         {
@@ -519,6 +558,10 @@ namespace MelroTix
                         {
                             dev.btSourceDevice = btFlag;
                         }
+                        // the password options (FlushDeviceOptions)
+                        dev.bPasswordPrompt = "YES".Equals(reg.GetAppValue(szDevKey, "PasswordPrompt", false));
+                        object oQuestion = reg.GetAppValue(szDevKey, "ReminderQuestion", false);
+                        dev.nReminderQuestion = (oQuestion != null) ? (int) oQuestion : 0;
                     }
                 }
 

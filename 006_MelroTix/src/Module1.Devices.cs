@@ -2,7 +2,7 @@
  * Module1's native helpers whose C++ bodies were lost, written in C# from their callers: the
  * options block that holds the device list (GetBBOptions, mh, ju), the device list that the DevClass
  * library builds into it (GET_DEVICE_LIST, kj) and what is read from it (CopyDeviceList, mj, mm),
- * and the one-button call (im).
+ * with each device's password status from BBSec (CHECK_PASSWORD), and the one-button call (im).
  */
 using System.Runtime.CompilerServices;
 using MelroTix;
@@ -50,6 +50,10 @@ internal partial class Module1
 		GET_DEVICE_LIST(b, nBuildList, nLangID);
 	}
 
+	// Whether a device has a user password (1), none (0) or cannot say (-1).
+	[System.Runtime.InteropServices.DllImport("BBSec", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+	internal static extern int CHECK_PASSWORD(string p0, int p1);
+
 	// Copies the options block's device list into the managed list that CMainClass keeps.
 	internal unsafe static void CopyDeviceList(CBBOptions* b, CDeviceList pmngList)
 	{
@@ -81,11 +85,14 @@ internal partial class Module1
 				dev.n64DriveCapacity[n] = d->n64DriveCapacity[n];
 				dev.n64DriveFreeSpace[n] = d->n64DriveFreeSpace[n];
 			}
-			// Not installed, selected or the restore source, and no password, until the caller says so.
+			// Not installed, selected or the restore source until the caller says so. A device that
+			// takes a password is protected (status 1) when BBSec finds its user password set.
 			dev.btInstalledDevice = new byte[1];
 			dev.btSelectedDevice = new byte[1];
 			dev.btSourceDevice = new byte[1];
 			dev.btPasswordStatus = new byte[1];
+			if ((dev.nDeviceType & (int)DeviceType.DEVTYPE_PASSWORD) != 0 && CHECK_PASSWORD(dev.pAccessString, dev.nDeviceType) > 0)
+				dev.btPasswordStatus[0] = 1;
 			dev.pMediaInfo = new CDevice.MEDIA_INFO();
 			pmngList.AddDevice(dev);
 		}

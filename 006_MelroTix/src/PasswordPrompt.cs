@@ -6,8 +6,9 @@ namespace MelroTix
 {
 	/// <summary>
 	/// Asks for the user's password before a backup of a secured install (CBackupProcess's
-	/// BASE_UnlockSecurity). OK closes it only when the password is the one kept in the registry
-	/// (Settings\Setup UserCode); Cancel gives up the backup.
+	/// BASE_UnlockSecurity) and before the security wizard changes a device's password
+	/// (PasswordSelection). OK closes it only when the password is the one kept in the registry
+	/// (Settings\Setup UserCode); Cancel gives up.
 	/// </summary>
 	public class PasswordPrompt : Form
 	{
@@ -23,33 +24,30 @@ namespace MelroTix
 
 		private void InitializeComponent()
 		{
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PasswordPrompt));
 			this.lblPassword = new Label();
 			this.txtPassword = new TextBox();
 			this.btnOK = new Button();
 			this.btnCancel = new Button();
 			this.SuspendLayout();
 
-			this.lblPassword.Location = new System.Drawing.Point(12, 12);
-			this.lblPassword.Size = new System.Drawing.Size(260, 16);
-			this.lblPassword.Text = "Enter your password:";
+			resources.ApplyResources(this.lblPassword, "lblPassword");
+			this.lblPassword.Name = "lblPassword";
 
-			this.txtPassword.Location = new System.Drawing.Point(12, 32);
-			this.txtPassword.Size = new System.Drawing.Size(260, 20);
-			this.txtPassword.PasswordChar = '*';
+			resources.ApplyResources(this.txtPassword, "txtPassword");
+			this.txtPassword.Name = "txtPassword";
 
-			this.btnOK.Location = new System.Drawing.Point(116, 64);
-			this.btnOK.Size = new System.Drawing.Size(75, 23);
-			this.btnOK.Text = "OK";
+			resources.ApplyResources(this.btnOK, "btnOK");
+			this.btnOK.Name = "btnOK";
 			this.btnOK.Click += new EventHandler(this.btnOK_Click);
 
-			this.btnCancel.Location = new System.Drawing.Point(197, 64);
-			this.btnCancel.Size = new System.Drawing.Size(75, 23);
-			this.btnCancel.Text = "Cancel";
+			resources.ApplyResources(this.btnCancel, "btnCancel");
+			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.DialogResult = DialogResult.Cancel;
 
 			this.AcceptButton = this.btnOK;
 			this.CancelButton = this.btnCancel;
-			this.ClientSize = new System.Drawing.Size(284, 99);
+			resources.ApplyResources(this, "$this");
 			this.Controls.Add(this.lblPassword);
 			this.Controls.Add(this.txtPassword);
 			this.Controls.Add(this.btnOK);
@@ -57,6 +55,7 @@ namespace MelroTix
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
+			this.Name = "PasswordPrompt";
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.Text = GalmeNia.ResourceLoader.GetInstance().LoadUntranslatedString("BAPP0001");
 			this.ResumeLayout(false);

@@ -2,7 +2,8 @@
  * Stand-in for the password calls of the product's BBSec.dll, which keep a device's user (level 0)
  * and master (level 1) password. Here a device cannot hold one, so each device's passwords are kept
  * for this user in ~/.config/BBSec/<access string>, as crypt(3) hashes (SHA-512), readable by the
- * user alone. Strings come as UTF-8 (CharSet.Auto).
+ * user alone. Strings come as UTF-8 (CharSet.Auto). A device is unlocked by its password, and a
+ * rescan of its bus finds the device's disk in /sys/block (access string \\?\<disk>).
  */
 #include <crypt.h>
 #include <ctype.h>
@@ -111,4 +112,26 @@ int REMOVE_PASSWORD(const char *access, int deviceType, const char *password, sh
     if (!hash[0] || !matches(password, hash))
         return -1;
     return store_hash(access, level ? 1 : 0, NULL);
+}
+
+/* Unlocks the device with the password of a level. Returns 0 when it is that password, -1 otherwise. */
+int UNLOCK_PASSWORD(const char *access, int deviceType, const char *password, short level)
+{
+    char hash[256];
+    if (!access || !password)
+        return -1;
+    stored_hash(access, level ? 1 : 0, hash, sizeof hash);
+    return hash[0] && matches(password, hash) ? 0 : -1;
+}
+
+/* Looks for the device on its bus again. Returns 0 when its disk is there, -1 when it is not. */
+int RESCAN_BUS(const char *access, int deviceType)
+{
+    char path[1200];
+    struct stat st;
+    const char *disk = access ? strrchr(access, '\\') : NULL;
+    if (!disk || !disk[1])
+        return -1;
+    snprintf(path, sizeof path, "/sys/block/%s", disk + 1);
+    return stat(path, &st) == 0 ? 0 : -1;
 }

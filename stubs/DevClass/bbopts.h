@@ -45,6 +45,7 @@ typedef struct {
 _Static_assert(sizeof(CBBOptions) == 1720, "CBBOptions is 1720 bytes");
 _Static_assert(sizeof(BACKUP_DEVICE) == 432, "BACKUP_DEVICE as MelroTix declares it");
 
+#define DEVTYPE_PASSWORD  0x00002000
 #define DEVTYPE_REMOVABLE 0x00004000
 #define DEVTYPE_USB       0x00200000
 #define DEVTYPE_ATAATAPI  0x00400000

@@ -3,6 +3,7 @@
  * of this machine with mounted volumes (volumes.h gives their letters; "/" is C): its model and
  * revision, size, interface and removability come from /sys/block, its access string is
  * "\\?\<disk>" (e.g. \\?\sda). No device here has the product's one-touch button.
+ * Every disk but an optical drive can take a password (DEVTYPE_PASSWORD), which BBSec's stand-in keeps.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -96,6 +97,8 @@ static void describe(BACKUP_DEVICE *d, const char *disk, const struct volume *vo
     sys_text(disk, "removable", text, sizeof text);
     if (strcmp(text, "1") == 0)
         d->nDeviceType |= DEVTYPE_REMOVABLE;
+    if (!(d->nDeviceType & DEVTYPE_DVD))
+        d->nDeviceType |= DEVTYPE_PASSWORD;
     sys_text(disk, "size", text, sizeof text);
     if (sscanf(text, "%llu", &sectors) == 1)
         d->n64Capacity = sectors * 512;
@@ -221,7 +224,7 @@ int CHECK_DEVICE_CONNECTION(CBBOptions *o, int bDisconnect)
         for (j = 0; j < before; j++)
             found |= strcmp(have, had[j]) == 0;
         if (!found)
-            o->nNewDevice = o->pDevices[k].nDeviceType & ~DEVTYPE_REMOVABLE;
+            o->nNewDevice = o->pDevices[k].nDeviceType & ~(DEVTYPE_REMOVABLE | DEVTYPE_PASSWORD);
     }
     free(had);
     return bDisconnect ? gone : o->nBackupDevCount > 0;
