@@ -349,7 +349,7 @@ namespace Taldaren.Tests
         [InlineData("", 0, "none", "SetsEditor")]
         [InlineData("/BackupWiz", 1, "BackupContext", "any")]
         [InlineData("/ExcludeFilter /BackupWiz", 8, "any", "any")]
-        [InlineData("/SecurityWiz", 4, "SecurityContext", "DeviceListLauncher")]
+        [InlineData("/SecurityWiz", 4, "SecurityContext", "SecurityDeviceList")]
         [InlineData("/USB-Reinstall", 2, "TransferContext", "DeviceListLauncher")]
         [InlineData("/SecurityWiz /USB-Reinstall", 2, "TransferContext", "DeviceListLauncher")]
         [InlineData("/SettingsWiz", 3, "InstallationContext?", "RegisterPage")]
