@@ -153,11 +153,11 @@ namespace Taldaren.Tests
             Assert.Same(pages.GetPageNamed("SetsEditor"), pages.Compat_GetTopPage());
 
             // The Lock button's device search: the launcher says what it looks for while it lists
-            // the devices, "/" as drive C among them (its next page joins with the security wizard).
+            // the devices, "/" as drive C among them, then shows the security wizard's device list.
             DeviceListLauncher launcher = (DeviceListLauncher)pages.GetPageNamed("DeviceListLauncher");
             launcher.PageToLaunch = "SecurityDeviceList";
             pages.LaunchWizard(launcher, new SecurityContext());
-            AssertShown(host, launcher, pale);
+            AssertShown(host, pages.GetPageNamed("SecurityDeviceList"), pale);
             Assert.Equal("Looking for backup devices...", launcher.lblMessage.Text);
             Assert.Equal(Color.FromArgb(0, 64, 128), launcher.lblMessage.ForeColor);
             CDeviceList devices = CMainClass.GetInstance().pDevice;
