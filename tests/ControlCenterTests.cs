@@ -189,6 +189,8 @@ namespace Taldaren.Tests
                 Assert.Equal("SetsEditor", TopPage());
                 Assert.Contains(PageManager.GetInstance().Compat_GetTopPage(), window.Controls.Cast<Control>());
 
+                // Once the window has settled where it shows: the display's own motion events then agree with the hovers.
+                Pump(1000);
                 Hover(window, Backup);
                 Assert.Equal("BackupTip", TopPage());
                 Hover(window, Nowhere);
