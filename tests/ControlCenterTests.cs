@@ -81,7 +81,8 @@ namespace Taldaren.Tests
                     // A dialog shown from a step's nested loop leaves Mono's loop waiting; this ends it.
                     Application.Exit();
                     // So does a backup that the entry point started, whose loop the steps ran in.
-                    new Thread(() => { Thread.Sleep(5000); Environment.Exit(failure == null ? 0 : 4); }) { IsBackground = true }.Start();
+                    // (At once: Environment.Exit would abort the loop's thread wherever it is and fail the child.)
+                    new Thread(() => { Thread.Sleep(5000); _exit(failure == null ? 0 : 4); }) { IsBackground = true }.Start();
                 }
             };
             start.Start();
@@ -89,6 +90,9 @@ namespace Taldaren.Tests
             failure?.Throw();
             return window;
         }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern void _exit(int status);
 
         static void Pump(int milliseconds)
         {
