@@ -267,6 +267,8 @@ namespace Taldaren.Tests
                 Assert.Equal(new[] { "Second", "Third" }, names());
                 Field<Button>(home, "btnDone").PerformClick();
                 Assert.Equal("SetsEditor", TopPage());
+                // The editors' folder loaders end before the program does (Mono's shutdown reports an aborted one as fatal).
+                Pump(3000);
             });
         }
     }
