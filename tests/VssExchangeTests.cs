@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
-using VssBackup;
 using Xunit;
 
 namespace Taldaren.Tests
@@ -33,9 +31,9 @@ namespace Taldaren.Tests
         }
 
         /// <summary>Starts the program from the Exchange stand-in's folder, as CUtil.ExecuteVssExchange passes the backup folder.</summary>
-        int Run(string backup, out string log)
+        int Run(string backup, out string log, string switches = "")
         {
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "BBVssExchange.exe") + "\" /" + backup + " ")
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "BBVssExchange.exe") + "\" /" + backup + " " + switches)
                 { UseShellExecute = false, RedirectStandardError = true, WorkingDirectory = exchange };
             using (Process process = Process.Start(start))
             {
@@ -77,10 +75,7 @@ namespace Taldaren.Tests
             Assert.Contains("CircularLoggingEnabled=\"True\"", Server);
         }
 
-        /// <summary>
-        /// ProcessRestore's steps but the MSExchangeIS check (a service manager Mono has not),
-        /// in its order, on a backup the program made.
-        /// </summary>
+        /// <summary>The restore of a backup the program made, with the information store stopped as it may be.</summary>
         [Fact]
         public void RestoreWritesTheBackupBackToTheDatabasePaths()
         {
@@ -88,29 +83,11 @@ namespace Taldaren.Tests
             Assert.Equal(0, Run(backup, out string log));
             File.WriteAllText(database, "damaged");
             File.Delete(Path.Combine(group, "E0000000001.log"));
+            File.WriteAllText(Path.Combine(exchange, "ExchangeServer.xml"), Server.Replace("</ExchangeServer>", "<Service Name=\"MSExchangeIS\" Status=\"Stopped\" /></ExchangeServer>"));
 
-            string current = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = exchange;
-            try
-            {
-                var restore = new RestoreExchange(backup);
-                object commander = typeof(RestoreExchange).GetField("commander", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(restore);
-                MethodInfo command = commander.GetType().GetMethod("ExecuteCommand");
-                Type commands = commander.GetType().GetNestedType("Commands");
-                foreach (string step in new[] { "DismountDatabases", "AllowRestoreOverwrite", "InitRestore", "CheckDatabaseNames", "GetFilesForRestore", "MoveCurrentDatabase", "CopyBackupFiles", "MountDatabases", "CleaningTempBackup" })
-                {
-                    MethodInfo method = typeof(RestoreExchange).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (method != null)
-                        method.Invoke(restore, null);
-                    else
-                        command.Invoke(commander, new[] { Enum.Parse(commands, step) });
-                }
-            }
-            finally
-            {
-                Environment.CurrentDirectory = current;
-            }
+            Assert.Equal(0, Run(backup, out log, "/restore"));
 
+            Assert.Contains("Service MSExchangeIS is Running", log);
             Assert.Equal("mailboxes", File.ReadAllText(database));
             Assert.Equal("log 1", File.ReadAllText(Path.Combine(group, "E0000000001.log")));
             Assert.Contains("Mounted=\"True\" AllowFileRestore=\"True\"", Server);
