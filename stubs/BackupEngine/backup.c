@@ -20,8 +20,14 @@
  *   this backup will copy and delete.
  * Counters go into the progress record (engine.h), whose control word pauses or cancels a call
  * (ERR_CANCELLED); errors on files and purged files are lines of an event file that CBBEngine
- * passes on to the log. Windows paths ("X:\...") are this machine's (volumes.h). Restoring
- * (direction -1) is not done here.
+ * passes on to the log. Windows paths ("X:\...") are this machine's (volumes.h).
+ * Restoring (direction -1): CREATE_COMPARE_LIST lists what the backup holds of the item (its folder
+ * in the destination; for a versioned set each file's newest copy up to the item's version, all
+ * versions when it names none; an item marked SET_RESTORE names that folder, or the file, itself),
+ * CREATE_BACKUP_DIRECTORY makes the item's source folder, WRITE_BACKUP writes each file back there
+ * as it was (uncompressed, deciphered, its time kept), deleting the backed-up copy when asked, and
+ * nothing is recorded or purged in the destination. To restore elsewhere, the caller marks the
+ * item SET_RESTORE, with its folder in the backup, and names the other folder as its source.
  */
 #define _GNU_SOURCE
 #include <dirent.h>
@@ -42,7 +48,7 @@
 
 enum { ACT_COPY = 1, ACT_SKIP, ACT_MISSING, ACT_PURGE };
 
-typedef struct { char *rel; uint64_t size; int64_t mtime; int action; int done; } ENTRY;
+typedef struct { char *rel; uint64_t size; int64_t mtime; int action; int done; char *from; } ENTRY;
 typedef struct { ENTRY *v; size_t n, cap; } LIST;
 typedef struct { LIST files; char **versions; size_t nVersions, nRemove; } WORK;
 
@@ -58,6 +64,10 @@ typedef struct {
     char *setFile;
     const char *suffix;
 } PATHS;
+
+/* The restore (at the end). */
+static int restore_scan(ENGINE_ITEM *it, PROGRESS_REC *pr, PATHS *p, WORK *w);
+static int restore_write(ENGINE_ITEM *it, PROGRESS_REC *pr, const WCHAR *events, int verify, int deleteAfter, PATHS *p, WORK *w);
 
 /* ---------------------------------------------------------------- helpers */
 
@@ -240,6 +250,10 @@ static int get_paths(ENGINE_ITEM *it, PATHS *p)
     free(rel);
     p->record = fmt("%s/%s - %s_Item%u.BBL", (it->nSetType & SET_VERSION) ? p->versions : p->root, name, id, it->nItemNumber);
     p->setFile = fmt("%s/%s - %s.BB", p->root, name, id);
+    if (it->nSetType & SET_RESTORE) {
+        free(p->base);
+        p->base = strdup(p->root);
+    }
     p->suffix = (it->nSetType & SET_ENCRYPT) ? "._@BE" : (it->nSetType & SET_COMPRESS) ? "._@BC" : "";
 done:
     free(src); free(bak); free(name); free(id); free(ver);
@@ -263,7 +277,7 @@ static ENTRY *add(LIST *l, const char *rel, uint64_t size, int64_t mtime, int ac
 static void free_list(LIST *l)
 {
     size_t i;
-    for (i = 0; i < l->n; i++) free(l->v[i].rel);
+    for (i = 0; i < l->n; i++) { free(l->v[i].rel); free(l->v[i].from); }
     free(l->v);
     memset(l, 0, sizeof *l);
 }
@@ -468,8 +482,6 @@ int CREATE_COMPARE_LIST(void *item, void *prog, void *exclusions, void *reserved
     int r;
     if (!it || !pr)
         return ERR_INVALID_PARAM;
-    if (nDirection < 0)
-        return ERR_NOT_SUPPORTED;
     free_work(it->pWork);
     it->pWork = w = calloc(1, sizeof *w);
     it->n64ItemSize = 0;
@@ -478,6 +490,11 @@ int CREATE_COMPARE_LIST(void *item, void *prog, void *exclusions, void *reserved
         return ERR_NOT_ENOUGH_MEM;
     if ((r = get_paths(it, &p)))
         return r;
+    if (nDirection < 0) {
+        r = restore_scan(it, pr, &p, w);
+        free_paths(&p);
+        return r;
+    }
     memset(&s, 0, sizeof s);
     s.it = it;
     s.pr = pr;
@@ -686,6 +703,11 @@ int CREATE_BACKUP_DIRECTORY(void *item, void *prog, void *setInfo, int bCompress
         return ERR_INVALID_PARAM;
     if ((r = get_paths(it, &p)))
         return r;
+    if (it->nDirection < 0) {
+        r = make_dirs(p.srcDir, NULL);
+        free_paths(&p);
+        return r ? win_error(r) : 0;
+    }
     if (!is_dir(p.root))
         r = ERR_PATH_NOT_FOUND;
     else if (it->nSetType & SET_VERSION) {
@@ -721,8 +743,10 @@ static uint16_t percent(uint64_t part, uint64_t whole)
     return (uint16_t)(whole ? (part >= whole ? 100 : part * 100 / whole) : 100);
 }
 
-/* Reads a backed-up file as its original bytes: the CRC-32 and the size. */
-static int read_back(const char *file, const ENGINE_ITEM *it, int transformed, uLong *crc, uint64_t *size)
+/* Reads a backed-up file as its original bytes: the CRC-32 and the size; writes them to fdOut
+ * (unless it is -1), counting them into pr (unless it is NULL). */
+static int read_back(const char *file, const ENGINE_ITEM *it, int transformed, uLong *crc, uint64_t *size,
+                     int fdOut, PROGRESS_REC *pr)
 {
     enum { IN = 1 << 16, OUT = 1 << 16 };
     uint8_t *in = malloc(IN), *out = malloc(OUT);
@@ -745,9 +769,15 @@ static int read_back(const char *file, const ENGINE_ITEM *it, int transformed, u
             r = ERR_CRC;
     }
     while (!r && (n = read(fd, in, IN)) > 0) {
+        if (pr && stopped(pr)) {
+            r = ERR_CANCELLED;
+            break;
+        }
         if (!z) {
             *crc = crc32(*crc, in, (uInt)n);
             *size += n;
+            if (fdOut >= 0 && write(fdOut, in, (size_t)n) != n) r = win_error(errno);
+            if (pr) pr->n64CurrentSize += (uint64_t)n;
             continue;
         }
         bbz_input(z, in, (size_t)n);
@@ -756,6 +786,8 @@ static int read_back(const char *file, const ENGINE_ITEM *it, int transformed, u
             int zr = bbz_run(z, out, OUT, &got, 0);
             *crc = crc32(*crc, out, (uInt)got);
             *size += got;
+            if (fdOut >= 0 && got && write(fdOut, out, got) != (ssize_t)got) { r = win_error(errno); break; }
+            if (pr) pr->n64CurrentSize += got;
             if (zr == Z_STREAM_END) end = 1;
             else if (zr != Z_OK) r = ERR_CRC;
             if (zr == Z_STREAM_END || (zr == Z_OK && got == 0 && bbz_pending(z) == 0)) break;
@@ -763,6 +795,7 @@ static int read_back(const char *file, const ENGINE_ITEM *it, int transformed, u
     }
     if (!r && !end)
         r = ERR_CRC;
+    if (pr) pr->wTransferPercent = percent(pr->n64CurrentSize, pr->n64TotalSize);
     bbz_free(z);
     close(fd);
     free(in);
@@ -831,7 +864,7 @@ static int copy_file(const char *src, const char *dst, ENGINE_ITEM *it, PROGRESS
     if (!r && verify) {
         uLong back;
         uint64_t size;
-        r = read_back(tmp, it, transformed, &back, &size);
+        r = read_back(tmp, it, transformed, &back, &size, -1, NULL);
         if (!r && (back != crc || size != (uint64_t)st.st_size))
             r = ERR_CRC;
         if (r) *type = ERRTYPE_VERIFY;
@@ -881,6 +914,12 @@ int WRITE_BACKUP(void *item, void *prog, void *events, int bVerify, int bDeleteA
         return free(dirs), w && pr ? ERR_NOT_ENOUGH_MEM : ERR_INVALID_PARAM;
     if ((r = get_paths(it, &p)))
         return free(dirs), r;
+    if (it->nDirection < 0) {
+        r = restore_write(it, pr, events, bVerify, bDeleteAfterRestore, &p, w);
+        free(dirs);
+        free_paths(&p);
+        return r;
+    }
     for (i = 0; !r && i < w->files.n; i++) {
         ENTRY *e = &w->files.v[i];
         if (e->action != ACT_COPY && e->action != ACT_PURGE)
@@ -945,6 +984,8 @@ int WRITE_COMPARE_LIST(void *item, void *file, int nMode)
     int r;
     if (!w)
         return ERR_INVALID_PARAM;
+    if (it->nDirection < 0 && nMode == 0)
+        return 0;   /* a restore leaves the backup's record as it is */
     if ((r = get_paths(it, &p)))
         return r;
     if (nMode != 0) {
@@ -1007,7 +1048,7 @@ int CREATE_VERSIONED_PURGE_LIST(void *item, void *prog, void *reserved, int bLog
     if (w->nVersions)
         qsort(w->versions, w->nVersions, sizeof *w->versions, by_name);
     pr->nVersions = (uint32_t)w->nVersions;
-    w->nRemove = it->nVersLimit > 0 && w->nVersions > it->nVersLimit ? w->nVersions - it->nVersLimit : 0;
+    w->nRemove = it->nDirection >= 0 && it->nVersLimit > 0 && w->nVersions > it->nVersLimit ? w->nVersions - it->nVersLimit : 0;
     free_paths(&p);
     return 0;
 }
@@ -1071,4 +1112,254 @@ int VERSION_PURGE(void *item, void *prog, void *events, void *reserved, int bLog
     w->nRemove = 0;
     free_paths(&p);
     return 0;
+}
+
+/* ---------------------------------------------------------------- the restore */
+
+typedef struct { ENGINE_ITEM *it; PROGRESS_REC *pr; PATHS *p; LIST *out; int order; int rc; } RESTORE;
+
+/* The engine's own files in a destination's folder: set descriptions, records, unfinished copies. */
+static int engine_file(const char *name)
+{
+    static const char *ends[] = { ".BB", ".BBL", ".BB.tmp", ".BBL.tmp", ".~bb" };
+    size_t i, n = strlen(name);
+    for (i = 0; i < sizeof ends / sizeof *ends; i++)
+        if (n > strlen(ends[i]) && strcmp(name + n - strlen(ends[i]), ends[i]) == 0)
+            return 1;
+    return 0;
+}
+
+/* Takes a backed-up file (rel below the item's folder, with the set's suffix) that the item names. */
+static void take_copy(RESTORE *s, const char *from, const char *rel, const struct stat *st)
+{
+    size_t n = strlen(rel), k = strlen(s->p->suffix);
+    char *orig, *name;
+    ENTRY *e;
+    if (n <= k || strcmp(rel + n - k, s->p->suffix) != 0 || !(orig = strndup(rel, n - k)))
+        return;
+    name = strrchr(orig, '/') ? strrchr(orig, '/') + 1 : orig;
+    if (s->p->single || matches(s->p->pattern, name)) {
+        uint64_t size = (uint64_t)st->st_size;
+        int fd = k ? open(from, O_RDONLY) : -1;
+        uint8_t h[BBZ_HEADER];
+        bbz *z;
+        /* the original size, from the header of the engine's format */
+        if (fd >= 0 && read(fd, h, BBZ_HEADER) == BBZ_HEADER && (z = bbz_reader(h, s->it->key, &size)))
+            bbz_free(z);
+        if (fd >= 0)
+            close(fd);
+        if ((e = add(s->out, orig, size, st->st_mtime, ACT_COPY))) {
+            e->from = strdup(from);
+            e->done = s->order++;
+        }
+    }
+    free(orig);
+}
+
+static void restore_walk(RESTORE *s, const char *dir, const char *rel)
+{
+    DIR *d = opendir(dir);
+    struct dirent *de;
+    int top = strcmp(dir, s->p->root) == 0;
+    if (!d) {
+        s->pr->nFileErrors++;
+        return;
+    }
+    while (!s->rc && (de = readdir(d))) {
+        char *path, *sub;
+        struct stat st;
+        if (strcmp(de->d_name, ".") == 0 || strcmp(de->d_name, "..") == 0)
+            continue;
+        if (stopped(s->pr)) {
+            s->rc = ERR_CANCELLED;
+            break;
+        }
+        path = fmt("%s/%s", dir, de->d_name);
+        sub = rel[0] ? fmt("%s/%s", rel, de->d_name) : strdup(de->d_name);
+        if (path && sub && lstat(path, &st) == 0) {
+            if (S_ISDIR(st.st_mode)) {
+                if (!(top && strncmp(de->d_name, "Versions ", 9) == 0)) {
+                    s->pr->nScanFolders++;
+                    s->it->nItemFolders++;
+                    restore_walk(s, path, sub);
+                }
+            } else if (S_ISREG(st.st_mode) && !engine_file(de->d_name))
+                take_copy(s, path, sub, &st);
+        }
+        free(path);
+        free(sub);
+    }
+    closedir(d);
+}
+
+static int by_rel_and_order(const void *a, const void *b)
+{
+    int r = by_rel(a, b);
+    return r ? r : ((const ENTRY *)a)->done - ((const ENTRY *)b)->done;
+}
+
+static int by_name_newest_first(const void *a, const void *b)
+{
+    return -by_name(a, b);
+}
+
+/* Lists what the backup holds of the item: the folders to look in (a versioned set's versions up
+ * to the item's, newest first), and in them each file's first copy. */
+static int restore_scan(ENGINE_ITEM *it, PROGRESS_REC *pr, PATHS *p, WORK *w)
+{
+    RESTORE s = { it, pr, p, &w->files, 0, 0 };
+    char **dirs = NULL, *ver = utf8(it->szVersionFolder);
+    size_t nDirs = 0, i, j;
+    if (!ver)
+        return ERR_NOT_ENOUGH_MEM;
+    if ((it->nSetType & SET_VERSION) && !(it->nSetType & SET_RESTORE)) {
+        const char *tail = p->base + strlen(p->versions) + 1 + strlen(ver);
+        DIR *d = opendir(p->versions);
+        struct dirent *de;
+        size_t cap = 0;
+        while (d && (de = readdir(d))) {
+            if (version_number(de->d_name) < 0 || (ver[0] && strcmp(de->d_name, ver) > 0))
+                continue;
+            if (nDirs == cap)
+                dirs = realloc(dirs, (cap = cap ? 2 * cap : 16) * sizeof *dirs);
+            dirs[nDirs++] = fmt("%s/%s%s", p->versions, de->d_name, tail);
+        }
+        if (d)
+            closedir(d);
+        else
+            s.rc = ERR_PATH_NOT_FOUND;
+        if (nDirs)
+            qsort(dirs, nDirs, sizeof *dirs, by_name_newest_first);
+    } else if ((dirs = malloc(sizeof *dirs))) {
+        dirs[nDirs++] = strdup(p->base);
+        if (!p->single && !is_dir(p->base))
+            s.rc = ERR_PATH_NOT_FOUND;
+    }
+    for (i = 0; !s.rc && i < nDirs; i++) {
+        if (p->single) {
+            char *from = (it->nSetType & SET_RESTORE) ? strdup(p->root) : fmt("%s/%s%s", dirs[i], p->pattern, p->suffix);
+            char *rel = fmt("%s%s", p->pattern, p->suffix);
+            struct stat st;
+            if (from && rel && stat(from, &st) == 0 && S_ISREG(st.st_mode))
+                take_copy(&s, from, rel, &st);
+            free(from);
+            free(rel);
+        } else if (is_dir(dirs[i]))
+            restore_walk(&s, dirs[i], "");
+    }
+    if (!s.rc && p->single && !w->files.n)
+        s.rc = ERR_FILE_NOT_FOUND;
+    /* each file once, from the first folder that holds it */
+    if (w->files.n)
+        qsort(w->files.v, w->files.n, sizeof *w->files.v, by_rel_and_order);
+    for (i = j = 0; i < w->files.n; i++) {
+        ENTRY *e = &w->files.v[i];
+        if (j > 0 && strcmp(w->files.v[j - 1].rel, e->rel) == 0) {
+            free(e->rel);
+            free(e->from);
+            continue;
+        }
+        e->done = 0;
+        pr->nScanFiles++;
+        pr->n64ScanSize += e->size;
+        pr->nTotalFiles++;
+        pr->n64TotalSize += e->size;
+        it->n64ItemSize += e->size;
+        w->files.v[j++] = *e;
+    }
+    w->files.n = j;
+    for (i = 0; i < nDirs; i++) free(dirs[i]);
+    free(dirs);
+    free(ver);
+    return s.rc;
+}
+
+/* Writes one backed-up file back as it was, through a temporary file that replaces the file when
+ * it is whole. */
+static int restore_file(const char *from, const char *to, ENGINE_ITEM *it, PROGRESS_REC *pr, int verify, int *type)
+{
+    int transformed = (it->nSetType & (SET_COMPRESS | SET_ENCRYPT)) != 0;
+    char *tmp = fmt("%s.~bb", to);
+    int fout = tmp ? open(tmp, O_WRONLY | O_CREAT | O_TRUNC, 0666) : -1, r;
+    struct stat st;
+    uLong crc, back;
+    uint64_t size, again;
+    *type = ERRTYPE_BACKUP;
+    if (fout < 0 || stat(from, &st) != 0)
+        r = tmp ? win_error(errno) : ERR_NOT_ENOUGH_MEM;
+    else
+        r = read_back(from, it, transformed, &crc, &size, fout, pr);
+    if (fout >= 0 && close(fout) != 0 && !r)
+        r = win_error(errno);
+    if (!r) {
+        struct timespec times[2] = { st.st_atim, st.st_mtim };
+        utimensat(AT_FDCWD, tmp, times, 0);
+    }
+    if (!r && verify) {
+        r = read_back(tmp, it, 0, &back, &again, -1, NULL);
+        if (!r && (back != crc || again != size))
+            r = ERR_CRC;
+        if (r) *type = ERRTYPE_VERIFY;
+        pr->n64VerifySize += size;
+        pr->wVerifyPercent = percent(pr->n64VerifySize, pr->n64TotalSize);
+    }
+    if (!r && rename(tmp, to) != 0)
+        r = win_error(errno);
+    if (r && tmp)
+        unlink(tmp);
+    free(tmp);
+    return r;
+}
+
+static int restore_write(ENGINE_ITEM *it, PROGRESS_REC *pr, const WCHAR *events, int verify, int deleteAfter, PATHS *p, WORK *w)
+{
+    char **dirs = calloc(w->files.n ? w->files.n : 1, sizeof *dirs);
+    size_t i, nDirs = 0;
+    int r = 0;
+    if (!dirs)
+        return ERR_NOT_ENOUGH_MEM;
+    for (i = 0; !r && i < w->files.n; i++) {
+        ENTRY *e = &w->files.v[i];
+        char *to, *dir;
+        uint64_t before = pr->n64CurrentSize;
+        int err, type = ERRTYPE_BACKUP;
+        if (e->action != ACT_COPY)
+            continue;
+        if (stopped(pr)) {
+            r = ERR_CANCELLED;
+            break;
+        }
+        to = fmt("%s/%s", strcmp(p->srcDir, "/") ? p->srcDir : "", e->rel);
+        dir = to ? parent_of(to) : NULL;
+        err = dir ? make_dirs(dir, NULL) : ENOMEM;
+        err = err ? win_error(err) : restore_file(e->from, to, it, pr, verify, &type);
+        if (err == ERR_CANCELLED) {
+            pr->n64CurrentSize = before;
+            r = err;
+            free(dir);
+        } else if (err) {
+            pr->n64CurrentSize = before;
+            pr->nFileErrors++;
+            pr->n64ByteErrors += e->size;
+            event(events, LOG_FILEERROR, err, type, e->from);
+            free(dir);
+        } else {
+            e->done = 1;
+            pr->nCurrentFiles++;
+            dirs[nDirs++] = dir;
+            if (deleteAfter)
+                purge_file(p->root, e->from, pr, events);
+        }
+        free(to);
+    }
+    pr->wTransferPercent = r ? pr->wTransferPercent : 100;
+    if (nDirs)
+        qsort(dirs, nDirs, sizeof *dirs, by_name);
+    for (i = 0; i < nDirs; i++) {
+        if (i == 0 || strcmp(dirs[i], dirs[i - 1]) != 0)
+            pr->nUpdatedFolders++;
+    }
+    for (i = 0; i < nDirs; i++) free(dirs[i]);
+    free(dirs);
+    return r;
 }

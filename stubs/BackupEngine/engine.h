@@ -14,6 +14,7 @@ typedef uint16_t WCHAR;
 #define SET_VERSION     0x0004
 #define SET_COMPRESS    0x0040
 #define SET_ENCRYPT     0x0080
+#define SET_RESTORE     0x0100  /* restoring: szBackup names the item's folder (or file) in the backup */
 #define SET_NOFULLPATH  0x2000
 #define SET_ISAFILE     0x8000
 
