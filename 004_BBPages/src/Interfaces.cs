@@ -30,7 +30,10 @@ namespace BBPages
 	public enum CResources
 	{
 		Wizard_Restore = WizardID.Restore,
-		BackupSet = 2	// the set icon, as HomePage extracts it
+		BackupSet = 2,	// the set icon, as HomePage extracts it
+		// the personal editions: every edition bit of nAppLevel but server and transfer (MelroTix AppType; Ultimate 0x80)
+		Personal = (int)(MelroTix.AppType.APP_EXPRESS | MelroTix.AppType.APP_PROFESSIONAL | MelroTix.AppType.APP_ENTERPRISE
+			| MelroTix.AppType.APP_ESSENTIAL | MelroTix.AppType.APP_MOBILE) | 0x80
 	}
 
 	public interface IScanningProgress

@@ -42,7 +42,6 @@ namespace BBPages
 		}
 
 
-#if RESTORE_WIZARD	// needs CBBEngine.RecoverTheSet (issue 6); its page, BackupSetRecovery, is not yet built
 		public bool BackupSetRecoveryBrowser()
 		{
 			CMainClass	pMain = CMainClass.GetInstance();
@@ -63,7 +62,7 @@ namespace BBPages
 				nFilter = 1849;
 			}
 			
-			BackupItemBrowser	browser = new BackupItemBrowser(scSelectedItemPath, strCaption, RuntimeEnvironment.MainForm, nFilter, "*.BB");
+			BackupItemBrowser	browser = new BackupItemBrowser(scSelectedItemPath, strCaption, GalmeNia.RuntimeEnvironment.MainForm, nFilter, "*.BB");
 			if(browser.ShowDialog() == DialogResult.Cancel)
 			{
 				return false;
@@ -99,6 +98,5 @@ namespace BBPages
 
 			return true;
 		}
-#endif
 	}
 }

@@ -225,7 +225,7 @@ namespace BBPages
             // Look for any backup set that is not versioned
             for (nCounter = 0; nCounter < oMainClass.pBackup.BackupSetCount; nCounter++)
             {
-                if (!oMainClass.pBackup.get_BackupSet(nCounter).Versioned)
+                if (!oMainClass.pBackup[nCounter].Versioned)
                 {
                     bNonVersionedSetFound = true;
                     break;

@@ -7,7 +7,6 @@ using MelroTix;
 using CyvaTix;
 using TALDARENControls;
 using GalmeNia;
-using NLog;
 
 namespace BBPages
 {
@@ -454,7 +453,7 @@ namespace BBPages
 			// SetID duplication check
 			for(i=0; i<main.pBackup.BackupSetCount; i++)
 			{
-				if(string.Compare(main.pBackup.get_BackupSet(i).BackupSetID, m_context.m_RecoveryBackupSet.BackupSetID) == 0)
+				if(string.Compare(main.pBackup[i].BackupSetID, m_context.m_RecoveryBackupSet.BackupSetID) == 0)
 					break;
 			}
 			if(i < main.pBackup.BackupSetCount)
