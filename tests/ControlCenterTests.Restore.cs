@@ -129,7 +129,7 @@ namespace Taldaren.Tests
                 PageManager.GetInstance().PushPage("BackupSetRecovery");
                 WizardPage page = PageManager.GetInstance().Compat_GetTopPage();
                 Assert.Equal("My Documents", Field<Label>(page, "labelBackupSetNameValue").Text);
-                Assert.Equal(1, Field<ListView>(page, "listView1").Items.Count);
+                Assert.Single(Field<ListView>(page, "listView1").Items);
                 Field<Button>(page, "btnAccept").PerformClick();
                 Assert.Equal("SetsEditor", TopPage());
 
