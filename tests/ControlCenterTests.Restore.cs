@@ -14,7 +14,7 @@ namespace Taldaren.Tests
     /// <summary>
     /// Restore: RestorePage's data restore (the product's restore program, not in this repo,
     /// here a stand-in in the install folder) and disaster recovery (the guide, through Mono's
-    /// help viewer); backup-set recovery from a set's description on its destination.
+    /// help viewer). Backup-set recovery, which BBTechRepair opens, is in TechRepairTests.
     /// </summary>
     public partial class ControlCenterTests
     {
@@ -82,61 +82,6 @@ namespace Taldaren.Tests
         public static void RecoverFromDisaster()
         {
             WithControlCenter(window => NextOnRestorePage(window, "rbtnDisasterRecovery"));
-        }
-
-        /// <summary>
-        /// The set backed up by BBBackup and then gone from the registry comes back from its
-        /// description on the destination, and the set list shows it again.
-        /// </summary>
-        [Fact]
-        public void BackupSetRecoveryTakesTheSetBackFromItsDescription()
-        {
-            File.WriteAllText(Path.Combine(Home, "Documents", "a.txt"), "a");
-            Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(WriteProgram(NewFolder(), "notepad.exe")) + ":" + Environment.GetEnvironmentVariable("PATH"));
-            RunChild(nameof(BackUpWithBBBackup), "");
-            using (RegistryKey product = Registry.LocalMachine.OpenSubKey(ProductKey, true))
-            {
-                product.DeleteSubKeyTree("Set 1");
-                product.SetValue("SetCount", 0);
-            }
-
-            RunChild(nameof(RecoverTheSet), "");
-            Assert.Equal("My Documents", SetValue("Set 1", "SetName"));
-            Assert.Equal("1", SetValue("Set 1", "SetID"));
-            Assert.Equal(1, SetValue("", "SetCount"));
-        }
-
-        public static void BackUpWithBBBackup() => BackupRunTests.RunBBBackupViewTheLogAndPressOK();
-
-        public static void RecoverTheSet()
-        {
-            string backups = Path.Combine(Home, "BounceBack Backups");
-            WithControlCenter(window =>
-            {
-                Click(window, Restore);
-                // The browser: the user goes to the destination and picks the set's description.
-                WhenShows<BackupItemBrowser>(browser => Field<ListView>(browser, "listView").Items.Count > 0, browser =>
-                {
-                    Field<System.Text.StringBuilder>(browser, "m_szCurrentPath").Append(backups);
-                    typeof(BackupItemBrowser).GetMethod("GetDirAndFileList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(browser, null);
-                    ListView list = Field<ListView>(browser, "listView");
-                    Assert.Equal(new[] { "My Documents - 1.BB" }, list.Items.Cast<ListViewItem>().Where(i => i.Text.EndsWith(".BB")).Select(i => i.Text));
-                    list.Items.Cast<ListViewItem>().Single(i => i.Text.EndsWith(".BB")).Selected = true;
-                    Field<Button>(browser, "btnRight").PerformClick();
-                });
-                Assert.True(RestoreContext.GetCurrentAs().BackupSetRecoveryBrowser());
-                // Nothing in the control center pushes the page; it shows on the restore wizard as its Cancel implies.
-                PageManager.GetInstance().PushPage("BackupSetRecovery");
-                WizardPage page = PageManager.GetInstance().Compat_GetTopPage();
-                Assert.Equal("My Documents", Field<Label>(page, "labelBackupSetNameValue").Text);
-                Assert.Single(Field<ListView>(page, "listView1").Items);
-                Field<Button>(page, "btnAccept").PerformClick();
-                Assert.Equal("SetsEditor", TopPage());
-
-                Click(window, EditSet);
-                WizardPage home = PageManager.GetInstance().Compat_GetTopPage();
-                Assert.Equal(new[] { "My Documents" }, Field<ListView>(home, "pnlHomeList").Items.Cast<ListViewItem>().Select(i => i.Text));
-            });
         }
     }
 }

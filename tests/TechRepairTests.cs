@@ -280,5 +280,60 @@ namespace Taldaren.Tests
                 Field<MenuItem>(window, "menuItemExit").PerformClick();
             });
         }
+
+        /// <summary>
+        /// Backup-set recovery: the set backed up by BBBackup and then gone from the registry comes
+        /// back from its description on the destination, picked in the browser; Accept takes it back.
+        /// </summary>
+        [Fact]
+        public void BackupSetRecoveryTakesTheSetBackFromItsDescription()
+        {
+            File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "a.txt"), "a");
+            Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(WriteProgram(NewFolder(), "notepad.exe")) + ":" + Environment.GetEnvironmentVariable("PATH"));
+            RunChild(nameof(BackUpWithBBBackup));
+            using (RegistryKey product = Registry.LocalMachine.OpenSubKey(ProductKey, true))
+            {
+                product.DeleteSubKeyTree("Set 1");
+                product.SetValue("SetCount", 0);
+            }
+
+            RunChild(nameof(RecoverTheSet));
+            Assert.Equal("My Documents", Value(@"\Set 1", "SetName"));
+            Assert.Equal("1", Value(@"\Set 1", "SetID"));
+            Assert.Equal(1, Value("", "SetCount"));
+        }
+
+        public static void BackUpWithBBBackup() => BackupRunTests.RunBBBackupViewTheLogAndPressOK();
+
+        public static void RecoverTheSet()
+        {
+            string backups = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "BounceBack Backups");
+            WithTechRepair(window =>
+            {
+                string[] seen = Dialogs(window, "menuItemBackupSetRecovery", dialog =>
+                {
+                    if (dialog is BackupItemBrowser browser)
+                    {
+                        // The user goes down from this machine's root to the destination and picks the set's description.
+                        ListView list = Field<ListView>(browser, "listView");
+                        foreach (string folder in new[] { "(/)" }.Concat(backups.Split('/').Skip(1)))
+                        {
+                            list.Items.Cast<ListViewItem>().Single(i => i.Text.Trim() == folder).Selected = true;
+                            typeof(BackupItemBrowser).GetMethod("listView_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, new object[] { list, EventArgs.Empty });
+                        }
+                        list.Items.Cast<ListViewItem>().Single(i => i.Text.EndsWith(".BB")).Selected = true;
+                        Field<Button>(browser, "btnRight").PerformClick();
+                        return "browser";
+                    }
+                    Control page = dialog.Controls[0];
+                    string name = Field<Label>(page, "labelBackupSetNameValue").Text;
+                    Field<Button>(page, "btnAccept").PerformClick();
+                    return name;
+                }, DialogResult.OK, DialogResult.OK);
+                Assert.Equal(new[] { "browser", "My Documents" }, seen);
+                Assert.Equal("My Documents", CMainClass.GetInstance().pBackup[0].Name);
+                Field<MenuItem>(window, "menuItemExit").PerformClick();
+            });
+        }
     }
 }

@@ -624,6 +624,7 @@ namespace MelroTix
 						m_nMyDocsLevels++;
 
 				}
+				m_szCurrentPath.Replace( "/\\", "/" );	// a drive that is a root folder ("/") takes no backslash after it
 
 				GetDirAndFileList();
 			}
@@ -1115,7 +1116,7 @@ namespace MelroTix
 
 			try
 			{
-				DirectoryInfo dir = new DirectoryInfo( szPath );
+				DirectoryInfo dir = new DirectoryInfo( szPath.Replace( "/\\", "/" ) );
 				foreach( DirectoryInfo subDir in dir.GetDirectories() )
 				{
 					AddListItem( subDir.Name, "\\", subDir.FullName, true );

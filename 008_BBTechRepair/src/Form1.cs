@@ -1130,7 +1130,6 @@ namespace BBTechRepair
 		{
 			ResourceLoader CMSRM = ResourceLoader.GetInstance();
 
-#if RESTORE_WIZARD	// BBPages' RestoreContext.BackupSetRecoveryBrowser joins with the restore wizard (README)
 			try
 			{
 				// The recovery dialog is shown only when the backup-set browser reports success.
@@ -1151,7 +1150,6 @@ namespace BBTechRepair
 			catch ( System.Exception) 
 			{
 			}
-#endif
 		}
 
 		/// <summary>
