@@ -117,6 +117,8 @@ namespace Taldaren.Tests
             using (RegistryKey it = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\ITConsole", true))
             {
                 it.SetValue("Path", itFolder);
+                // As the installed state has it (this process may hold the key as an earlier test left it).
+                it.SetValue("RegPath", @"HKEY_LOCAL_MACHINE\SOFTWARE\TALDAREN Products\v4.0");
                 // The IT client is there (the console gave it its ID).
                 it.SetValue("Client local ID", "L-9");
             }
@@ -301,6 +303,8 @@ namespace Taldaren.Tests
             Assert.Equal("My Documents", Value(@"\Set 1", "SetName"));
             Assert.Equal("1", Value(@"\Set 1", "SetID"));
             Assert.Equal(1, Value("", "SetCount"));
+            // The next tests back up into an empty destination.
+            Directory.Delete(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "BounceBack Backups"), true);
         }
 
         public static void BackUpWithBBBackup() => BackupRunTests.RunBBBackupViewTheLogAndPressOK();
