@@ -310,7 +310,7 @@ namespace BBPages
 				}
 				break;
 			case SetContext.CustodianLevelEnum.kCustodian1And2:
-			case SetContext.CustodianLevelEnum.kCustodian1Only:
+			case SetContext.CustodianLevelEnum.kCustodian1:
 				PageManager.GetInstance().PushPage("CustodianPhrase1");
 				break;
 			}

@@ -1,5 +1,5 @@
 using MelroTix;
-using TaldarenWinUI;
+using Taldaren.WinUI;
 using CyvaTix;
 using TALDARENControls;
 using System;
@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using NLog;
 
 namespace BBPages
 {
@@ -51,7 +50,7 @@ namespace BBPages
 			InitializeComponent();
 
 			// Adjust Font as early as possible
-			ScaleFont(isForDesignMode:true);
+			ScaleFont(true);
 
 			DoubleBuffered = true;
 		}

@@ -27,6 +27,10 @@ namespace BBPages
 		public const int MAJVER_WIN7_OR_GREATER = 0x20;
 	}
 
+	// WizardEntryPoint 3: the installation setup (/SettingsWiz), which ends in PostInstall and the
+	// first backup (as the custodian pages compare with 3)
+	public enum WizardEntryPointEnum { kEntryPointBackupManager = 3 }
+
 	public static class CWizardHost
 	{
 		// ShowMessage's wizard: none, so the message page keeps the current wizard's look

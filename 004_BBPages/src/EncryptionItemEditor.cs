@@ -573,18 +573,18 @@ namespace BBPages
 				if ( dest != null )
 					break;
 
-				if ( main.pBackup.get_BackupSet(i).SystemBackup )
+				if ( main.pBackup[i].SystemBackup )
 				{
 					string system = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
 
-					for (int j=0;j<main.pBackup.get_BackupSet(i).BackupItemCount; j++)
+					for (int j=0;j<main.pBackup[i].BackupItemCount; j++)
 					{
 						if ( dest != null )
 							break;
 
-						if ( string.Compare(System.IO.Path.GetDirectoryName(main.pBackup.get_BackupSet(i).get_SourcePath(j)), system, true) == 0 )
+						if ( string.Compare(System.IO.Path.GetDirectoryName(main.pBackup[i].get_SourcePath(j)), system, true) == 0 )
 						{
-							dest = main.pBackup.get_BackupSet(i).get_BackupPath(j);
+							dest = main.pBackup[i].get_BackupPath(j);
 						}
 					}
 				}
