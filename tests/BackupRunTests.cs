@@ -109,7 +109,7 @@ namespace Taldaren.Tests
         }
 
         /// <summary>The scheduled sets' backup as BBBackup's load runs it, without the windows.</summary>
-        static CBackupList RunBackup()
+        internal static CBackupList RunBackup()
         {
             StartProgram();
             CMainClass main = CMainClass.GetInstance();

@@ -496,7 +496,7 @@ namespace BBPages
 			if ( paths.Count == 0 )
 				return null;
 
-			string systemRootPath = System.IO.Path.GetDirectoryName(Environment.SystemDirectory) + "\\";
+			string systemRootPath = System.IO.Path.GetDirectoryName(Environment.SystemDirectory.Length != 0 ? Environment.SystemDirectory : "/") + "\\";
 			string systemRootAll = System.IO.Path.GetPathRoot(systemRootPath) + "*.*";
 			string programFilesPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\";
 			string programFilesx86Path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\";
@@ -575,7 +575,7 @@ namespace BBPages
 
 				if ( main.pBackup[i].SystemBackup )
 				{
-					string system = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
+					string system = System.IO.Path.GetPathRoot(Environment.SystemDirectory.Length != 0 ? Environment.SystemDirectory : "/");
 
 					for (int j=0;j<main.pBackup[i].BackupItemCount; j++)
 					{
@@ -757,7 +757,7 @@ namespace BBPages
 			if ( set.BackupItemCount == 0 )
 				return false;
 
-			string system = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
+			string system = System.IO.Path.GetPathRoot(Environment.SystemDirectory.Length != 0 ? Environment.SystemDirectory : "/");
 			for (int i=0;i<set.BackupItemCount; i++)
 			{
 				string path = set.get_SourcePath(i);
@@ -780,7 +780,7 @@ namespace BBPages
 			if ( set.BackupItemCount == 0 )
 				return systemIndex;
 
-			string systemRoot = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
+			string systemRoot = System.IO.Path.GetPathRoot(Environment.SystemDirectory.Length != 0 ? Environment.SystemDirectory : "/");
 			for (int i=0;i<set.BackupItemCount; i++)
 			{
 				string path = set.get_SourcePath(i);

@@ -311,7 +311,7 @@ namespace BBPages {
 			StringEnumerator ieSet = (StringEnumerator)sources.GetEnumerator();
 			bool windRoot = false;
 			string windRootPath = System.IO.Path.GetPathRoot(
-									System.Environment.SystemDirectory);
+									System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/");
 			while(ieSet.MoveNext() && windRoot == false) {
 				if (System.String.Compare(System.IO.Path.GetDirectoryName(
 					ieSet.Current), windRootPath, true) == 0 &&
@@ -332,7 +332,7 @@ namespace BBPages {
 			if (backupSet.BackupItemCount == 0)
 				return false;
 			string windRootPath = System.IO.Path.GetPathRoot(
-									System.Environment.SystemDirectory);
+									System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/");
 			for (specIndex = 0; specIndex < backupSet.BackupItemCount; ++specIndex) {
 				strPath = backupSet.get_SourcePath(specIndex);
 				if (System.String.Compare(System.IO.Path.GetDirectoryName(strPath),
@@ -353,7 +353,7 @@ namespace BBPages {
 			if (backupSet.BackupItemCount == 0)
 				return idx;
 			string windRootPath = System.IO.Path.GetPathRoot(
-					System.Environment.SystemDirectory);
+					System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/");
 			for (specIndex = 0; specIndex < backupSet.BackupItemCount; ++specIndex) {
 				strPath = backupSet.get_SourcePath(specIndex);
 				if (System.String.Compare(System.IO.Path.GetDirectoryName(strPath),
@@ -870,7 +870,7 @@ namespace BBPages {
 			bool systemQuestionDone = false;
 			string systemPath;
 			string pathRoot = System.IO.Path.GetPathRoot(
-									System.Environment.SystemDirectory);
+									System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/");
 			while(ieSet.MoveNext() && systemQuestionDone == false) {
 				systemPath = System.IO.Path.GetDirectoryName(ieSet.Current);
 				if (System.String.Compare(systemPath, pathRoot, true) == 0 &&

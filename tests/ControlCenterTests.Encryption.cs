@@ -1,0 +1,203 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using BBControlCenter;
+using BBPages;
+using CyvaTix;
+using GalmeNia;
+using MelroTix;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Taldaren.Tests
+{
+    /// <summary>
+    /// The installation setup's choice of a plain or an encrypted backup (EncryptionPrompt,
+    /// EncryptionItemEditor and the encryption settings dialog), the set's wizard pages from the
+    /// schedule to the custodians and the completion, and the encryption dialog of the set editor.
+    /// </summary>
+    public partial class ControlCenterTests
+    {
+        /// <summary>A trial with no set, as the installation setup finds it.</summary>
+        static void NoSetYet(int appLevel)
+        {
+            SetProductValue("AppLevel", appLevel);
+            SetProductValue("SetCount", 0);
+            Registry.LocalMachine.DeleteSubKeyTree(ProductKey + @"\Set 1");
+        }
+
+        /// <summary>
+        /// The installation setup as /SettingsWiz starts it, to the device list; the expert's device
+        /// (this machine's first) chosen as DeviceList's Next takes it, which then shows EncryptionPrompt.
+        /// </summary>
+        static WizardPage ToEncryptionPrompt(Form1 window)
+        {
+            WizardApp.GetApp().SetIntProperty("WizardEntryPoint", 3);
+            typeof(Form1).GetMethod("MainRegister", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, null);
+            Pump(500);
+            Field<RadioButton>(Page("InstallationPrompt"), "radioExpert").Checked = true;
+            Field<Button>(Page("InstallationPrompt"), "btnNext").PerformClick();
+            Pump(1500);
+            Assert.Equal("DeviceList", TopPage());
+            CMainClass main = CMainClass.GetInstance();
+            main.pSourceDevice = main.pCurrentDevice = main.pDevice[0];
+            PageManager.GetInstance().PushPage("EncryptionPrompt");
+            Pump(500);
+            return Page("EncryptionPrompt");
+        }
+
+        /// <summary>Stops the first backup at its estimate, before anything is copied (as the backup button's test does).</summary>
+        static void StopAtTheEstimate()
+        {
+            Assert.Equal("BackupEstimate", TopPage());
+            BackupManager.GetInstance().CancelActivity();
+            ((Button)PageManager.GetInstance().Compat_GetTopPage().Controls.Find("btnBackupNow", false).Single()).PerformClick();
+        }
+
+        [Fact]
+        public void ExpressPlainBackupAddsMyDocumentsAndStartsTheFirstBackup()
+        {
+            NoSetYet(0x4000 | 0x01);
+            RunChild(nameof(ChoosePlainInExpress), "");
+            Assert.Equal(1, Registry.LocalMachine.OpenSubKey(ProductKey).GetValue("SetCount"));
+            Assert.Equal(Home + "/*.*", ((string)SetValue(@"Set 1\Item 1", "PathName")).Replace('\\', '/'));
+            Assert.Equal("C:/", ((string)SetValue(@"Set 1\Item 1", "BackupPath")).Replace('\\', '/'));
+            Assert.Equal("YES", SetValue("Set 1", "BackgroundBackup"));
+        }
+
+        public static void ChoosePlainInExpress()
+        {
+            WithControlCenter(window =>
+            {
+                Field<Button>(ToEncryptionPrompt(window), "btnNext").PerformClick();
+                StopAtTheEstimate();
+            });
+        }
+
+        /// <summary>
+        /// Encryption chosen: in express the set already holds My Documents under the express name, else it
+        /// is empty under the system set's name; either way the item editor follows in the encrypted set's context.
+        /// </summary>
+        [Theory]
+        [InlineData(0x4001, 1, "CCBW0029")]
+        [InlineData(0x4000, 0, "CCBW0006")]
+        public void EncryptedChoiceLeadsToTheItemEditor(int appLevel, int items, string name)
+        {
+            NoSetYet(appLevel);
+            RunChild(nameof(ChooseEncrypted), items + " " + name);
+        }
+
+        public static void ChooseEncrypted()
+        {
+            string[] args = Environment.GetCommandLineArgs();
+            WithControlCenter(window =>
+            {
+                WizardPage prompt = ToEncryptionPrompt(window);
+                Field<RadioButton>(prompt, "radioYesEncryption").Checked = true;
+                Field<Button>(prompt, "btnNext").PerformClick();
+                Pump(500);
+                Assert.Equal("EncryptionItemEditor", TopPage());
+                SetContext context = SetContext.GetCurrentAs();
+                Assert.Equal(SetContext.InstallConfigEnum.kAddingEncrypted, context.InstallConfig);
+                Assert.Equal(1, context.BackupSetData.Encryption);
+                Assert.Equal(int.Parse(args[args.Length - 2]), context.BackupSetData.BackupItemCount);
+                Assert.Equal(ResourceLoader.GetInstance().LoadString(args[args.Length - 1]), context.BackupSetData.Name);
+            });
+        }
+
+        /// <summary>
+        /// The encrypted installation: two folders to one destination, the passphrase twice (a mismatch is
+        /// refused) and three answers; the set and the user's key are saved, and the set's backup then writes
+        /// enciphered copies that the engine deciphers with that key.
+        /// </summary>
+        [Fact]
+        public void EncryptedInstallationSavesTheSetAndKeyAndBBBackupEnciphers()
+        {
+            NoSetYet(0x4000 | 0x8000 | 0x04);
+            foreach (string folder in new[] { "Letters", "Accounts" })
+            {
+                Directory.CreateDirectory(Path.Combine(Home, folder));
+                File.WriteAllText(Path.Combine(Home, folder, folder + ".txt"), "The " + folder + " in plain words");
+            }
+            Directory.CreateDirectory(Path.Combine(Home, "Vault"));
+            RunChild(nameof(SetUpTheEncryptedBackup), "");
+
+            Assert.Equal("YES", SetValue("Set 1", "Encryption"));
+            Assert.Equal(2, SetValue("Set 1", "ItemCount"));
+            Assert.NotNull(SetValue("Security", "c22"));
+            Assert.NotNull(SetValue("Security", "c23"));
+
+            // When its time comes the launcher marks the set due (the first backup was stopped).
+            using (RegistryKey set = Registry.LocalMachine.OpenSubKey(ProductKey + @"\Set 1", true))
+                set.SetValue("Scheduled", "YES");
+            RunChild(nameof(DecipherTheCopies), "");
+        }
+
+        public static void SetUpTheEncryptedBackup()
+        {
+            WithControlCenter(window =>
+            {
+                WizardPage prompt = ToEncryptionPrompt(window);
+                Field<RadioButton>(prompt, "radioYesEncryption").Checked = true;
+                Field<Button>(prompt, "btnNext").PerformClick();
+                Pump(500);
+                WizardPage editor = Page("EncryptionItemEditor");
+                // What Add leaves in the set: each folder with its destination.
+                CBackupSet set = SetContext.GetCurrentAs().BackupSetData;
+                foreach (string folder in new[] { "Letters", "Accounts" })
+                    set.AddBackupItem(Path.Combine(Home, folder) + "\\*.*", Path.Combine(Home, "Vault") + "\\");
+                typeof(EncryptionItemEditor).GetMethod("LoadFromSetData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor, null);
+
+                string refusal = null;
+                WhenShows<EncryptionSettingsDialog>(dialog => true, dialog =>
+                {
+                    Field<TextBox>(dialog, "txtPhraseEnter").Text = "a passphrase of mine";
+                    Field<TextBox>(dialog, "txtPhraseConfirm").Text = "a passphrase of yours";
+                    WhenShows<Form>(box => box.Modal && !(box is EncryptionSettingsDialog), box =>
+                    {
+                        refusal = Field<string>(box, "msgbox_text");
+                        box.Close();
+                    });
+                    Field<Button>(dialog, "btnOK").PerformClick();
+                    Assert.True(dialog.Visible);
+                    Assert.Equal("", Field<TextBox>(dialog, "txtPhraseConfirm").Text);
+                    Field<TextBox>(dialog, "txtPhraseConfirm").Text = "a passphrase of mine";
+                    for (int i = 1; i <= 3; i++)
+                    {
+                        Field<ComboBox>(dialog, "comboQuestion" + i).SelectedIndex = 0;
+                        Field<TextBox>(dialog, "txtAnswer" + i).Text = "answer " + i;
+                    }
+                    Field<Button>(dialog, "btnOK").PerformClick();
+                });
+                Field<Button>(editor, "btnNext").PerformClick();
+                Assert.Equal(ResourceLoader.GetInstance().LoadString("ENCR0052"), refusal);
+                StopAtTheEstimate();
+            });
+        }
+
+        /// <summary>
+        /// The set's backup as BBBackup runs it writes enciphered copies; the engine's UNCOMPRESS with the
+        /// saved key gives the originals back.
+        /// </summary>
+        public static unsafe void DecipherTheCopies()
+        {
+            Assert.Equal(2u, BackupRunTests.RunBackup().bpProgress.nCurrentFiles);
+            CMainClass main = CMainClass.GetInstance();
+            CBBEngine engine = new CBBEngine(main.nMajor, main.nLangID, main.bUserAdmin);
+            byte[] key = ProtectedData.Unprotect(main.pEncryptionUser.Key, null, DataProtectionScope.CurrentUser);
+            foreach (string folder in new[] { "Letters", "Accounts" })
+            {
+                string original = Path.Combine(Home, folder, folder + ".txt");
+                byte[] packed = File.ReadAllBytes(Path.Combine(Home, "Vault") + original + "._@BE");
+                Assert.DoesNotContain("plain words", System.Text.Encoding.ASCII.GetString(packed));
+                byte[] unpacked = new byte[4096];
+                int size;
+                fixed (byte* input = packed, output = unpacked, pKey = key)
+                    Assert.Equal(0, engine.Uncompress(input, packed.Length, output, unpacked.Length, &size, 0, true, pKey));
+                Assert.Equal(File.ReadAllBytes(original), unpacked.Take(size).ToArray());
+            }
+        }
+    }
+}
