@@ -199,5 +199,81 @@ namespace Taldaren.Tests
                 Assert.Equal(File.ReadAllBytes(original), unpacked.Take(size).ToArray());
             }
         }
+        /// <summary>
+        /// The set's wizard from the item editor for an encrypted background set outside the installation:
+        /// when, options, the passphrase (too short: Next stays disabled), its questions, both custodians
+        /// (an answer missing: Next stays disabled), then the completion saves the set and the keys.
+        /// </summary>
+        [Fact]
+        public void SetsWizardTakesScheduleOptionsPassphraseAndCustodiansThenSaves()
+        {
+            SetProductValue("AppLevel", 0x8004);
+            RunChild(nameof(WalkTheEncryptedSetsWizard), "");
+            Assert.Equal(2, Registry.LocalMachine.OpenSubKey(ProductKey).GetValue("SetCount"));
+            Assert.Equal("YES", SetValue("Set 2", "Encryption"));
+            Assert.Equal("YES", SetValue("Set 2", "Verify"));
+            Assert.Equal("YES", SetValue("Set 2", "BackgroundBackup"));
+            foreach (string value in new[] { "c22", "c23", "c24", "c25" })
+                Assert.NotNull(SetValue("Security", value));
+        }
+
+        static void Next(string page)
+        {
+            Assert.Equal(page, TopPage());
+            Button next = Field<Button>(Page(page), "btnNext");
+            Assert.True(next.Enabled, page);
+            next.PerformClick();
+            Pump(300);
+        }
+
+        static void Answer(string page, int filled)
+        {
+            for (int i = 1; i <= 3; i++)
+            {
+                Field<ComboBox>(Page(page), "comboQuestion" + i).SelectedIndex = i - 1;
+                Field<TextBox>(Page(page), "txtAnswer" + i).Text = i <= filled ? "answer " + i : "";
+            }
+        }
+
+        public static void WalkTheEncryptedSetsWizard()
+        {
+            WithControlCenter(window =>
+            {
+                SetContext context = new SetContext(SetContext.ActivityEnum.kCreating, SetContext.SkillLevelEnum.kExpert);
+                CBackupSet set = context.BackupSetData;
+                set.Compressed = set.Encryption = 1;
+                set.Background = true;
+                set.AddBackupItem(Home + "\\*.*", Path.Combine(Scratch, "Vault") + "\\");
+                PageManager.GetInstance().LaunchWizard("EncryptionItemEditor", context);
+                Pump(500);
+                Next("EncryptionItemEditor");
+                Next("SchedulingPrompt");
+                Field<CheckBox>(Page("BackupSetOptions"), "chkVerify").Checked = true;
+                Next("BackupSetOptions");
+                TextBox phrase = Field<TextBox>(Page("EncryptionSettings1"), "txtPhraseEnter");
+                phrase.Text = "too short";
+                Assert.False(Field<Button>(Page("EncryptionSettings1"), "btnNext").Enabled);
+                phrase.Text = "a passphrase of sixteen or more";
+                Next("EncryptionSettings1");
+                Answer("EncryptionSettings2", 3);
+                Next("EncryptionSettings2");
+                Field<RadioButton>(Page("CustodianPrompt"), "radioYes").Checked = true;
+                Next("CustodianPrompt");
+                Field<TextBox>(Page("CustodianPhrase1"), "txtPhraseEnter").Text = "the first custodian's phrase";
+                Next("CustodianPhrase1");
+                Answer("CustodianQuestions1", 2);
+                Assert.False(Field<Button>(Page("CustodianQuestions1"), "btnNext").Enabled);
+                Answer("CustodianQuestions1", 3);
+                Next("CustodianQuestions1");
+                Field<TextBox>(Page("CustodianPhrase2"), "txtPhraseEnter").Text = "the second custodian's phrase";
+                Next("CustodianPhrase2");
+                Answer("CustodianQuestions2", 3);
+                Next("CustodianQuestions2");
+                Assert.Equal("SetsWizardCompletion", TopPage());
+                Field<Button>(Page("SetsWizardCompletion"), "btnDone").PerformClick();
+                Pump(300);
+                Assert.Equal("SetsEditor", TopPage());
+            });
+        }
     }
 }
