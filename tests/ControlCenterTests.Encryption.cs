@@ -217,6 +217,46 @@ namespace Taldaren.Tests
                 Assert.NotNull(SetValue("Security", value));
         }
 
+        /// <summary>The set editor's encrypted choice opens the encryption settings dialog, whose OK makes and saves the user's key.</summary>
+        [Fact]
+        public void SetEditorsEncryptionChoiceSavesTheKey()
+        {
+            SetProductValue("AppLevel", 0x8004);
+            HomeFile("Documents/a.txt", "a");
+            Directory.CreateDirectory(Path.Combine(Home, "Backups"));
+            RunChild(nameof(AddAnEncryptedSet), "");
+            Assert.Equal("YES", SetValue("Set 2", "Encryption"));
+            Assert.NotNull(SetValue("Security", "c22"));
+            Assert.NotNull(SetValue("Security", "c23"));
+        }
+
+        public static void AddAnEncryptedSet()
+        {
+            WithControlCenter(window =>
+            {
+                WhenEditorReady((editor, source, dest) =>
+                {
+                    source.Nodes[0].Checked = false;
+                    Node(source, Home + "/Documents").Checked = true;
+                    Node(dest, Home + "/Backups").Checked = true;
+                    Field<Button>(editor, "btnOK").PerformClick();
+                    Pump(1000);
+                    Field<RadioButton>(editor, "radioEnc").Checked = true;
+                    WhenShows<EncryptionSettingsDialog>(dialog => true, dialog =>
+                    {
+                        Field<TextBox>(dialog, "txtPhraseEnter").Text = "a passphrase of mine";
+                        Field<TextBox>(dialog, "txtPhraseConfirm").Text = "a passphrase of mine";
+                        for (int i = 1; i <= 3; i++)
+                            Field<TextBox>(dialog, "txtAnswer" + i).Text = "answer " + i;
+                        Field<Button>(dialog, "btnOK").PerformClick();
+                    });
+                    Field<Button>(editor, "btnOK").PerformClick();
+                });
+                Click(window, AddSet);
+                Assert.Equal("SetsEditor", TopPage());
+            });
+        }
+
         static void Next(string page)
         {
             Assert.Equal(page, TopPage());
