@@ -76,8 +76,12 @@ namespace Taldaren.Tests
                 }
                 if (close || failure != null)
                 {
-                    UntilFadedIn(window);
-                    window.Close();
+                    // (A window that the steps' wizard closed is gone already.)
+                    if (!window.IsDisposed)
+                    {
+                        UntilFadedIn(window);
+                        window.Close();
+                    }
                     // A dialog shown from a step's nested loop leaves Mono's loop waiting; this ends it.
                     Application.Exit();
                     // So does a backup that the entry point started, whose loop the steps ran in.
