@@ -158,6 +158,8 @@ namespace Taldaren.Tests
                     WhenShows<Form>(box => box.Modal && !(box is EncryptionSettingsDialog), box =>
                     {
                         refusal = Field<string>(box, "msgbox_text");
+                        // Mono leaves the box undisposed and owned by the dialog: its finalizer would lay out the disposed dialog.
+                        box.Owner = null;
                         box.Close();
                     });
                     Field<Button>(dialog, "btnOK").PerformClick();
