@@ -643,6 +643,47 @@ namespace BBPages {
 			return myFoldersPath + subPath;
 		}
 		/*
+		// Write out the current set as the editor's OK leaves it: a new set joins the sets, the
+		// schedule starts from now, the sets and options go to the registry and the edit is done.
+		*/
+		public void SaveBackupSet() {
+			CMainClass mainClass = CMainClass.GetInstance();
+			CBackupSet backupSet = BackupSetData;
+
+			if (backupSet.SystemBackup == false) {
+				backupSet.Scanned = 0;
+			}
+
+			if (backupSet.pSchedule.Type == 0) {
+				LaunchMethod = LaunchMethodEnum.kManual;
+			} else {
+				LaunchMethod = LaunchMethodEnum.kScheduled;
+				DateTime today = DateTime.Now;
+				backupSet.pSchedule.LastBackupMinute = today.Minute;
+				backupSet.pSchedule.LastBackupHour = today.Hour;
+				backupSet.pSchedule.LastBackupDay = today.Day;
+				backupSet.pSchedule.LastBackupMonth = today.Month;
+				backupSet.pSchedule.LastBackupYear = today.Year;
+			}
+
+			if (Activity != ActivityEnum.kEditing) {
+				mainClass.pBackup.AddSet(backupSet);
+			} else {
+				mainClass.pBackup.PurgeSets();
+			}
+
+			mainClass.pBackup.UpdateExclusionListInSystemSet();
+			try {
+				mainClass.pBackup.FlushRegisteredBackupSets(mainClass.nAppLevel);
+				mainClass.pBackup.FlushRegisteredBackupSets(mainClass.nAppLevel, true);
+				mainClass.FlushRegisteredBackupOptions();
+			} catch (GalmeNia.stRegError e) {
+				WizardApp.GetApp().GetHost().HandleError(e);
+			}
+
+			CompleteEdit();
+		}
+		/*
 		// Show the backup set editor for the current set.  On OK the settings are written out,
 		// on cancel the set is restored.  Returns the dialog result.
 		*/
@@ -665,40 +706,9 @@ namespace BBPages {
 			dlg = new BackupSetEditor(backupSet, bIsEditMode, nSetIndex, nSetToEdit, vscNotSupported);
 			nRetVal = (int)dlg.ShowDialog(owner);
 			if (nRetVal == (int)DialogResult.OK) {
-				if (backupSet.SystemBackup == false) {
-					backupSet.Scanned = 0;
-				}
-
-				if (backupSet.pSchedule.Type == 0) {
-					context.LaunchMethod = LaunchMethodEnum.kManual;
-				} else {
-					context.LaunchMethod = LaunchMethodEnum.kScheduled;
-					DateTime today = DateTime.Now;
-					backupSet.pSchedule.LastBackupMinute = today.Minute;
-					backupSet.pSchedule.LastBackupHour = today.Hour;
-					backupSet.pSchedule.LastBackupDay = today.Day;
-					backupSet.pSchedule.LastBackupMonth = today.Month;
-					backupSet.pSchedule.LastBackupYear = today.Year;
-				}
-
 				dlg.Dispose();
 
-				if (context.Activity != ActivityEnum.kEditing) {
-					mainClass.pBackup.AddSet(backupSet);
-				} else {
-					mainClass.pBackup.PurgeSets();
-				}
-
-				mainClass.pBackup.UpdateExclusionListInSystemSet();
-				try {
-					mainClass.pBackup.FlushRegisteredBackupSets(mainClass.nAppLevel);
-					mainClass.pBackup.FlushRegisteredBackupSets(mainClass.nAppLevel, true);
-					mainClass.FlushRegisteredBackupOptions();
-				} catch (GalmeNia.stRegError e) {
-					WizardApp.GetApp().GetHost().HandleError(e);
-				}
-
-				context.CompleteEdit();
+				context.SaveBackupSet();
 
 				if (context.Activity != ActivityEnum.kEditing) {
 					pageManager.HideTransientPage();

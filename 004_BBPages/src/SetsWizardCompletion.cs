@@ -93,44 +93,11 @@ namespace BBPages
 
 		private void btnDone_Click(object sender, EventArgs e)
 		{
-			CMainClass mainClass = CMainClass.GetInstance();
 			PageManager pageManager = PageManager.GetInstance();
 			SetContext context = SetContext.GetCurrentAs();
 			CBackupSet backupSet = context.BackupSetData;
 
-			if (backupSet.SystemBackup == false)
-				backupSet.Scanned = 0;
-			if (backupSet.pSchedule.Type == 0)
-			{
-				context.LaunchMethod = SetContext.LaunchMethodEnum.kManual;
-			}
-			else
-			{
-				context.LaunchMethod = SetContext.LaunchMethodEnum.kScheduled;
-				DateTime today = DateTime.Now;
-				backupSet.pSchedule.LastBackupMinute = today.Minute;
-				backupSet.pSchedule.LastBackupHour = today.Hour;
-				backupSet.pSchedule.LastBackupDay = today.Day;
-				backupSet.pSchedule.LastBackupMonth = today.Month;
-				backupSet.pSchedule.LastBackupYear = today.Year;
-			}
-
-			if (context.Activity != SetContext.ActivityEnum.kEditing)
-				mainClass.pBackup.AddSet(backupSet);
-			else
-				mainClass.pBackup.PurgeSets();
-			mainClass.pBackup.UpdateExclusionListInSystemSet();
-			try
-			{
-				mainClass.pBackup.FlushRegisteredBackupSets(mainClass.nAppLevel);
-				mainClass.pBackup.FlushRegisteredBackupSets(mainClass.nAppLevel, true);
-				mainClass.FlushRegisteredBackupOptions();
-			}
-			catch (GalmeNia.stRegError x)
-			{
-				WizardApp.GetApp().GetHost().HandleError(x);
-			}
-			context.CompleteEdit();
+			context.SaveBackupSet();
 
 			pageManager.HideTransientPage();
 			pageManager.RewindStack("SetsEditor");
