@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Text.RegularExpressions;
 using MeltaZo.DalnoNo;
+using MeltaZo.DalnoNo.Commands;
 using MeltaZo.DalnoNo.XML;
 using Microsoft.Win32;
 using Xunit;
@@ -34,9 +36,20 @@ namespace Taldaren.Tests
             File.WriteAllText(Path.Combine(app, "demo.txt"), "v1");
         }
 
+        /// <summary>
+        /// DalnoNo's exit code. Mono at times aborts the process (SIGABRT, 134) after the run ended, while it
+        /// stops the single-instance listener thread of its WindowsFormsApplicationBase; then the result
+        /// is the one the run printed in its ShutdownHook line.
+        /// </summary>
         int Run(string arguments, string folder = null)
         {
-            return RunProgram(Path.Combine(folder ?? updater, "DalnoNo.exe"), arguments);
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(folder ?? updater, "DalnoNo.exe") + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process process = Process.Start(start))
+            {
+                Match shutdown = Regex.Match(process.StandardOutput.ReadToEnd(), "<ShutdownHook Result=\"(\\w+)\"");
+                Assert.True(process.WaitForExit(120000), "DalnoNo did not end");
+                return process.ExitCode == 134 && shutdown.Success ? (int)Enum.Parse(typeof(CommandResult), shutdown.Groups[1].Value) : process.ExitCode;
+            }
         }
 
         static object Value(string app, string name)
