@@ -93,15 +93,18 @@ namespace BBPages
 			pnlBW14txtInterface.Text = mc.pCurrentDevice.GetInterfaceString();
 			pnlBW14txtCapacity.Text = mc.pCurrentDevice.szCapacity;
 			btnStartOver.Enabled = true;
-			
+		}
+
+		public override void OnDoneShowingAsync()
+		{
 			// When running silently, skip this wizard page altogether
-			// and just go forward to the next.
-			if((mc.nAppLevel & SubWizardMessage.AL_SILENT)!=0)
+			// and just go forward to the next (once this page has shown, so
+			// that its own showing does not cover the pages that follow).
+			if((MelroTix.CMainClass.GetInstance().nAppLevel & SubWizardMessage.AL_SILENT)!=0)
 			{
 				btnNext_Click(null,null);
 				Application.DoEvents();
 			}
-
 		}
 
 		public override void OnAdjustFonts()
