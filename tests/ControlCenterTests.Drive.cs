@@ -26,13 +26,8 @@ namespace Taldaren.Tests
             }
         }
 
-        /// <summary>
-        /// A device of its own (a filesystem image mounted through a loop device) gets another free
-        /// letter through Change Letter; the list, the device list read again and the free letters
-        /// then show it. Done goes back to SetsEditor.
-        /// </summary>
-        [Fact]
-        public void ChangeLetterGivesTheDeviceAFreeLetterThatTheListShows()
+        /// <summary>A device of its own: a filesystem image mounted through a loop device; its mount point and the loop device's name.</summary>
+        static string MountDevice(out string loop)
         {
             string folder = NewFolder(), image = Path.Combine(folder, "device.img"), mount = Path.Combine(folder, "mnt");
             using (FileStream file = File.Create(image))
@@ -40,10 +35,21 @@ namespace Taldaren.Tests
             Directory.CreateDirectory(mount);
             Run("mkfs.ext4", "-q -F " + image);
             Run("mount", "-o loop " + image + " " + mount);
+            loop = File.ReadAllLines("/proc/mounts").Select(l => l.Split(' ')).Single(f => f[1] == mount)[0].Substring("/dev/".Length);
+            return mount;
+        }
+
+        /// <summary>
+        /// A device of its own gets another free letter through Change Letter; the list, the device
+        /// list read again and the free letters then show it. Done goes back to SetsEditor.
+        /// </summary>
+        [Fact]
+        public void ChangeLetterGivesTheDeviceAFreeLetterThatTheListShows()
+        {
+            string mount = MountDevice(out string loop);
             try
             {
-                string loop = File.ReadAllLines("/proc/mounts").Select(l => l.Split(' ')).Single(f => f[1] == mount)[0];
-                RunChild(nameof(ChangeTheLetter), loop.Substring("/dev/".Length));
+                RunChild(nameof(ChangeTheLetter), loop);
             }
             finally
             {

@@ -29,10 +29,11 @@ namespace Taldaren.Tests
         }
 
         /// <summary>
-        /// The installation setup as /SettingsWiz starts it, to the device list; the expert's device
-        /// (this machine's first) chosen as DeviceList's Next takes it, which then shows EncryptionPrompt.
+        /// The installation setup as /SettingsWiz starts it, to the device list; the expert's devices
+        /// (this machine's first, and the one to back up to, the same unless named) chosen as DeviceList's
+        /// Next takes them, which then shows EncryptionPrompt.
         /// </summary>
-        static WizardPage ToEncryptionPrompt(Form1 window)
+        static WizardPage ToEncryptionPrompt(Form1 window, string backupDevice = null)
         {
             WizardApp.GetApp().SetIntProperty("WizardEntryPoint", 3);
             typeof(Form1).GetMethod("MainRegister", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, null);
@@ -43,6 +44,8 @@ namespace Taldaren.Tests
             Assert.Equal("DeviceList", TopPage());
             CMainClass main = CMainClass.GetInstance();
             main.pSourceDevice = main.pCurrentDevice = main.pDevice[0];
+            if (backupDevice != null)
+                main.pCurrentDevice = Enumerable.Range(0, main.pDevice.nDeviceCount).Select(i => main.pDevice[i]).Single(d => d.pAccessString == @"\\?\" + backupDevice);
             PageManager.GetInstance().PushPage("EncryptionPrompt");
             Pump(500);
             return Page("EncryptionPrompt");
@@ -108,9 +111,10 @@ namespace Taldaren.Tests
         }
 
         /// <summary>
-        /// The encrypted installation: two folders to one destination, the passphrase twice (a mismatch is
-        /// refused) and three answers; the set and the user's key are saved, and the set's backup then writes
-        /// enciphered copies that the engine deciphers with that key.
+        /// The encrypted installation, backing up to a device of its own: two folders added through Add
+        /// get the device's drive, the passphrase twice (a mismatch is refused) and three answers; the set
+        /// and the user's key are saved, and the set's backup then writes enciphered copies onto the device
+        /// that the engine deciphers with that key.
         /// </summary>
         [Fact]
         public void EncryptedInstallationSavesTheSetAndKeyAndBBBackupEnciphers()
@@ -121,34 +125,61 @@ namespace Taldaren.Tests
                 Directory.CreateDirectory(Path.Combine(Home, folder));
                 File.WriteAllText(Path.Combine(Home, folder, folder + ".txt"), "The " + folder + " in plain words");
             }
-            Directory.CreateDirectory(Path.Combine(Home, "Vault"));
-            RunChild(nameof(SetUpTheEncryptedBackup), "");
+            string mount = MountDevice(out string loop);
+            try
+            {
+                RunChild(nameof(SetUpTheEncryptedBackup), loop);
 
-            Assert.Equal("YES", SetValue("Set 1", "Encryption"));
-            Assert.Equal(2, SetValue("Set 1", "ItemCount"));
-            Assert.NotNull(SetValue("Security", "c22"));
-            Assert.NotNull(SetValue("Security", "c23"));
+                Assert.Equal("YES", SetValue("Set 1", "Encryption"));
+                Assert.Equal(2, SetValue("Set 1", "ItemCount"));
+                Assert.NotNull(SetValue("Security", "c22"));
+                Assert.NotNull(SetValue("Security", "c23"));
 
-            // When its time comes the launcher marks the set due (the first backup was stopped).
-            using (RegistryKey set = Registry.LocalMachine.OpenSubKey(ProductKey + @"\Set 1", true))
-                set.SetValue("Scheduled", "YES");
-            RunChild(nameof(DecipherTheCopies), "");
+                // When its time comes the launcher marks the set due (the first backup was stopped).
+                using (RegistryKey set = Registry.LocalMachine.OpenSubKey(ProductKey + @"\Set 1", true))
+                    set.SetValue("Scheduled", "YES");
+                RunChild(nameof(DecipherTheCopies), mount);
+            }
+            finally
+            {
+                Run("umount", mount);
+            }
+        }
+
+        /// <summary>Goes down in the item browser from this machine's root to a folder.</summary>
+        internal static void BrowseTo(BackupItemBrowser browser, string folder)
+        {
+            ListView list = Field<ListView>(browser, "listView");
+            foreach (string name in new[] { "(/)" }.Concat(folder.Split('/').Skip(1)))
+            {
+                list.Items.Cast<ListViewItem>().Single(i => i.Text.Trim() == name).Selected = true;
+                typeof(BackupItemBrowser).GetMethod("listView_DoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(browser, new object[] { list, EventArgs.Empty });
+            }
         }
 
         public static void SetUpTheEncryptedBackup()
         {
+            string[] args = Environment.GetCommandLineArgs();
             WithControlCenter(window =>
             {
-                WizardPage prompt = ToEncryptionPrompt(window);
+                WizardPage prompt = ToEncryptionPrompt(window, args[args.Length - 1]);
                 Field<RadioButton>(prompt, "radioYesEncryption").Checked = true;
                 Field<Button>(prompt, "btnNext").PerformClick();
                 Pump(500);
                 WizardPage editor = Page("EncryptionItemEditor");
-                // What Add leaves in the set: each folder with its destination.
+                // Add: both folders chosen in the item browser; each gets the backup device's drive.
+                WhenShows<BackupItemBrowser>(browser => true, browser =>
+                {
+                    BrowseTo(browser, Home);
+                    foreach (ListViewItem item in Field<ListView>(browser, "listView").Items)
+                        item.Selected = item.Text.Trim() == "Letters" || item.Text.Trim() == "Accounts";
+                    Field<Button>(browser, "btnLeft").PerformClick();
+                });
+                Field<Button>(editor, "btnAdd").PerformClick();
                 CBackupSet set = SetContext.GetCurrentAs().BackupSetData;
-                foreach (string folder in new[] { "Letters", "Accounts" })
-                    set.AddBackupItem(Path.Combine(Home, folder) + "\\*.*", Path.Combine(Home, "Vault") + "\\");
-                typeof(EncryptionItemEditor).GetMethod("LoadFromSetData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor, null);
+                string drive = CMainClass.GetInstance().pCurrentDevice.szDriveLetters + ":\\";
+                Assert.Equal(new[] { drive, drive }, Enumerable.Range(0, set.BackupItemCount).Select(set.get_BackupPath));
+                Assert.Equal(2, Field<ListView>(editor, "lvEncryptItems").Items.Count);
 
                 string refusal = null;
                 WhenShows<EncryptionSettingsDialog>(dialog => true, dialog =>
@@ -185,6 +216,7 @@ namespace Taldaren.Tests
         /// </summary>
         public static unsafe void DecipherTheCopies()
         {
+            string[] args = Environment.GetCommandLineArgs();
             Assert.Equal(2u, BackupRunTests.RunBackup().bpProgress.nCurrentFiles);
             CMainClass main = CMainClass.GetInstance();
             CBBEngine engine = new CBBEngine(main.nMajor, main.nLangID, main.bUserAdmin);
@@ -192,7 +224,7 @@ namespace Taldaren.Tests
             foreach (string folder in new[] { "Letters", "Accounts" })
             {
                 string original = Path.Combine(Home, folder, folder + ".txt");
-                byte[] packed = File.ReadAllBytes(Path.Combine(Home, "Vault") + original + "._@BE");
+                byte[] packed = File.ReadAllBytes(args[args.Length - 1] + original + "._@BE");
                 Assert.DoesNotContain("plain words", System.Text.Encoding.ASCII.GetString(packed));
                 byte[] unpacked = new byte[4096];
                 int size;

@@ -6,6 +6,7 @@ using BBControlCenter;
 using BBPages;
 using CyvaTix;
 using MelroTix;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Taldaren.Tests
@@ -90,6 +91,53 @@ namespace Taldaren.Tests
                 Assert.Equal(list.Items[0].Text.Substring(0, 1), device.szDriveLetters);
                 Assert.Equal(300000000UL / 512 * 512, device.n64DriveCapacity[0]);
                 Assert.True(device.n64DriveFreeSpace[0] > 290000000UL);
+            });
+        }
+
+        /// <summary>
+        /// The novice's installation setup (whole system) with no set: the system's device, then the
+        /// image; SystemBackupDevice and FormatterPage go on by themselves (the installation is silent)
+        /// and partition it; the system set is saved, the system's root to the image's drive, and its
+        /// first backup starts (cancelled at once, which the installation reports).
+        /// </summary>
+        [Fact]
+        public void WholeSystemInstallationSavesTheSystemSetOnTheImageAndStartsItsBackup()
+        {
+            NewImage();
+            NoSetYet(0x4000);
+            RunChild(nameof(InstallTheWholeSystem), "");
+            Assert.Equal(1, Registry.LocalMachine.OpenSubKey(ProductKey).GetValue("SetCount"));
+            Assert.Equal("YES", SetValue("Set 1", "SystemBackup"));
+            Assert.Equal("/*.*", SetValue(@"Set 1\Item 1", "PathName"));
+            Assert.Equal(File.ReadAllText(Path.Combine(Scratch, "image-drive")), SetValue(@"Set 1\Item 1", "BackupPath"));
+            Assert.Equal("Cancel", Registry.LocalMachine.OpenSubKey(ProductKey).GetValue("Status"));
+        }
+
+        public static void InstallTheWholeSystem()
+        {
+            WithControlCenter(window =>
+            {
+                WizardApp.GetApp().SetIntProperty("WizardEntryPoint", 3);
+                typeof(Form1).GetMethod("MainRegister", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, null);
+                Pump(500);
+                Field<Button>(Page("InstallationPrompt"), "btnNext").PerformClick();
+                Pump(1500);
+                ListView devices = Field<ListView>(Page("DeviceList"), "pnlBW8lvDevice");
+                foreach (Func<CDevice, bool> device in new Func<CDevice, bool>[] { d => d.szDriveLetters.Contains("C"), d => d.pAccessString == Image })
+                {
+                    devices.Items.Cast<ListViewItem>().Single(i => i.Tag is CDevice d && device(d)).Selected = true;
+                    Field<Button>(Page("DeviceList"), "btnNext").PerformClick();
+                }
+                // The installation goes on by itself: SystemBackupDevice, the formatter, the first backup's estimate.
+                for (int waited = 0; waited < 20000 && TopPage() != "BackupEstimate"; waited += 500)
+                    Pump(500);
+                CDevice image = CMainClass.GetInstance().pCurrentDevice;
+                Assert.Equal(1, image.szDriveLetters.Length);
+                File.WriteAllText(Path.Combine(Scratch, "image-drive"), image.szDriveLetters + ":\\");
+                string message = null;
+                WhenDialogShows(dialog => message = Field<string>(dialog, "msgbox_text"));
+                StopAtTheEstimate();
+                Assert.Equal(GalmeNia.ResourceLoader.GetInstance().LoadString("CCGG0018"), message);
             });
         }
 

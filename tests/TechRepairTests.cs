@@ -319,12 +319,8 @@ namespace Taldaren.Tests
                     if (dialog is BackupItemBrowser browser)
                     {
                         // The user goes down from this machine's root to the destination and picks the set's description.
+                        ControlCenterTests.BrowseTo(browser, backups);
                         ListView list = Field<ListView>(browser, "listView");
-                        foreach (string folder in new[] { "(/)" }.Concat(backups.Split('/').Skip(1)))
-                        {
-                            list.Items.Cast<ListViewItem>().Single(i => i.Text.Trim() == folder).Selected = true;
-                            typeof(BackupItemBrowser).GetMethod("listView_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, new object[] { list, EventArgs.Empty });
-                        }
                         list.Items.Cast<ListViewItem>().Single(i => i.Text.EndsWith(".BB")).Selected = true;
                         Field<Button>(browser, "btnRight").PerformClick();
                         return "browser";

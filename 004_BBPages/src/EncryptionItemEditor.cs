@@ -813,7 +813,8 @@ namespace BBPages
 						{
 							for (i=0;i<sourceVolume.Length;i++)
 							{
-								if ( sourcePaths[j].StartsWith(sourceVolume.Substring(i,1)) )
+								// (A path under / is on volume C, as the stand-ins count this machine's volumes.)
+								if ( sourcePaths[j].StartsWith(sourceVolume.Substring(i,1)) || (sourcePaths[j].StartsWith("/") && sourceVolume[i] == 'C') )
 									break;
 							}
 							if ( i < sourceVolume.Length )

@@ -870,6 +870,17 @@ namespace BBPages
 			Module1.gq( Module1.GetBBOptions(), 1, pMainClass.nLangID );
 			pMainClass.GetDeviceOptions();
 
+			// The novice's installation backs the whole system up to the device it has just made ready:
+			// its set joins the sets as the system set.
+			SetContext context = PageManager.GetInstance().GetCurrentContext() as SetContext;
+			if( context != null && context.Activity == SetContext.ActivityEnum.kInstalling && context.BackupType == SetContext.BackupTypeEnum.kSystem && !context.SystemBackupExists() )
+			{
+				CBackupSet pSystemSet = context.BackupSetData;
+				pSystemSet.SystemBackup = true;
+				pSystemSet.AddBackupItem( System.IO.Path.GetPathRoot( Environment.SystemDirectory.Length != 0 ? Environment.SystemDirectory : "/" ) + "*.*", pMainClass.pCurrentDevice.szDriveLetters.Substring( 0, 1 ) + ":\\" );
+				pMainClass.PostInstall( pSystemSet );
+			}
+
 			MarkSetForBackup();
 			SetScheduleAsDefaultToSystemSet();
 			BackupManager.GetInstance().LaunchBackup();
