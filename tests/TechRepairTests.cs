@@ -284,13 +284,15 @@ namespace Taldaren.Tests
         }
 
         /// <summary>
-        /// Backup-set recovery: the set backed up by BBBackup and then gone from the registry comes
-        /// back from its description on the destination, picked in the browser; Accept takes it back.
+        /// Backup-set recovery: the set backed up by BBBackup (compressed) and then gone from the
+        /// registry comes back from its description on the destination, picked in the browser, with
+        /// the files and bytes that the backup holds; Accept takes it back.
         /// </summary>
         [Fact]
         public void BackupSetRecoveryTakesTheSetBackFromItsDescription()
         {
-            File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "a.txt"), "a");
+            File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "a.txt"), new string('a', 1000));
+            SetValue(@"\Set 1", "Compress", "YES");
             Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(WriteProgram(NewFolder(), "notepad.exe")) + ":" + Environment.GetEnvironmentVariable("PATH"));
             RunChild(nameof(BackUpWithBBBackup));
             using (RegistryKey product = Registry.LocalMachine.OpenSubKey(ProductKey, true))
@@ -312,6 +314,11 @@ namespace Taldaren.Tests
         public static void RecoverTheSet()
         {
             string backups = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "BounceBack Backups");
+            string[] sources = Directory.GetFiles(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents"), "*", SearchOption.AllDirectories);
+            string[] copies = Directory.GetFiles(backups, "*._@BC", SearchOption.AllDirectories);
+            Assert.Equal(sources.Length, copies.Length);
+            string held = string.Join(" ", sources.Length, copies.Sum(f => new FileInfo(f).Length).ToString("###,###,##0"),
+                sources.Sum(f => new FileInfo(f).Length).ToString("###,###,##0"));
             WithTechRepair(window =>
             {
                 string[] seen = Dialogs(window, "menuItemBackupSetRecovery", dialog =>
@@ -330,11 +337,12 @@ namespace Taldaren.Tests
                         return "browser";
                     }
                     Control page = dialog.Controls[0];
-                    string name = Field<Label>(page, "labelBackupSetNameValue").Text;
+                    string shown = string.Join(" ", new[] { "labelBackupSetNameValue", "lblBoxnFilesInBackup", "lblBoxCompressedSize", "lblBoxUncompressedSize" }
+                        .Select(label => Field<Label>(page, label).Text));
                     Field<Button>(page, "btnAccept").PerformClick();
-                    return name;
+                    return shown;
                 }, DialogResult.OK, DialogResult.OK);
-                Assert.Equal(new[] { "browser", "My Documents" }, seen);
+                Assert.Equal(new[] { "browser", "My Documents " + held }, seen);
                 Assert.Equal("My Documents", CMainClass.GetInstance().pBackup[0].Name);
                 Field<MenuItem>(window, "menuItemExit").PerformClick();
             });

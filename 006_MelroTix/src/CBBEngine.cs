@@ -461,7 +461,8 @@ namespace MelroTix
 
         // Rebuilds a set from the description that its backups keep in their destination
         // ("<set name> - <set ID>.BB", GET_SETINFO_*, GET_ITEMINFO_*): its options, exclusions
-        // and items and, for an encrypted set, the encryption settings and keys that were in
+        // and items, the files and bytes (compressed, uncompressed) that the backup holds of its
+        // items and, for an encrypted set, the encryption settings and keys that were in
         // force. Returns 0, or the engine's error.
         unsafe public int RecoverTheSet(string szSetFile, CBackupSet pSet, CEncryption pEncryption,
                                         CEncryptionUser pUser, CEncryptionCustodian pCustodian)
@@ -498,6 +499,8 @@ namespace MelroTix
                     }
                 }
 
+                pSet.Files = 0;
+                pSet.CompressedSize = pSet.UncompressedSize = 0;
                 for (int i = 0; Module1.GET_ITEMINFO_DATASIZE(pFile, i, &nSize) == 0; i++)
                 {
                     byte[] item = new byte[nSize + 2];
@@ -508,6 +511,12 @@ namespace MelroTix
                     string[] paths = Encoding.Unicode.GetString(item, 0, nSize).Split('\0');
                     if (paths.Length > 1 && paths[0].Length > 0)
                         pSet.AddBackupItem(paths[0], paths[1]);
+                    if (paths.Length > 4)
+                    {
+                        pSet.Files += uint.Parse(paths[2]);
+                        pSet.CompressedSize += ulong.Parse(paths[3]);
+                        pSet.UncompressedSize += ulong.Parse(paths[4]);
+                    }
                 }
             }
             return 0;

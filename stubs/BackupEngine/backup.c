@@ -8,7 +8,8 @@
  * - BUILD_PURGE_LIST marks the missing files of a synchronized set for deletion.
  * - CREATE_BACKUP_DIRECTORY checks that the destination exists, makes the item's folder in it (a
  *   versioned set gets a new version folder, "Versions <n>\<seq> <date>", for this run) and keeps
- *   the set's description in "<set name> - <set ID>.BB" (GET_SETINFO_*, GET_ITEMINFO_*).
+ *   the set's description in "<set name> - <set ID>.BB" (GET_SETINFO_*, GET_ITEMINFO_*), with what
+ *   the backup holds of each item: its files, their bytes as stored and as the source had them.
  * - WRITE_BACKUP copies the files to be copied, below the destination as under their volume's root
  *   (or straight into it for a synchronized set): plain, or in COMPRESS's format (engine.c) with
  *   "._@BC", or enciphered with the set's key with "._@BE"; it verifies them on request and deletes
@@ -16,8 +17,8 @@
  * - CREATE_VERSIONED_PURGE_LIST and VERSION_PURGE keep no more versions than the set's limit: the
  *   oldest version goes into the next one (files the next one lacks are moved, the others deleted).
  * - WRITE_COMPARE_LIST records what the destination now holds ("<set name> - <set ID>_Item<n>.BBL",
- *   in the versions' folder for a versioned set; read by the next scan), or writes the list of what
- *   this backup will copy and delete.
+ *   in the versions' folder for a versioned set; read by the next scan) and, in the set's description,
+ *   what the backup now holds of the item, or writes the list of what this backup will copy and delete.
  * Counters go into the progress record (engine.h), whose control word pauses or cancels a call
  * (ERR_CANCELLED); errors on files and purged files are lines of an event file that CBBEngine
  * passes on to the log. Windows paths ("X:\...") are this machine's (volumes.h).
@@ -547,7 +548,9 @@ int BUILD_PURGE_LIST(void *item, void *prog, void *reserved, int bSynchronize, i
 /* ---------------------------------------------------------------- the set file */
 
 /* "<set name> - <set ID>.BB": "BBSET001", then the set's description and each item's, each as a
- * 32-bit length and its bytes (what CBBEngine gives, UTF-16). */
+ * 32-bit length and its bytes (what CBBEngine gives, UTF-16). An item's: its source, its destination
+ * and what the backup holds of it (its files, their bytes as stored and as the source had them), each
+ * a string ending in 0. */
 typedef struct { uint32_t n; uint8_t *b; } BLOB;
 
 static int read_set_file(const char *file, BLOB *set, BLOB **items, uint32_t *nItems)
@@ -587,47 +590,75 @@ static size_t wide_bytes(const WCHAR *w)
     return 2 * n;
 }
 
-static int write_set_file(const char *file, const WCHAR *setInfo, uint32_t index, const ENGINE_ITEM *it)
+static int write_set_file(ENGINE_ITEM *it, const WCHAR *setInfo)
 {
     BLOB set, *items;
-    uint32_t n, i;
-    char *tmp = fmt("%s.tmp", file);
+    PATHS p;
+    PROGRESS_REC pr = { 0 };
+    WORK w = { { 0 } };
+    ENGINE_ITEM scratch = *it;
+    struct stat st;
+    uint64_t held[3] = { 0, 0, 0 };
+    uint32_t n, i, index = it->nItemNumber - 1;
+    WCHAR counts[3 * 24];
+    size_t nCounts = 0, src = wide_bytes(it->szSource), bak = wide_bytes(it->szBackup);
+    char *tmp;
     FILE *f;
-    int r = 0;
-    size_t src = wide_bytes(it->szSource), bak = wide_bytes(it->szBackup);
-    read_set_file(file, &set, &items, &n);
+    int r;
+    if ((r = get_paths(it, &p)))
+        return r;
+    /* what the backup holds of the item, as a restore finds it */
+    restore_scan(&scratch, &pr, &p, &w);
+    for (i = 0; i < w.files.n; i++) {
+        held[0]++;
+        held[1] += stat(w.files.v[i].from, &st) == 0 ? (uint64_t)st.st_size : 0;
+        held[2] += w.files.v[i].size;
+    }
+    free_list(&w.files);
+    for (i = 0; i < 3; i++) {
+        char text[24];
+        snprintf(text, sizeof text, "%llu", (unsigned long long)held[i]);
+        put_wide(counts + nCounts, 24, text);
+        nCounts += strlen(text) + 1;
+    }
+    tmp = fmt("%s.tmp", p.setFile);
+    set.n = 0;
+    read_set_file(p.setFile, &set, &items, &n);
     if (index >= n) {
         BLOB *more = realloc(items, (index + 1) * sizeof *items);
         if (!more)
-            return free_blobs(&set, items, n), free(tmp), ERR_NOT_ENOUGH_MEM;
+            return free_blobs(&set, items, n), free(tmp), free_paths(&p), ERR_NOT_ENOUGH_MEM;
         items = more;
         memset(items + n, 0, (index + 1 - n) * sizeof *items);
         n = index + 1;
     }
     free(items[index].b);
-    items[index].n = (uint32_t)(src + 2 + bak + 2);
+    items[index].n = (uint32_t)(src + 2 + bak + 2 + 2 * nCounts);
     items[index].b = calloc(1, items[index].n);
     if (items[index].b) {
         memcpy(items[index].b, it->szSource, src);
         memcpy(items[index].b + src + 2, it->szBackup, bak);
+        memcpy(items[index].b + src + 2 + bak + 2, counts, 2 * nCounts);
     }
     if (!tmp || !items[index].b || !(f = fopen(tmp, "wb")))
         r = tmp && items[index].b ? win_error(errno) : ERR_NOT_ENOUGH_MEM;
     else {
-        uint32_t setBytes = (uint32_t)wide_bytes(setInfo);
+        /* no description given: the one there stays */
+        uint32_t setBytes = setInfo ? (uint32_t)wide_bytes(setInfo) : set.b ? set.n : 0;
         fwrite("BBSET001", 8, 1, f);
         fwrite(&setBytes, 4, 1, f);
-        fwrite(setInfo, 1, setBytes, f);
+        fwrite(setInfo ? (const void *)setInfo : set.b, 1, setBytes, f);
         fwrite(&n, 4, 1, f);
         for (i = 0; i < n; i++) {
             fwrite(&items[i].n, 4, 1, f);
             fwrite(items[i].b, 1, items[i].n, f);
         }
-        if (fclose(f) != 0 || rename(tmp, file) != 0)
+        if (fclose(f) != 0 || rename(tmp, p.setFile) != 0)
             r = win_error(errno);
     }
     free(tmp);
     free_blobs(&set, items, n);
+    free_paths(&p);
     return r;
 }
 
@@ -733,7 +764,7 @@ int CREATE_BACKUP_DIRECTORY(void *item, void *prog, void *setInfo, int bCompress
         r = r ? win_error(r) : 0;
     }
     if (!r && it->nItemNumber > 0)
-        r = write_set_file(p.setFile, setInfo, it->nItemNumber - 1, it);
+        r = write_set_file(it, setInfo);
     free_paths(&p);
     return r;
 }
@@ -1007,6 +1038,8 @@ int WRITE_COMPARE_LIST(void *item, void *file, int nMode)
         }
         if (fclose(f) != 0 || (nMode == 0 && rename(out, p.record) != 0))
             r = win_error(errno);
+        else if (nMode == 0 && it->nItemNumber > 0)
+            r = write_set_file(it, NULL);
     }
     free(name);
     free(out);
