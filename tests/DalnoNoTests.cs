@@ -106,6 +106,7 @@ namespace Taldaren.Tests
             Assert.Equal(updater, Value(Updater + ".1", "path"));
             string task = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".local/share/Tasks", Updater + ".job");
             Assert.Contains("ApplicationName=" + Path.Combine(updater, "DalnoNo.exe"), File.ReadAllText(task));
+            Assert.Contains("WorkingDirectory=" + updater + "\n", File.ReadAllText(task));
             File.AppendAllText(task, "Kept=yes\n");
             Assert.Equal(0, Run(""));
             Assert.EndsWith("Kept=yes\n", File.ReadAllText(task));

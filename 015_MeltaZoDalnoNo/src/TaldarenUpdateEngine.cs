@@ -562,7 +562,7 @@ namespace MeltaZo.DalnoNo
                 updaterTask.Creator = Environment.UserName;
                 updaterTask.Flags = TaskFlags.RunOnlyIfLoggedOn;
                 updaterTask.SetAccountInformation(Environment.UserName, null);
-                updaterTask.WorkingDirectory = entryAssemblyPath;
+                updaterTask.WorkingDirectory = Tools.StripUriLeader(entryAssemblyPath);
 
                 WeeklyTrigger wt = new WeeklyTrigger(12, 30, DaysOfTheWeek.Friday);
                 updaterTask.Triggers.Add(wt);
