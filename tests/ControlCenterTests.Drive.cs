@@ -28,12 +28,20 @@ namespace Taldaren.Tests
 
         /// <summary>
         /// A device of its own (a filesystem image mounted through a loop device) gets another free
-        /// letter through Change Letter; the list, the device list read again and the free letters
-        /// then show it. Done goes back to SetsEditor.
+        /// letter through Change Letter (not one of a disk image's partition); the list, the device
+        /// list read again and the free letters then show it. Done goes back to SetsEditor.
         /// </summary>
         [Fact]
         public void ChangeLetterGivesTheDeviceAFreeLetterThatTheListShows()
         {
+            byte[] mbr = new byte[512];
+            mbr[446 + 4] = 0x0B;
+            BitConverter.GetBytes(2048).CopyTo(mbr, 446 + 8);
+            BitConverter.GetBytes(4096).CopyTo(mbr, 446 + 12);
+            mbr[510] = 0x55;
+            mbr[511] = 0xAA;
+            using (FileStream usb = File.OpenWrite(NewImage()))
+                usb.Write(mbr, 0, mbr.Length);
             string folder = NewFolder(), image = Path.Combine(folder, "device.img"), mount = Path.Combine(folder, "mnt");
             using (FileStream file = File.Create(image))
                 file.SetLength(16 << 20);
@@ -69,8 +77,9 @@ namespace Taldaren.Tests
                 WizardPage page = pages.Compat_GetTopPage();
                 ListView list = Field<ListView>(page, "lvDriveLetters");
                 ListViewItem item = ItemOf(list, access);
-                string before = ((CDevice)item.Tag).szDriveLetters, after = null;
+                string before = ((CDevice)item.Tag).szDriveLetters, after = null, partition = ((CDevice)ItemOf(list, Image).Tag).szDriveLetters;
                 Assert.Equal(1, before.Length);
+                Assert.Equal(1, partition.Length);
                 Assert.EndsWith("(" + before + ")", item.Text);
 
                 item.Selected = true;
@@ -82,6 +91,7 @@ namespace Taldaren.Tests
                     // Letters in use are not offered.
                     Assert.DoesNotContain("C:", free.Items.Cast<string>());
                     Assert.DoesNotContain(before + ":", free.Items.Cast<string>());
+                    Assert.DoesNotContain(partition + ":", free.Items.Cast<string>());
                     free.SelectedIndex = free.Items.Count - 1;
                     after = free.Text.Substring(0, 1);
                     Field<Button>(dialog, "taldarenButton1").PerformClick();

@@ -9,7 +9,6 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/statvfs.h>
-#include <dirent.h>
 #include <fcntl.h>
 #include <unistd.h>
 #include "bbopts.h"
@@ -125,114 +124,57 @@ static void describe(BACKUP_DEVICE *d, const char *disk, const struct volume *vo
 }
 
 /*
- * Disk images stand for devices too: each "<name>.img" in the folder that BB_DISK_IMAGES names is
- * the USB device "\\?\<name>.img", whose partitions (its MBR's, as BBPart's stand-in writes them)
- * get the letters after the mounted volumes', image by image in name order.
+ * Disk images stand for devices too: each image of list_images (volumes.h) is the USB device
+ * "\\?\<name>.img", whose partitions have the letters that list_images gives them.
  */
-static int is_image(const struct dirent *e)
-{
-    size_t n = strlen(e->d_name);
-    return n > 4 && strcmp(e->d_name + n - 4, ".img") == 0;
-}
-
-/* The images' names in order (each and the array malloc'd) and their number. */
-static int list_images(struct dirent ***names)
-{
-    const char *dir = getenv("BB_DISK_IMAGES");
-    int n = dir ? scandir(dir, names, is_image, alphasort) : 0;
-    return n > 0 ? n : 0;
-}
-
-/* Reads an image's size, signature and partitions: start, sectors, free bytes (FAT32's FSInfo). */
-static int image_partitions(const char *name, uint64_t *size, uint32_t *signature, uint32_t start[4], uint32_t length[4], uint64_t room[4])
-{
-    char path[4096];
-    unsigned char mbr[512], boot[512], info[512];
-    int fd, i, n = 0;
-    snprintf(path, sizeof path, "%s/%s", getenv("BB_DISK_IMAGES"), name);
-    *size = 0;
-    *signature = 0;
-    if ((fd = open(path, O_RDONLY)) < 0)
-        return 0;
-    *size = (uint64_t)lseek(fd, 0, SEEK_END);
-    if (pread(fd, mbr, 512, 0) == 512 && mbr[510] == 0x55 && mbr[511] == 0xAA) {
-        memcpy(signature, mbr + 440, 4);
-        for (i = 0; i < 4; i++) {
-            if (!mbr[446 + 16 * i + 4])
-                continue;
-            memcpy(&start[n], mbr + 446 + 16 * i + 8, 4);
-            memcpy(&length[n], mbr + 446 + 16 * i + 12, 4);
-            room[n] = 0;
-            if (pread(fd, boot, 512, (off_t)start[n] * 512) == 512 && memcmp(boot + 82, "FAT32   ", 8) == 0
-                && pread(fd, info, 512, ((off_t)start[n] + 1) * 512) == 512 && memcmp(info, "RRaA", 4) == 0)
-                room[n] = (uint64_t)(info[488] | info[489] << 8 | info[490] << 16 | (uint32_t)info[491] << 24) * boot[13] * 512;
-            n++;
-        }
-    }
-    close(fd);
-    return n;
-}
 
 /* Adds the images to the device list (after count devices) and returns the new count. */
-static int add_images(BACKUP_DEVICE *list, int count, int nFilter)
+static int add_images(BACKUP_DEVICE *list, int count, int nFilter, const struct volume *v, int nVolumes)
 {
-    struct dirent **names;
-    int n = list_images(&names), i;
-    for (i = 0; i < n; i++) {
-        uint32_t start[4], length[4];
-        uint64_t room[4];
+    struct image im[MAX_VOLUMES];
+    int n = list_images(v, nVolumes, im), i;
+    for (i = 0; i < n && count < MAX_VOLUMES; i++) {
         char text[300];
         BACKUP_DEVICE *d = &list[count];
-        if (count < MAX_VOLUMES) {
-            memset(d, 0, sizeof *d);
-            image_partitions(names[i]->d_name, &d->n64Capacity, (uint32_t *)&d->nDeviceSigniture, start, length, room);
-            d->nConnectStatus = 1;
-            d->nDriveNumber = count;
-            d->nDeviceType = DEVTYPE_USB | DEVTYPE_REMOVABLE;
-            put_text(d->szDeviceModel, 40, names[i]->d_name);
-            snprintf(text, sizeof text, d->n64Capacity >= 1000000000ull ? "%.1f GB" : "%.0f MB", d->n64Capacity / (d->n64Capacity >= 1000000000ull ? 1e9 : 1e6));
-            put_text(d->szCapacity, 16, text);
-            snprintf(text, sizeof text, "\\\\?\\%s", names[i]->d_name);
-            put_text(d->szAccessString, 64, text);
-            if (!nFilter || (d->nDeviceType & nFilter))
-                count++;
-        }
-        free(names[i]);
+        memset(d, 0, sizeof *d);
+        d->n64Capacity = im[i].size;
+        d->nDeviceSigniture = (int32_t)im[i].signature;
+        d->nConnectStatus = 1;
+        d->nDriveNumber = count;
+        d->nDeviceType = DEVTYPE_USB | DEVTYPE_REMOVABLE;
+        put_text(d->szDeviceModel, 40, im[i].name);
+        snprintf(text, sizeof text, d->n64Capacity >= 1000000000ull ? "%.1f GB" : "%.0f MB", d->n64Capacity / (d->n64Capacity >= 1000000000ull ? 1e9 : 1e6));
+        put_text(d->szCapacity, 16, text);
+        snprintf(text, sizeof text, "\\\\?\\%.255s", im[i].name);
+        put_text(d->szAccessString, 64, text);
+        if (!nFilter || (d->nDeviceType & nFilter))
+            count++;
     }
-    if (n)
-        free(names);
     return count;
 }
 
-/* Gives the listed images the letters of their partitions, from next on. */
-static int image_letters(CBBOptions *o, char next)
+/* Gives the listed images the letters of their partitions, with their size and free space. */
+static int image_letters(CBBOptions *o, const struct volume *v, int n)
 {
-    struct dirent **names;
-    int n = list_images(&names), i, j, k, letters = 0;
-    for (i = 0; i < n; i++) {
-        uint32_t start[4], length[4], signature;
-        uint64_t room[4], size;
-        int parts = image_partitions(names[i]->d_name, &size, &signature, start, length, room);
+    struct image im[MAX_VOLUMES];
+    int count = list_images(v, n, im), i, j, k, letters = 0;
+    for (i = 0; i < count; i++) {
         char access[300], have[300];
-        snprintf(access, sizeof access, "\\\\?\\%s", names[i]->d_name);
+        snprintf(access, sizeof access, "\\\\?\\%.255s", im[i].name);
         for (k = 0; k < o->nDeviceCount; k++) {
             BACKUP_DEVICE *d = &o->pDevices[k];
             get_text(d->szAccessString, have, sizeof have);
             if (strcmp(have, access) != 0)
                 continue;
-            for (j = 0; j < parts; j++) {
-                d->szDriveLetters[j] = (WCHAR)(next + j);
-                d->n64DriveCapacity[j] = (uint64_t)length[j] * 512;
-                d->n64DriveFreeSpace[j] = room[j];
+            for (j = 0; j < im[i].parts; j++) {
+                d->szDriveLetters[j] = (WCHAR)im[i].letters[j];
+                d->n64DriveCapacity[j] = im[i].capacity[j];
+                d->n64DriveFreeSpace[j] = im[i].room[j];
             }
-            d->szDriveLetters[parts] = 0;
-            letters += parts;
+            d->szDriveLetters[im[i].parts] = 0;
+            letters += im[i].parts;
         }
-        next += parts;
-        free(names[i]);
     }
-    if (n)
-        free(names);
     return letters;
 }
 
@@ -262,7 +204,7 @@ int IS_ABS_PRESENT(CBBOptions *o, int bBuildList, int nFilter, int bWake)
             if (!nFilter || (list[count].nDeviceType & nFilter))
                 count++;
         }
-        count = add_images(list, count, nFilter);
+        count = add_images(list, count, nFilter, v, n);
         free(o->pDevices);
         o->pDevices = list;
         o->nDeviceCount = count;
@@ -307,7 +249,7 @@ int GET_ABS_DRIVELETTERS(CBBOptions *o)
         d->szDriveLetters[used] = 0;
         letters += used;
     }
-    letters += image_letters(o, (char)(v[n - 1].letter + 1));
+    letters += image_letters(o, v, n);
     return letters;
 }
 

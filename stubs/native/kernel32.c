@@ -1,8 +1,9 @@
 /*
  * Stand-in for the kernel32 functions of drives, volumes and the Windows folder that MelroTix calls
  * (declared CharSet.Auto, which Mono marshals as UTF-8 and binds to the A export).
- * Drive letters are this machine's mounted volumes as volumes.h gives them; there is no Windows
- * folder here, so the Windows folder is named on the system volume C, where it would be.
+ * Drive letters are this machine's mounted volumes as volumes.h gives them (GetLogicalDrives also
+ * counts the disk images' partitions after them); there is no Windows folder here, so the Windows
+ * folder is named on the system volume C, where it would be.
  */
 #include <ctype.h>
 #include <dirent.h>
@@ -21,14 +22,18 @@ typedef uint32_t DWORD;
 #define DRIVE_FIXED 3
 #define DRIVE_CDROM 5
 
-/* A bit for each drive letter, bit 0 for A. */
+/* A bit for each drive letter, bit 0 for A: the volumes' and the disk images' partitions'. */
 DWORD GetLogicalDrives(void)
 {
     struct volume v[MAX_VOLUMES];
-    int n = list_volumes(v), i;
+    struct image im[MAX_VOLUMES];
+    int n = list_volumes(v), images = list_images(v, n, im), i, j;
     DWORD mask = 0;
     for (i = 0; i < n; i++)
         mask |= 1u << (v[i].letter - 'A');
+    for (i = 0; i < images; i++)
+        for (j = 0; im[i].letters[j]; j++)
+            mask |= 1u << (im[i].letters[j] - 'A');
     return mask;
 }
 

@@ -1,9 +1,12 @@
-/* Drive letters for this machine's mounted volumes (see volumes.h). */
+/* Drive letters for this machine's mounted volumes and the disk images' partitions (see volumes.h). */
 #include <ctype.h>
+#include <dirent.h>
+#include <fcntl.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
+#include <unistd.h>
 #include "volumes.h"
 
 /* /proc/mounts writes blanks and backslashes in names as octal escapes. */
@@ -161,4 +164,60 @@ char *unix_path(const char *path)
         if (*c == '\\')
             *c = '/';
     return out;
+}
+
+static int is_image(const struct dirent *e)
+{
+    size_t n = strlen(e->d_name);
+    return n > 4 && strcmp(e->d_name + n - 4, ".img") == 0;
+}
+
+/* Reads an image's size, signature and partitions: sectors and free bytes (FAT32's FSInfo). */
+static void read_image(const char *dir, struct image *im)
+{
+    char path[4096];
+    unsigned char mbr[512], boot[512], info[512];
+    uint32_t start, length;
+    int fd, i;
+    snprintf(path, sizeof path, "%s/%s", dir, im->name);
+    if ((fd = open(path, O_RDONLY)) < 0)
+        return;
+    im->size = (uint64_t)lseek(fd, 0, SEEK_END);
+    if (pread(fd, mbr, 512, 0) == 512 && mbr[510] == 0x55 && mbr[511] == 0xAA) {
+        memcpy(&im->signature, mbr + 440, 4);
+        for (i = 0; i < 4; i++) {
+            if (!mbr[446 + 16 * i + 4])
+                continue;
+            memcpy(&start, mbr + 446 + 16 * i + 8, 4);
+            memcpy(&length, mbr + 446 + 16 * i + 12, 4);
+            im->capacity[im->parts] = (uint64_t)length * 512;
+            if (pread(fd, boot, 512, (off_t)start * 512) == 512 && memcmp(boot + 82, "FAT32   ", 8) == 0
+                && pread(fd, info, 512, ((off_t)start + 1) * 512) == 512 && memcmp(info, "RRaA", 4) == 0)
+                im->room[im->parts] = (uint64_t)(info[488] | info[489] << 8 | info[490] << 16 | (uint32_t)info[491] << 24) * boot[13] * 512;
+            im->parts++;
+        }
+    }
+    close(fd);
+}
+
+int list_images(const struct volume *v, int n, struct image *im)
+{
+    struct dirent **names;
+    const char *dir = getenv("BB_DISK_IMAGES");
+    int count = dir ? scandir(dir, &names, is_image, alphasort) : 0, i, j, k = 0;
+    char next = (char)(v[n - 1].letter + 1);
+    for (i = 0; i < count; i++) {
+        if (k < MAX_VOLUMES) {
+            memset(&im[k], 0, sizeof im[k]);
+            snprintf(im[k].name, sizeof im[k].name, "%s", names[i]->d_name);
+            read_image(dir, &im[k]);
+            for (j = 0; j < im[k].parts; j++)
+                im[k].letters[j] = next++;
+            k++;
+        }
+        free(names[i]);
+    }
+    if (count > 0)
+        free(names);
+    return k;
 }

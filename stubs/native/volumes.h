@@ -5,9 +5,12 @@
  * unless a letter was given to its block device for good (record_letter), as Windows' mount manager
  * keeps them: then it has that one.
  * A letter stands for its mount point: "D:\dir\file" is <mount point of D>/dir/file.
+ * The partitions of the disk images that stand for devices (list_images) take the letters after them.
  */
 #ifndef VOLUMES_H
 #define VOLUMES_H
+
+#include <stdint.h>
 
 #define MAX_VOLUMES 24
 
@@ -39,6 +42,24 @@ char *unix_path(const char *path);
  * "<letter> <device>" in ~/.config/DevClass/letters, which no other device keeps. 0 on success.
  */
 int record_letter(const char *source, char letter);
+
+/* A disk image that stands for a device, and its partitions (its MBR's, as BBPart's stand-in writes them). */
+struct image {
+    char name[256];     /* "<name>.img" */
+    uint64_t size;
+    uint32_t signature;
+    int parts;
+    char letters[5];    /* the partitions' drive letters */
+    uint64_t capacity[4];
+    uint64_t room[4];   /* free bytes (FAT32's FSInfo), else 0 */
+};
+
+/*
+ * Fills im (room for MAX_VOLUMES) with the images "<name>.img" in the folder that BB_DISK_IMAGES
+ * names, in name order, and returns their number. Their partitions get the letters after the last
+ * volume's (v and n as list_volumes gives them), image by image.
+ */
+int list_images(const struct volume *v, int n, struct image *im);
 
 #pragma GCC visibility pop
 
