@@ -82,13 +82,14 @@ namespace Taldaren.Tests
 
         static string ClickPassword(PasswordSelection page) => MessageOf(Field<Button>(page, "btnPassword").PerformClick);
 
-        /// <summary>Lock (AppLevel 0x1000) and /SecurityWiz list this machine's disks, the system disk among them, unprotected.</summary>
+        /// <summary>Lock (AppLevel 0x1000) and /SecurityWiz list this machine's disks, the system disk among them, unprotected, and the disk images.</summary>
         [Theory]
         [InlineData("")]
         [InlineData("/SecurityWiz")]
         public void LockAndTheSwitchListThisMachinesDevices(string switches)
         {
             SecurityEdition();
+            NewImage();
             RunChild(nameof(ListTheDevices), switches);
         }
 
@@ -105,6 +106,7 @@ namespace Taldaren.Tests
                 Assert.Equal(system.szDeviceModel, row.Text);
                 Assert.Equal(Text("DUPB0082"), row.SubItems[2].Text);
                 Assert.True(row.Selected);
+                Assert.Contains(list.Items.Cast<ListViewItem>(), item => (item.Tag as CDevice)?.pAccessString == Image);
             });
         }
 

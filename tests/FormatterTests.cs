@@ -33,13 +33,19 @@ namespace Taldaren.Tests
         static WizardPage PushForImage(Form1 window, string page)
         {
             Click(window, Options);
-            CMainClass main = CMainClass.GetInstance();
-            new CBackupProcess(null, 0).BASE_GetDeviceList(1, 0);
-            main.GetDeviceOptions();
-            main.pCurrentDevice = Enumerable.Range(0, main.pDevice.nDeviceCount).Select(i => main.pDevice[i]).Single(d => d.pAccessString == Image);
+            ChooseImage();
             PageManager.GetInstance().PushPage(page);
             Pump(500);
             return PageManager.GetInstance().Compat_GetTopPage();
+        }
+
+        /// <summary>The devices listed again and the image chosen, as DriveLetterList chooses a device.</summary>
+        static CDevice ChooseImage()
+        {
+            CMainClass main = CMainClass.GetInstance();
+            new CBackupProcess(null, 0).BASE_GetDeviceList(1, 0);
+            main.GetDeviceOptions();
+            return main.pCurrentDevice = Enumerable.Range(0, main.pDevice.nDeviceCount).Select(i => main.pDevice[i]).Single(d => d.pAccessString == Image);
         }
 
         [Fact]
@@ -114,9 +120,10 @@ namespace Taldaren.Tests
                 Assert.Equal("FormatterPage", TopPage());
                 Assert.Equal(1, device.btPasswordStatus[0]);
 
-                // Back from the formatter passes this page; the next time the password is asked for.
+                // Back from the formatter passes this page; the next time (the devices listed again) the password is asked for.
                 Field<Button>(PageManager.GetInstance().Compat_GetTopPage(), "btnBack").PerformClick();
                 Assert.Equal("OptionsPage1", TopPage());
+                Assert.Equal(1, ChooseImage().btPasswordStatus[0]);
                 PageManager.GetInstance().PushPage("BootablePassword");
                 Pump(500);
                 Assert.False(Field<TextBox>(page, "pnlBPeditVerify").Enabled);

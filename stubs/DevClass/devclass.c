@@ -3,7 +3,8 @@
  * of this machine with mounted volumes (volumes.h gives their letters; "/" is C): its model and
  * revision, size, interface and removability come from /sys/block, its access string is
  * "\\?\<disk>" (e.g. \\?\sda). No device here has the product's one-touch button.
- * Every disk but an optical drive can take a password (DEVTYPE_PASSWORD), which BBSec's stand-in keeps.
+ * Every disk but an optical drive, a disk image too, can take a password (DEVTYPE_PASSWORD), which
+ * BBSec's stand-in keeps.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -141,7 +142,7 @@ static int add_images(BACKUP_DEVICE *list, int count, int nFilter, const struct 
         d->nDeviceSigniture = (int32_t)im[i].signature;
         d->nConnectStatus = 1;
         d->nDriveNumber = count;
-        d->nDeviceType = DEVTYPE_USB | DEVTYPE_REMOVABLE;
+        d->nDeviceType = DEVTYPE_USB | DEVTYPE_REMOVABLE | DEVTYPE_PASSWORD;
         put_text(d->szDeviceModel, 40, im[i].name);
         snprintf(text, sizeof text, d->n64Capacity >= 1000000000ull ? "%.1f GB" : "%.0f MB", d->n64Capacity / (d->n64Capacity >= 1000000000ull ? 1e9 : 1e6));
         put_text(d->szCapacity, 16, text);
