@@ -119,6 +119,7 @@ namespace Taldaren.Tests
                 Field<Button>(page, "btnNext").PerformClick();
                 Assert.Equal("FormatterPage", TopPage());
                 Assert.Equal(1, device.btPasswordStatus[0]);
+                Assert.Equal("secret", UserPassword());
 
                 // Back from the formatter passes this page; the next time (the devices listed again) the password is asked for.
                 Field<Button>(PageManager.GetInstance().Compat_GetTopPage(), "btnBack").PerformClick();

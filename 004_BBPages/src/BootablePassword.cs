@@ -11,7 +11,8 @@ namespace BBPages
 	/// The password that protects the device being made bootable, before the FormatterPage (a
 	/// device with a password, or the security edition, comes here first). A device without one
 	/// gets the password chosen here (BBSec's SET_PASSWORD); a device that has one takes it again,
-	/// as DeviceList takes it: removed with the password given and set again.
+	/// as DeviceList takes it: removed with the password given and set again. The product keeps it
+	/// as the user's password, as PasswordSelection does.
 	/// </summary>
 	public class BootablePassword : WizardPage
 	{
@@ -238,6 +239,7 @@ namespace BBPages
 				MessageBox.Show(LoadString("CCPW0044"), LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				return;
 			}
+			CRegistryAccess.GetInstance().SetAppValue("Settings\\Setup", "UserCode", CUtil.GetInstance().EncryptStr(szPassword));
 			PageManager.GetInstance().PushPage("FormatterPage");
 		}
 	}
