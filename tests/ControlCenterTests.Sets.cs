@@ -127,6 +127,10 @@ namespace Taldaren.Tests
                 WhenEditorReady((editor, source, dest) =>
                 {
                     Field<TextBox>(editor, "txtSetName").Text = "Mine";
+                    // A new set starts with My Documents (the home folder, as Mono has it) checked.
+                    Assert.IsType<FSMyDocumentsNode>(source.Nodes[0]);
+                    Assert.Equal(Path.GetFileName(Home), source.Nodes[0].Text);
+                    Assert.True(source.Nodes[0].Checked);
                     source.Nodes[0].Checked = false;
                     Node(source, Home + "/Documents").Checked = true;
                     Node(source, Home + "/Photos").Checked = true;
