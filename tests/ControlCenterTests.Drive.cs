@@ -40,12 +40,21 @@ namespace Taldaren.Tests
         }
 
         /// <summary>
-        /// A device of its own gets another free letter through Change Letter; the list, the device
-        /// list read again and the free letters then show it. Done goes back to SetsEditor.
+        /// A device of its own gets another free letter through Change Letter (not one of a disk
+        /// image's partition); the list, the device list read again and the free letters then show
+        /// it. Done goes back to SetsEditor.
         /// </summary>
         [Fact]
         public void ChangeLetterGivesTheDeviceAFreeLetterThatTheListShows()
         {
+            byte[] mbr = new byte[512];
+            mbr[446 + 4] = 0x0B;
+            BitConverter.GetBytes(2048).CopyTo(mbr, 446 + 8);
+            BitConverter.GetBytes(4096).CopyTo(mbr, 446 + 12);
+            mbr[510] = 0x55;
+            mbr[511] = 0xAA;
+            using (FileStream usb = File.OpenWrite(NewImage()))
+                usb.Write(mbr, 0, mbr.Length);
             string mount = MountDevice(out string loop);
             try
             {
@@ -75,8 +84,9 @@ namespace Taldaren.Tests
                 WizardPage page = pages.Compat_GetTopPage();
                 ListView list = Field<ListView>(page, "lvDriveLetters");
                 ListViewItem item = ItemOf(list, access);
-                string before = ((CDevice)item.Tag).szDriveLetters, after = null;
+                string before = ((CDevice)item.Tag).szDriveLetters, after = null, partition = ((CDevice)ItemOf(list, Image).Tag).szDriveLetters;
                 Assert.Equal(1, before.Length);
+                Assert.Equal(1, partition.Length);
                 Assert.EndsWith("(" + before + ")", item.Text);
 
                 item.Selected = true;
@@ -88,6 +98,7 @@ namespace Taldaren.Tests
                     // Letters in use are not offered.
                     Assert.DoesNotContain("C:", free.Items.Cast<string>());
                     Assert.DoesNotContain(before + ":", free.Items.Cast<string>());
+                    Assert.DoesNotContain(partition + ":", free.Items.Cast<string>());
                     free.SelectedIndex = free.Items.Count - 1;
                     after = free.Text.Substring(0, 1);
                     Field<Button>(dialog, "taldarenButton1").PerformClick();
