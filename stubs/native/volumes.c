@@ -205,7 +205,11 @@ int list_images(const struct volume *v, int n, struct image *im)
     struct dirent **names;
     const char *dir = getenv("BB_DISK_IMAGES");
     int count = dir ? scandir(dir, &names, is_image, alphasort) : 0, i, j, k = 0;
-    char next = (char)(v[n - 1].letter + 1);
+    char next = 'C';
+    for (i = 0; i < n; i++)
+        if (v[i].letter > next)
+            next = v[i].letter;
+    next++;
     for (i = 0; i < count; i++) {
         if (k < MAX_VOLUMES) {
             memset(&im[k], 0, sizeof im[k]);

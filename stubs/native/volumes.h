@@ -5,7 +5,8 @@
  * unless a letter was given to its block device for good (record_letter), as Windows' mount manager
  * keeps them: then it has that one.
  * A letter stands for its mount point: "D:\dir\file" is <mount point of D>/dir/file.
- * The partitions of the disk images that stand for devices (list_images) take the letters after them.
+ * The partitions of the disk images that stand for devices (list_images) take the letters after the
+ * highest of them.
  */
 #ifndef VOLUMES_H
 #define VOLUMES_H
@@ -56,8 +57,8 @@ struct image {
 
 /*
  * Fills im (room for MAX_VOLUMES) with the images "<name>.img" in the folder that BB_DISK_IMAGES
- * names, in name order, and returns their number. Their partitions get the letters after the last
- * volume's (v and n as list_volumes gives them), image by image.
+ * names, in name order, and returns their number. Their partitions get the letters after the highest
+ * volume letter (v and n as list_volumes gives them), image by image.
  */
 int list_images(const struct volume *v, int n, struct image *im);
 
