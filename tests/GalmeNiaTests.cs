@@ -147,11 +147,11 @@ namespace Taldaren.Tests
             window.Controls.Add(button);
             window.Show();
             Application.DoEvents();
-            Assert.Equal(Color.FromArgb(70, 110, 170), CenterColor(button));
+            Assert.Equal(Color.FromArgb(198, 214, 240), CenterColor(button));
             Raise(button, "OnMouseEnter", EventArgs.Empty);
-            Assert.Equal(Color.FromArgb(100, 150, 210), CenterColor(button));
+            Assert.Equal(Color.FromArgb(216, 230, 252), CenterColor(button));
             Raise(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 40, 10, 0));
-            Assert.Equal(Color.FromArgb(40, 70, 120), CenterColor(button));
+            Assert.Equal(Color.FromArgb(172, 192, 226), CenterColor(button));
             button.Enabled = false;
             Assert.Equal(Color.FromArgb(150, 150, 150), CenterColor(button));
         }
