@@ -25,6 +25,7 @@ namespace BBScanless
       static extern bool GetLastInputInfo(ref LASTINPUTINFO plii);
 
       static int theCPU = 0;
+      static int autoSleep = 0;
       static PerformanceCounter performance = null;
       static Thread cpuThread;
       static ChangedExtract dataBase;
@@ -462,9 +463,11 @@ namespace BBScanless
          bool retval = false;
          try
          {
-         ServiceController service = new ServiceController( dataBase.servicename );
+         using ( ServiceController service = new ServiceController( dataBase.servicename ) )
+         {
          ServiceControllerStatus status = service.Status;
          if ( status == ServiceControllerStatus.Running ) retval = true;
+         }
          }
          catch
          {
@@ -787,8 +790,11 @@ namespace BBScanless
          {
          theCPU = Convert.ToInt32( performance.NextValue() );
          doCheck = true;
+         if ( cpuThread == null || ! cpuThread.IsAlive )
+         {
          cpuThread = new Thread( CPUThread );
          cpuThread.Start();
+         }
          }
          else doCheck = false;
          int backupsleep = dataBase.GetBackupSleep();
@@ -817,12 +823,14 @@ namespace BBScanless
          if ( processors == 0 ) try { processors = Environment.ProcessorCount; } catch { processors = 1; }
    	     int backupsleep = dataBase.GetBackupSleep();
   	     int idlelimit = dataBase.GetIdleLimit();
-	     int cpulimit = dataBase.GetCPULimit() * processors;
+	     int cpulimit = dataBase.GetCPULimit();
 	     bool cpuauto = dataBase.GetCDPAuto();
 		 if ( cpuauto && ( theCPU > 0 ) )
 		 {
-		 if ( theCPU > cpulimit ) backupsleep++; else backupsleep--;
-		 if ( backupsleep < 1 ) backupsleep = 1;
+		 if ( autoSleep == 0 ) autoSleep = backupsleep;
+		 if ( theCPU > cpulimit ) autoSleep++; else autoSleep--;
+		 if ( autoSleep < 1 ) autoSleep = 1;
+		 backupsleep = autoSleep;
 		 }
 	     if ( ( idle < idlelimit ) || ( theCPU > cpulimit ) ) 
          {
@@ -1067,9 +1075,11 @@ namespace BBScanless
          bool retval = false;
          try
          {
-         ServiceController service = new ServiceController( dataBase.certsvcname );
+         using ( ServiceController service = new ServiceController( dataBase.certsvcname ) )
+         {
          ServiceControllerStatus status = service.Status;
          if ( status == ServiceControllerStatus.Running ) retval = true;
+         }
          }
          catch
          {
