@@ -104,7 +104,10 @@ public class ChangedExtract : ChangedBase
                     reader = new StreamReader(resultfile);
                 }
                 int result = reader.Read();
-                error = result - 0x30;
+                if (result < 0)
+                    error = errorCommandReadingResultFile;
+                else
+                    error = result - 0x30;
                 reader.Close();
             }
         }
@@ -214,8 +217,14 @@ public class ChangedExtract : ChangedBase
                 try
                 {
                     TextReader reader = new StreamReader(busyfile);
-                    extractBusyList = (ChangedList)pathSerializer.Deserialize(reader);
-                    reader.Close();
+                    try
+                    {
+                        extractBusyList = (ChangedList)pathSerializer.Deserialize(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                 }
                 catch
                 {
@@ -310,7 +319,8 @@ public class ChangedExtract : ChangedBase
 
         lock (this)
         {
-            result = extractList.GetNumber();
+            if (extractList != null)
+                result = extractList.GetNumber();
         }
         LogText("extracted " + result.ToString());
 		return result;
@@ -336,7 +346,7 @@ public class ChangedExtract : ChangedBase
     public int RemoveExtract(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(ChangedList));
-        ChangedList list;
+        ChangedList list = null;
         bool found = false;
         int error = 0;
 
@@ -345,9 +355,9 @@ public class ChangedExtract : ChangedBase
             if (System.IO.File.Exists(busyfile))
             {
                 TextReader reader = new StreamReader(busyfile);
-                list = (ChangedList)serializer.Deserialize(reader);
                 try
                 {
+                    list = (ChangedList)serializer.Deserialize(reader);
                     for (int i = 0; i < list.GetNumber() && !found; i++)
                     {
                         Entry entry = list.GetEntry(i);
@@ -708,9 +718,8 @@ public class ChangedExtract : ChangedBase
                 string driveLetter = GetSystemItemVolume(itemnum);
                 string driveSpec = driveLetter + ":\\";
 
-                while (!process.HasExited)
+                while ((output = process.StandardOutput.ReadLine()) != null)
                 {
-                    output = process.StandardOutput.ReadLine();
                     if (output.Contains(driveLetter))
                     {
                         // search for driveletter colon backslash in output
@@ -1145,7 +1154,7 @@ public class ChangedExtract : ChangedBase
                 Entry entry = (Entry)listChanges[index];
                 if (entry.setnum == setNum && entry.itemnum == itemNum)
                 {
-                    RemoveEntry(entry);
+                    listChanges.RemoveAt(index);
                     index--;
                 }
             }
@@ -1158,7 +1167,7 @@ public class ChangedExtract : ChangedBase
                 Entry entry = (Entry)listChanges[index];
                 if (entry.setnum == setNum)
                 {
-                    RemoveEntry(entry);
+                    listChanges.RemoveAt(index);
                     index--;
                     count++;
                 }
@@ -1226,7 +1235,7 @@ public class ChangedExtract : ChangedBase
         public Entry(string Path, int SetNum, int ItemNum)
         {
             System.IO.FileInfo fileinfo = new System.IO.FileInfo(Path);
-            if (fileinfo != null)
+            if (fileinfo.Exists)
             {
                 name = fileinfo.Name;
                 DateTime stamp = fileinfo.LastWriteTime;
