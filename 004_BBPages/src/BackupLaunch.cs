@@ -344,6 +344,10 @@ namespace BBPages
 			{
 				chkCompare.Enabled = true;
 			}
+			else
+			{
+				chkCompare.Enabled = false;
+			}
 		}
 
 		private void UpdateSelectionStatus()
