@@ -64,6 +64,10 @@ namespace BBPages
 				{
 					components.Dispose();
 				}
+				if(m_toolTip1 != null)
+				{
+					m_toolTip1.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -214,7 +218,8 @@ namespace BBPages
 				while(i<mc.pCurrentDevice.szDriveLetters.Length);
 			}
 			
-			comboOldLetter.SelectedIndex = 0;
+			if(comboOldLetter.Items.Count > 0)
+				comboOldLetter.SelectedIndex = 0;
 
 			int nDrivesMask = 0x04;
 			//AddAvailableDrivesToLetterList
