@@ -314,10 +314,12 @@ namespace BBPages
                 string szDriveLetters = pMain.pCurrentDevice.szDriveLetters;
                 for (int i = 0; i < szDriveLetters.Length; i++)
                 {
-                    ManagementObject obj2 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", szDriveLetters.Substring(i, 1)));
-                    obj2.Get();
-                    num += Convert.ToUInt64(obj2["Size"]);
-                    num2 += Convert.ToUInt64(obj2["FreeSpace"]);
+                    using (ManagementObject obj2 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", szDriveLetters.Substring(i, 1))))
+                    {
+                        obj2.Get();
+                        num += Convert.ToUInt64(obj2["Size"]);
+                        num2 += Convert.ToUInt64(obj2["FreeSpace"]);
+                    }
                 }
                 flag = (num - num2) < 0x6400000UL;
             }
@@ -352,19 +354,23 @@ namespace BBPages
                 string str = pSourceDevice.szDriveLetters;
                 for (int i = 0; i < str.Length; i++)
                 {
-                    ManagementObject obj2 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", str.Substring(i, 1)));
-                    obj2.Get();
-                    num2 += Convert.ToUInt64(obj2["Size"]);
-                    num += Convert.ToUInt64(obj2["FreeSpace"]);
+                    using (ManagementObject obj2 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", str.Substring(i, 1))))
+                    {
+                        obj2.Get();
+                        num2 += Convert.ToUInt64(obj2["Size"]);
+                        num += Convert.ToUInt64(obj2["FreeSpace"]);
+                    }
                 }
                 ulong num4 = num2 - num;
                 ulong num3 = 0UL;
                 str = pMain.pCurrentDevice.szDriveLetters;
                 for (int j = 0; j < str.Length; j++)
                 {
-                    ManagementObject obj3 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", str.Substring(j, 1)));
-                    obj3.Get();
-                    num3 += Convert.ToUInt64(obj3["Size"]);
+                    using (ManagementObject obj3 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", str.Substring(j, 1))))
+                    {
+                        obj3.Get();
+                        num3 += Convert.ToUInt64(obj3["Size"]);
+                    }
                 }
                 flag = num4 < num3;
             }
