@@ -73,7 +73,14 @@ namespace BBPages
 				if (pos != null)
 				{
 					string docs = context.GetMyDocumentsPath();
-					context.BackupSetData.AddBackupItem(docs, pos);
+					bool present = false;
+					for ( int i = 0; i < context.BackupSetData.BackupItemCount; i++ )
+					{
+						if ( string.Compare(context.BackupSetData.get_SourcePath(i), docs, true) == 0 )
+							present = true;
+					}
+					if ( !present )
+						context.BackupSetData.AddBackupItem(docs, pos);
 				}
 			}
 
@@ -303,8 +310,19 @@ namespace BBPages
 				PageManager manager = PageManager.GetInstance();
 				SetContext context = (SetContext)manager.GetCurrentContext();
 				CBackupSet set = context.BackupSetData;
+				ListViewItem selItem = lvEncryptItems.Items[selected];
+				int setIndex = selected;
+				for ( int k = 0; k < set.BackupItemCount; k++ )
+				{
+					if ( string.Compare(set.get_SourcePath(k), selItem.Text, true) == 0
+						&& string.Compare(set.get_BackupPath(k) ?? "", selItem.SubItems[1].Text, true) == 0 )
+					{
+						setIndex = k;
+						break;
+					}
+				}
 				lvEncryptItems.Items.RemoveAt(selected);
-				set.RemoveBackupItem(selected);
+				set.RemoveBackupItem(setIndex);
 
  				lvEncryptItems.Focus();
 
@@ -387,8 +405,9 @@ namespace BBPages
 							if ( main.pEncryptionUser == null ) main.pEncryptionUser = new CEncryptionUser();
 
 							EncryptionSettingsDialog dlg = new EncryptionSettingsDialog();
-							dlg.ShowDialog();
-							if ( dlg.DialogResult == DialogResult.OK )
+							DialogResult dlgResult = dlg.ShowDialog();
+							dlg.Dispose();
+							if ( dlgResult == DialogResult.OK )
 							{							
 								set.Background = true;
 
@@ -492,6 +511,7 @@ namespace BBPages
 			BackupItemBrowser dlg = new BackupItemBrowser(paths, title, RuntimeEnvironment.MainForm, attrs);
 
 			dlg.ShowDialog();
+			dlg.Dispose();
 
 			if ( paths.Count == 0 )
 				return null;
@@ -537,6 +557,7 @@ namespace BBPages
 			BackupItemBrowser dlg = new BackupItemBrowser(paths, title, RuntimeEnvironment.MainForm, attrs);
 
 			dlg.ShowDialog();
+			dlg.Dispose();
 
 			if ( paths.Count > 0 )
 			{
