@@ -328,6 +328,8 @@ namespace BBPages
         private void UpdateLevel()
         {
             MelroTix.CMainClass main = MelroTix.CMainClass.GetInstance();
+            if (main.pEncryption == null)
+                return;
 
             if (levelRadio128.Checked)
             {
