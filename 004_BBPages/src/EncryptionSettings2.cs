@@ -524,8 +524,10 @@ namespace BBPages
             {
                 // Generate Key
                 byte[] arKey = new byte[64];
-                RNGCryptoServiceProvider Rng = new RNGCryptoServiceProvider();
-                Rng.GetNonZeroBytes( arKey );
+                using ( RNGCryptoServiceProvider Rng = new RNGCryptoServiceProvider() )
+                {
+                    Rng.GetNonZeroBytes( arKey );
+                }
 
                 EncrUser.Key = Engine.EncryptByte( arKey );
             }
