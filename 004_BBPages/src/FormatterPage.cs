@@ -987,7 +987,7 @@ namespace BBPages
 			CBackupSet pSet;
 
 			//check if there is a system set exist in the registry
-			int nSetNumber = 0;
+			int nSetNumber = -1;
 
 			//searching for system set
 			CRegistryAccess pRegistryAccess = CRegistryAccess.GetInstance();
