@@ -166,7 +166,7 @@ namespace BBPages
 				SetRegistryBackupUI(ctxt.RegistryBackupTime, is_12_hour_country == 1);
 			}
 
-			cmbScreenRes.SelectedIndex = ctxt.ScreenResolution - 1;
+			cmbScreenRes.SelectedIndex = Math.Min(ctxt.ScreenResolution - 1, cmbScreenRes.Items.Count - 1);
 		}		
 			
 		// Handle known localization problems. Ignore the rest. This should be the exception not the rule.
@@ -674,7 +674,9 @@ namespace BBPages
 
 		private void CreateToolTip(Control control, string resID)
 		{
-			ToolTip toolTip1	= new ToolTip();
+			if (components == null)
+				components = new System.ComponentModel.Container();
+			ToolTip toolTip1	= new ToolTip(components);
 			toolTip1.ShowAlways = true;
 			toolTip1.AutoPopDelay = 10000;
 			toolTip1.SetToolTip(control, LoadString(resID));
