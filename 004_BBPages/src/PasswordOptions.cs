@@ -71,7 +71,9 @@ namespace BBPages
                                                                                                    false );
             if (nForcePasswordPrompt != null && nForcePasswordPrompt.Equals("YES"))
             {
+                pnlSCW4chkPrompt.Checked = true;
                 pnlSCW4chkPrompt.Enabled = false;
+                pnlSCW4chkReminder.Enabled = false;
                 pnlSCW4Label2.Enabled = false;
             }
 
