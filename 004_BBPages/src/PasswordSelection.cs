@@ -27,6 +27,7 @@ namespace BBPages {
         private TALDARENButton btnDone;
         private TALDARENButton btnBack;
         private bool m_bRescueDisk;
+        private System.Drawing.Font m_statusFont;
         public PasswordSelection() {
             // Required for Windows Form Designer support
             InitializeComponent();
@@ -159,6 +160,10 @@ namespace BBPages {
                 System.ComponentModel.Container container = this.components;
                 if (container != null) {
                     container.Dispose();
+                }
+                if (m_statusFont != null) {
+                    m_statusFont.Dispose();
+                    m_statusFont = null;
                 }
             }
             base.Dispose(disposing);
@@ -358,7 +363,7 @@ namespace BBPages {
                     // Set the controls on this page
                     pnlSCW3Label2.Enabled = true;
                     pnlSCW3editVerify.Enabled = true;
-                    btnOptions.Enabled = true;
+                    btnOptions.Enabled = !m_bRescueDisk;
                     break;
             }
             if (pApp.pDevice.nRescueTransfer == 1) {
@@ -519,14 +524,18 @@ namespace BBPages {
         // PURPOSE:
         //---------------------------------------------------------------
         private void SetStatusFont() {
+            System.Drawing.Font oldFont = m_statusFont;
             if (CMainClass.GetInstance().pCurrentDevice.btPasswordStatus[0] > 0) {
                 Color cColor = Color.Red;
                 pnlSCW3lblStatus.ForeColor = cColor;
-                this.pnlSCW3lblStatus.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point);
+                this.pnlSCW3lblStatus.Font = m_statusFont = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point);
             } else {
                 Color cColor = SystemColors.ControlText;
                 pnlSCW3lblStatus.ForeColor = cColor;
-                this.pnlSCW3lblStatus.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
+                this.pnlSCW3lblStatus.Font = m_statusFont = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
+            }
+            if (oldFont != null) {
+                oldFont.Dispose();
             }
         }
     }
