@@ -245,10 +245,12 @@ namespace BBPages
 
             sLaunchPath = String.Format("{0}{1}", sLaunchPath, sProgName);
 
-            Process proc = new Process();
-            proc.StartInfo.UseShellExecute = true;
-            proc.StartInfo.FileName = sLaunchPath;
-            proc.Start();
+            using (Process proc = new Process())
+            {
+                proc.StartInfo.UseShellExecute = true;
+                proc.StartInfo.FileName = sLaunchPath;
+                proc.Start();
+            }
 
             this.btnCancel_Click(null, null);
         }
