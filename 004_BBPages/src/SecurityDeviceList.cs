@@ -455,7 +455,7 @@ namespace BBPages
 
 			// enable skip when /wizent:4 runs and there is only one device to display and it is already password protected
 			if (WizardApp.GetApp().GetIntProperty("WizardEntryPoint") == (int)CyvaTix.stEntryPoint.EXE_PRERESCUE 
-				&& pnlSCW2lvDevice.Items.Count == 1 && main.pDevice.bSecurityEnabled != 0)
+				&& bDeviceAdded && pnlSCW2lvDevice.Items.Count == 1 && main.pDevice.bSecurityEnabled != 0)
 			{
 				m_skipToNextPage = true;
 			}
