@@ -780,8 +780,10 @@ namespace BBPages {
 				while (result == true) {
 					strSource = e.Current;
 					if (strSource.EndsWith("*") == true) {
-						strSource = System.IO.Path.GetDirectoryName(strSource).ToString() +
-										System.IO.Path.DirectorySeparatorChar;
+						strSource = System.IO.Path.GetDirectoryName(strSource).ToString();
+						if (!strSource.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) {
+							strSource = strSource + System.IO.Path.DirectorySeparatorChar;
+						}
 					}
 
 					if (System.String.Compare(strSource, destination, true) == 0) {
