@@ -77,6 +77,7 @@ namespace BBPages
 
 			btnCancel.Text = LoadString( "BUTN0008" );
 			btnPause.Text = LoadString( "BUTN0018" );
+			m_paused = false;
 
 			Application.DoEvents();
 			Update();
