@@ -72,7 +72,8 @@ namespace MelroTix
 		protected void ScaleFont(Control control, float scaleFactor)
 		{
 			for (int i=0; i<control.Controls.Count; i++) {
-				control.Controls[i].Font = new Font(control.Controls[i].Font.FontFamily,
+				if (!object.ReferenceEquals(control.Controls[i].Font, control.Font))
+					control.Controls[i].Font = new Font(control.Controls[i].Font.FontFamily,
 						(float)((double)control.Controls[i].Font.Size * scaleFactor), control.Controls[i].Font.Style);
 				ScaleFont(control.Controls[i], scaleFactor);
 			}
