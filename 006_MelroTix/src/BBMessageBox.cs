@@ -333,6 +333,8 @@ namespace MelroTix
 						lbtnShow(lbtn2, eCancel, eNormal, pntLowerCenterRight);
 						break;
 					case MessageBoxButtons.RetryCancel:
+					case MessageBoxButtons.AbortRetryIgnore:
+						lbtnShow(lbtn1, eCancel, eNormal, pntLowerCenter);
 						break;
 					case MessageBoxButtons.YesNo:
 						lbtnShow(lbtn1, eYes, eNormal, pntLowerCenterLeft);
