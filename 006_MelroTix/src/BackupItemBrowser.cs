@@ -131,6 +131,10 @@ namespace MelroTix
 				{
 					components.Dispose();
 				}
+				if( m_toolTip1 != null )
+					m_toolTip1.Dispose();
+				if( m_imageList != null )
+					m_imageList.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -659,7 +663,7 @@ namespace MelroTix
 				Color backColor = Color.Gray;
 				ControlPaint.DrawReversibleFrame( m_rubberBandBounds, backColor, FrameStyle.Thick );
 			}
-			else // start moving
+			else if( m_bMoveable ) // start moving
 				m_mouseDown = true;
 		}
 
