@@ -708,9 +708,11 @@ namespace MelroTix
 			InitializationDelegate sourcesDelegate = new InitializationDelegate(StartAsyncInitialization);
 			m_iniQueue.Enqueue(sourcesDelegate);
 
+			InitializationDelegate selectionModelDelegate = new InitializationDelegate(InitializeSelectionModel);
+			m_iniQueue.Enqueue(selectionModelDelegate);
+
 			InitializationDelegate sourceRefresh = new InitializationDelegate(InitSourceTree);
 			m_iniQueue.Enqueue(sourceRefresh);
-			this.BeginInvoke(sourceRefresh);
 
 			CompleteQueuedItems();
 
@@ -828,7 +830,8 @@ namespace MelroTix
 					else
 						Directory.CreateDirectory(szNewPath);
 
-					m_destination = szNewPath;
+					if (node == m_destSelectedNode)
+						m_destination = szNewPath;
 					destTreeView.BeginUpdate();
 					node.SetFilePath(szNewPath);
 					node.Nodes.Clear();
