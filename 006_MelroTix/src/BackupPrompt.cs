@@ -141,7 +141,7 @@ namespace MelroTix
 		{
 			nShutdownSeconds--;
 			SetText(nShutdownSeconds);
-			if ( nShutdownSeconds == 1 )
+			if ( nShutdownSeconds <= 0 )
 			{
 				this.DialogResult = DialogResult.OK;
 				this.Close();
@@ -332,6 +332,12 @@ namespace MelroTix
 		private void BackupPrompt_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
 			BBDialog_FormClosing( sender, e );
+			if ( null != m_timer && !e.Cancel )
+			{
+				m_timer.Stop();
+				m_timer.Dispose();
+				m_timer = null;
+			}
 		}
 #endregion
 
@@ -342,6 +348,10 @@ namespace MelroTix
 			{
 				CRegistryAccess ra = CRegistryAccess.GetInstance();
 				int i = 0;
+				bool[] abItemDone = new bool[ m_bsl.BackupItemCount ];
+				bool[][] abSetDone = new bool[ bbLib.pBackup.BackupSetCount ][];
+				for ( int s = 0; s < abSetDone.Length; s++ )
+					abSetDone[s] = new bool[ bbLib.pBackup[s].BackupItemCount ];
 				if (0 < m_szDev.Length)
 				{
 					do
@@ -351,11 +361,12 @@ namespace MelroTix
 						{
 							do
 							{
-								if ( i < m_szReg.Length && m_bsl[j].szBackupPath[0] == m_szReg[i] )
+								if ( i < m_szReg.Length && !abItemDone[j] && m_bsl[j].szBackupPath[0] == m_szReg[i] )
 								{
 									StringBuilder szPath = new StringBuilder( m_bsl[j].szBackupPath );
 									szPath[0] = m_szDev[i];
 									m_bsl[j].szBackupPath = szPath.ToString();
+									abItemDone[j] = true;
 								}
 								j++;
 							} while (j < m_bsl.BackupItemCount);
@@ -373,11 +384,12 @@ namespace MelroTix
 									{
 										if ( i < m_szReg.Length )
 										{
-											if (bbLib.pBackup[n].get_BackupPath(k)[0] == m_szReg[i])
+											if (!abSetDone[n][k] && bbLib.pBackup[n].get_BackupPath(k)[0] == m_szReg[i])
 											{
 												StringBuilder szTemp = new StringBuilder( bbLib.pBackup[n].get_BackupPath( k ) );
 												szTemp[0] = m_szDev[i];
 												bbLib.pBackup[n].set_BackupPath( k, szTemp.ToString() );
+												abSetDone[n][k] = true;
 											}
 										}
 										k += 1;
