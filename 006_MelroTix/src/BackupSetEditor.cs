@@ -36,6 +36,7 @@ namespace MelroTix
 		private short m_selectedRadio;
 		private bool m_launchControl;
 		private BackupItemEditor m_editor;
+		private ToolTip m_toolTip;
 
 		// BackupSetEditor - Edits backupSet: an existing set (bEdit; nSetIndex is its place in the
 		// list of sets, and picking another set there writes that one's index to *nSetToEdit and
@@ -181,6 +182,16 @@ namespace MelroTix
 		private BackupItemEditor EditorFromPage(TaldarenUtilities.Controls.ClosableTabPage page)
 		{
 			return (BackupItemEditor)page.Tag;
+		}
+
+		// EnableAllBrowsers - Enables or disables the browser in every editor tab.
+		private void EnableAllBrowsers(bool bEnable)
+		{
+			for (int i = 0; i < (itemEditor.TabCount - 1); i++)
+			{
+				TaldarenUtilities.Controls.ClosableTabPage page = (TaldarenUtilities.Controls.ClosableTabPage)itemEditor.TabPages[i];
+				EditorFromPage(page).EnableBrowser(bEnable);
+			}
 		}
 
 		// CreateDummyPage - Each tab control needs a dummy page for the ADD (+) tab.
@@ -1152,12 +1163,12 @@ namespace MelroTix
 							lblSchedule.Text = m_backupSet.pSchedule.GetScheduleString(true, CAppStartup.GetInstance().m_nLangID);
 						}
 					}
-					m_editor.EnableBrowser(false);
+					EnableAllBrowsers(false);
                     btnOK.Enabled = true;
 				}
 				else
 				{
-					m_editor.EnableBrowser(true);
+					EnableAllBrowsers(true);
 					UpdateOKButton();
 				}
 			}
@@ -1174,7 +1185,8 @@ namespace MelroTix
 				(*m_nSetToEdit) = cmbSetName.SelectedIndex;
 
 				btnOK_Click(null,null);
-				DialogResult = DialogResult.Retry;
+				if (DialogResult != DialogResult.None)
+					DialogResult = DialogResult.Retry;
 
 
 			}
@@ -1295,11 +1307,15 @@ namespace MelroTix
 
 		private void CreateToolTip(Control control, string resID)
 		{
-			ToolTip toolTip = new ToolTip();
-			toolTip.ShowAlways = true;
-			toolTip.AutoPopDelay = 10000;
+			if (m_toolTip == null)
+			{
+				m_toolTip = new ToolTip();
+				m_toolTip.ShowAlways = true;
+				m_toolTip.AutoPopDelay = 10000;
+				this.Disposed += (s, args) => m_toolTip.Dispose();
+			}
 			// We can map it to the control
-			toolTip.SetToolTip(control, m_resLoader.LoadString(resID));
+			m_toolTip.SetToolTip(control, m_resLoader.LoadString(resID));
 		}
 
 		// Handlers for radio buttons to display the warning when a backup type is disallowed.
@@ -1334,6 +1350,7 @@ namespace MelroTix
 			{
 				UndoBackupTypeChange();
 				DisplayExpressWarning();
+				return;
 			}
 			else
 			{
@@ -1354,6 +1371,7 @@ namespace MelroTix
 			{
 				UndoBackupTypeChange();
 				DisplayExpressWarning();
+				return;
 			}
 			else
 			{
@@ -1373,6 +1391,7 @@ namespace MelroTix
 			{
 				UndoBackupTypeChange();
 				DisplayExpressWarning();
+				return;
 			}
 			else
 			{
@@ -1394,6 +1413,7 @@ namespace MelroTix
 			{
 				UndoBackupTypeChange();
 				DisplayExpressWarning();
+				return;
 			}
 			else
 			{
@@ -1508,6 +1528,7 @@ namespace MelroTix
 			progDlg.CancelEvent += new CancelEventHandler(CheckingEncryptedSet_Cancel);
 			System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(BuildBlackList), progDlg);
 			progDlg.ShowDialog();
+			progDlg.Dispose();
 		}
 
 		private static void CheckingEncryptedSet_Cancel(object sender, System.ComponentModel.CancelEventArgs e)
@@ -1526,6 +1547,8 @@ namespace MelroTix
 
 			for (int i = 0; i < m_backupSet.BackupItemCount; i++)
 			{
+				if (m_encCheckingAborted)
+					break;
 				string sourcePath = m_backupSet.get_SourcePath(i);
 				string sourceDir = System.IO.Path.GetDirectoryName(sourcePath);
 				string srcRoot = System.IO.Path.GetPathRoot(sourcePath);
@@ -1559,6 +1582,8 @@ namespace MelroTix
 
 		private static void BuildBlackListOnCurrentDir(string curDir, string pattern, string sourceRoot, Taldaren.WinUI.IProgressContext progDlg, int i)
 		{
+			if (m_encCheckingAborted)
+				return;
 			// List the file under the current directory that matches the search pattern
 			var fileList = System.IO.Directory.GetFiles(curDir, pattern, System.IO.SearchOption.TopDirectoryOnly);
 			if (fileList != null)
@@ -1601,8 +1626,13 @@ namespace MelroTix
 			if (m_blackList != null)
 			{
 				Taldaren.WinUI.ProgressBarDialog progDlg = new Taldaren.WinUI.ProgressBarDialog();
+				m_deleteError = null;
 				System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(DeleteBlackList), progDlg);
 				progDlg.ShowDialog();
+				progDlg.Dispose();
+				if (m_deleteError != null)
+					MessageBox.Show(m_deleteError.Message,
+						m_resLoader.LoadString("BAPP0002"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 
@@ -1636,9 +1666,11 @@ namespace MelroTix
 					}
 				}
 			}
+			m_deleteError = oRetEx;
 			System.Threading.Thread.Sleep(1000);
 			progDlg.End();
 		}
+		private static System.Exception m_deleteError = null;
 		private static System.Collections.Generic.List<string> m_blackList = null;
 		private static int m_blackListTotalCount = 0;
 		private static bool m_encCheckingAborted = false;
