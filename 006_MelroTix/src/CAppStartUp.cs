@@ -233,7 +233,9 @@ namespace MelroTix
 			RegistryKey oKey = Registry.LocalMachine.OpenSubKey(szKey);
 			if (oKey == null)
 				return null;
-			object o = oKey.GetValue("VersionNumber");
+			object o;
+			using (oKey)
+				o = oKey.GetValue("VersionNumber");
 			if (o == null)
 				return null;
 			szVal = o.ToString();
@@ -252,7 +254,9 @@ namespace MelroTix
             RegistryKey oKey = Registry.LocalMachine.OpenSubKey(szKey);
             if (oKey == null)
                 return null;
-            object o = oKey.GetValue("BuildNumber");
+            object o;
+            using (oKey)
+                o = oKey.GetValue("BuildNumber");
             if (o == null)
                 return null;
             szVal = o.ToString();
