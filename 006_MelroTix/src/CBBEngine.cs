@@ -108,13 +108,13 @@ namespace MelroTix
             if ((nSetType & 0x0008) != 0)
                 setType = 1;
             if ((nSetType & 0x0004) != 0)
-                setType |= 0x02;
+                setType = 0x02;
             if ((nSetType & 0x0002) != 0)
-                setType |= 0x03;
+                setType = 0x03;
             if ((nSetType & 0x1000) != 0)
-                setType |= 0x04;
+                setType = 0x04;
             if ((nSetType & 0x0010) != 0)
-                setType |= 0x05;
+                setType = 0x05;
             return setType;
         }
         unsafe public void ReplaceDriveLetter(char* path, string newDL)
