@@ -898,7 +898,7 @@ namespace MelroTix
 							dataSet.DSInfo.Opts.Encryption	= "false";
 						}
 					
-						if( pSet.Compressed != 0 )
+						if( this[nSetIndex-1].Compressed != 0 )
 						{						
 							object	CmprLvl			= pReg.GetAppValue(szKeyName,"CompressionLevel",false);
 							if( CmprLvl != null )
@@ -1805,7 +1805,7 @@ namespace MelroTix
 						GalmeNia.CRegistryAccess pReg	= GalmeNia.CRegistryAccess.GetInstance();
 						int nExclusionNumber;
 			
-						int nRegDSIndex = nSetIndex;
+						int nRegDSIndex = nRegDSNumber;
 
 						string szKeyName;
 						szKeyName				= String.Format("Set {0}\\Exclude Files",nRegDSIndex);
@@ -1889,7 +1889,7 @@ namespace MelroTix
 
 			string pszExLocalID				= this[nSetIndex-1].pExcludeList.get_ExclusionLocalID(nExclusionIndex);
 			int nRegExNo					= GetTheRegExclusionNumberByLocalID(nRegDSNumber,pszExLocalID);
-			int nRegDSIndex = nSetIndex;
+			int nRegDSIndex = nRegDSNumber;
 			string szKeyName;
 			szKeyName						= String.Format("Set {0}\\Exclude Files",nRegDSIndex);
 			
@@ -2160,7 +2160,7 @@ namespace MelroTix
 					}
 					for(int nSetItem = 0; ; nSetItem++)
 					{
-						if( nSetItem > (alSetList[nSet] as CBackupSet).BackupItemCount )
+						if( nSetItem >= (alSetList[nSet] as CBackupSet).BackupItemCount )
 						break;
 						if( nSet < alSetList.Count )
 						{
@@ -2314,7 +2314,7 @@ namespace MelroTix
 
 							string pszExLocalID	= this[nSetIndex-1].pExcludeList.get_ExclusionLocalID(nIndex);
 							int nRegExNo		= GetTheRegExclusionNumberByLocalID(nRegDSNumber,pszExLocalID);
-							szKeyName			= String.Format("Set {0}\\Exclude Files",nSetIndex);
+							szKeyName			= String.Format("Set {0}\\Exclude Files",nRegDSNumber);
 							GalmeNia.CRegistryAccess pRegEx	= GalmeNia.CRegistryAccess.GetInstance();
 							if( string.Compare(	pRegEx.GetAppValue(szKeyName,(nRegExNo).ToString(),false) as string,
 												this[nSetIndex-1].pExcludeList.get_ExcludePath(nIndex) ) != 0 )
@@ -2329,7 +2329,7 @@ namespace MelroTix
 						GalmeNia.CRegistryAccess pReg	= GalmeNia.CRegistryAccess.GetInstance();
 						nExclusionRegNumber = 1;
 
-						int nIndexRegNumber	= nSetIndex;
+						int nIndexRegNumber	= nRegDSNumber;
 						string strBuffer;
 
 						szKeyName	= String.Format("Set {0}\\Exclude Files",nIndexRegNumber);
