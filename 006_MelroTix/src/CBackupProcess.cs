@@ -143,7 +143,7 @@ namespace MelroTix
 								break;
 							}
 						}
-						bCancel = true;
+						bCancel = pMain.pCurrentDevice.szDriveLetters.IndexOf(cDriveLetter) == -1;
 					}
 
 					MEDIA_NOT_BLANK_CD = MEDIA_NOT_BLANK_DVD =  MEDIA_NOT_PRESENT =  MEDIA_CD_IN_ONSITE_DRIVE=  MEDIA_BLANK  = false;
@@ -344,7 +344,14 @@ namespace MelroTix
 						Proc.StartInfo.Arguments = " /LoadControlCenter /SetsWiz";
 						Proc.StartInfo.UseShellExecute = false;
 
-						if (	Proc.Start() == false	) {
+						bool bStarted;
+						try {
+							bStarted = Proc.Start();
+						} catch (System.ComponentModel.Win32Exception) {
+							bStarted = false;
+						}
+
+						if (	bStarted == false	) {
 							MessageBox.Show(rl.LoadString("DUPB0047"),
 											rl.LoadUntranslatedString("BAPP0001"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 						} else {
