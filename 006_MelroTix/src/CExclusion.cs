@@ -128,6 +128,11 @@ namespace MelroTix
 
             int offset = szExclusion.LastIndexOf("\\");
 
+            if (offset == -1)
+            {
+                return szExclusion;
+            }
+
             char[] szArray = szExclusion.ToCharArray();
             
             string szTemp = new String(szArray, 0, offset);
