@@ -16,6 +16,7 @@ namespace MelroTix
 		public static string m_szTempLogPath2;
 		public static bool bScanError			= false;
 		public static int m_nLoggedErrorCount   = 0;
+		private static bool m_bErrorHeaderLogged = false;
 		public byte[] btErrors;
 		public static CLog m_CLog				= null;
 
@@ -100,7 +101,12 @@ namespace MelroTix
 
 			m_nLoggedErrorCount++;
 
-			if (m_nLoggedErrorCount == 1 && nError != 32) {
+			if (m_nLoggedErrorCount == 1) {
+				m_bErrorHeaderLogged = false;
+			}
+
+			if (!m_bErrorHeaderLogged && nError != 32) {
+				m_bErrorHeaderLogged = true;
 				LogLine("\r\n== #  Error Type   Path =================", m_szTempLogPath2);
 			}
 
