@@ -883,6 +883,7 @@ namespace MelroTix
             bool bChanged;
 
             pNewClient = new ELVOFEN.Client();
+            ITReadClientDataFromRegistry(pNewClient);
             pChangedClient = new ELVOFEN.Client();          
           
             ITGetClientDataChanged(pITClientData, pNewClient, pChangedClient); 
@@ -976,6 +977,7 @@ namespace MelroTix
             pNewClient = new ELVOFEN.Client();
             pChangedClient = new ELVOFEN.Client();
 
+            ITReadSettingsDataFromRegistry(pNewClient);
             ITGetSettingsDataChanged(pITClientData, pNewClient, pChangedClient);
 
             bChanged = pChangedClient.m_Settings.bFlag;
