@@ -65,7 +65,6 @@ namespace MelroTix
                 process2.StartInfo.FileName = szUrl;
                 if (process2.Start())
                 {
-                    process2.WaitForExit();
                     process2.Close();
                 }
             }
