@@ -41,7 +41,7 @@ namespace MelroTix
                     case 2:
                         switch (nDayOfWeek)
                         {
-                            case 0:
+                            case 127:
                                 szBuff = loader.LoadString("MISC0010");
                                 break;
                             case 62:
