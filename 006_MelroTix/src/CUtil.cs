@@ -198,7 +198,7 @@ namespace MelroTix
                             break;
                         }
                     }
-                    if (i == supr.pCurrentDevice.szDriveLetters.Length)
+                    if (i >= supr.pCurrentDevice.szDriveLetters.Length)
                     {
                         i = 0;
                     }
@@ -1184,6 +1184,7 @@ namespace MelroTix
             }
 
             regKeyPath = regKey.GetValue("RegPath") as string;
+            regKey.Close();
 
             if (regKeyPath.StartsWith("HKEY_LOCAL_MACHINE"))
             {
@@ -1251,6 +1252,7 @@ namespace MelroTix
             if (regKey != null)
             {
                 regKeyPath = regKey.GetValue("RegPath") as string;
+                regKey.Close();
 
                 if (regKeyPath.StartsWith("HKEY_LOCAL_MACHINE"))
                 {
@@ -1295,6 +1297,7 @@ namespace MelroTix
             }
 
             regKeyPath = regKey.GetValue("RegPath") as string;
+            regKey.Close();
 
             if (regKeyPath.StartsWith("HKEY_LOCAL_MACHINE"))
             {
@@ -1370,7 +1373,7 @@ namespace MelroTix
             RegistryKey regKey;
 
             string configFilePath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\ITConsole";
-            regKey = Registry.LocalMachine.OpenSubKey(configFilePath);
+            regKey = Registry.LocalMachine.OpenSubKey(configFilePath, true);
 
             if (regKey != null)
             {
@@ -1384,7 +1387,7 @@ namespace MelroTix
             RegistryKey regKey;
 
             string configFilePath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\ITConsole";
-            regKey = Registry.LocalMachine.OpenSubKey(configFilePath);
+            regKey = Registry.LocalMachine.OpenSubKey(configFilePath, true);
 
             if (regKey != null)
             {
@@ -1585,7 +1588,7 @@ namespace MelroTix
             {
                 string szFileName = string.Format("\"{0}\" ", szShadowCopyPath);
 
-                szSwitch = string.Format(" /{0} /verbosity={1} /statefile={2}", szBackupType, szLogLevel, szStateFile);
+                szSwitch = string.Format(" /{0} /verbosity={1} /statefile=\"{2}\"", szBackupType, szLogLevel, szStateFile);
                 proc = new Process();
 
                 proc.StartInfo.FileName = szFileName.ToString();
@@ -1819,6 +1822,7 @@ namespace MelroTix
             while (strDrive != null)
             {
                 strDrive = "Device\\" + strDrive;
+                serverdrive = null;
 
                 if (bSelectedDevice)
                 {
@@ -1837,7 +1841,7 @@ namespace MelroTix
                     }
                 }
 
-                if (serverdrive[0] != 0)
+                if ((serverdrive != null) && (serverdrive[0] != 0))
                 {
                     break;
                 }
