@@ -4,7 +4,7 @@
  * two node factories and the selection model. Load queues a chain of startup steps: open the root
  * enumerators, seed the selection model, add source roots one per step, then destination roots,
  * then finish. It runs that queue through BeginInvoke and DoEvents until two seconds have passed
- * since construction. Each tree step queues the step after it, so the chain must be drained in
+ * since construction, then drains what is left. Each tree step queues the step after it, so the chain must be drained in
  * order. The OK and New Folder buttons stay disabled until CompleteInitialization sets
  * m_doneInitializing.
  */
@@ -741,7 +741,7 @@ namespace MelroTix
 			// The queued steps run in FIFO order. StartAsyncInitialization has to come first
 			// because InitSourceTree reads m_sourceEnum. The budget counts from construction: if
 			// Load starts 0.5 s after the constructor, steps are pumped for about 1.5 s. If two
-			// seconds have already passed, none are pumped here.
+			// seconds have already passed, none are pumped here; what is left is drained after.
 			TimeSpan initTimeout = new TimeSpan(0, 0, 2);
 			DateTime t = DateTime.Now;
 			TimeSpan loadTime = t - this.m_start;
@@ -762,6 +762,9 @@ namespace MelroTix
 	        loadTime = n - this.m_start;
         } while (loadTime < initTimeout);
 			}
+
+			// Run any steps still queued so the chain reaches CompleteInitialization
+			CompleteQueuedItems();
 
 			// Notifier to update UI for completion
 			NotifierDelegate notifier = new NotifierDelegate(this.DoneLoadingNotifier);
@@ -896,6 +899,7 @@ namespace MelroTix
 			// Draw the label text
 			graphics.DrawString(this.m_backupDestDisplayText, labelFont,
 				defaultTextColor, textArea, format);
+			format.Dispose();
 		}
 
 		// Initializes subordinate treenodes when expanding.  
@@ -974,7 +978,7 @@ namespace MelroTix
 				if (treeNode.HasDummy())
 				{
 					treeNode.ClearDummy();
-					m_sourceFactory.LoadChildren(treeNode, false);
+					m_destFactory.LoadChildren(treeNode, false);
 				}
 			}
 		}
