@@ -545,6 +545,7 @@ namespace MelroTix
 
 			Bitmap	bitmap = new Bitmap(this.BackgroundImage);
 			this.Region = util.GetNonTransparentRegionByAlpha(bitmap, 200);
+			bitmap.Dispose();
 
 			//	Save the original title font so we can use it later.
 			fontTitleOriginal				= lblTitle.Font;
@@ -833,6 +834,8 @@ namespace MelroTix
 				}
 				else if( eSetupType == eUser )
 				{
+					SaveQuestionsAndAnswers();
+
 					ShowPanel(pnlLevel);
 				}
 			}
@@ -1324,7 +1327,7 @@ namespace MelroTix
 				txtAnswer2.TextLength != 0 && 
 				txtAnswer3.TextLength != 0 )
 			{
-				if( eSetupType == eCustodian2 && (m_nFlags & 2) == 0 )
+				if( eSetupType == eCustodian2 && chkSetupUser.Checked == false )
 				{
 					lbtnShow(lbtn3, eAccept, eNormal, new System.Drawing.Point(0));
 				}
@@ -1335,7 +1338,7 @@ namespace MelroTix
 			}
 			else
 			{
-				if( eSetupType == eCustodian2 && (m_nFlags & 2) == 0 )
+				if( eSetupType == eCustodian2 && chkSetupUser.Checked == false )
 				{
 					lbtnShow(lbtn3, eAccept, eDisabled, new System.Drawing.Point(0));
 				}
