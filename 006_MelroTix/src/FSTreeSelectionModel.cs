@@ -167,7 +167,11 @@ public class FSTreeSelectionModel
 								if(selectedAncestor)
 									break;
 
-								if(selectedPaths.Current.StartsWith(nodesPath))
+								string selectedPath = selectedPaths.Current;
+								if(selectedPath.Length >= nodesPath.Length &&
+										string.Compare(selectedPath, 0, nodesPath, 0, nodesPath.Length, true) == 0 &&
+										(selectedPath.Length == nodesPath.Length || nodesPath.EndsWith(@"\") ||
+										selectedPath[nodesPath.Length] == '\\'))
 								{
 									selectedAncestor = true;
 									excludedDescendent = true;
