@@ -146,6 +146,10 @@ namespace MelroTix
                 {
                     components.Dispose();
                 }
+                if (m_toolTip1 != null)
+                {
+                    m_toolTip1.Dispose();
+                }
             }
             base.Dispose( disposing );
         }
@@ -954,6 +958,9 @@ namespace MelroTix
 
             SetUIFromSchedule(schedule.Type, schedule.DayOfWeek, schedule.Hour, schedule.Minute, schedule.Day, schedule.Month, schedule.Year, schedule.DayOfMonth);
 
+            cmbOnceMonth.SelectedIndexChanged += new System.EventHandler(this.cmbOnceDate_SelectedIndexChanged);
+            cmbOnceYear.SelectedIndexChanged  += new System.EventHandler(this.cmbOnceDate_SelectedIndexChanged);
+
             this.BBDialog_Load(sender,e);
         }
 
@@ -1318,7 +1325,7 @@ namespace MelroTix
 
             nDaysInMonth = 31;
 
-            if(      nMonth == 1 ) nDaysInMonth = ( ( ( nFullYear >> 2 ) << 2 ) == nFullYear ) ? 29 : 28;
+            if(      nMonth == 1 ) nDaysInMonth = ( nFullYear % 4 == 0 && ( nFullYear % 100 != 0 || nFullYear % 400 == 0 ) ) ? 29 : 28;
             else if( nMonth == 3 ) nDaysInMonth = 30;
             else if( nMonth == 5 ) nDaysInMonth = 30;
             else if( nMonth == 8 ) nDaysInMonth = 30;
@@ -1327,9 +1334,9 @@ namespace MelroTix
             cmbOnceDay.Items.Clear();
             cmbMonthlyDay.Items.Clear();
 
-            for( nIter = 1; nIter <= nDaysInMonth; nIter++ )
+            for( nIter = 1; nIter <= 31; nIter++ )
             {
-                cmbOnceDay.Items.Add(nIter.ToString());
+                if( nIter <= nDaysInMonth ) cmbOnceDay.Items.Add(nIter.ToString());
                 cmbMonthlyDay.Items.Add(nIter.ToString());
             }
 
@@ -1345,6 +1352,15 @@ namespace MelroTix
                 cmbOnceDay.SelectedIndex    = lastDayIndex;
                 cmbMonthlyDay.SelectedIndex = lastDayIndex;
             }
+        }
+
+        private void cmbOnceDate_SelectedIndexChanged(object sender, System.EventArgs e)
+        {
+            int nMonthlyDay = cmbMonthlyDay.SelectedIndex;
+
+            FillAndSelectDay( cmbOnceDay.SelectedIndex, cmbOnceMonth.SelectedIndex, cmbOnceYear.SelectedIndex );
+
+            cmbMonthlyDay.SelectedIndex = nMonthlyDay;
         }
 
         private int Get24HourClock(int nHour, int nAmPm)
