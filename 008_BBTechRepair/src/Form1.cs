@@ -57,7 +57,7 @@ namespace BBTechRepair
 		private System.Windows.Forms.MenuItem menuItemCheckSourceDisk;
 		private System.Windows.Forms.GroupBox grbCDP;
 		/// <summary>
-		/// Read through its Text and parsed with Convert.ToInt32 on OK. It is only written when
+		/// Read through its Text and parsed as an integer on OK. It is only written when
 		/// automatic adjustment is off.
 		/// </summary>
 		private System.Windows.Forms.NumericUpDown cpuLimit;
@@ -543,13 +543,16 @@ namespace BBTechRepair
 			}
 			else
 			{
-				// CDPAuto=NO is written before the numbers are parsed. An empty box therefore
-				// makes Convert.ToInt32 throw a FormatException after "NO" is already stored, and
-				// the handler stops there.
+				// CDPAuto=NO is written before the numbers are parsed. A box whose text is not a
+				// number, such as an empty one, is skipped and its stored value is kept.
 				AppRegistry.SetAppValue(subKeyPath ,"CDPAuto","NO");
-				AppRegistry.SetAppValue(subKeyPath ,"BackupSleep", Convert.ToInt32(txtBackupSleep.Text) );  
-				AppRegistry.SetAppValue(subKeyPath ,"CPULimit",Convert.ToInt32(cpuLimit.Text));
-				AppRegistry.SetAppValue(subKeyPath ,"IdleLimit",Convert.ToInt32(txtIdleLimit.Text));  
+				int nValue;
+				if (Int32.TryParse(txtBackupSleep.Text, out nValue))
+					AppRegistry.SetAppValue(subKeyPath ,"BackupSleep", nValue );  
+				if (Int32.TryParse(cpuLimit.Text, out nValue))
+					AppRegistry.SetAppValue(subKeyPath ,"CPULimit",nValue);
+				if (Int32.TryParse(txtIdleLimit.Text, out nValue))
+					AppRegistry.SetAppValue(subKeyPath ,"IdleLimit",nValue);  
 			}
 
 			// Reloading falls back to 250, 30 and 180 for any value that is missing under
@@ -757,8 +760,9 @@ namespace BBTechRepair
 				FileExist = new System.IO.FileInfo(LogPath);
 				if(FileExist.Exists == true)
 				{
-					System.Diagnostics.Process pLog = new System.Diagnostics.Process();
-					System.Diagnostics.Process.Start( NotePad, LogPath);
+					System.Diagnostics.Process pLog = System.Diagnostics.Process.Start( NotePad, LogPath);
+					if (pLog != null)
+						pLog.Dispose();
 				}
 			}
 		}
@@ -1146,6 +1150,7 @@ namespace BBTechRepair
 				pBackupSetRecoveryDlg.OnInitControls();
 				pBackupSetRecoveryDlg.OnAboutToShow(pTRBackup.m_RecoveryBackupSet);
 				pBackupSetRecoveryDlg.ShowDialog();
+				pBackupSetRecoveryDlg.Dispose();
 			}
 			catch ( System.Exception) 
 			{
@@ -1172,7 +1177,7 @@ namespace BBTechRepair
 						// For example, "250" with "50" selected plus '9' gives "29". Without a
 						// selection the digit is appended, so "100" plus '1' gives "1001", which
 						// is rejected.
-						newText = txtBackupSleep.Text.Replace(txtBackupSleep.SelectedText, String.Format("{0}", e.KeyChar));
+						newText = txtBackupSleep.Text.Remove(txtBackupSleep.SelectionStart, txtBackupSleep.SelectionLength).Insert(txtBackupSleep.SelectionStart, String.Format("{0}", e.KeyChar));
 					}
 					else
 					{
