@@ -141,7 +141,8 @@ namespace Taldaren.BounceBack
                 proc.StartInfo.FileName = "regedit.exe";
                 proc.StartInfo.Arguments = string.Format("/s /e \"{0}\" \"{1}\"", _regFile, result);
                 bResult = proc.Start();
-                proc.WaitForExit(3000);
+                bResult = bResult && proc.WaitForExit(3000) && proc.ExitCode == 0 && File.Exists(_regFile);
+                proc.Dispose();
 
                 if (_iniFile == string.Empty)
                 {
@@ -194,13 +195,18 @@ namespace Taldaren.BounceBack
                 proc.StartInfo.FileName = "regedit.exe";
                 proc.StartInfo.Arguments = string.Format("/s \"{0}\"", tmpFile);
                 bResult = proc.Start();
-                proc.WaitForExit(3000);
+                bResult = bResult && proc.WaitForExit(3000) && proc.ExitCode == 0;
+                proc.Dispose();
 
-                File.Delete(_regFile);
-                File.Move(tmpFile, _regFile);
+                if (bResult)
+                {
+                    File.Delete(_regFile);
+                    File.Move(tmpFile, _regFile);
+                }
             }
             catch
             {
+                bResult = false;
                 BBUpgradeLog.WriteLine("Exception occured while importing...");
             }
 
