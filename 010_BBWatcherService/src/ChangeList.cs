@@ -137,7 +137,7 @@ public class ChangedList
             Entry en = (Entry)listChanges[index];
             if (en.setnum == setNum && en.itemnum == itemNum)
             {
-                RemoveEntry(en);
+                listChanges.RemoveAt(index);
                 index = index - 1;
             }
         }
@@ -155,7 +155,7 @@ public class ChangedList
             Entry en = (Entry)listChanges[index];
             if (en.setnum == setNum)
             {
-                RemoveEntry(en);
+                listChanges.RemoveAt(index);
                 num = num + 1;
                 index = index - 1;
             }
@@ -245,7 +245,7 @@ public class Entry: IComparable
     public Entry(string Path, int SetNum, int ItemNum)
     {
         FileInfo file = new FileInfo(Path);
-        if (file != null)
+        if (file.Exists)
         {
             name = file.Name;
             DateTime dt = file.LastWriteTime;
