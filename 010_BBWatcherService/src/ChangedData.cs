@@ -71,9 +71,11 @@ public class ChangedData : ChangedBase
 
          try
             {
-            TextReader reader = new StreamReader (datafile);
-            theList = (ChangedList)ser.Deserialize (reader);
-            reader.Close();
+            using (TextReader reader = new StreamReader (datafile))
+               {
+               theList = (ChangedList)ser.Deserialize (reader);
+               reader.Close();
+               }
             }
          catch
             {
@@ -103,9 +105,11 @@ public class ChangedData : ChangedBase
                {
                File.Delete (datafile);
 
-               TextWriter writer = new StreamWriter (datafile);
-               ser.Serialize (writer, theList);
-               writer.Close();
+               using (TextWriter writer = new StreamWriter (datafile))
+                  {
+                  ser.Serialize (writer, theList);
+                  writer.Close();
+                  }
 
                File.SetAttributes (datafile, File.GetAttributes (datafile) | FileAttributes.Hidden);
                }
@@ -145,9 +149,11 @@ public class ChangedData : ChangedBase
 
             try
                {
-               TextReader reader = new StreamReader (busyfile);
-               busyList = (ChangedList)ser2.Deserialize (reader);
-               reader.Close();
+               using (TextReader reader = new StreamReader (busyfile))
+                  {
+                  busyList = (ChangedList)ser2.Deserialize (reader);
+                  reader.Close();
+                  }
                }
             catch
                {
@@ -359,9 +365,12 @@ public class ChangedData : ChangedBase
             {
             if (File.Exists (busyfile))
                {
-               TextReader reader = new StreamReader (busyfile);
-               ChangedList busyList = (ChangedList)ser.Deserialize (reader);
-               reader.Close();
+               ChangedList busyList;
+               using (TextReader reader = new StreamReader (busyfile))
+                  {
+                  busyList = (ChangedList)ser.Deserialize (reader);
+                  reader.Close();
+                  }
 
                int n = busyList.GetNumber();
 
@@ -554,12 +563,18 @@ public class ChangedData : ChangedBase
                            SetArray[current].ItemArray[currentItem].itemid = itemId;
                            SetArray[current].ItemArray[currentItem].itempath = itemPath;
                            }
+
+                        itemKey.Close();
                         }
                      }
                   }
+
+               k.Close();
                }
             }
          }
+
+      key.Close();
       }
 
 
@@ -753,6 +768,7 @@ public class ChangedData : ChangedBase
                   {
                   theList.RemoveEntry (p);
                   n = theList.GetNumber();
+                  i--;
                   }
                }
             }
