@@ -393,7 +393,10 @@ public class ExtensionList
             if (!found)
                 ret = 1;            
         }
-        catch (Exception) {;}
+        catch (Exception)
+        {
+            ret = 1;
+        }
         return ret;
     }
 
@@ -425,7 +428,10 @@ public class ExtensionList
                 }
             }
         }
-        catch (Exception) {;}
+        catch (Exception)
+        {
+            ret = 1;
+        }
         return ret;
     }
 
