@@ -173,6 +173,10 @@ namespace BiosAnalyzer
                                 }
                             }
                         }
+                        else
+                        {
+                            Marshal.FreeCoTaskMem(pszReturnBuffer);
+                        }
                     }
                 }
 
