@@ -653,6 +653,12 @@ namespace GalmeNia
                     rtnValueKind = hklmValues.GetValueKind(szAppValue);
                     hklmValues.Close();
                 }
+                catch (System.IO.IOException)
+                {
+                    hklmValues.Close();
+                    if (bRequire)
+                        ThrowRegError(4, szRegPath, szAppValue);
+                }
                 catch (System.NullReferenceException)
                 {
                     if (bRequire)
