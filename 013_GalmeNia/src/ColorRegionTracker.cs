@@ -46,6 +46,12 @@ public class ColorRegionTracker
 		m_ownerCursor = m_owner.Cursor;
 		
 		ColorRegionTracker.MouseMovedMaintenance += new MouseMovedMaintenanceHandler(StopTracking);
+		m_owner.Disposed += new EventHandler(OwnerDisposed);
+	}
+	
+	private void OwnerDisposed(object sender, EventArgs e)
+	{
+		ColorRegionTracker.MouseMovedMaintenance -= new MouseMovedMaintenanceHandler(StopTracking);
 	}
 	
 	public void AddRegion(string groupName, string resourceName, RegionStyle style, bool appTransfer)
@@ -317,6 +323,8 @@ public class ColorRegionTracker
 			if (region != null)
 			{
 				region.MouseLeft();
+				
+				m_hoverTimer.Stop();
 				
 				m_toolTip.Hide(m_owner);
 				
