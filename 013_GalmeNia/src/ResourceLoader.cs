@@ -79,6 +79,7 @@ namespace GalmeNia
                     Size unscaledSize = bmp.Size;
                     Size scaledSize = this.ScaleSize(unscaledSize);
                     rtnBitmap = new Bitmap(bmp, scaledSize);
+                    bmp.Dispose();
                 }
                 else
                 {
@@ -238,7 +239,7 @@ namespace GalmeNia
         /// <returns>Floating point value.</returns>
         public float LoadFloat(string resourceName)
         {
-            return (float)Convert.ToDouble(m_imageManager.GetString(resourceName));
+            return (float)Convert.ToDouble(m_imageManager.GetString(resourceName), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
