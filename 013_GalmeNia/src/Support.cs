@@ -485,6 +485,10 @@ namespace GalmeNia
 
 		public void Release()
 		{
+			m_listView.DrawItem -= new DrawListViewItemEventHandler(this.DrawItem);
+			m_listView.DrawSubItem -= new DrawListViewSubItemEventHandler(this.DrawSubItem);
+			m_listView.DrawColumnHeader -= new DrawListViewColumnHeaderEventHandler(this.DrawColumnHeader);
+			m_brush.Dispose();
 			GC.SuppressFinalize(this);
 		}
 
