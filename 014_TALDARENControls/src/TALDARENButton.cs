@@ -265,6 +265,7 @@ namespace TALDARENControls {
 				Point pos = new Point( args.X, args.Y );
 				m_MouseInRegion = m_VisibleRegion.IsVisible( pos );
 				Invalidate();
+				base.OnMouseMove (args);
 			}
 			else 
 			{
@@ -277,6 +278,7 @@ namespace TALDARENControls {
 			m_MouseInRegion = true;
 			Invalidate();
 			raise_Rollover( true );
+			base.OnMouseEnter (args);
 		}
 
 		protected override void OnMouseLeave(EventArgs args)
@@ -284,6 +286,7 @@ namespace TALDARENControls {
 			m_MouseInRegion = false;
 			Invalidate();
 			raise_Rollover( false );
+			base.OnMouseLeave (args);
 		}
 
 		protected override void OnSizeChanged (EventArgs args)
@@ -357,7 +360,9 @@ namespace TALDARENControls {
 					}
 				}
 			}
-			return new Region( gp );
+			Region rgn = new Region( gp );
+			gp.Dispose();
+			return rgn;
 		}
 
 		void SetupGeometry()
@@ -365,26 +370,32 @@ namespace TALDARENControls {
 			System.Drawing.Size size = Size;
 			if(m_NormalActual == null || m_NormalActual.Height != size.Height || m_NormalActual.Width != size.Width) 
 			{
+				if(m_NormalActual != null) m_NormalActual.Dispose();
 				m_NormalActual		= new Bitmap( m_NormalCanon, size );
 			}
 
 			if(m_RolloverActual == null || m_RolloverActual.Height != size.Height || m_RolloverActual.Width != size.Width) 
 			{
+				if(m_RolloverActual != null) m_RolloverActual.Dispose();
 				m_RolloverActual	= new Bitmap( m_RolloverCanon, size );
 			}
 
 			if(m_PressedActual == null || m_PressedActual.Height != size.Height || m_PressedActual.Width != size.Width) 
 			{
+				if(m_PressedActual != null) m_PressedActual.Dispose();
 				m_PressedActual		= new Bitmap( m_PressedCanon, size );
 			}
 
 			if(m_DisabledActual == null || m_DisabledActual.Height != size.Height || m_DisabledActual.Width != size.Width) 
 			{
+				if(m_DisabledActual != null) m_DisabledActual.Dispose();
 				m_DisabledActual	= new Bitmap( m_DisabledCanon, size );
 			}
 
+			System.Drawing.Region oldRegion = m_VisibleRegion;
 			m_VisibleRegion = ToRegion( m_NormalActual );
 			Region = m_VisibleRegion;
+			if(oldRegion != null) oldRegion.Dispose();
 		}
 
 		bool LoadFileBasedImages()
@@ -474,7 +485,7 @@ namespace TALDARENControls {
 				origbounds.Left + this.m_leftMargin,
 				origbounds.Top + this.m_topMargin,
 				origbounds.Width - this.m_leftMargin - this.m_rightMargin,
-				origbounds.Bottom - this.m_topMargin - this.m_bottomMargin
+				origbounds.Height - this.m_topMargin - this.m_bottomMargin
 				);
 
 			switch(this.TextAlign)
@@ -551,6 +562,7 @@ namespace TALDARENControls {
 			}
 		
 			g.DrawString( text, font, (Enabled) ? m_TextBrush : m_DisabledBrush, bounds, sf );
+			sf.Dispose();
 		}
 		
 		//****************************
