@@ -42,7 +42,12 @@ namespace MeltaZo.DalnoNo.Commands
             {
                 return CommandResult.ReturnError;
             }
-            _transitionDirectory = args[1];
+            int tagIndex = Math.Max(Array.IndexOf(args, CommandName), 0);
+            if (tagIndex + 1 >= args.Length)
+            {
+                return CommandResult.ReturnError;
+            }
+            _transitionDirectory = args[tagIndex + 1];
             if (!Directory.Exists(_transitionDirectory))
             {
                 return CommandResult.ReturnError;
