@@ -38,11 +38,16 @@ namespace MeltaZo.DalnoNo.Commands
 
         public override CommandResult Process(String[] args)
         {
-            if (!Match(args) || args.Length < 2)
+            if (!Match(args))
             {
                 return CommandResult.ReturnError;
             }
-            _transitionDirectory = args[1];
+            int tagIndex = Array.IndexOf(args, CommandName);
+            if (args.Length < tagIndex + 2)
+            {
+                return CommandResult.ReturnError;
+            }
+            _transitionDirectory = args[tagIndex + 1];
             if (!Directory.Exists(_transitionDirectory))
             {
                 return CommandResult.ReturnError;
