@@ -84,7 +84,7 @@ namespace MeltaZo.DalnoNo
 
             if (!File.Exists(_archiveFile))
             {
-                throw new FileNotFoundException("Cannot find archive file for rollback", _originalFile);
+                throw new FileNotFoundException("Cannot find archive file for rollback", _archiveFile);
             }
 
             FileUtilities.SafeDeleteFile(_originalFile);
