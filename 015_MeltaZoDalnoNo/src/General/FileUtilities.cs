@@ -197,7 +197,7 @@ namespace MeltaZo.DalnoNo.General
                 Thread.Sleep(1);
             }
 
-            DirectoryInfo dirInfo = Directory.CreateDirectory(result);
+            DirectoryInfo dirInfo = create ? Directory.CreateDirectory(result) : new DirectoryInfo(result);
             return dirInfo;
         }
     }
