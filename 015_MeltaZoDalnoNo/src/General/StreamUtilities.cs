@@ -17,19 +17,24 @@ namespace MeltaZo.DalnoNo.General
         public static int AppendFileToStream(string filename, FileStream outputStream)
         {
             FileStream inputStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
-
-            byte[] buffer = new byte[1024];
-            int readbytes = 0;
-            int result = 0;
-            while ((readbytes = inputStream.Read(buffer, 0, 1024)) > 0)
+            try
             {
-                outputStream.Write(buffer, 0, readbytes);
-                result += readbytes;
+                byte[] buffer = new byte[1024];
+                int readbytes = 0;
+                int result = 0;
+                while ((readbytes = inputStream.Read(buffer, 0, 1024)) > 0)
+                {
+                    outputStream.Write(buffer, 0, readbytes);
+                    result += readbytes;
 
+                }
+
+                return result;
             }
-
-            inputStream.Close();
-            return result;
+            finally
+            {
+                inputStream.Close();
+            }
         }
 
         public static bool DownloadStream(Stream stream, Uri uri)
