@@ -54,6 +54,7 @@ namespace MeltaZo.DalnoNo.General
             catch (Exception)
             {
                 Console.WriteLine("Unable to serialize data");
+                throw;
             }
             finally
             {
