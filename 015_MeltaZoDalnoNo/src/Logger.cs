@@ -85,7 +85,7 @@ namespace MeltaZo.DalnoNo
             }
 
             Trace.WriteLineIf(_traceSwitch.Level >= TraceLevel.Error,
-                FormatMessage(exception.Message));
+                FormatMessage("{0}", exception.Message));
             Trace.WriteLineIf(_traceSwitch.Level >= TraceLevel.Error,
                 exception.StackTrace);
         }
