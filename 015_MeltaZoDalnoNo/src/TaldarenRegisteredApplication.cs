@@ -70,31 +70,31 @@ namespace MeltaZo.DalnoNo
 					}
 
 					// confirm the key types.
-					if(appKey.GetValueKind(KEYNAME_NAME) != RegistryValueKind.String) 
+					if(appKey.GetValue(KEYNAME_NAME) == null || appKey.GetValueKind(KEYNAME_NAME) != RegistryValueKind.String) 
 					{
 						// invalid name key type
 						throw new TaldarenRegistryException(KEYNAME_NAME);
 					}
 
-					if(appKey.GetValueKind(KEYNAME_MAJORVERSION) != RegistryValueKind.DWord) 
+					if(appKey.GetValue(KEYNAME_MAJORVERSION) == null || appKey.GetValueKind(KEYNAME_MAJORVERSION) != RegistryValueKind.DWord) 
 					{
 						// invalid major version key type
 						throw new TaldarenRegistryException(KEYNAME_MAJORVERSION);
 					}
 
-					if(appKey.GetValueKind(KEYNAME_MINORVERSION) != RegistryValueKind.DWord) 
+					if(appKey.GetValue(KEYNAME_MINORVERSION) == null || appKey.GetValueKind(KEYNAME_MINORVERSION) != RegistryValueKind.DWord) 
 					{
 						// invalid minor version key type
 						throw new TaldarenRegistryException(KEYNAME_MINORVERSION);
 					}
 
-					if(appKey.GetValueKind(KEYNAME_BUILDNUMBER) != RegistryValueKind.DWord)
+					if(appKey.GetValue(KEYNAME_BUILDNUMBER) != null && appKey.GetValueKind(KEYNAME_BUILDNUMBER) != RegistryValueKind.DWord)
 					{
 						// invalid build number key type
 						throw new TaldarenRegistryException(KEYNAME_BUILDNUMBER);
 					}
 
-					if(appKey.GetValueKind(TaldarenRegisteredApplication.KEYNAME_INSTALL_PATH) != RegistryValueKind.String)
+					if(appKey.GetValue(KEYNAME_INSTALL_PATH) == null || appKey.GetValueKind(TaldarenRegisteredApplication.KEYNAME_INSTALL_PATH) != RegistryValueKind.String)
 					{
 						// invalid install path key type
 						throw new TaldarenRegistryException(KEYNAME_INSTALL_PATH);
@@ -147,6 +147,7 @@ namespace MeltaZo.DalnoNo
 				
 					TaldarenRegisteredApplication application = 
 						new TaldarenRegisteredApplication(name, majorVersion, minorVersion, buildNumber, revision, installPath);
+					application._lastUpdate = lastUpdateDate;
 
 					return application;
 				}
@@ -250,6 +251,10 @@ namespace MeltaZo.DalnoNo
 				if(value == null) 
 				{
 					throw new ArgumentNullException("value");
+				}
+				if(value != _version)
+				{
+					_lastUpdate = DateTime.Now;
 				}
 				_version = value;
 			}
