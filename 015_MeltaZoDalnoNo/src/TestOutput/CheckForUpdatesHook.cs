@@ -32,7 +32,7 @@ namespace MeltaZo.DalnoNo.TestOutput
         public string UpdateVersionString
         {
             get { return _updateVersion == null ? null : _updateVersion.ToString(); }
-            set { }
+            set { _updateVersion = value == null ? null : new Version(value); }
         }
 
         public List<TaldarenApplication> Applications
@@ -54,7 +54,7 @@ namespace MeltaZo.DalnoNo.TestOutput
 
         public bool Validate(CatalogCheckCode checkCode, Version updateVersion)
         {
-            bool result = _checkCode == checkCode;
+            bool result = _checkCode == checkCode && Equals(_updateVersion, updateVersion);
             return result;
         }
     }
