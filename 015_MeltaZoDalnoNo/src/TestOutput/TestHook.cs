@@ -122,6 +122,8 @@ namespace MeltaZo.DalnoNo.TestOutput
                     return typeof(DownloadSelfUpdateHook);
                 case "TransitionCopyHook":
                     return typeof(TransitionCopyHook);
+                case "GenericCopyHook":
+                    return typeof(GenericCopyHook);
 			}
             return null;
 		}	
