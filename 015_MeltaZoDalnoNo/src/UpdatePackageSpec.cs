@@ -129,8 +129,15 @@ namespace MeltaZo.DalnoNo
             }
 
             FileStream file = new FileStream(filename, FileMode.Open);
-            UpdatePackageSpec spec = (UpdatePackageSpec)_packageSpecSerializer.Deserialize(file);
-            file.Close();
+            UpdatePackageSpec spec;
+            try
+            {
+                spec = (UpdatePackageSpec)_packageSpecSerializer.Deserialize(file);
+            }
+            finally
+            {
+                file.Close();
+            }
             spec.SynchronizeSourceToPackageMap();
             return spec;
         }
@@ -142,6 +149,7 @@ namespace MeltaZo.DalnoNo
             manifest.majorVersion = _majorVersion;
             manifest.minorVersion = _minorVersion;
             manifest.build = _buildNumber;
+            manifest.revision = _revision;
             manifest.updateFiles = new List<MeltaZo.DalnoNo.XML.PackageFile>();
 
             foreach (PackageFileSpec spec in _sourceToPackageFile.Values)
@@ -186,6 +194,7 @@ namespace MeltaZo.DalnoNo
 
             spec = new PackageFileSpec(sourceFilePath, fileNameCheckEmUp, target, relativeDest, action, commandArgs, primary);
             _sourceToPackageFile.Add(sourceFilePath, spec);
+            _packageFileList.Add(spec);
             return spec;
         }
 
@@ -194,7 +203,7 @@ namespace MeltaZo.DalnoNo
             XML.Manifest manifest = CreateManifest();
             MemoryStream memStream = new MemoryStream();
             _packageSerializer.Serialize(memStream, manifest);
-            byte[] manifestData = memStream.GetBuffer();
+            byte[] manifestData = memStream.ToArray();
             byte[] manifestSizeBytes = BitConverter.GetBytes(manifestData.Length);
 
             memStream.Close();
@@ -260,49 +269,66 @@ namespace MeltaZo.DalnoNo
         public string SavePackage(string destinationFolder, string filename, out string fingerPrint)
         {
             string tempFile = Path.GetTempFileName();
-            FileStream file = new FileStream(tempFile, FileMode.Create);
-            
-            // write out the package size (to be determined)
-            int packageSize = 0;
-            byte[] packageSizeBytes = BitConverter.GetBytes(packageSize);
-            StreamUtilities.WriteToStream(packageSizeBytes, file);
-            
-            // Write the number of items in the package ( +1 for the manifest file)
-            int items = 1 + _sourceToPackageFile.Values.Count;
-            byte[] itemCount = BitConverter.GetBytes(items);
-            StreamUtilities.WriteToStream(itemCount, file);
-
-            // Next write the manifest to the package
-            packageSize += SaveManifestToFileStream(file);
-
-            foreach (PackageFileSpec spec in _sourceToPackageFile.Values)
+            FileStream file = null;
+            GZipStream gzStream = null;
+            try
             {
-                packageSize += SavePackageSpecFileToStream(spec, file);
+                file = new FileStream(tempFile, FileMode.Create);
+            
+                // write out the package size (to be determined)
+                int packageSize = 0;
+                byte[] packageSizeBytes = BitConverter.GetBytes(packageSize);
+                StreamUtilities.WriteToStream(packageSizeBytes, file);
+            
+                // Write the number of items in the package ( +1 for the manifest file)
+                int items = 1 + _sourceToPackageFile.Values.Count;
+                byte[] itemCount = BitConverter.GetBytes(items);
+                StreamUtilities.WriteToStream(itemCount, file);
+
+                // Next write the manifest to the package
+                packageSize += SaveManifestToFileStream(file);
+
+                foreach (PackageFileSpec spec in _sourceToPackageFile.Values)
+                {
+                    packageSize += SavePackageSpecFileToStream(spec, file);
+                }
+
+                file.Seek(0, SeekOrigin.Begin);
+                packageSizeBytes = BitConverter.GetBytes(packageSize);
+                StreamUtilities.WriteToStream(packageSizeBytes, file);
+                file.Close();
+
+                string destFilename = Path.Combine(destinationFolder, string.IsNullOrEmpty(filename) ? CreatePackageFileName() : filename);
+                FileStream gzFile = new FileStream(destFilename, FileMode.Create);
+                gzStream = new GZipStream(gzFile, CompressionMode.Compress);
+
+                byte[] buffer = new byte[1024];
+                int bytesRead = 0;
+                file = new FileStream(tempFile, FileMode.Open, FileAccess.Read);
+
+                while ( (bytesRead=file.Read(buffer,0,1024)) > 0)
+                {
+                    gzStream.Write(buffer, 0, bytesRead);
+                }
+
+                file.Close();
+                gzStream.Close();
+
+                fingerPrint = Tools.CalculateFileFingerprint(destFilename);
+                return destFilename;
             }
-
-            file.Seek(0, SeekOrigin.Begin);
-            packageSizeBytes = BitConverter.GetBytes(packageSize);
-            StreamUtilities.WriteToStream(packageSizeBytes, file);
-            file.Close();
-
-            string destFilename = Path.Combine(destinationFolder, string.IsNullOrEmpty(filename) ? CreatePackageFileName() : filename);
-            FileStream gzFile = new FileStream(destFilename, FileMode.Create);
-            GZipStream gzStream = new GZipStream(gzFile, CompressionMode.Compress);
-
-            byte[] buffer = new byte[1024];
-            int bytesRead = 0;
-            file = new FileStream(tempFile, FileMode.Open, FileAccess.Read);
-
-            while ( (bytesRead=file.Read(buffer,0,1024)) > 0)
+            finally
             {
-                gzStream.Write(buffer, 0, bytesRead);
+                if (file != null)
+                {
+                    file.Close();
+                }
+                File.Delete(tempFile);
+                if (gzStream != null)
+                {
+                    gzStream.Close();
+                }
             }
-
-            file.Close();
-            gzStream.Close();
-
-            fingerPrint = Tools.CalculateFileFingerprint(destFilename);
-            return destFilename;
         }
 
         public string CreatePackageFileName()
@@ -325,83 +351,90 @@ namespace MeltaZo.DalnoNo
 
             string gzipExtractedFilename = Path.GetTempFileName();
             FileStream gZipOutputFile = new FileStream(gzipExtractedFilename, FileMode.Create);
-
-            FileStream gzipInputFile = new FileStream(packageFile, FileMode.Open, FileAccess.Read);
-            GZipStream gzipStrm = new GZipStream(gzipInputFile, CompressionMode.Decompress);
-            byte[] buffer = new byte[1024];
-            int bytesuncompressed = 0;
-            int fileSizeUncompressed = 0;
-            while ((bytesuncompressed = gzipStrm.Read(buffer, 0, buffer.Length)) > 0)
+            try
             {
-                gZipOutputFile.Write(buffer, 0, bytesuncompressed);
-                fileSizeUncompressed += bytesuncompressed;
-            }
-
-            gzipStrm.Close();
-            gzipInputFile.Close();
-            gZipOutputFile.Flush();
-            gZipOutputFile.Seek(0, SeekOrigin.Begin);
-
-            int packageFileSize = 0;
-            if (!ReadIntValueFromStream(gZipOutputFile, out packageFileSize))
-            {
-                throw new InvalidPackageException(packageFile, "Failure reading size from stream");
-            }
-
-            if (fileSizeUncompressed - 8 != packageFileSize)
-            {
-                throw new InvalidPackageException(packageFile, "Bytes read not valid size");
-            }
-
-            int itemCount = 0;
-            if (!ReadIntValueFromStream(gZipOutputFile, out itemCount))
-            {
-                throw new InvalidPackageException(packageFile, "Failure reading count of items from stream");
-            }
-
-            if (itemCount == 0)
-            {
-                throw new InvalidPackageException(packageFile, "Package reported zero items");
-            }
-
-            string manifestFilename = "";
-            if (! ReadAndSaveFileFromStream(gZipOutputFile, contentDestinationFolder, out manifestFilename))
-            {
-                throw new InvalidPackageException(packageFile, "Manifest not first item in package");
-            }
-
-            if (!manifestFilename.Equals("manifest.xml"))
-            {
-                throw new InvalidPackageException(packageFile, "Manifest name not valid");
-            }
-
-            string manifestFilePath = Path.Combine(contentDestinationFolder, manifestFilename);
-            XML.Manifest manifest = CreateManifestFromManifestFile(manifestFilePath);
-            
-            // Now we have the manifest in place
-            List<string> extractedFilesList = new List<string>();
-            for (int index = 1; index < itemCount; index++)
-            {
-                string packageFilename;
-                if (!ReadAndSaveFileFromStream(gZipOutputFile, contentDestinationFolder, out packageFilename))
+                FileStream gzipInputFile = new FileStream(packageFile, FileMode.Open, FileAccess.Read);
+                GZipStream gzipStrm = new GZipStream(gzipInputFile, CompressionMode.Decompress);
+                byte[] buffer = new byte[1024];
+                int bytesuncompressed = 0;
+                int fileSizeUncompressed = 0;
+                while ((bytesuncompressed = gzipStrm.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    throw new InvalidPackageException(packageFile, "Error reading and saving file from stream");
+                    gZipOutputFile.Write(buffer, 0, bytesuncompressed);
+                    fileSizeUncompressed += bytesuncompressed;
                 }
-                else
-                {
-                    extractedFilesList.Add(packageFilename);
-                }
-            }
 
-            UpdatePackageSpec spec = new UpdatePackageSpec(manifest.name, manifest.majorVersion, manifest.minorVersion, manifest.build, manifest.revision);
-            foreach (XML.PackageFile file in manifest.updateFiles)
-            {
-                string sourceFilePath = Path.Combine(contentDestinationFolder, file.filename);
-                PackageFileSpec fileSpec = new PackageFileSpec(sourceFilePath, file.filename, file.targetType, file.relativeTarget, file.action, file.commandLineParam, file.primary);
-                spec.AddPackageFileSpec(file.filename, fileSpec);
-            }
+                gzipStrm.Close();
+                gzipInputFile.Close();
+                gZipOutputFile.Flush();
+                gZipOutputFile.Seek(0, SeekOrigin.Begin);
+
+                int packageFileSize = 0;
+                if (!ReadIntValueFromStream(gZipOutputFile, out packageFileSize))
+                {
+                    throw new InvalidPackageException(packageFile, "Failure reading size from stream");
+                }
+
+                if (fileSizeUncompressed - 8 != packageFileSize)
+                {
+                    throw new InvalidPackageException(packageFile, "Bytes read not valid size");
+                }
+
+                int itemCount = 0;
+                if (!ReadIntValueFromStream(gZipOutputFile, out itemCount))
+                {
+                    throw new InvalidPackageException(packageFile, "Failure reading count of items from stream");
+                }
+
+                if (itemCount == 0)
+                {
+                    throw new InvalidPackageException(packageFile, "Package reported zero items");
+                }
+
+                string manifestFilename = "";
+                if (! ReadAndSaveFileFromStream(gZipOutputFile, contentDestinationFolder, out manifestFilename))
+                {
+                    throw new InvalidPackageException(packageFile, "Manifest not first item in package");
+                }
+
+                if (!manifestFilename.Equals("manifest.xml"))
+                {
+                    throw new InvalidPackageException(packageFile, "Manifest name not valid");
+                }
+
+                string manifestFilePath = Path.Combine(contentDestinationFolder, manifestFilename);
+                XML.Manifest manifest = CreateManifestFromManifestFile(manifestFilePath);
             
-            return spec;
+                // Now we have the manifest in place
+                List<string> extractedFilesList = new List<string>();
+                for (int index = 1; index < itemCount; index++)
+                {
+                    string packageFilename;
+                    if (!ReadAndSaveFileFromStream(gZipOutputFile, contentDestinationFolder, out packageFilename))
+                    {
+                        throw new InvalidPackageException(packageFile, "Error reading and saving file from stream");
+                    }
+                    else
+                    {
+                        extractedFilesList.Add(packageFilename);
+                    }
+                }
+
+                UpdatePackageSpec spec = new UpdatePackageSpec(manifest.name, manifest.majorVersion, manifest.minorVersion, manifest.build, manifest.revision);
+                foreach (XML.PackageFile file in manifest.updateFiles)
+                {
+                    string sourceFilePath = Path.Combine(contentDestinationFolder, file.filename);
+                    PackageFileSpec fileSpec = new PackageFileSpec(sourceFilePath, file.filename, file.targetType, file.relativeTarget, file.action, file.commandLineParam, file.primary);
+                    spec.AddPackageFileSpec(file.filename, fileSpec);
+                }
+            
+                return spec;
+            }
+            finally
+            {
+                gZipOutputFile.Close();
+                File.Delete(gzipExtractedFilename);
+            }
         }
 
         private static XML.Manifest ExtractPackageAndManifest(string packageFile, string workingFolder)
@@ -409,75 +442,82 @@ namespace MeltaZo.DalnoNo
 
             string gzipExtractedFilename = Path.GetTempFileName();
             FileStream gZipOutputFile = new FileStream(gzipExtractedFilename, FileMode.Create);
-
-            FileStream gzipInputFile = new FileStream(packageFile, FileMode.Open, FileAccess.Read);
-            GZipStream gzipStrm = new GZipStream(gzipInputFile, CompressionMode.Decompress);
-            byte[] buffer = new byte[1024];
-            int bytesuncompressed = 0;
-            int fileSizeUncompressed = 0;
-            while ((bytesuncompressed = gzipStrm.Read(buffer, 0, buffer.Length)) > 0)
+            try
             {
-                gZipOutputFile.Write(buffer, 0, bytesuncompressed);
-                fileSizeUncompressed += bytesuncompressed;
-            }
-
-            gzipStrm.Close();
-            gzipInputFile.Close();
-            gZipOutputFile.Flush();
-            gZipOutputFile.Seek(0, SeekOrigin.Begin);
-
-            int packageFileSize = 0;
-            if (!ReadIntValueFromStream(gZipOutputFile, out packageFileSize))
-            {
-                throw new InvalidPackageException(packageFile, "Failure reading size from stream");
-            }
-
-            if (fileSizeUncompressed - 8 != packageFileSize)
-            {
-                throw new InvalidPackageException(packageFile, "Bytes read not valid size");
-            }
-
-            int itemCount = 0;
-            if (!ReadIntValueFromStream(gZipOutputFile, out itemCount))
-            {
-                throw new InvalidPackageException(packageFile, "Failure reading count of items from stream");
-            }
-
-            if (itemCount == 0)
-            {
-                throw new InvalidPackageException(packageFile, "Package reported zero items");
-            }
-            string manifestFilename = "";
-            if (!ReadAndSaveFileFromStream(gZipOutputFile, workingFolder, out manifestFilename))
-            {
-                throw new InvalidPackageException(packageFile, "Manifest not first item in package");
-            }
-
-            if (!manifestFilename.Equals("manifest.xml"))
-            {
-                throw new InvalidPackageException(packageFile, "Manifest name not valid");
-            }
-
-            string manifestFilePath = Path.Combine(workingFolder, manifestFilename);
-            XML.Manifest manifest = CreateManifestFromManifestFile(manifestFilePath);
-
-            // Now we have the manifest in place
-            List<string> extractedFilesList = new List<string>();
-            for (int index = 1; index < itemCount; index++)
-            {
-                string packageFilename;
-                if (!ReadAndSaveFileFromStream(gZipOutputFile, workingFolder, out packageFilename))
+                FileStream gzipInputFile = new FileStream(packageFile, FileMode.Open, FileAccess.Read);
+                GZipStream gzipStrm = new GZipStream(gzipInputFile, CompressionMode.Decompress);
+                byte[] buffer = new byte[1024];
+                int bytesuncompressed = 0;
+                int fileSizeUncompressed = 0;
+                while ((bytesuncompressed = gzipStrm.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    throw new InvalidPackageException(packageFile, "Error reading and saving file from stream");
+                    gZipOutputFile.Write(buffer, 0, bytesuncompressed);
+                    fileSizeUncompressed += bytesuncompressed;
                 }
-                else
+
+                gzipStrm.Close();
+                gzipInputFile.Close();
+                gZipOutputFile.Flush();
+                gZipOutputFile.Seek(0, SeekOrigin.Begin);
+
+                int packageFileSize = 0;
+                if (!ReadIntValueFromStream(gZipOutputFile, out packageFileSize))
                 {
-                    extractedFilesList.Add(packageFilename);
+                    throw new InvalidPackageException(packageFile, "Failure reading size from stream");
                 }
+
+                if (fileSizeUncompressed - 8 != packageFileSize)
+                {
+                    throw new InvalidPackageException(packageFile, "Bytes read not valid size");
+                }
+
+                int itemCount = 0;
+                if (!ReadIntValueFromStream(gZipOutputFile, out itemCount))
+                {
+                    throw new InvalidPackageException(packageFile, "Failure reading count of items from stream");
+                }
+
+                if (itemCount == 0)
+                {
+                    throw new InvalidPackageException(packageFile, "Package reported zero items");
+                }
+                string manifestFilename = "";
+                if (!ReadAndSaveFileFromStream(gZipOutputFile, workingFolder, out manifestFilename))
+                {
+                    throw new InvalidPackageException(packageFile, "Manifest not first item in package");
+                }
+
+                if (!manifestFilename.Equals("manifest.xml"))
+                {
+                    throw new InvalidPackageException(packageFile, "Manifest name not valid");
+                }
+
+                string manifestFilePath = Path.Combine(workingFolder, manifestFilename);
+                XML.Manifest manifest = CreateManifestFromManifestFile(manifestFilePath);
+
+                // Now we have the manifest in place
+                List<string> extractedFilesList = new List<string>();
+                for (int index = 1; index < itemCount; index++)
+                {
+                    string packageFilename;
+                    if (!ReadAndSaveFileFromStream(gZipOutputFile, workingFolder, out packageFilename))
+                    {
+                        throw new InvalidPackageException(packageFile, "Error reading and saving file from stream");
+                    }
+                    else
+                    {
+                        extractedFilesList.Add(packageFilename);
+                    }
+                }
+
+
+                return manifest;
             }
-
-
-            return manifest;
+            finally
+            {
+                gZipOutputFile.Close();
+                File.Delete(gzipExtractedFilename);
+            }
         }
 
         private static UpdatePackageSpec CreateUpdatePackageFromManifest(XML.Manifest manifest, string workingFolder)
@@ -665,11 +705,16 @@ namespace MeltaZo.DalnoNo
             psi.Arguments = arguments;
             psi.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 
-            System.Diagnostics.Process process = System.Diagnostics.Process.Start(psi);
-            process.WaitForExit(5 * 60 * 1000);
-            int exitCode = process.ExitCode;
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(psi))
+            {
+                if (!process.WaitForExit(5 * 60 * 1000))
+                {
+                    return false;
+                }
+                int exitCode = process.ExitCode;
 
-            return exitCode == 0;
+                return exitCode == 0;
+            }
         }
 
         private static XML.Manifest CreateManifestFromManifestFile(string manifestFilePath)
@@ -778,10 +823,18 @@ namespace MeltaZo.DalnoNo
                 {
                     bytesLeftToRead = 0;
                 }
+                if (bytesRead == 0)
+                {
+                    break;
+                }
                 
             }
 
             outputFile.Close();
+            if (bytesLeftToRead > 0)
+            {
+                return false;
+            }
 
             byte[] calculatedHash = GenerateSha1Hash(destFilename);
             bool hashesMatch = true;
