@@ -52,14 +52,14 @@ namespace ExtTracking
         }
         /// <summary>
         /// How many leading entries of the matching *_EXT array each drv tracks. The drv
-        /// constructor copies only indexes 0 to count-1, so with VID_CNT 13 only the first 13 video
+        /// constructor copies only indexes 0 to count-1, so with VID_CNT 12 only the first 12 video
         /// extensions, 3g2 through flc, are queried and counted. Each value must not exceed its
         /// array's length, or the constructor reads past the end.
         /// </summary>
         public enum EXT_COUNT
         {
             PIC_CNT = 45,
-            VID_CNT = 13,
+            VID_CNT = 12,
             MUS_CNT = 11,
             OFF_CNT = 15,
             OTH_CNT = 10
@@ -80,7 +80,7 @@ namespace ExtTracking
 
         // Videos extension types
         static public String[] VID_EXT = { "3g2",  "3gp",  "3gp2", "3gpp", "amc",  "asf", 
-                                           "asf",  "asx",  "avi",  "cin",  "dv",   "dvr-ms", 
+                                                   "asx",  "avi",  "cin",  "dv",   "dvr-ms", 
                                            "flc",  "ivf",  "m15",  "m1v",  "m1v",  "m2p",
                                            "m2p",  "m2v",  "m2v",  "m4e",  "m4v",  "m4v",
                                            "m75",  "mkv",  "moov", "mov",  "mp4",  "mpe",
