@@ -237,7 +237,7 @@ namespace Taldaren.WinUI
 		//-----------------------------------------------------------------------
 		private void ExcludeFilterNovice_SizeChanged(object sender, System.EventArgs e)
 		{
-			if ( ! m_asymmBkg.Equals(0) )
+			if ( m_asymmBkg != null )
 			{			
 				// Keeps the background the same size as the form and swaps in its region, so the
 				// visible outline follows the form on every resize.
