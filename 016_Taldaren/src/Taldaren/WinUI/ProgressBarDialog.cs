@@ -259,9 +259,10 @@ namespace Taldaren.WinUI
         private void UpdateDisplay()
         {
             // Example: with range 0 to 200 and value 50, 50*100/200 = 25, shown as "Title - 25%".
-            // Integer division rounds down. Maximum must be greater than Minimum, or the divisor
-            // is zero or negative.
-            int percent = (progressBar.Value * 100) / (progressBar.Maximum - progressBar.Minimum);
+            // Integer division rounds down. The value is measured from Minimum, and an empty range
+            // shows 100%.
+            int range = progressBar.Maximum - progressBar.Minimum;
+            int percent = range > 0 ? ((progressBar.Value - progressBar.Minimum) * 100) / range : 100;
 
             this.Text = string.Format("{0} - {1}%", m_baseTitle, percent);
         }
