@@ -445,7 +445,13 @@ namespace CyvaTix
 				{
 					break;
 				}
+				int contextCount = m_contextStack.Count;
 				CancelCurrentWizard(suspendUpdates);
+				if (m_contextStack.Count == contextCount && m_contextStack.Peek() == context)
+				{
+					m_contextStack.Pop();		// no marked page removed this context
+					context.ReleaseResources();
+				}
 			}
 		}
 
