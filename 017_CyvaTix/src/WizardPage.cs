@@ -154,9 +154,9 @@ namespace CyvaTix
                         {
                             m_designModeResFile = value.Substring(0, value.LastIndexOf(".resources"));
                         }
-                        else if (value.EndsWith(".resX"))
+                        else if (value.EndsWith(".resX", StringComparison.OrdinalIgnoreCase))
                         {
-                            m_designModeResFile = value.Substring(0, value.LastIndexOf(".resX"));
+                            m_designModeResFile = value.Substring(0, value.LastIndexOf(".resX", StringComparison.OrdinalIgnoreCase));
                         }
                         else
                         {
@@ -260,7 +260,7 @@ namespace CyvaTix
             {
                 for (int i = 0; i < m_fontList.Count; ++i)
                 {
-                    if (m_fontList[i].Size == pointSize)
+                    if (m_fontList[i].Size == pointSize && m_fontList[i].Name == s_defaultLabelFont.Name && m_fontList[i].Style == s_defaultLabelFont.Style)
                     {
                         f = m_fontList[i];
                         break;
@@ -303,7 +303,7 @@ namespace CyvaTix
             {
                 for (int i = 0; i < m_fontList.Count; ++i)
                 {
-                    if (m_fontList[i].Size == pointSize)
+                    if (m_fontList[i].Size == pointSize && m_fontList[i].Name == s_defaultButtonFont.Name && m_fontList[i].Style == s_defaultButtonFont.Style)
                     {
                         f = m_fontList[i];
                         break;
@@ -313,7 +313,7 @@ namespace CyvaTix
 
             if (null == f)
             {
-                Font ft = new Font(s_defaultButtonFont.Name, pointSize, s_defaultButtonFont.Style, s_defaultButtonFont.Unit, s_defaultButtonFont.GdiCharSet, s_defaultLabelFont.GdiVerticalFont);
+                Font ft = new Font(s_defaultButtonFont.Name, pointSize, s_defaultButtonFont.Style, s_defaultButtonFont.Unit, s_defaultButtonFont.GdiCharSet, s_defaultButtonFont.GdiVerticalFont);
 
                 for (int i = 0; i < m_fontList.Count; ++i)
                 {
@@ -465,7 +465,10 @@ namespace CyvaTix
             {
                 do
                 {
-                    control.Controls[numControls].Font = new Font(control.Controls[numControls].Font.FontFamily, control.Controls[numControls].Font.Size * scaleFactor, control.Controls[numControls].Font.Style);
+                    if (!ReferenceEquals(control.Controls[numControls].Font, control.Font))
+                    {
+                        control.Controls[numControls].Font = new Font(control.Controls[numControls].Font.FontFamily, control.Controls[numControls].Font.Size * scaleFactor, control.Controls[numControls].Font.Style);
+                    }
 
                     ScaleFont(control.Controls[numControls], scaleFactor);
 
