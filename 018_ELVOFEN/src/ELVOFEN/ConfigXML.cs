@@ -98,6 +98,7 @@ namespace ELVOFEN
             catch (Exception e)
             {
                 m_Util.LogMessages("Exception in ConfigXML.CreateNavObj(). Error message is:" + e.Message, EventLogEntryType.Information);
+                return false;
             }
 
             return true;
@@ -319,6 +320,7 @@ namespace ELVOFEN
             }
             else
             {
+                writer.Close();
                 lbRet = false;
                 return lbRet;
             }
@@ -443,19 +445,20 @@ namespace ELVOFEN
             try
             {
                 DataSet ds = new DataSet();
-                FileStream fsReadXmlSchema = new System.IO.FileStream(schemaFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+                using (FileStream fsReadXmlSchema = new System.IO.FileStream(schemaFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                {
+                    ds.ReadXmlSchema(fsReadXmlSchema);
+                }
 
-                ds.ReadXmlSchema(fsReadXmlSchema);
-                fsReadXmlSchema.Close();
+                using (FileStream fsReadXml = new System.IO.FileStream(sFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                {
+                    ds.ReadXml(fsReadXml);
+                }
 
-                FileStream fsReadXml = new System.IO.FileStream(sFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-
-                ds.ReadXml(fsReadXml);
-                fsReadXml.Close();
-
-                FileStream fsOutput = new System.IO.FileStream(OutputFilename, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
-                ds.WriteXml(fsOutput);
-                fsOutput.Close();
+                using (FileStream fsOutput = new System.IO.FileStream(OutputFilename, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite))
+                {
+                    ds.WriteXml(fsOutput);
+                }
 
                 string content = m_Util.ReadFile(OutputFilename);
                 content = content.Replace("<NewDataSet xmlns=\"http://taldarenITClientConfigSchema\">", "");
