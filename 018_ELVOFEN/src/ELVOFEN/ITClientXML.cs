@@ -188,6 +188,7 @@ namespace ELVOFEN
             {
                 this.m_Util.LogMessages("Exception in ITClientXML.CreateNavObj(). Error message is :" + e.Message,
                     EventLogEntryType.Error);
+                return false;
             }
 
             return true;
@@ -327,7 +328,7 @@ namespace ELVOFEN
         //  Add a new itclient_info element to client xml
         public bool AddNewITClientInfoData(ITClientInfo clientInfoData)
         {
-            bool ret = true;
+            bool ret = false;
 
             if (string.IsNullOrEmpty(clientInfoData.LocalID)
                 || clientInfoData.LocalID.Trim().Length == 0)
@@ -501,7 +502,7 @@ namespace ELVOFEN
         //  Add a new itclient_agent element to client xml
         public bool AddNewITClientAgentData(ITClientAgent clientAgentData)
         {
-            bool ret = true;
+            bool ret = false;
 
             if (string.IsNullOrEmpty(clientAgentData.LocalID)
                 || clientAgentData.LocalID.Trim().Length == 0)
@@ -631,7 +632,9 @@ namespace ELVOFEN
                     {
                         XPathNavigator child = itAllCh.Current;
 
-                        if (child.Name.CompareTo(ITClientXML.CLIENT_LID) != 0)
+                        if (child.Name.CompareTo(ITClientXML.CLIENT_LID) != 0
+                            && child.Name.CompareTo(ITClientXML.ITCLIENT_INFO_LID) != 0
+                            && child.Name.CompareTo(ITClientXML.ITCLIENT_AGENT_LID) != 0)
                         {
                             // Check if it is a simple node, because COMPLEX nodes have the 
                             // same name of this kind e.g. taldaren_itclient_info (db type column)
@@ -1104,6 +1107,7 @@ namespace ELVOFEN
                     // Element does not exist. Insert element and give value
                     parentNav.AppendChildElement(null,
                         data.ElementName, ITClientXML.NS3, data.NewValue);
+                    ret = true;
                 }
                 else
                 {
@@ -1698,7 +1702,8 @@ namespace ELVOFEN
         {
             bool ret = true;
 
-            this.CreateFile(sFileName, ITClientObj);
+            if (!this.CreateFile(sFileName, ITClientObj))
+                return false;
 
             // Add authentication data:
             // Create XML document
@@ -1834,9 +1839,14 @@ namespace ELVOFEN
                            System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 
                 // Attempt to fill up dataset with Client data.
-                cds.ReadXml(fs4);
-
-                fs4.Close();
+                try
+                {
+                    cds.ReadXml(fs4);
+                }
+                finally
+                {
+                    fs4.Close();
+                }
 
 
 
