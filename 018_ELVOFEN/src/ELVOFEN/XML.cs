@@ -382,8 +382,8 @@ namespace ELVOFEN
 		}//end of CreateNewClient
 
 		/// <summary>
-		/// Unlike CreateNewClient, the template path writes a closed root element even when the
-		/// client has no local id, and the method returns true in every case.
+		/// Unlike CreateNewClient, the template path loads the file even when the client has no
+		/// local id, and the method returns true in every case.
 		/// </summary>
 		public bool CreateTemplateFile(Client clientObj)
 		{
@@ -2471,12 +2471,13 @@ namespace ELVOFEN
 		/// <returns>Retuns true if success otherwise false</returns>
 		public bool DeleteSimpleChildElements(EntryInfo entryInfo)
 		{
-			// Removes every non-complex child except an element named exactly taldaren_itclient_lid.
-			// For sections whose local id uses another name, such as client_info_lid, the local id
-			// child is removed too, and LocateComplexNode can no longer find that section
-			// afterwards.
+			// Removes every non-complex child except an element named exactly taldaren_itclient_lid
+			// and the local id child of the section's own type, such as client_info_lid, so
+			// LocateComplexNode can still find that section afterwards.
 			bool returnValue = false;
 			XPathNavigator tempNav = null;
+			String localIDName = null;
+			GetLocalIDName(entryInfo.entryName, out localIDName);
 			if ((LocateComplexNode(entryInfo.entryName, entryInfo.localID, out tempNav))
 				&& (tempNav != null))
 			{
@@ -2484,7 +2485,7 @@ namespace ELVOFEN
 				while (it.MoveNext())
 				{
 					XPathNavigator n = it.Current;
-					if ((n.Name.CompareTo(CLIENT_LID) != 0) && (IsComplexNode(n) == false))
+					if ((n.Name.CompareTo(CLIENT_LID) != 0) && (n.Name != localIDName) && (IsComplexNode(n) == false))
 					{
 						// After a deletion the iterator is rebuilt from the first child, because
 						// iteration cannot continue from a removed node. The scan then starts
@@ -2592,8 +2593,7 @@ namespace ELVOFEN
 		{
 			// Replaces m_doc and m_nav with the contents of sFileName. Exceptions, for example
 			// from a missing or malformed file, are logged at Information level and not rethrown.
-			// The method returns true in every case, so its result does not show whether the load
-			// succeeded.
+			// The method then returns false, so its result shows whether the load succeeded.
 			try
 			{
 				m_doc = new XmlDocument();
@@ -2616,6 +2616,7 @@ namespace ELVOFEN
 				// If Load throws, m_doc has already been replaced by a new empty document, while
 				// m_nav still points into the previous one.
 				m_Util.LogMessages("Exception in XML.CreateNavObj(). Error message is : " + ex.Message, System.Diagnostics.EventLogEntryType.Information);
+				return false;
 			}
 			return true;
 		}//end of CreateNavObj
@@ -2689,14 +2690,16 @@ namespace ELVOFEN
 				myXmlTextWriter.WriteElementString(CLIENT_LID, m_clientObj.m_CBase.LocalID.Trim());
 				//Flush and close the xml
 				myXmlTextWriter.WriteEndElement();
-				// The end of the root element and of the document are written only on this branch.
-				// Without a local id the method returns false without writing them.
+				// The end of the root element and of the document are written explicitly here.
+				// Without a local id, closing the writer ends the root element with no local id
+				// child, and the method returns false.
 				myXmlTextWriter.WriteEndDocument();
 				myXmlTextWriter.Flush();
 				myXmlTextWriter.Close();
 			}
 			else
 			{
+				myXmlTextWriter.Close();
 				returnValue = false;
 			}
 
@@ -2802,6 +2805,7 @@ namespace ELVOFEN
 			System.Xml.XmlTextWriter writer = new XmlTextWriter(filename, null);
 			m_doc.WriteTo(writer);
 			writer.Flush();
+			writer.Close();
 			return true;
 		}//end of WriteDocToFile
 
@@ -2968,7 +2972,7 @@ namespace ELVOFEN
 			//Create the element
 			if (hash.Length > 0)
 			{
-				XmlElement myElement = m_doc.CreateElement(CDATA, NS3);
+				XmlElement myElement = doc.CreateElement(CDATA, NS3);
 				myElement.InnerText = hash;
 				doc.DocumentElement.AppendChild(myElement);
 			}
@@ -4744,7 +4748,7 @@ namespace ELVOFEN
 			// are none, the source element is copied in; otherwise the first one's content is
 			// replaced with the source content. Example: merging <x>5</x> into a node holding
 			// <x>3</x> leaves <x>5</x>, and merging it into a node without an x child appends
-			// <x>5</x>. Only the replace case sets the result to true.
+			// <x>5</x>. Both cases set the result to true.
 			bool returnValue = false;
 			//If there is no child with the source name , then append the node 
 			XPathNodeIterator dstIterator = dstNode.SelectChildren(srcNode.Name, NS3);
@@ -4753,6 +4757,7 @@ namespace ELVOFEN
 			if (dstIterator.Count == 0)
 			{
 				dstNode.AppendChild(srcNode);
+				returnValue = true;
 			}
 			else
 			{
@@ -4811,28 +4816,24 @@ namespace ELVOFEN
 		/// <returns>True if success otherwise false</returns>
 		private bool GetNodeByLocalID(XPathNavigator dstNode, String localID, out XPathNavigator foundNode)
 		{
-			// The local id element name comes from dstNode's own type, not from the type of the
-			// node being looked for, and dstNode and every descendant with that name are compared.
-			// The scan does not stop at a match, so the parent of the last matching element is
-			// returned.
+			// Every complex descendant of dstNode, not dstNode itself, is compared through the
+			// local id child for its own type, and the first match is returned.
 			bool returnValue = false;
 			XPathNavigator tempNav = null;
 			foundNode = null;
 
-			String localIDTitle = null;
-			GetLocalIDName(dstNode.Name, out localIDTitle);
-			XPathNodeIterator it = dstNode.SelectDescendants(localIDTitle, NS3, true);
+			String dstLocalID = null;
+			XPathNodeIterator it = dstNode.SelectDescendants(XPathNodeType.Element, false);
 			while (it.MoveNext())
 			{
 				tempNav = it.Current;
-				// MoveToParent moves from the local id element to the element that owns it, and
-				// that element is the one reported.
-				if ((tempNav.InnerXml.CompareTo(localID) == 0) && (tempNav.MoveToParent()))
+				// The element that owns the matching local id is the one reported.
+				if (IsComplexNode(tempNav) && GetLocalID(tempNav, out dstLocalID) && (dstLocalID.CompareTo(localID) == 0))
 				{
-					foundNode = tempNav;
+					foundNode = tempNav.Clone();
 					returnValue = true;
-				}//end if the local IDs are equal and and we can move the parent 
-					//then assign to the the outparanm
+					break;
+				}//end if the local IDs are equal then assign to the the outparanm
 			}//end while there are node to search
 
 			return returnValue;
@@ -5351,10 +5352,11 @@ namespace ELVOFEN
 					break;
 				case CLIENT_INFO :
 					ClientInfo myClientInfoObj = new ClientInfo();
-					// Both ids are trimmed here, so localID and dbID must be non-null for every
-					// section case. An empty local id makes the section builder return false.
+					// Both ids are trimmed here, so localID, and dbID outside the info case, must
+					// be non-null for every section case. An empty local id makes the section
+					// builder return false.
 					myClientInfoObj.LocalID = localID.Trim();
-					myClientInfoObj.databaseID = dbID.Trim();
+					myClientInfoObj.databaseID = (dbID != null) ? dbID.Trim() : null;
 					if (CreateClientInfoElement(myClientInfoObj, out outElement) == false)
 					{
 						return false;
@@ -5434,8 +5436,8 @@ namespace ELVOFEN
 		{
 			// Adds an empty child section (options, exclusion, schedule, item or history) to the
 			// dataset named by DataSetLCID or DataSetDBID, creating the dataset first when neither
-			// id finds one. ParentLCID and ParentDBID are both trimmed, so both must be non-null;
-			// a history uses ParentLCID as its date.
+			// id finds one. ParentLCID and ParentDBID are both trimmed, so both must be non-null,
+			// except ParentDBID for options; a history uses ParentLCID as its date.
 			bool returnValue = false;
 			XmlElement outElement = null;
 
@@ -5451,7 +5453,7 @@ namespace ELVOFEN
 				case DS_OPTS :
 					DataSetOptions optsData = new DataSetOptions();
 					optsData.LocalID = data.ParentLCID.Trim();
-					optsData.databaseID = data.ParentDBID.Trim();
+					optsData.databaseID = (data.ParentDBID != null) ? data.ParentDBID.Trim() : null;
 					if (CreateDataSetOptionsElement(optsData, out outElement) == false)
 					{
 						return false;
@@ -5612,9 +5614,8 @@ namespace ELVOFEN
 				{
 					BBDataSet dataSetObj = new BBDataSet();
 					dataSetObj.DSInfo.LocalID = data.DataSetLCID.Trim();
-					dataSetObj.DSInfo.databaseID = data.DataSetDBID.Trim();
-					// DataSetDBID is trimmed when the dataset is created, so it must be non-null
-					// whenever the dataset does not exist yet.
+					dataSetObj.DSInfo.databaseID = (data.DataSetDBID != null) ? data.DataSetDBID.Trim() : null;
+					// DataSetDBID is trimmed when the dataset is created, when it is present.
 					if (AddNewDataSet(dataSetObj))
 					{
 						foundLidFlag = LocateComplexNode(XML.BB_DATASET, data.DataSetLCID, out tempNav);
@@ -5663,7 +5664,7 @@ namespace ELVOFEN
 						tempNav = it.Current;
 						if (tempNav.Name.CompareTo(data.ElementName) == 0)
 						{
-							tempNav.InnerXml = data.NewValue.Trim();
+							tempNav.SetValue(data.NewValue.Trim());
 							returnValue = true;
 							break;
 						}//end if the tempNav Name matches the data.Name to be updated
