@@ -139,8 +139,14 @@ namespace ITC_RegistryAccess
                 }
 
                 // Reached only with a non-null key, because ThrowRegError never returns.
-                rk.SetValue(szAppValue, objNew);
-                rk.Close();
+                try
+                {
+                    rk.SetValue(szAppValue, objNew);
+                }
+                finally
+                {
+                    rk.Close();
+                }
             }
         }
 
@@ -214,6 +220,7 @@ namespace ITC_RegistryAccess
             }
 
             Object objValue = rk.GetValue(szRegValue);
+            rk.Close();
             if (objValue == null)
             {
                 m_Util.LogMessages("ThrowRegError In CITCRegistryAccess.GetAppInstallFolder : rk.GetValue == null : szRegPath = " + szRegPath,System.Diagnostics.EventLogEntryType.Error);
@@ -243,6 +250,7 @@ namespace ITC_RegistryAccess
             }
 
             Object objValue = rk.GetValue(szRegValue);
+            rk.Close();
             if (objValue == null)
             {
                 string logMsg = string.Format("Error in CITCRegistryAccess.GetAppRegistryPath : when try to GetValue(), szRegPath : {0}, szRegValue : {1}", szRegPath, szRegValue);
