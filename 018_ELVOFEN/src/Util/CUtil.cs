@@ -285,7 +285,7 @@ namespace Util
 
                 if (inputString.LastIndexOf(szFindEnd) >= 0)
                 {
-                    nXmlEnd = inputString.LastIndexOf(szFindEnd) + szFindEnd.Length + 1;
+                    nXmlEnd = Math.Min(inputString.LastIndexOf(szFindEnd) + szFindEnd.Length + 1, inputString.Length);
                 }
 
                 if ((nXmlBegin != -1) && (nXmlEnd != -1) && (nXmlEnd > nXmlBegin))
@@ -304,22 +304,26 @@ namespace Util
 
         public string ReadFile(string FileName)
         {
-            FileStream Fs = new FileStream(FileName, FileMode.Open, FileAccess.Read);
-            StreamReader Sr = new StreamReader(Fs);
-            string RetStr = Sr.ReadToEnd();
-            Sr.Close();
-            Fs.Close();
-            return RetStr;
+            using (FileStream Fs = new FileStream(FileName, FileMode.Open, FileAccess.Read))
+            using (StreamReader Sr = new StreamReader(Fs))
+            {
+                string RetStr = Sr.ReadToEnd();
+                Sr.Close();
+                Fs.Close();
+                return RetStr;
+            }
         }
 
 
         public void WriteFile(string FileName, string dataString, FileMode mode)
         {
-            FileStream Fs = new FileStream(FileName, mode, FileAccess.Write);
-            StreamWriter Sw = new StreamWriter(Fs);
-            Sw.Write(dataString);
-            Sw.Close();
-            Fs.Close();
+            using (FileStream Fs = new FileStream(FileName, mode, FileAccess.Write))
+            using (StreamWriter Sw = new StreamWriter(Fs))
+            {
+                Sw.Write(dataString);
+                Sw.Close();
+                Fs.Close();
+            }
 
         }
 
@@ -416,7 +420,7 @@ namespace Util
             catch (Exception ex)
             {
                 string msg = string.Format("Exception GetCurrentIPAddress : Source : {0}, Message : {1}", ex.Source, ex.Message);
-                LogMessages("Exception CUtil.GetCurrentIPAddress", EventLogEntryType.Error);
+                LogMessages(msg, EventLogEntryType.Error);
             }
 
             if (!bRetVal)
@@ -855,12 +859,21 @@ namespace Util
                     //Construct full log filename
                     string szLogFilePath = ITGetFileName("BounceBack", logFileName);
 
-                    FileStream Fs = new FileStream(szLogFilePath, FileMode.OpenOrCreate, FileAccess.Write);
-                    StreamWriter Sw = new StreamWriter(Fs);
-                    Sw.BaseStream.Seek(0, SeekOrigin.End);
-                    Sw.WriteLine(GetCurrentDateAndTime() + " : " + text);
-                    Sw.Flush();
-                    Sw.Close();
+                    try
+                    {
+                        using (FileStream Fs = new FileStream(szLogFilePath, FileMode.OpenOrCreate, FileAccess.Write))
+                        using (StreamWriter Sw = new StreamWriter(Fs))
+                        {
+                            Sw.BaseStream.Seek(0, SeekOrigin.End);
+                            Sw.WriteLine(GetCurrentDateAndTime() + " : " + text);
+                            Sw.Flush();
+                            Sw.Close();
+                        }
+                    }
+                    finally
+                    {
+                        m_Log_ReEntry = false;
+                    }
 
                 }
 
