@@ -161,7 +161,7 @@ namespace System.Management.Automation.Runspaces
 		public override Collection<T> ReadToEnd() { return items; }
 	}
 
-	public class Pipeline
+	public class Pipeline : IDisposable
 	{
 		Runspace runspace;
 		internal Pipeline(Runspace runspace) { this.runspace = runspace; }
@@ -179,6 +179,8 @@ namespace System.Management.Automation.Runspaces
 			Error = new ListReader<object>(errors);
 			return results;
 		}
+
+		public void Dispose() { }
 	}
 
 	public class Runspace

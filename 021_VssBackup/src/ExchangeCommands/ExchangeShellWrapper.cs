@@ -47,7 +47,7 @@ namespace ExchangeCommands
             if (snapInEx != null)
             {
                 Console.Write(snapInEx.Message);
-                return;
+                throw snapInEx;
             }
 
             r = RunspaceFactory.CreateRunspace(rc);
@@ -117,8 +117,16 @@ namespace ExchangeCommands
                 plCommand.Commands.Add(cStandall);
             }
 
-            ICollection<PSObject> rslt = plCommand.Invoke();
-            Errors = plCommand.Error;
+            ICollection<PSObject> rslt;
+            try
+            {
+                rslt = plCommand.Invoke();
+                Errors = plCommand.Error;
+            }
+            finally
+            {
+                plCommand.Dispose();
+            }
             plCommand = null;
 
             return rslt;
@@ -138,7 +146,14 @@ namespace ExchangeCommands
                 plCommand.Commands.Add(cStandall);
             }           
 
-            return plCommand.Invoke();
+            try
+            {
+                return plCommand.Invoke();
+            }
+            finally
+            {
+                plCommand.Dispose();
+            }
         }
                 
         public ICollection<PSObject> PipelineInvoke(Command EMSCommand, out PipelineReader<object> Errors)
@@ -150,8 +165,16 @@ namespace ExchangeCommands
 
             Pipeline plCommand = r.CreatePipeline();
             plCommand.Commands.Add(EMSCommand);
-            ICollection<PSObject> rslt = plCommand.Invoke();
-            Errors = plCommand.Error;
+            ICollection<PSObject> rslt;
+            try
+            {
+                rslt = plCommand.Invoke();
+                Errors = plCommand.Error;
+            }
+            finally
+            {
+                plCommand.Dispose();
+            }
             plCommand = null;
 
             return rslt;
@@ -167,7 +190,14 @@ namespace ExchangeCommands
             Pipeline plCommand = r.CreatePipeline();
             plCommand.Commands.Add(EMSCommand);
 
-            return plCommand.Invoke();
+            try
+            {
+                return plCommand.Invoke();
+            }
+            finally
+            {
+                plCommand.Dispose();
+            }
         }
 
         #endregion
