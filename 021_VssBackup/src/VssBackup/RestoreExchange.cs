@@ -240,7 +240,10 @@ namespace VssBackup
 
                 Trace("Copy backup file from: " + backupFilepath + " to " + origFilepath);
 
-                CopyFiles(backupFilepath, origFilepath);
+                if (CopyFiles(backupFilepath, origFilepath))
+                {
+                    throw (new Exception("Failed to copy backup file " + backupFilepath + " to " + origFilepath));
+                }
             }
         }
 
@@ -267,7 +270,10 @@ namespace VssBackup
                 Trace("Original file: " + origFilepath);
                 Trace("Destenation file: " + tempFile);
 
-                CopyFiles(origFilepath, tempFile);
+                if (CopyFiles(origFilepath, tempFile) && (origFilepath.Contains("*") || File.Exists(origFilepath)))
+                {
+                    throw (new Exception("Failed to copy current database file " + origFilepath + " to " + tempFile));
+                }
             }
 
             DataBaseMoved = true;
