@@ -175,6 +175,19 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void RemoveDropsThePathFromEverySet()
+        {
+            string a = Path.Combine(items, "a"), b = Path.Combine(items, "b");
+            Write("BBChanges.xml", NewEntry(a, 1, 1), NewEntry(a, 2, 1, "2"), NewEntry(b, 1, 1));
+
+            ChangedData data = new ChangedData();
+            data.Create();
+            Assert.Equal(0, data.Remove(a));
+            Assert.Equal(0, data.Close());
+            Assert.Equal(new[] { b }, Paths(Read("BBChanges.xml")));
+        }
+
+        [Fact]
         public void ChangedListRemovesEveryEntryOfTheSetOrItem()
         {
             ChangedList list = new ChangedList();
