@@ -199,5 +199,15 @@ namespace Taldaren.Tests
             Assert.Equal(2, list.RemoveSet(2));
             Assert.Equal(new[] { "/c" }, Paths(list.Entries));
         }
+
+        [Fact]
+        public void ChangedListRemovesTheSetsOwnEntryOfAFileInTwoSets()
+        {
+            ChangedList list = new ChangedList();
+            list.AddEntry(NewEntry("/a", 1, 1));
+            list.AddEntry(NewEntry("/a", 2, 1));
+            Assert.Equal(1, list.RemoveSet(2));
+            Assert.Equal(1, list.GetEntry(0).setnum);
+        }
     }
 }
