@@ -251,6 +251,26 @@ namespace Taldaren.Tests
                 Assert.NotNull(SetValue("Security", value));
         }
 
+        /// <summary>The item editor lists the items sorted; Remove takes out the row selected, not the set's item at its place.</summary>
+        [Fact]
+        public void ItemEditorRemovesTheSelectedItem() => RunChild(nameof(RemoveTheFirstRow), "");
+
+        public static void RemoveTheFirstRow()
+        {
+            WithControlCenter(window =>
+            {
+                SetContext context = new SetContext(SetContext.ActivityEnum.kCreating, SetContext.SkillLevelEnum.kExpert);
+                CBackupSet set = context.BackupSetData;
+                set.AddBackupItem(Home + "\\Letters\\*.*", "D:\\");
+                set.AddBackupItem(Home + "\\Accounts\\*.*", "D:\\");
+                PageManager.GetInstance().LaunchWizard("EncryptionItemEditor", context);
+                Pump(500);
+                Assert.EndsWith("Accounts\\*.*", Field<ListView>(Page("EncryptionItemEditor"), "lvEncryptItems").SelectedItems[0].Text);
+                Field<Button>(Page("EncryptionItemEditor"), "btnRemove").PerformClick();
+                Assert.Equal(new[] { Home + "\\Letters\\*.*" }, Enumerable.Range(0, set.BackupItemCount).Select(set.get_SourcePath));
+            });
+        }
+
         /// <summary>The set editor's encrypted choice opens the encryption settings dialog, whose OK makes and saves the user's key.</summary>
         [Fact]
         public void SetEditorsEncryptionChoiceSavesTheKey()
