@@ -72,6 +72,20 @@ namespace Taldaren.Tests
             });
         }
 
+        /// <summary>A scale saved on a taller screen (200%) shows as the largest this screen offers.</summary>
+        [Fact]
+        public void OptionsShowAScaleSavedOnATallerScreen() => RunChild(nameof(ShowTwoHundredPercent), "");
+
+        public static void ShowTwoHundredPercent()
+        {
+            WithControlCenter(window =>
+            {
+                MelroTix.CMainClass.GetInstance().ScreenResolution = 4;
+                ComboBox scale = Field<ComboBox>(OpenOptions(window, Options), "cmbScreenRes");
+                Assert.Equal(scale.Items.Count - 1, scale.SelectedIndex);
+            });
+        }
+
         /// <summary>
         /// SaveSettings with the screen size as it was: the window keeps its scale. The hour comes
         /// from a 12-hour clock in English and a 24-hour one otherwise; the Express edition
