@@ -194,6 +194,29 @@ namespace Taldaren.Tests
             Assert.True(dialog.IsAborting);
         }
 
+        /// <summary>A step on an empty range (nothing to do) goes through; a range from 10 to 20 at 15 shows 50%.</summary>
+        [Fact]
+        public void ProgressDialogShowsThePercentOfItsRange() => RunChild(nameof(RunEmptyThenOffsetRange));
+
+        public static void RunEmptyThenOffsetRange()
+        {
+            StartProgram();
+            ProgressBarDialog dialog = new ProgressBarDialog();
+            Thread worker = new Thread(() =>
+            {
+                dialog.Start(0, 0);
+                dialog.SetTitle("Copying");
+                dialog.PerformStep();
+                dialog.SetRange(10, 20);
+                dialog.SetValue(15);
+                dialog.End();
+            });
+            worker.Start();
+            dialog.ShowDialog();
+            Assert.True(worker.Join(10000));
+            Assert.Equal("Copying - 50%", dialog.Text);
+        }
+
         [Fact]
         public void ProgressDialogCancelAsksBeforeStopping() => RunChild(nameof(CancelAfterAsking));
 
