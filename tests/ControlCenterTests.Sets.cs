@@ -190,6 +190,27 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void RefreshKeepsTheEditedSetsFolders() => RunChild(nameof(RefreshTheEditor), "");
+
+        public static void RefreshTheEditor()
+        {
+            WithControlCenter(window =>
+            {
+                Click(window, EditSet);
+                HomePage home = (HomePage)PageManager.GetInstance().Compat_GetTopPage();
+                Field<ListView>(home, "pnlHomeList").Items[0].Selected = true;
+                WhenEditorReady((editor, source, dest) =>
+                {
+                    Field<Button>(editor, "btnRefresh").PerformClick();
+                    Assert.True(Node(source, Home + "/Documents").Checked);
+                    Field<Button>(editor, "btnCancel").PerformClick();
+                });
+                Field<Button>(home, "btnEdit").PerformClick();
+                Pump(3000);
+            });
+        }
+
+        [Fact]
         public void EditSetChangesOneSetCancelKeepsItAndRemoveRenumbersTheRest()
         {
             Directory.CreateDirectory(Path.Combine(Home, "Elsewhere"));
