@@ -182,6 +182,16 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void ITClientIDsAreStoredForTheConsole()
+        {
+            CUtil util = CUtil.GetInstance();
+            util.ITSetClientDataBaseID("DB-8");
+            util.ITSetClientLocalID("L-10");
+            Assert.Equal("DB-8", util.ITGetClientDataBaseID());
+            Assert.Equal("L-10", util.ITGetClientLocalID());
+        }
+
+        [Fact]
         public void PasswordsAreKeptScribbledInTheRegistry() => RunChild(nameof(KeepAPassword));
 
         public static void KeepAPassword()
