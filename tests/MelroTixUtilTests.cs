@@ -90,6 +90,19 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void ErrorListHasItsHeaderWhenAFileInUseComesFirst() => RunChild(nameof(LogInUseFirst));
+
+        public static void LogInUseFirst()
+        {
+            StartProgram();
+            CLog log = new CLog();
+            log.FileError(1, @"C:\Docs\b.doc", 32, 0);
+            log.FileError(2, @"C:\Docs\a.doc", 5, 0);
+            log.FinalizeLog(new CBackupList(), 0);
+            Assert.Contains("== #  Error Type   Path =================\r\n   2)    5  copy   C:\\Docs\\a.doc", File.ReadAllText(CLog.m_szLogPath));
+        }
+
+        [Fact]
         public void SizesAreCutToTwoDecimalsOfTheirUnit()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
