@@ -413,5 +413,19 @@ namespace Taldaren.Tests
             StartProgram();
             Assert.Equal("3/9/2031 11:30 PM", Schedule(1, new DateTime(2031, 3, 9)).GetScheduleString(true, 1033));
         }
+
+        [Fact]
+        public void ScheduleDialogKeepsAOnceDateInsideTheMonthPicked() => RunChild(nameof(PickFebruaryAfterThe31st));
+
+        public static void PickFebruaryAfterThe31st()
+        {
+            StartProgram();
+            CSetSchedule schedule = Schedule(1, new DateTime(2031, 3, 31));
+            NewFolderName dialog = new NewFolderName(schedule, true);
+            dialog.Show();
+            ((ComboBox)dialog.Controls.Find("cmbOnceMonth", true)[0]).SelectedIndex = 1;
+            ((Button)dialog.Controls.Find("btnOK", true)[0]).PerformClick();
+            Assert.Equal(new[] { 2031, 2, 28 }, new[] { schedule.Year, schedule.Month, schedule.Day });
+        }
     }
 }
