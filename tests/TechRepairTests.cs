@@ -189,6 +189,25 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void OkWithAnEmptyBoxKeepsItsValueAndSavesTheRest()
+        {
+            RunChild(nameof(EmptyTheSleepBox));
+            Assert.Equal(new object[] { 0, 45, 1 }, new[] { "BackupSleep", "IdleLimit", "DetailedLog" }.Select(name => Value(@"\TechRepair", name)));
+        }
+
+        public static void EmptyTheSleepBox()
+        {
+            WithTechRepair(window =>
+            {
+                Field<CheckBox>(window, "chkAutoAdjustment").Checked = false;
+                Field<TextBox>(window, "txtBackupSleep").Text = "";
+                Field<TextBox>(window, "txtIdleLimit").Text = "45";
+                Field<CheckBox>(window, "m_DetailedLogCheck").Checked = true;
+                Field<Button>(window, "m_OKButton").PerformClick();
+            });
+        }
+
+        [Fact]
         public void KeyFiltersTakeDigitsOnlyAndBackupSleepNoMoreThan1000()
         {
             TechRepairForm form = new TechRepairForm();
