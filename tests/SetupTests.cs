@@ -65,6 +65,15 @@ namespace Taldaren.Tests
 			Assert.Equal(1, RunProgram(Path.Combine(Bin, "BBUpgrade.exe"), $"/imp:{reg} /log:{log}"));
 		}
 
+		[Fact]
+		public void UpgradeExportFailsWhenRegeditWritesNoFile()
+		{
+			SetValue(OldKey, "LangID", 1031);
+			string folder = NewFolder(), log = Path.Combine(folder, "bb.log");
+			Assert.Equal(1, RunProgram(Path.Combine(Bin, "BBUpgrade.exe"), $"/exp:{Path.Combine(folder, "gone", "bb.reg")} /ini:{Path.Combine(folder, "bb.ini")} /log:{log}"));
+			Assert.Contains("Exporting process FAILED.", File.ReadAllText(log));
+		}
+
 		[Theory]
 		[InlineData(true, "/exp:a.reg")]
 		[InlineData(true, "/EXP:", "/ini:a.ini")]
