@@ -159,6 +159,29 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void SavedSpecKeepsItsFilesAndThePackageItsRevision()
+        {
+            string source = NewFolder(), file = Path.Combine(source, "demo.txt"), specFile = Path.Combine(source, "spec.xml");
+            File.WriteAllText(file, "v2");
+            UpdatePackageSpec spec = new UpdatePackageSpec("Demo App", 1, 1, 0, 7);
+            spec.AddFileToPackage(file, TargetLocationDir.Install, "", Operation.Copy, null, false);
+            spec.SavePackageSpec(specFile);
+            Assert.Equal(file, Assert.Single(UpdatePackageSpec.LoadPackageSpec(specFile).PackageFileList).SourcePath);
+            Assert.Equal(7, UpdatePackageSpec.OpenPackage(spec.SavePackage(NewFolder(), out string fingerPrint), NewFolder()).Revision);
+        }
+
+        [Fact]
+        public void AnApplicationWithoutABuildValueStaysRegistered()
+        {
+            Assert.Equal(0, Run("register \"Demo App\" 1.2.3.4 \"" + app + "\""));
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(UpdaterKey + @"\Demo App.1", true))
+                key.DeleteValue("build");
+            WriteCatalog(1, 0);
+            Assert.Equal(0, Run(""));
+            Assert.Equal(app, Value("Demo App.1", "path"));
+        }
+
+        [Fact]
         public void CatalogOfAnotherUpdaterMajorOrWithoutTheNewerUpdatersPackageInstallsNothing()
         {
             PackageDemo(("demo.txt", "v2", "", Operation.Copy));
