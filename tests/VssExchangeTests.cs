@@ -92,5 +92,31 @@ namespace Taldaren.Tests
             Assert.Equal("log 1", File.ReadAllText(Path.Combine(group, "E0000000001.log")));
             Assert.Contains("Mounted=\"True\" AllowFileRestore=\"True\"", Server);
         }
+
+        [Fact]
+        public void RestoreFromABackupWithoutTheDatabaseFailsAndKeepsTheCurrentOne()
+        {
+            string backup = NewFolder();
+            Assert.Equal(0, Run(backup, out string log));
+            File.Delete(Path.Combine(backup + group, "Mailbox Database.edb"));
+            File.WriteAllText(database, "current");
+
+            Assert.Equal(1, Run(backup, out log, "/restore"));
+
+            Assert.Contains("Restore failed", log);
+            Assert.Equal("current", File.ReadAllText(database));
+        }
+
+        [Fact]
+        public void RestoreWritesBackADeletedDatabase()
+        {
+            string backup = NewFolder();
+            Assert.Equal(0, Run(backup, out string log));
+            File.Delete(database);
+
+            Assert.Equal(0, Run(backup, out log, "/restore"));
+
+            Assert.Equal("mailboxes", File.ReadAllText(database));
+        }
     }
 }
