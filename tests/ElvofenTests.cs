@@ -94,5 +94,20 @@ namespace Taldaren.Tests
             Assert.Equal(1, Hashes().Count);
             Assert.NotEqual(first, Hashes()[0].InnerText);
         }
+
+        [Fact]
+        public void AnItemSourceWithAnAmpersandIsUpdated()
+        {
+            CreateLogWithDataSet();
+
+            ELVOFEN.XML xml = new ELVOFEN.XML();
+            Assert.True(xml.CreateClient(log));
+            ELVOFEN.BBDataSet dataSet = DataSet("42", "My Documents");
+            ((ELVOFEN.DataSetItem)dataSet.DSInfo.Items[0]).Source = @"C:\R&D";
+            xml.UpdateDataSetData(dataSet);
+            xml.SaveToFile(log);
+
+            Assert.Contains(@"<ds_item_source>C:\R&amp;D</ds_item_source>", File.ReadAllText(log));
+        }
     }
 }
