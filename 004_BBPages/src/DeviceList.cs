@@ -52,7 +52,7 @@ namespace BBPages
 
         private int FindIOTaldaren(MelroTix.CDeviceList pDeviceList)
         {
-            int num = 0;
+            int nCount = 0;
             for (int i = 0; i < pDeviceList.nDeviceCount; i++)
             {
                 MelroTix.CDevice device = pDeviceList[i] as MelroTix.CDevice;
@@ -63,41 +63,41 @@ namespace BBPages
                     builder.Append(@":\io.taldaren");
                     if (File.Exists(builder.ToString()))
                     {
-                        num++;
+                        nCount++;
                     }
                 }
             }
-            return num;
+            return nCount;
         }
 
         private unsafe bool ConvertFromRemovableToFixDevice(MelroTix.CDevice pDev)
         {
-            int num;
+            int nDeviceStatus;
             bool flag = false;
             Module1.GetBBOptions();
             MelroTix.CUtil instance = MelroTix.CUtil.GetInstance();
             string argument = string.Format("-I \"{0}\"", pDev.pAccessString);
-            num = instance.InvokeDriverUtil(argument);
-            if (num != 0)
+            nDeviceStatus = instance.InvokeDriverUtil(argument);
+            if (nDeviceStatus != 0)
             {
                 flag = true;
-                this.DisplayMessageToDisconnectDeviceIfNeeded(num);
+                this.DisplayMessageToDisconnectDeviceIfNeeded(nDeviceStatus);
             }
             return flag;
         }
 
         private unsafe bool ConvertFromFixToRemovableDevice(MelroTix.CDevice pDev)
         {
-            int num;
+            int nDeviceStatus;
             bool flag = false;
             Module1.GetBBOptions();
             MelroTix.CUtil instance = MelroTix.CUtil.GetInstance();
             string argument = string.Format("-R \"{0}\"", pDev.pAccessString);
-            num = instance.InvokeDriverUtil(argument);
-            if (num != 0)
+            nDeviceStatus = instance.InvokeDriverUtil(argument);
+            if (nDeviceStatus != 0)
             {
                 flag = true;
-                this.DisplayMessageToDisconnectDeviceIfNeeded(num);
+                this.DisplayMessageToDisconnectDeviceIfNeeded(nDeviceStatus);
             }
             return flag;
         }
@@ -115,44 +115,44 @@ namespace BBPages
         private bool DisableExistingPassword()
         {
             MelroTix.CDevice pCurrentDevice;
-            bool flag = false;
+            bool bDisabled = false;
             MelroTix.CMainClass instance = MelroTix.CMainClass.GetInstance();
             if (instance.pCurrentDevice.btPasswordStatus[0] > 0)
             {
                 StringBuilder passwordBuffer = new StringBuilder(300);
                 if (MelroTix.CUtil.GetInstance().GetUserPassword(passwordBuffer))
                 {
-                    int num;
-                    int num2 = Module1.CHECK_PASSWORD(instance.pCurrentDevice.pAccessString, instance.pCurrentDevice.nDeviceType);
-                    if (num2 <= 0)
+                    int nResult;
+                    int nPasswordStatus = Module1.CHECK_PASSWORD(instance.pCurrentDevice.pAccessString, instance.pCurrentDevice.nDeviceType);
+                    if (nPasswordStatus <= 0)
                     {
-                        flag = num2 != -1;
+                        bDisabled = nPasswordStatus != -1;
                     }
                     else
                     {
                         pCurrentDevice = instance.pCurrentDevice;
-                        num = Module1.REMOVE_PASSWORD(pCurrentDevice.pAccessString, pCurrentDevice.nDeviceType, passwordBuffer.ToString(), 0);
-                        if (num != 0)
+                        nResult = Module1.REMOVE_PASSWORD(pCurrentDevice.pAccessString, pCurrentDevice.nDeviceType, passwordBuffer.ToString(), 0);
+                        if (nResult != 0)
                         {
                             Application.DoEvents();
                             pCurrentDevice = instance.pCurrentDevice;
-                            num = Module1.REMOVE_PASSWORD(pCurrentDevice.pAccessString, pCurrentDevice.nDeviceType, passwordBuffer.ToString(), 0);
-                            if (num != 0)
+                            nResult = Module1.REMOVE_PASSWORD(pCurrentDevice.pAccessString, pCurrentDevice.nDeviceType, passwordBuffer.ToString(), 0);
+                            if (nResult != 0)
                             {
                                 return false;
                             }
                         }
                         pCurrentDevice = instance.pCurrentDevice;
                         Module1.SET_PASSWORD(pCurrentDevice.pAccessString, pCurrentDevice.nDeviceType, passwordBuffer.ToString(), 0);
-                        flag = true;
+                        bDisabled = true;
                     }
                 }
                 else
                 {
-                    flag = false;
+                    bDisabled = false;
                 }
             }
-            return flag;
+            return bDisabled;
         }
 
         protected override void Dispose(bool disposing)
@@ -297,88 +297,88 @@ namespace BBPages
 
         private bool IsBackupDriveBlank(MelroTix.CMainClass pMain)
         {
-            bool flag = true;
+            bool bBlank = true;
             try
             {
                 if (pMain == null)
                 {
-                    return flag;
+                    return bBlank;
                 }
                 MelroTix.CDevice pCurrentDevice = pMain.pCurrentDevice;
                 if ((pCurrentDevice == null) || ((pCurrentDevice.szDriveLetters == null) || (pCurrentDevice.szDriveLetters.Length <= 0)))
                 {
-                    return flag;
+                    return bBlank;
                 }
-                ulong num = 0UL;
-                ulong num2 = 0UL;
+                ulong nSize = 0UL;
+                ulong nFreeSpace = 0UL;
                 string szDriveLetters = pMain.pCurrentDevice.szDriveLetters;
                 for (int i = 0; i < szDriveLetters.Length; i++)
                 {
-                    using (ManagementObject obj2 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", szDriveLetters.Substring(i, 1))))
+                    using (ManagementObject disk = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", szDriveLetters.Substring(i, 1))))
                     {
-                        obj2.Get();
-                        num += Convert.ToUInt64(obj2["Size"]);
-                        num2 += Convert.ToUInt64(obj2["FreeSpace"]);
+                        disk.Get();
+                        nSize += Convert.ToUInt64(disk["Size"]);
+                        nFreeSpace += Convert.ToUInt64(disk["FreeSpace"]);
                     }
                 }
-                flag = (num - num2) < 0x6400000UL;
+                bBlank = (nSize - nFreeSpace) < 0x6400000UL;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                exception1.ToString();
+                exception.ToString();
             }
-            return flag;
+            return bBlank;
         }
 
         private bool IsCapacityCheckOK(MelroTix.CMainClass pMain)
         {
-            bool flag = true;
+            bool bFits = true;
             try
             {
                 if (pMain == null)
                 {
-                    return flag;
+                    return bFits;
                 }
                 MelroTix.CDevice pCurrentDevice = pMain.pCurrentDevice;
                 if ((pCurrentDevice == null) || ((pCurrentDevice.szDriveLetters == null) || (pCurrentDevice.szDriveLetters.Length <= 0)))
                 {
-                    return flag;
+                    return bFits;
                 }
                 MelroTix.CDevice pSourceDevice = pMain.pSourceDevice;
                 if ((pSourceDevice == null) || (pSourceDevice.szDriveLetters == null))
                 {
-                    return flag;
+                    return bFits;
                 }
-                ulong num = 0UL;
-                ulong num2 = 0UL;
-                string str = pSourceDevice.szDriveLetters;
-                for (int i = 0; i < str.Length; i++)
+                ulong nSourceFree = 0UL;
+                ulong nSourceSize = 0UL;
+                string szDriveLetters = pSourceDevice.szDriveLetters;
+                for (int i = 0; i < szDriveLetters.Length; i++)
                 {
-                    using (ManagementObject obj2 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", str.Substring(i, 1))))
+                    using (ManagementObject disk = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", szDriveLetters.Substring(i, 1))))
                     {
-                        obj2.Get();
-                        num2 += Convert.ToUInt64(obj2["Size"]);
-                        num += Convert.ToUInt64(obj2["FreeSpace"]);
+                        disk.Get();
+                        nSourceSize += Convert.ToUInt64(disk["Size"]);
+                        nSourceFree += Convert.ToUInt64(disk["FreeSpace"]);
                     }
                 }
-                ulong num4 = num2 - num;
-                ulong num3 = 0UL;
-                str = pMain.pCurrentDevice.szDriveLetters;
-                for (int j = 0; j < str.Length; j++)
+                ulong nSourceUsed = nSourceSize - nSourceFree;
+                ulong nDestinationSize = 0UL;
+                szDriveLetters = pMain.pCurrentDevice.szDriveLetters;
+                for (int j = 0; j < szDriveLetters.Length; j++)
                 {
-                    using (ManagementObject obj3 = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", str.Substring(j, 1))))
+                    using (ManagementObject disk = new ManagementObject(string.Format("Win32_LogicalDisk.deviceid=\"{0}:\"", szDriveLetters.Substring(j, 1))))
                     {
-                        obj3.Get();
-                        num3 += Convert.ToUInt64(obj3["Size"]);
+                        disk.Get();
+                        nDestinationSize += Convert.ToUInt64(disk["Size"]);
                     }
                 }
-                flag = num4 < num3;
+                bFits = nSourceUsed < nDestinationSize;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                exception1.ToString();
+                exception.ToString();
             }
-            return flag;
+            return bFits;
         }
 
         public override void OnAboutToHide()
@@ -598,62 +598,60 @@ namespace BBPages
                 MelroTix.CDeviceList pDevice = MelroTix.CMainClass.GetInstance().pDevice;
                 if (pDevice.nBackupDevCount != 0)
                 {
-                    int num2 = this.FindIOTaldaren(pDevice);
-                    int num3 = (Environment.CommandLine.IndexOf("/USB-Reinstall") < 0) ? 0 : 1;
-                    bool flag2 = num3 != 0;
+                    int nIoTaldarenCount = this.FindIOTaldaren(pDevice);
+                    bool bUsbReinstall = Environment.CommandLine.IndexOf("/USB-Reinstall") >= 0;
                     for (int i = 0; i < MelroTix.CMainClass.GetInstance().pDevice.nDeviceCount; i++)
                     {
-                        bool flag = false;
-                        MelroTix.CDevice device2 = MelroTix.CMainClass.GetInstance().pDevice[i] as MelroTix.CDevice;
-                        if (device2.btSourceDevice[0] != 0)
+                        bool bIoTaldaren = false;
+                        MelroTix.CDevice device = MelroTix.CMainClass.GetInstance().pDevice[i] as MelroTix.CDevice;
+                        if (device.btSourceDevice[0] != 0)
                         {
                             continue;
                         }
-                        int nDeviceType = device2.nDeviceType;
-                        if (((nDeviceType & 0x2000000) != 0) || (flag2 && ((nDeviceType & 0x200000) != 0)))
+                        int nDeviceType = device.nDeviceType;
+                        if (((nDeviceType & 0x2000000) != 0) || (bUsbReinstall && ((nDeviceType & 0x200000) != 0)))
                         {
                             continue;
                         }
-                        if (device2.szDriveLetters.Length != 0)
+                        if (device.szDriveLetters.Length != 0)
                         {
                             int index = 0;
-                            while (index < device2.szDriveLetters.Length)
+                            while (index < device.szDriveLetters.Length)
                             {
-                                if (File.Exists(string.Format(@"{0}:\io.taldaren", device2.szDriveLetters.Substring(index, 1))))
+                                if (File.Exists(string.Format(@"{0}:\io.taldaren", device.szDriveLetters.Substring(index, 1))))
                                 {
-                                    flag = true;
+                                    bIoTaldaren = true;
                                     break;
                                 }
                                 index++;
                             }
-                            if (((MelroTix.CMainClass.GetInstance().nAppLevel & 0x4000) != 0) && (this.m_bFirstAccess && flag))
+                            if (((MelroTix.CMainClass.GetInstance().nAppLevel & 0x4000) != 0) && (this.m_bFirstAccess && bIoTaldaren))
                             {
                                 this.m_bSilentInstallOK = true;
                             }
                         }
-                        ListViewItem item = new ListViewItem(string.Format("{0} {1}\r\n({2})", device2.GetInterfaceString(), device2.szCapacity, device2.szDriveLetters), 0);
-                        item.SubItems.Add(device2.szDeviceModel);
+                        ListViewItem item = new ListViewItem(string.Format("{0} {1}\r\n({2})", device.GetInterfaceString(), device.szCapacity, device.szDriveLetters), 0);
+                        item.SubItems.Add(device.szDeviceModel);
                         item.SubItems.Add(MelroTix.CMainClass.GetInstance().pDevice[i].GetInterfaceString());
-                        item.SubItems.Add(device2.szCapacity);
-                        int num6 = device2.nDeviceType;
-                        if ((num6 & 0x4000000) != 0)
+                        item.SubItems.Add(device.szCapacity);
+                        if ((nDeviceType & 0x4000000) != 0)
                         {
                             item.ImageIndex = 6;
                         }
-                        else if ((num6 & 0x4000) != 0)
+                        else if ((nDeviceType & 0x4000) != 0)
                         {
                             item.ImageIndex = 2;
                         }
-                        else if (flag)
+                        else if (bIoTaldaren)
                         {
                             item.ImageIndex = 4;
                             item.Selected = true;
                         }
-                        else if (((num6 & 0x400000) != 0) || ((num6 & 0x1000000) != 0))
+                        else if (((nDeviceType & 0x400000) != 0) || ((nDeviceType & 0x1000000) != 0))
                         {
                             item.ImageIndex = 0;
                         }
-                        else if ((num6 & 0x2000000) != 0)
+                        else if ((nDeviceType & 0x2000000) != 0)
                         {
                             item.ImageIndex = 3;
                         }
@@ -661,9 +659,9 @@ namespace BBPages
                         {
                             item.ImageIndex = 1;
                         }
-                        item.Tag = device2;
+                        item.Tag = device;
                         this.pnlBW8lvDevice.Items.Add(item);
-                        if (this.m_bSilentInstallOK && (num2 == 1))
+                        if (this.m_bSilentInstallOK && (nIoTaldarenCount == 1))
                         {
                             this.btnNext_Click(null, null);
                             Application.DoEvents();
@@ -830,8 +828,7 @@ namespace BBPages
                 }
                 else
                 {
-                    int num = instance.nAppLevel;
-                    if (((num & 0x20) != 0) || ((num & 0x40) != 0))
+                    if (((instance.nAppLevel & 0x20) != 0) || ((instance.nAppLevel & 0x40) != 0))
                     {
                         ResourceLoader loader3 = ResourceLoader.GetInstance();
                         if (MessageBox.Show(loader3.LoadString("TRNS0008"), loader3.LoadUntranslatedString("BAPP0001"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
