@@ -56,7 +56,7 @@ namespace BBPages
             for (int i = 0; i < pDeviceList.nDeviceCount; i++)
             {
                 MelroTix.CDevice device = pDeviceList[i] as MelroTix.CDevice;
-                if (((device.btSourceDevice[0] == 0) && ((device.nDeviceType & 0x2000000) == 0)) && (device.szDriveLetters.Length != 0))
+                if (((device.btSourceDevice[0] == 0) && ((device.nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_DVD) == 0)) && (device.szDriveLetters.Length != 0))
                 {
                     StringBuilder builder = new StringBuilder(0x20);
                     builder.Append(device.szDriveLetters[0]);
@@ -609,7 +609,7 @@ namespace BBPages
                             continue;
                         }
                         int nDeviceType = device.nDeviceType;
-                        if (((nDeviceType & 0x2000000) != 0) || (bUsbReinstall && ((nDeviceType & 0x200000) != 0)))
+                        if (((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_DVD) != 0) || (bUsbReinstall && ((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_USB) != 0)))
                         {
                             continue;
                         }
@@ -634,11 +634,11 @@ namespace BBPages
                         item.SubItems.Add(device.szDeviceModel);
                         item.SubItems.Add(MelroTix.CMainClass.GetInstance().pDevice[i].GetInterfaceString());
                         item.SubItems.Add(device.szCapacity);
-                        if ((nDeviceType & 0x4000000) != 0)
+                        if ((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_SDCARD) != 0)
                         {
                             item.ImageIndex = 6;
                         }
-                        else if ((nDeviceType & 0x4000) != 0)
+                        else if ((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_REMOVABLE) != 0)
                         {
                             item.ImageIndex = 2;
                         }
@@ -647,11 +647,11 @@ namespace BBPages
                             item.ImageIndex = 4;
                             item.Selected = true;
                         }
-                        else if (((nDeviceType & 0x400000) != 0) || ((nDeviceType & 0x1000000) != 0))
+                        else if (((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_ATAATAPI) != 0) || ((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_SATA) != 0))
                         {
                             item.ImageIndex = 0;
                         }
-                        else if ((nDeviceType & 0x2000000) != 0)
+                        else if ((nDeviceType & (int)MelroTix.DeviceType.DEVTYPE_DVD) != 0)
                         {
                             item.ImageIndex = 3;
                         }
