@@ -122,7 +122,7 @@ namespace BBPages
 				{
 					hz=150;
 				} else {
-					hz=(nDeviceType & 0x04000000) == 0 ? (int)400 : (int)100;
+					hz=(nDeviceType & 0x04000000) == 0 ? 400 : 100;
 				}
 			}
 			
