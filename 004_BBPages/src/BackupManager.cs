@@ -503,7 +503,7 @@ namespace BBPages
 			if (bsl.nLoggingLevel != 0) 
 				MelroTix.CLog.Message("BBPages::BackupManager::CloseBackupWindow: Entry -> OK", (uint)GLOBALDEFS.MSG_LEVEL.MISC);
 
-			if ((bsl.nBackupProcess & (int) GLOBALDEFS.BK_PROC_RESTORE_BOOT) == 0) 
+			if ((bsl.nBackupProcess & GLOBALDEFS.BK_PROC_RESTORE_BOOT) == 0) 
 			{
 				Thread.Sleep(1000);
 
@@ -798,7 +798,7 @@ namespace BBPages
 				pRegistry.SetAppValue("", "Status", "Cancel");
  
 				int nBackupProcess = bsl.nBackupProcess;
-				if ((nBackupProcess & (int) GLOBALDEFS.BK_PROC_BUMPED_QMENU) != 0) 
+				if ((nBackupProcess & GLOBALDEFS.BK_PROC_BUMPED_QMENU) != 0) 
 					bsl.nBackupProcess = (nBackupProcess - 16);
  		
 				CloseBackup(false);
@@ -874,7 +874,7 @@ namespace BBPages
 			bool bRet = false;
 
 			// verify scan is for backup, not transfer
-			if ((bsl.nBackupProcess & (int)DEFINES.BK_PROC_BACKUP) > 0)
+			if ((bsl.nBackupProcess & DEFINES.BK_PROC_BACKUP) > 0)
 			{
 				CMainClass pMain = CMainClass.GetInstance();
 				CRegistryAccess pRegistry = CRegistryAccess.GetInstance();
