@@ -109,7 +109,7 @@ namespace BBPages
 
 		public override void OnAboutToShow()
 		{
-			OptionsContext ctxt = (OptionsContext) OptionsContext.GetCurrentAs();
+			OptionsContext ctxt = OptionsContext.GetCurrentAs();
 			CMainClass mainClass = CMainClass.GetInstance();
 			
 			if (ctxt.ReminderDays != 0)
