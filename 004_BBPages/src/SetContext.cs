@@ -308,7 +308,7 @@ namespace BBPages {
 			CyvaTix.PageManager wizPageMngr = CyvaTix.PageManager.GetInstance();
 			SetContext context = (SetContext)wizPageMngr.GetCurrentContext();
 
-			StringEnumerator ieSet = (StringEnumerator)sources.GetEnumerator();
+			StringEnumerator ieSet = sources.GetEnumerator();
 			bool windRoot = false;
 			string windRootPath = System.IO.Path.GetPathRoot(
 									System.Environment.SystemDirectory.Length != 0 ? System.Environment.SystemDirectory : "/");
@@ -498,7 +498,7 @@ namespace BBPages {
 		public void BeginEdit() {
 			if (m_savedSetData == null) {
 				m_savedSetData = new CBackupSet();
-				m_savedSetData.CreateDuplicateSet((CBackupSet)m_backupSetData);
+				m_savedSetData.CreateDuplicateSet(m_backupSetData);
 			}
 		}
 		public void CancelEdit() {
@@ -775,7 +775,7 @@ namespace BBPages {
 		public bool CheckNoSourceEqualsDest(StringCollection sources, string destination) {
 			bool result = true;
 			string strSource;
-			StringEnumerator e = (StringEnumerator)sources.GetEnumerator();
+			StringEnumerator e = sources.GetEnumerator();
 			if(e.MoveNext()) {
 				while (result == true) {
 					strSource = e.Current;
@@ -878,7 +878,7 @@ namespace BBPages {
 		// Windows root directory.  Returns True if it is, False if it is not
 		*/
 		public bool ContainsSystemItem(StringCollection sources) {
-			StringEnumerator ieSet = (StringEnumerator)sources.GetEnumerator();
+			StringEnumerator ieSet = sources.GetEnumerator();
 			bool systemQuestionDone = false;
 			string systemPath;
 			string pathRoot = System.IO.Path.GetPathRoot(
