@@ -342,7 +342,7 @@ namespace BBPages
 					{
 						for (i = 0; i < pClass.pDevice.nDeviceCount; i++)
 						{
-							pDevice = pClass.pDevice[i] as CDevice;
+							pDevice = pClass.pDevice[i];
 							if ((pDevice.btSourceDevice[0] != 0) || ((pDevice.nDeviceType & 0x02000000) != 0))
 							{
 								continue;
