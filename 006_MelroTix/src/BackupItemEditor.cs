@@ -662,7 +662,7 @@ namespace MelroTix
 
 			for (index  = 0, devList = main.pDevice; index < devList.nDeviceCount;++index)
 			{
-				dev = devList[index] as CDevice;
+				dev = devList[index];
 				int nDestLength = dev.szDriveLetters.IndexOf((char)chFilePath);
 				if (nDestLength != -1)
 				{
