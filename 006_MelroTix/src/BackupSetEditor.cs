@@ -225,7 +225,7 @@ namespace MelroTix
 			int i;
 			GalmeNia.MultiDictionary dict = new GalmeNia.MultiDictionary();
 
-			for (i = 0; i < (int)m_backupSet.BackupItemCount; i++)
+			for (i = 0; i < m_backupSet.BackupItemCount; i++)
 			{
 				string dest = m_backupSet.get_BackupPath(i);
 				string source = m_backupSet.get_SourcePath(i);
@@ -636,7 +636,7 @@ namespace MelroTix
 				m_backupSet.pExcludeList.ClearTabMap();
 
 				// Next create a list for each destination, starting with the first
-				for (int i = 0; i < (int)itemEditor.TabCount - 1; i++)
+				for (int i = 0; i < itemEditor.TabCount - 1; i++)
 				{
 					TaldarenUtilities.Controls.ClosableTabPage page = (TaldarenUtilities.Controls.ClosableTabPage)itemEditor.TabPages[i];
 					BackupItemEditor editor = EditorFromPage(page);
@@ -717,7 +717,7 @@ namespace MelroTix
                 CMainClass cm = CMainClass.GetInstance();
                 for (int i = 0; i < cm.pDevice.nDeviceCount; i++)
                 {
-                    CDevice device = cm.pDevice[i] as CDevice;
+                    CDevice device = cm.pDevice[i];
                     if (device.szDriveLetters.IndexOf((char)curDrive) != -1)
                     {
                         if (chkAutoLaunch.Checked)
@@ -1744,11 +1744,11 @@ namespace MelroTix
 		{
 			if (bExpand)
 			{
-				this.itemEditor.Size = new Size(this.itemEditor.Size.Width, (int)419);
+				this.itemEditor.Size = new Size(this.itemEditor.Size.Width, 419);
 			}
 			else
 			{
-				this.itemEditor.Size = new Size(this.itemEditor.Size.Width, (int)226);
+				this.itemEditor.Size = new Size(this.itemEditor.Size.Width, 226);
 			}
 		}
         #endregion
