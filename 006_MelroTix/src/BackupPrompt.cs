@@ -286,7 +286,7 @@ namespace MelroTix
 
 						// Show window center parent and on top of it:
 						Point point = new Point();
-						Form frmParent = (Form)(Owner);
+						Form frmParent = Owner;
 						if ( null != frmParent && frmParent.Location.X != 10000  )
 						{
 							point.X = frmParent.Location.X + ((frmParent.Width - Width)/2);
