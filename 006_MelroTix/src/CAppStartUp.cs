@@ -440,7 +440,7 @@ namespace MelroTix
 					cEntry = new System.Text.StringBuilder (8);
 					while((nIndex < cString.Length) && (32!=cString[nIndex]))
 					{
-						cEntry.Append((char)cString[nIndex]);
+						cEntry.Append(cString[nIndex]);
 						++nIndex;
 					}
 					++nIndex;
