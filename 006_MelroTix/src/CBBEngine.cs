@@ -69,7 +69,7 @@ namespace MelroTix
 
             try
             {
-                i = (int)Module1.COMPRESS(pInputBuffer, nInputDataSize, pOutputBuffer, nOutputBufferSize,
+                i = Module1.COMPRESS(pInputBuffer, nInputDataSize, pOutputBuffer, nOutputBufferSize,
                             pnOutputDataSize, nCompressionType, nCompressionLevel, bEncryption, nEncryptionLevel, pEncryptKey);
             }
             catch (System.Exception)
@@ -90,7 +90,7 @@ namespace MelroTix
 
             try
             {
-                i = (int)Module1.UNCOMPRESS(pInputBuffer, nInputDataSize, pOutputBuffer, nOutputBufferSize,
+                i = Module1.UNCOMPRESS(pInputBuffer, nInputDataSize, pOutputBuffer, nOutputBufferSize,
                             pnOutputDataSize, nCompressionType, bEncryption, pEncryptKey);
             }
             catch (System.Exception)
