@@ -434,7 +434,7 @@ namespace MelroTix
 						// ID is null.
 						if( (alSetList[nSetIndex] as CBackupSet).pszLocalID != null )
 						{
-							string CLFileName = (this[nSetIndex] as CBackupSet).pszLocalID;
+							string CLFileName = this[nSetIndex].pszLocalID;
 							string CLocalIDFile = CUtil.GetInstance().ITGetClientLogFileName();
 							if(		(CLocalIDFile != null)
 								&&	(System.IO.File.Exists(CLocalIDFile)) )
@@ -447,7 +447,7 @@ namespace MelroTix
 								XmlObjLocalID.SaveToFile(CLocalIDFile);
 							}
 
-							CBackupSet pSet = (CBackupSet)(this[nSetIndex]);
+							CBackupSet pSet = this[nSetIndex];
 							ITAddDeleteDataSet(pSet.pszLocalID);
 							bDataSetAdded = true;
 						}
@@ -1019,9 +1019,9 @@ namespace MelroTix
 
 			if( previousValue != null )
 			{
-				if( (((Boolean)previousValue.Equals("YES")) == true) && ( newValue == 0 ) )
+				if( (previousValue.Equals("YES") == true) && ( newValue == 0 ) )
 				bDataChanged = true;
-				else if( ( ((Boolean)previousValue.Equals("NO")) == true) && ( newValue != 0) )
+				else if( ( previousValue.Equals("NO") == true) && ( newValue != 0) )
 				bDataChanged = true;
 			}
 		
@@ -1379,7 +1379,7 @@ namespace MelroTix
 						// Equals("") on the stored object is true only for an empty string, so a
 						// stored empty value never overwrites. A value of any other type is
 						// converted with ToString.
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 						this[nDsIndex].pszDatabaseID	= objNum.ToString();
 					}
 					if( (nDsIndex < alSetList.Count) && 
@@ -1391,7 +1391,7 @@ namespace MelroTix
 					{
 		// Get Local ID			Common
 						object objNum			= pReg.GetAppValue(szKeyName,"Local ID",false);
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 						this[nDsIndex].pszLocalID		= objNum.ToString();
 					}
 					
@@ -1404,7 +1404,7 @@ namespace MelroTix
 					{
 		// Get Option Database ID	Common
 						object objNum			= pReg.GetAppValue(szKeyName,"Option Database ID",false);
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 						this[nDsIndex].pszOptsDatabaseID	= objNum.ToString();
 					}
 
@@ -1413,7 +1413,7 @@ namespace MelroTix
 					{
 		// Get Option LocalID		Common
 						object objNum			= pReg.GetAppValue(szKeyName,"Option Local ID",false);
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 						this[nDsIndex].pszOptsLocalID	= objNum.ToString();
 					}
 
@@ -1428,7 +1428,7 @@ namespace MelroTix
 					{					
 		// Get Schedule Database ID	Common
 						object objNum			= pReg.GetAppValue(szKeyName,"Database ID",false);
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 						this[nDsIndex].pSchedule.DatabaseID	= objNum.ToString();
 					}
 					if( (this[nDsIndex].pSchedule.LocalID == null) || 
@@ -1436,7 +1436,7 @@ namespace MelroTix
 					{
 		// Get Schedule LocalID		Common
 						object objNum			= pReg.GetAppValue(szKeyName,"Local ID",false);
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 						this[nDsIndex].pSchedule.LocalID	= objNum.ToString();
 					}
 
@@ -1447,7 +1447,7 @@ namespace MelroTix
 						int nRegDSIndexII = nDSRegIndex;
 						szKeyName		= String.Format("Set {0}\\LastBackup",nRegDSIndexII);				
 						object objNum			= pReg.GetAppValue(szKeyName,"Database ID",false);
-						if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+						if( (objNum != null) && (objNum.Equals("") == false) )
 							this[nDsIndex].pSchedule.LastBackupDatabaseID	= objNum.ToString();
 					}
 					
@@ -1471,7 +1471,7 @@ namespace MelroTix
 							)
 						{
 							object objNum			= pReg.GetAppValue(szKeyName,szBuffer,false);
-							if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+							if( (objNum != null) && (objNum.Equals("") == false) )
 							this[nDsIndex].pExcludeList.set_ExclusionLocalID(nBackupIndex,objNum.ToString());
 						}
 
@@ -1485,7 +1485,7 @@ namespace MelroTix
 							)
 						{						
 							object objNum			= pReg.GetAppValue(szKeyName,szBuffer,false);
-							if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+							if( (objNum != null) && (objNum.Equals("") == false) )
 							this[nDsIndex].pExcludeList[nBackupIndex] = objNum.ToString();
 						}
 		
@@ -1507,7 +1507,7 @@ namespace MelroTix
 								)
 							{
 								object objNum	= pReg.GetAppValue(szKeyName,"Database ID",false);
-								if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+								if( (objNum != null) && (objNum.Equals("") == false) )
 								this[nDsIndex][nIndex]	= objNum.ToString();
 							}
 							if( 
@@ -1515,7 +1515,7 @@ namespace MelroTix
 								)
 							{
 								object objNum	= pReg.GetAppValue(szKeyName,"Local ID",false);
-								if( (objNum != null) && (((Boolean)objNum.Equals("")) == false) )
+								if( (objNum != null) && (objNum.Equals("") == false) )
 								this[nDsIndex].set_ItemLocalID(nIndex,objNum.ToString());
 							
 							}
