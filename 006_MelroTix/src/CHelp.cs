@@ -42,7 +42,7 @@ namespace MelroTix
             {
                 case LANG_GERMAN:
                     {
-                        new_file_path.Insert( (int)current_file_path.LastIndexOf( "." ), "-de" );
+                        new_file_path.Insert( current_file_path.LastIndexOf( "." ), "-de" );
                         break;
                     }
                 case LANG_ENGLISH:
@@ -51,22 +51,22 @@ namespace MelroTix
                     }
                 case LANG_SPANISH:
                     {
-                        new_file_path.Insert( (int)current_file_path.LastIndexOf( "." ), "-es" );
+                        new_file_path.Insert( current_file_path.LastIndexOf( "." ), "-es" );
                         break;
                     }
                 case LANG_FRENCH:
                     {
-                        new_file_path.Insert( (int)current_file_path.LastIndexOf( "." ), "-fr" );
+                        new_file_path.Insert( current_file_path.LastIndexOf( "." ), "-fr" );
                         break;
                     }
                 case LANG_ITALIAN:
                     {
-                        new_file_path.Insert( (int)current_file_path.LastIndexOf( "." ), "-it" );
+                        new_file_path.Insert( current_file_path.LastIndexOf( "." ), "-it" );
                         break;
                     }
                 case LANG_DUTCH:
                     {
-                        new_file_path.Insert( (int)current_file_path.LastIndexOf( "." ), "-nl" );
+                        new_file_path.Insert( current_file_path.LastIndexOf( "." ), "-nl" );
                         break;
                     }
             }
