@@ -1178,10 +1178,10 @@ namespace MelroTix
 
                             // drive related data saving
 
-                            ulong ulDriveCapacity = (ulong) pDevice[nIndex].n64DriveCapacity[i];
+                            ulong ulDriveCapacity = pDevice[nIndex].n64DriveCapacity[i];
                             pDrives.capacity = ulDriveCapacity.ToString();
 
-                            ulong ulDriveFreeSpace = (ulong) pDevice[nIndex].n64DriveFreeSpace[i];
+                            ulong ulDriveFreeSpace = pDevice[nIndex].n64DriveFreeSpace[i];
                             pDrives.freespace = ulDriveFreeSpace.ToString();
                             
                             pClientDevice.Drives.Add(pDrives);
@@ -1212,10 +1212,10 @@ namespace MelroTix
 
             // drive related data saving
 
-            ulong ulDriveCapacity = (ulong)dev.n64DriveCapacity[nDrvIndex];
+            ulong ulDriveCapacity = dev.n64DriveCapacity[nDrvIndex];
             pDrives.capacity = ulDriveCapacity.ToString();
 
-            ulong ulDriveFreeSpace = (ulong)dev.n64DriveFreeSpace[nDrvIndex];
+            ulong ulDriveFreeSpace = dev.n64DriveFreeSpace[nDrvIndex];
             pDrives.freespace = ulDriveFreeSpace.ToString();
 
             deviceData.Drives.Add(pDrives);
@@ -1275,7 +1275,7 @@ namespace MelroTix
             // Otherwise add one more object in .Drives collection                      
             for(i = 0; i < deviceData.Drives.Count; ++i)
             {
-                if((string) (deviceData.Drives[i] as ELVOFEN.Drive).LocalID == (string) pDrives.LocalID)
+                if((deviceData.Drives[i] as ELVOFEN.Drive).LocalID == pDrives.LocalID)
                 {
                     deviceData.Drives.RemoveAt(i);
                 }
