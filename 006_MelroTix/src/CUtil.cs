@@ -538,7 +538,7 @@ namespace MelroTix
             FileAttributes attributes;
             int n;
 
-            path = string.Format("{0}:\\boot.ini", (char)driveID);
+            path = string.Format("{0}:\\boot.ini", driveID);
 
             if (File.Exists(path))
             {
@@ -2035,7 +2035,7 @@ namespace MelroTix
                     {
                         registry.SetAppValue((strKey), "IDE Setting", (pszEncrypted));
                         bResult = true;
-                        registry.SetAppValue("", "SecurityUtilized", (string)"YES");
+                        registry.SetAppValue("", "SecurityUtilized", "YES");
                     }
                 }
             }
