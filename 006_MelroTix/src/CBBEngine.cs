@@ -45,20 +45,20 @@ namespace MelroTix
             m_progressInfo = null;
             m_totalMB = 0;
         }
-        unsafe public void StringToUnmanagedString(char* b, int e, string i)
+        unsafe public void StringToUnmanagedString(char* pBuffer, int nMaxLength, string szString)
         {
-            int l;
+            int nLength;
             int n;
 
-            if (i.Length > e)
-                l = e;
+            if (szString.Length > nMaxLength)
+                nLength = nMaxLength;
             else
-                l = i.Length;
-            for (n = 0; n < l; ++n)
+                nLength = szString.Length;
+            for (n = 0; n < nLength; ++n)
             {
-                *(b + n) = i[n];
+                *(pBuffer + n) = szString[n];
             }
-            *(short*)(b + n) = 0;
+            *(short*)(pBuffer + n) = 0;
         }
         unsafe public int Compress(void* pInputBuffer, int nInputDataSize, void* pOutputBuffer, int nOutputBufferSize, int* pnOutputDataSize,
                             int nCompressionType, int nCompressionLevel, bool bEncryption, int nEncryptionLevel, void* pEncryptKey)
