@@ -130,8 +130,7 @@ namespace MelroTix
 		{
 			ResourceLoader res = ResourceLoader.GetInstance();
 			string strSecondsMsg;
-				int val = nSeconds;
-				strSecondsMsg = m_szSdMsg.Replace("^1", val.ToString());
+				strSecondsMsg = m_szSdMsg.Replace("^1", nSeconds.ToString());
 				lblDriveLetters.Text = strSecondsMsg;
 				Update();
 
