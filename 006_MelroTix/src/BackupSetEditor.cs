@@ -1679,7 +1679,7 @@ namespace MelroTix
 		// This is because encrypting these folders will break Windows and whatever program is installed.
 		private bool HasBannedItems()
 		{
-			int x = 0;
+			int nBanned = 0;
 			System.Text.StringBuilder msgStr = new System.Text.StringBuilder();
 
 			// Don't encrypt windows
@@ -1715,10 +1715,10 @@ namespace MelroTix
 					m_resLoader.LoadUntranslatedString("BAPP0001"),
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Warning);
-				x = 1;
+				nBanned = 1;
 			}
 
-			return (x == 1);
+			return (nBanned == 1);
 		}
 
 		private void UpdateCdpControls(bool bEnabled)
