@@ -219,7 +219,7 @@ namespace BBSetup
 					Process[] runningProcesses;
 					Thread.Sleep(7000);
 					runningProcesses = Process.GetProcessesByName("setup");
-					if ((int)runningProcesses.Length != 0)
+					if (runningProcesses.Length != 0)
 					{
 						CRegistryAccess regAccess;
 						runningProcesses[0].WaitForExit();
@@ -251,7 +251,7 @@ namespace BBSetup
 				GetRegPromptString("Web URLs", "upgrade", iniFilePath);
 				// An empty result means RegPrompt.ini is absent or has no "upgrade" key under "Web
 				// URLs", so the built-in address is used.
-				if ((int)iniFilePath.Length == 0)
+				if (iniFilePath.Length == 0)
 				{
 					url = "http://www.vendor.example";
 				}
@@ -346,7 +346,7 @@ namespace BBSetup
 					topicToOpen.Append("Section5.html");
 					break;
 				}
-				if ((int)topicToOpen.Length != 0)
+				if (topicToOpen.Length != 0)
 				{
 					Help.ShowHelp(this, chmFilePath, HelpNavigator.Topic, topicToOpen.ToString());
 				}
