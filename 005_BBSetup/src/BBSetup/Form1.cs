@@ -51,7 +51,7 @@ namespace BBSetup
 
 		private void Form1_Load(object sender, EventArgs e)
 		{
-			string m_csBuffer;
+			string csAppName;
 			System.Windows.Forms.Screen screen;
 			bool pbCreatedNew = false;
 
@@ -75,32 +75,32 @@ namespace BBSetup
 				this.m_bInstalled = false;
 			}
 
-			m_csBuffer = GetAppString();
+			csAppName = GetAppString();
 
 			// -1 means no edition matched. It stays -1 when setup.ini is missing (null) or AppName
 			// is empty, and the default logo is then shown.
 			this.m_nAppLevel = -1;
-			if ((m_csBuffer == null ? 0 : m_csBuffer.Length) != 0)
+			if ((csAppName == null ? 0 : csAppName.Length) != 0)
 			{
 				// Substring tests run in order, so the first matching edition name wins. Two
 				// different names both map to level 4, and two others both map to level 2.
-				if (m_csBuffer.IndexOf("BounceBack Express") >= 0)
+				if (csAppName.IndexOf("BounceBack Express") >= 0)
 				{
 					this.m_nAppLevel = 1;
 				}
-				else if (m_csBuffer.IndexOf("BounceBack Professional") >= 0 || m_csBuffer.IndexOf("Final Backup") >= 0)
+				else if (csAppName.IndexOf("BounceBack Professional") >= 0 || csAppName.IndexOf("Final Backup") >= 0)
 				{
 					this.m_nAppLevel = 4;
 				}
-				else if (m_csBuffer.IndexOf("Final Transfer") >= 0 || m_csBuffer.IndexOf("BounceBack Transfer") >= 0)
+				else if (csAppName.IndexOf("Final Transfer") >= 0 || csAppName.IndexOf("BounceBack Transfer") >= 0)
 				{
 					this.m_nAppLevel = 2;
 				}
-				else if (m_csBuffer.IndexOf("BounceBack Enterprise") >= 0)
+				else if (csAppName.IndexOf("BounceBack Enterprise") >= 0)
 				{
 					this.m_nAppLevel = 16;
 				}
-				else if (m_csBuffer.IndexOf("BounceBack Server") >= 0)
+				else if (csAppName.IndexOf("BounceBack Server") >= 0)
 				{
 					this.m_nAppLevel = 8;
 				}
@@ -240,24 +240,24 @@ namespace BBSetup
 
 		private void btnUpdate_Click(object sender, EventArgs e)
 		{
-			StringBuilder iniFilePath;
+			StringBuilder sbUpgradeUrl;
 			string url;
 			IntPtr lpdwFlags = default(IntPtr);
 			// The upgrade page is opened only when Module.InternetGetConnectedState returns
 			// nonzero. Otherwise the click does nothing.
 			if (Module.InternetGetConnectedState(lpdwFlags, 0u) != 0)
 			{
-				iniFilePath = new StringBuilder(500);
-				GetRegPromptString("Web URLs", "upgrade", iniFilePath);
+				sbUpgradeUrl = new StringBuilder(500);
+				GetRegPromptString("Web URLs", "upgrade", sbUpgradeUrl);
 				// An empty result means RegPrompt.ini is absent or has no "upgrade" key under "Web
 				// URLs", so the built-in address is used.
-				if (iniFilePath.Length == 0)
+				if (sbUpgradeUrl.Length == 0)
 				{
 					url = "http://www.vendor.example";
 				}
 				else
 				{
-					url = iniFilePath.ToString();
+					url = sbUpgradeUrl.ToString();
 				}
 				OpenURL(url );
 			}
@@ -265,15 +265,15 @@ namespace BBSetup
 
 		private void GetRegPromptString(string szAppName, string szKeyName, StringBuilder sbReturnedString)
 		{
-			StringBuilder stringBuilder;
+			StringBuilder sbFileName;
 			string fileName = string.Format("{0}\\{1}", Application.StartupPath, "Software\\RegPrompt.ini");
 			if (File.Exists(fileName))
 			{
-				stringBuilder = new StringBuilder(500);
-				stringBuilder.Append(fileName);
+				sbFileName = new StringBuilder(500);
+				sbFileName.Append(fileName);
 				// Reads the key from Software\RegPrompt.ini with an empty default, writing at most
 				// the builder's capacity into it.
-				Module.GetPrivateProfileString(szAppName, szKeyName, "", sbReturnedString, (uint)sbReturnedString.Capacity, stringBuilder);
+				Module.GetPrivateProfileString(szAppName, szKeyName, "", sbReturnedString, (uint)sbReturnedString.Capacity, sbFileName);
 			}
 			else
 			{
@@ -285,18 +285,18 @@ namespace BBSetup
 
 		private string GetAppString()
 		{
-			StringBuilder stringBuilder;
-			StringBuilder stringBuilder2;
+			StringBuilder sbAppName;
+			StringBuilder sbFileName;
 			string fileName = string.Format("{0}\\{1}", Application.StartupPath, "Software\\setup.ini");
 			if (File.Exists(fileName))
 			{
-				stringBuilder2 = new StringBuilder(500);
-				stringBuilder = new StringBuilder(500);
-				stringBuilder2.Append(fileName);
+				sbFileName = new StringBuilder(500);
+				sbAppName = new StringBuilder(500);
+				sbFileName.Append(fileName);
 				// Returns the Startup/AppName value, or an empty string when the key is missing.
 				// Null is returned only when setup.ini does not exist.
-				Module.GetPrivateProfileString("Startup", "AppName", "", stringBuilder, (uint)stringBuilder.Capacity, stringBuilder2);
-				return stringBuilder.ToString();
+				Module.GetPrivateProfileString("Startup", "AppName", "", sbAppName, (uint)sbAppName.Capacity, sbFileName);
+				return sbAppName.ToString();
 			}
 			return null;
 		}
