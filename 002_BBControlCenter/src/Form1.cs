@@ -127,15 +127,15 @@ namespace BBControlCenter
 			{
 				
 				case 2:  
-					ermsg = System.String.Format(resLoader.LoadString("CCER0002"), (object) reError.szRegPath);
+					ermsg = System.String.Format(resLoader.LoadString("CCER0002"), reError.szRegPath);
 					break;
 				
 				case 3: 
-					ermsg = System.String.Format(resLoader.LoadString("CCER0003"), (object) reError.szRegPath);
+					ermsg = System.String.Format(resLoader.LoadString("CCER0003"), reError.szRegPath);
 					break;
 				
 				case 4: 
-					ermsg = System.String.Format(resLoader.LoadString("CCER0004"), (object) reError.szRegPath, (object) reError.szRegValue);
+					ermsg = System.String.Format(resLoader.LoadString("CCER0004"), reError.szRegPath, reError.szRegValue);
 					break;
 				}
 			
