@@ -267,21 +267,21 @@ namespace BBScanless
          bool scheduled = false;
          if ( set == 0 )
          {
-            RegistryKey key1 = dataBase.GetVersionKey();
-            Object regvalue = key1.GetValue( "SetCount" );
+            RegistryKey versionKey = dataBase.GetVersionKey();
+            Object regvalue = versionKey.GetValue( "SetCount" );
             String stringnum = regvalue.ToString();
             int numsets = Convert.ToInt32( stringnum );
             for ( int num = 1; num <= numsets; num++ )
             {
-               RegistryKey key2 = dataBase.GetSetKeyForWriting( num );
-               key2.SetValue( "Scheduled", "YES" );
+               RegistryKey setKey = dataBase.GetSetKeyForWriting( num );
+               setKey.SetValue( "Scheduled", "YES" );
                scheduled = true;
             }
          }
          else
          {
-            RegistryKey key3 = dataBase.GetSetKeyForWriting( set );
-            key3.SetValue( "Scheduled", "YES" );
+            RegistryKey setKey = dataBase.GetSetKeyForWriting( set );
+            setKey.SetValue( "Scheduled", "YES" );
             scheduled = true;
          }
          if ( scheduled ) retval = dataBase.LaunchBackup( false, true );
@@ -452,8 +452,8 @@ namespace BBScanless
          int milliseconds = System.Environment.TickCount;
          if ( GetLastInputInfo( ref lastinputinfo ) )
    	     {
-	       int milliseconds1 = (int) lastinputinfo.dwTime;
-		   retval = milliseconds - milliseconds1;
+	       int lastInputMilliseconds = (int) lastinputinfo.dwTime;
+		   retval = milliseconds - lastInputMilliseconds;
          }
          return retval;
       }
@@ -663,8 +663,8 @@ namespace BBScanless
 		 {
 		 try
 		 {
-		 RegistryKey key1 = dataBase.GetTechRepairKeyForWriting();
-	     key1.SetValue( "ChangingLimit", value );
+		 RegistryKey writeKey = dataBase.GetTechRepairKeyForWriting();
+	     writeKey.SetValue( "ChangingLimit", value );
 		 }
 		 catch
 		 {
