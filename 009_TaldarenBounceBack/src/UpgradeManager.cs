@@ -175,18 +175,18 @@ namespace Taldaren.BounceBack
                 sr.Close();
 
                 // Find out the existing BounceBack path
-                int index1 = contents.IndexOf('[');
-                int index2 = contents.IndexOf(']');
-                string regPath = contents.Substring(index1 + 1, index2 - index1 - 1);
+                int openIndex = contents.IndexOf('[');
+                int closeIndex = contents.IndexOf(']');
+                string regPath = contents.Substring(openIndex + 1, closeIndex - openIndex - 1);
                 BBUpgradeLog.WriteLine("Old key: " + regPath);
 
                 // Replace it with new path
-                string contents2 = contents.Replace(regPath, _regPath);
+                string newContents = contents.Replace(regPath, _regPath);
 
                 // Write to new reg file
                 string tmpFile = _regFile + ".reg";
                 StreamWriter sw = new StreamWriter(tmpFile);
-                sw.Write(contents2);
+                sw.Write(newContents);
                 sw.Flush();
                 sw.Close();
 
