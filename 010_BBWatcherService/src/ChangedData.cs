@@ -136,8 +136,8 @@ public class ChangedData : ChangedBase
       ChangedList extractList = null;
       ChangedList busyList = null;
 
-      XmlSerializer ser1 = new XmlSerializer (typeof(ChangedList));
-      XmlSerializer ser2 = new XmlSerializer (typeof(ChangedList));
+      XmlSerializer extractSerializer = new XmlSerializer (typeof(ChangedList));
+      XmlSerializer busySerializer = new XmlSerializer (typeof(ChangedList));
 
       lock (this)
          {
@@ -151,7 +151,7 @@ public class ChangedData : ChangedBase
                {
                using (TextReader reader = new StreamReader (busyfile))
                   {
-                  busyList = (ChangedList)ser2.Deserialize (reader);
+                  busyList = (ChangedList)busySerializer.Deserialize (reader);
                   reader.Close();
                   }
                }
@@ -171,20 +171,20 @@ public class ChangedData : ChangedBase
 
             for (int i = 0; i < n; i++)
                {
-               Entry p1 = theList.GetEntry (i);
+               Entry folderEntry = theList.GetEntry (i);
 
-               if (p1.setnum == setnum && p1.itemnum == itemnum && p1.path.EndsWith ("*.*"))
+               if (folderEntry.setnum == setnum && folderEntry.itemnum == itemnum && folderEntry.path.EndsWith ("*.*"))
                   {
                   for (int j = 0; j < n; j++)
                      {
-                     Entry p2 = theList.GetEntry (j);
+                     Entry innerEntry = theList.GetEntry (j);
 
-                     if (p2.setnum == setnum && p2.itemnum == itemnum && p2.path != p1.path && p2.path.Contains (p1.root))
+                     if (innerEntry.setnum == setnum && innerEntry.itemnum == itemnum && innerEntry.path != folderEntry.path && innerEntry.path.Contains (folderEntry.root))
                         {
-                        LogText ("Duplicate Entry Found: " + p2.path);
+                        LogText ("Duplicate Entry Found: " + innerEntry.path);
 
-                        p2.path = p1.root;
-                        p2.size = 0;
+                        innerEntry.path = folderEntry.root;
+                        innerEntry.size = 0;
                         }
                      }
                   }
@@ -275,7 +275,7 @@ public class ChangedData : ChangedBase
             if (extractList != null && error == 0)
                {
                TextWriter writer = new StreamWriter (extractfile);
-               ser1.Serialize (writer, extractList);
+               extractSerializer.Serialize (writer, extractList);
                writer.Close();
 
                File.SetAttributes (extractfile, File.GetAttributes (extractfile) | FileAttributes.Hidden);
@@ -310,7 +310,7 @@ public class ChangedData : ChangedBase
                File.Delete (busyfile);
 
                TextWriter writer = new StreamWriter (busyfile);
-               ser2.Serialize (writer, busyList);
+               busySerializer.Serialize (writer, busyList);
                writer.Close();
 
                File.SetAttributes (busyfile, File.GetAttributes (busyfile) | FileAttributes.Hidden);
