@@ -107,7 +107,7 @@ namespace GalmeNia
         public Font GetButtonFontWithPointSize(Control control, float pointSize)
         {
             Font font = null;
-            if (control.Font.Size == (float)pointSize)
+            if (control.Font.Size == pointSize)
             {
                 font = control.Font;
             }
@@ -115,7 +115,7 @@ namespace GalmeNia
             {
                 font = new Font(
                     control.Font.Name,
-                    (float)pointSize,
+                    pointSize,
                     control.Font.Style,
                     control.Font.Unit,
                     control.Font.GdiCharSet,
