@@ -112,7 +112,7 @@ namespace Taldaren.WinUI
 					m_item_count = m_gbl.drvPicCnt;
 					lblDesc.Text = m_resLoader.LoadString("EXCL0055");
 					lblExtDesc.Text = "";
-					pb1.Image = (Image) m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Camera");
+					pb1.Image = m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Camera");
 					for ( int ii = 0; ii < m_item_count; ii++ )
 						AddListItem( (string)m_gbl.drvPic_x[ii] );
 					m_item_size = m_gbl.drvPic_z;
@@ -123,7 +123,7 @@ namespace Taldaren.WinUI
 					m_item_count = m_gbl.drvVidCnt;
 					lblDesc.Text = m_resLoader.LoadString("EXCL0056");
 					lblExtDesc.Text = "";
-					pb1.Image = (Image) m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Reel");
+					pb1.Image = m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Reel");
 					for ( int ii = 0; ii < m_item_count; ii++ )
 						AddListItem( (string)m_gbl.drvVid_x[ii] );
 					m_item_size = m_gbl.drvVid_z;
@@ -134,7 +134,7 @@ namespace Taldaren.WinUI
 					m_item_count = m_gbl.drvMusCnt;
 					lblDesc.Text = m_resLoader.LoadString("EXCL0057");
 					lblExtDesc.Text = "";
-					pb1.Image = (Image) m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Gclef");
+					pb1.Image = m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Gclef");
 					for ( int ii = 0; ii < m_item_count; ii++ )
 						AddListItem( (string)m_gbl.drvMus_x[ii] );
 					m_item_size = m_gbl.drvMus_z;
@@ -145,7 +145,7 @@ namespace Taldaren.WinUI
 					m_item_count = m_gbl.drvOffCnt;
 					lblDesc.Text = m_resLoader.LoadString("EXCL0058");
 					lblExtDesc.Text = "";
-					pb1.Image = (Image) m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Filecabinet");
+					pb1.Image = m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Filecabinet");
 					for ( int ii = 0; ii < m_item_count; ii++ )
 						AddListItem( (string)m_gbl.drvOff_x[ii] );
 					m_item_size = m_gbl.drvOff_z;
@@ -156,7 +156,7 @@ namespace Taldaren.WinUI
 					m_item_count = m_gbl.drvOthCnt;
 					lblDesc.Text = m_resLoader.LoadString("EXCL0059");
 					lblExtDesc.Text = "";
-					pb1.Image = (Image) m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Folder");
+					pb1.Image = m_resLoader.LoadBitmap("BounceBack.BBControlCenter.Image.ExclusionDialog.Folder");
 					for ( int ii = 0; ii < m_item_count; ii++ )
 						AddListItem( (string)m_gbl.drvOth_x[ii] );
 					m_item_size = m_gbl.drvOth_z;
