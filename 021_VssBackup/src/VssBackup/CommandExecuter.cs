@@ -96,8 +96,8 @@ namespace VssBackup
             {
                 foreach (PSObject result in results)
                 {
-                    retValue.Add(((object)result.Properties["Name"].Value).ToString());
-                    retValue.Add(((object)result.Properties["StorageGroupName"].Value).ToString());
+                    retValue.Add(result.Properties["Name"].Value.ToString());
+                    retValue.Add(result.Properties["StorageGroupName"].Value.ToString());
                 }
             }
 
