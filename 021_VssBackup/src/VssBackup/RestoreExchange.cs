@@ -142,8 +142,8 @@ namespace VssBackup
             {
                 foreach (PSObject result in commander.results)
                 {
-                    string sr_dbName = ((object)result.Members["Name"].Value).ToString().Trim();
-                    string sr_dbStorageGroup = ((object)result.Members["StorageGroupName"].Value).ToString().Trim();
+                    string sr_dbName = result.Members["Name"].Value.ToString().Trim();
+                    string sr_dbStorageGroup = result.Members["StorageGroupName"].Value.ToString().Trim();
 
                     bool isValidDb = CheckDatabaseName(sr_dbName, sr_dbStorageGroup);
 
