@@ -683,7 +683,7 @@ namespace CyvaTix
             {
                 ResourceManager manager = null;
 
-                object obj = null;
+                object background = null;
 
                 bool validData = true;
 
@@ -713,10 +713,10 @@ namespace CyvaTix
 
                 if (validData)
                 {
-                    obj = manager.GetObject(m_designModeBackgroundKey);
-                    if (obj == null)
+                    background = manager.GetObject(m_designModeBackgroundKey);
+                    if (background == null)
                     {
-                        obj = manager.GetObject("BounceBack.BBControlCenter.WizardPage.Default.Background");
+                        background = manager.GetObject("BounceBack.BBControlCenter.WizardPage.Default.Background");
                     }
                 }
 
@@ -725,9 +725,9 @@ namespace CyvaTix
                     manager.ReleaseAllResources();
                 }
 
-                if (obj != null)
+                if (background != null)
                 {
-                    m_backgroundImage = (Bitmap)(obj);
+                    m_backgroundImage = (Bitmap)(background);
                 }
             }
             catch (Exception)
