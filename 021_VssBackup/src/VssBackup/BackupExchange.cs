@@ -179,9 +179,9 @@ namespace VssBackup
                 logger.Trace(wsi.Name + " - " + wsi.State + " - " + wsi.Failure);
             }
 
-            string x = VssBackupComp.SaveAsXml();
+            string backupDocumentXml = VssBackupComp.SaveAsXml();
             FileStream fs = System.IO.File.Create(BackupPath + "\\Data.xml");
-            fs.Write(new UTF8Encoding(true).GetBytes(x), 0, new UTF8Encoding(true).GetByteCount(x));
+            fs.Write(new UTF8Encoding(true).GetBytes(backupDocumentXml), 0, new UTF8Encoding(true).GetByteCount(backupDocumentXml));
             fs.Close();
         }
 
