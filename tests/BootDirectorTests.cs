@@ -144,6 +144,24 @@ namespace Taldaren.Tests
         }
 
         [Fact]
+        public void WindowShowsTheDefaultsWhenTheProductKeyIsMissing()
+        {
+            using (RegistryKey paths = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\BounceBack", true))
+                paths.SetValue("RegPath", @"HKEY_LOCAL_MACHINE\SOFTWARE\TALDAREN Products\v4.0\Missing");
+            RunChild(nameof(ShowTheDefaults));
+        }
+
+        public static void ShowTheDefaults()
+        {
+            OemUtil window = Open();
+            Assert.Equal("60", Find<ComboBox>(window, "cboCdpInterval").Text);
+            Assert.True(Find<RadioButton>(window, "radEnableCDP").Checked);
+            Assert.Equal("12", Find<ComboBox>(window, "cboRegHour").Text);
+            Find<RadioButton>(window, "radSuspendCDP").Checked = true;
+            Close(window);
+        }
+
+        [Fact]
         public void NoHourChosenKeepsTheStoredHourAndTheWindowOpensAgain()
         {
             RunChild(nameof(CloseWithNoHourChosen));

@@ -38,7 +38,7 @@ namespace Taldaren.BounceBack
             m_bbSettings = new BBAppSettings();
 
             // Setup the BB app registry details
-            TaldarenRegistry bbReg = m_bbSettings.BBRegistry.OpenSubKey("Settings", false);
+            TaldarenRegistry bbReg = (m_bbSettings.BBRegistry != null) ? m_bbSettings.BBRegistry.OpenSubKey("Settings", false) : null;
             if (bbReg != null)
             {
                 // A stored value of "abc" parses to 0, which the range check below turns into 60.
@@ -52,10 +52,11 @@ namespace Taldaren.BounceBack
                 m_cdpInterval = OemSettings.CDP_MAX;
 
             // Setup the default clock format
-            int language = 0;
-            // LangID comes from the main key, not Settings. A missing value defaults to 1033, and
-            // a non-numeric one becomes 0, which selects the 24-hour clock.
-            m_bbSettings.BBRegistry.GetValueInt("LangID", ref language, 1033);
+            int language = 1033;
+            // LangID comes from the main key, not Settings. A missing value or key defaults to
+            // 1033, and a non-numeric one becomes 0, which selects the 24-hour clock.
+            if (m_bbSettings.BBRegistry != null)
+                m_bbSettings.BBRegistry.GetValueInt("LangID", ref language, 1033);
             m_24HourClock = (language != 1033); // US English
         }
 
@@ -79,7 +80,7 @@ namespace Taldaren.BounceBack
                         m_cdpInterval = value;
 
                     // Save setting to the registry
-                    TaldarenRegistry bbReg = m_bbSettings.BBRegistry.OpenSubKey("Settings", true);
+                    TaldarenRegistry bbReg = (m_bbSettings.BBRegistry != null) ? m_bbSettings.BBRegistry.OpenSubKey("Settings", true) : null;
                     if (bbReg != null)
                     {
                         bbReg.SetValue("BackgroundMinutes", m_cdpInterval);
@@ -95,7 +96,8 @@ namespace Taldaren.BounceBack
             {
                 // Each read refreshes the cached status, so the setter compares against the last
                 // value seen. Any non-zero value, such as 2, counts as enabled.
-                m_bbSettings.BBRegistry.GetValueInt("CDP", ref m_cdpStatus, 1);
+                if (m_bbSettings.BBRegistry != null)
+                    m_bbSettings.BBRegistry.GetValueInt("CDP", ref m_cdpStatus, 1);
                 return (m_cdpStatus != 0);
             }
             set 
@@ -109,7 +111,7 @@ namespace Taldaren.BounceBack
                     m_cdpStatus = intValue;
                     // Unlike the other settings, this one is written to the main key rather than
                     // to Settings.
-                    TaldarenRegistry bbReg = m_bbSettings.BBRegistry.OpenSubKey(string.Empty, true);
+                    TaldarenRegistry bbReg = (m_bbSettings.BBRegistry != null) ? m_bbSettings.BBRegistry.OpenSubKey(string.Empty, true) : null;
                     if (bbReg != null)
                     {
                         bbReg.SetValue("CDP", m_cdpStatus);
@@ -135,7 +137,7 @@ namespace Taldaren.BounceBack
                     m_regBackupTime = value;
 
                     // Save setting to the registry
-                    TaldarenRegistry bbReg = m_bbSettings.BBRegistry.OpenSubKey("Settings", true);
+                    TaldarenRegistry bbReg = (m_bbSettings.BBRegistry != null) ? m_bbSettings.BBRegistry.OpenSubKey("Settings", true) : null;
                     if (bbReg != null)
                     {
                         bbReg.SetValue("RegistryScheduledHour", m_regBackupTime);
