@@ -120,7 +120,7 @@ namespace Taldaren.Tests
         /// <summary>
         /// Change Letter opens the dialog only for a selected device (none selected, the "No devices"
         /// entry, an empty entry or one that starts with no letter open nothing); the system volume
-        /// C keeps its letter, with a message.
+        /// C keeps its letter, with a message. The menu offers to remove the utility from a device that has it.
         /// </summary>
         [Fact]
         public void ChangeLetterWantsADeviceWhoseEntryStartsWithALetter() => RunChild(nameof(CheckTheLetter), "");
@@ -158,6 +158,12 @@ namespace Taldaren.Tests
                 }
                 Assert.Equal(ResourceLoader.GetInstance().LoadString("DUPB0426"), message);
                 Assert.Equal("C", system.szDriveLetters);
+
+                // A device that has the utility offers to remove it, as the item's click does.
+                system.nDeviceType |= 0x4000;
+                system.nFixedDiskDriver = 1;
+                page.GetType().GetMethod("rightClickMenu_Popup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { null, EventArgs.Empty });
+                Assert.Equal(ResourceLoader.GetInstance().LoadString("DUPB0421"), Field<MenuItem>(page, "menuItem_InstallDriver").Text);
             });
         }
     }

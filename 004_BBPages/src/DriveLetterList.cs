@@ -512,11 +512,11 @@ namespace BBPages
 							//display install or remove text depending on state of device
 						if (pClass.pCurrentDevice.nFixedDiskDriver > 0)
 						{
-							menuItem_InstallDriver.Text = LoadString("DUPB0420"); //"Install BounceBack Utility"
+							menuItem_InstallDriver.Text = LoadString("DUPB0421"); //"Remove BounceBack Utility"
 						}
 						else
 						{
-							menuItem_InstallDriver.Text = LoadString("DUPB0421"); //"Remove BounceBack Utility"
+							menuItem_InstallDriver.Text = LoadString("DUPB0420"); //"Install BounceBack Utility"
 						}
 					}
 					else
