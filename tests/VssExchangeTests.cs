@@ -75,6 +75,17 @@ namespace Taldaren.Tests
             Assert.Contains("CircularLoggingEnabled=\"True\"", Server);
         }
 
+        [Fact]
+        public void BackupWithALogThatCannotBeCopiedFails()
+        {
+            string backup = NewFolder();
+            Directory.CreateDirectory(Path.Combine(backup + group, "E0000000001.log"));
+            Assert.Equal(1, Run(backup, out string log));
+
+            Assert.Contains("Backup failed", log);
+            Assert.False(File.Exists(Path.Combine(backup, "Data.xml")));
+        }
+
         /// <summary>The restore of a backup the program made, with the information store stopped as it may be.</summary>
         [Fact]
         public void RestoreWritesTheBackupBackToTheDatabasePaths()

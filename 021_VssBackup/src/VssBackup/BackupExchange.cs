@@ -166,6 +166,8 @@ namespace VssBackup
                     }
                 }
             }
+            if (!success)
+                throw new IOException("Not every Exchange file was copied to " + BackupPath);
 
             VssAsync = VssBackupComp.BackupComplete();
             VssAsync.Wait();
@@ -223,7 +225,8 @@ namespace VssBackup
                 try
                 {
                     logger.Trace("----- File " + source + " copy to " + dest);
-                    Win32.CopyFile(source, dest, false);
+                    if (!Win32.CopyFile(source, dest, false))
+                        throw new IOException("Cannot copy " + source + " to " + dest);
                     logger.Trace("----- Sucess");
                 }
                 catch (Exception ex)
@@ -253,12 +256,14 @@ namespace VssBackup
                     try
                     {
                         logger.Trace("--*-- File " + source + " copy to " + dest);
-                        Win32.CopyFile(source, dest, false);
+                        if (!Win32.CopyFile(source, dest, false))
+                            throw new IOException("Cannot copy " + source + " to " + dest);
                         logger.Trace("--*-- Sucess");
                     }
                     catch (Exception ex)
                     {
                         logger.Debug("--E-- " + ex.Message);
+                        return false;
                     }
                 }
             }
