@@ -108,7 +108,10 @@ namespace Taldaren.Tests
             Assert.Contains("ApplicationName=" + Path.Combine(updater, "DalnoNo.exe"), File.ReadAllText(task));
             Assert.Contains("WorkingDirectory=" + updater + "\n", File.ReadAllText(task));
             File.AppendAllText(task, "Kept=yes\n");
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(UpdaterKey + @"\" + Updater + ".1", true))
+                key.SetValue("path", "/moved");
             Assert.Equal(0, Run(""));
+            Assert.Equal(updater, Value(Updater + ".1", "path"));
             Assert.EndsWith("Kept=yes\n", File.ReadAllText(task));
 
             Assert.Equal(0, Run("unregister \"Demo App\" 1"));

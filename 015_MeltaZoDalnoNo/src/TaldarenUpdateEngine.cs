@@ -593,7 +593,7 @@ namespace MeltaZo.DalnoNo
                     string.Compare(name, app.Name, true, System.Globalization.CultureInfo.InvariantCulture) != 0)
                 {
                     Logger.Info("Updating Registered DalnoNo : {0}.{1}", name, version.ToString());
-                    app.WriteApplicationToRegistry();
+                    app = registry.RegisterApplication(name, version, localDirectory);
                 }
             }
         }
