@@ -1361,7 +1361,7 @@ namespace MelroTix
             byte[] pPassword = pEncryptionUser.Key;
             if(pPassword.Length != 0)
             {
-                pClient.c22 = pPassword.ToString();
+                pClient.c22 = Convert.ToBase64String(pPassword);
             }
 
             CEncryptionUser pClientUser;
@@ -1378,7 +1378,7 @@ namespace MelroTix
                 pClient.c06 = pUtil.ScribbleChar((char) pEncryptionUser.Answer3Length).ToString();
 
                 pClient.c19 = pUtil.ScribbleChar((char) pEncryptionUser.PhraseLength).ToString();
-                pClient.c23 = pEncryptionUser.EncryptedData.ToString();
+                pClient.c23 = Convert.ToBase64String(pEncryptionUser.EncryptedData);
             }
 
             pClientCustodian = pEncryptionCustodian;
@@ -1393,7 +1393,7 @@ namespace MelroTix
                 pClient.c12 = pUtil.ScribbleChar((char) pEncryptionCustodian.C1Answer3Length).ToString();
 
                 pClient.c20 = pUtil.ScribbleChar((char) pEncryptionCustodian.C1PhraseLength).ToString();
-                pClient.c24 = pEncryptionCustodian.C1EncryptedData.ToString();
+                pClient.c24 = Convert.ToBase64String(pEncryptionCustodian.C1EncryptedData);
             }
 
             pClientCustodian = pEncryptionCustodian;
@@ -1407,7 +1407,7 @@ namespace MelroTix
                 pClient.c17 = pUtil.ScribbleChar((char) pEncryptionCustodian.C2Answer2Length).ToString();
                 pClient.c18 = pUtil.ScribbleChar((char) pEncryptionCustodian.C2Answer3Length).ToString();
                 pClient.c21 = pUtil.ScribbleChar((char) pEncryptionCustodian.C2PhraseLength).ToString();
-                pClient.c25 = pEncryptionCustodian.C2EncryptedData.ToString();
+                pClient.c25 = Convert.ToBase64String(pEncryptionCustodian.C2EncryptedData);
             }
         
             pLog.AddNewSecurityData(pClient);
