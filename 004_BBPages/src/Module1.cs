@@ -33,7 +33,7 @@ namespace BBPages
 		public static extern uint GetSystemWindowsDirectory(StringBuilder lpBuffer, uint uSize);
 
 		[DllImport("shell32", EntryPoint = "SHGetSpecialFolderPath", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
-		public static extern bool SHGetSpecialFolderPath(int hwndOwner, string lpszPath, int nFolder, bool fCreate);
+		public static extern bool SHGetSpecialFolderPath(int hwndOwner, StringBuilder lpszPath, int nFolder, bool fCreate);
 
 		[DllImport("BBSec", EntryPoint = "CHECK_PASSWORD", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
 		public static extern int CHECK_PASSWORD(string p0, int p1);
